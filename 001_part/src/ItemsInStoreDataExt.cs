@@ -1,0 +1,11 @@
+/*
+ * An empty class with a no-argument constructor and no members.
+ */
+using UnityEngine;
+
+public class ItemsInStoreDataExt
+{
+    public ItemsInStoreDataExt()
+    {
+    }
+}

@@ -1,0 +1,52 @@
+using UnityEngine;
+
+public class AerobicsCM : WiiControllerManager 
+{
+	private const float MINIMUM_REGISTERED_WEIGHT = 1.0f;
+
+    Aerobics.StepAction actionIs;
+	protected override void Awake()
+	{
+		base.Awake();
+
+		mbProcessGestures = false;
+	}
+
+    protected override void ProcessAndSendEvents()
+	{
+        WiiDevType lDevType;
+        uint nunchuckSlot = 0;
+        WiiInput.Probe(nunchuckSlot, out lDevType);
+        if (lDevType == WiiDevType.inactive)
+			return;
+
+		base.ProcessAndSendEvents();
+
+        if (mGameInstance.mInputStyle == InputStyle.WiiBalanceBoard || mGameInstance.mInputStyle == InputStyle.WiiBalanceBoardLarge)
+		{
+            WiiBalanceBoard bbd = WiiInput.GetWiiBalanceBoardState();
+            Aerobics.StepAction action = Aerobics.StepAction.LGROUND_RGROUND;
+            if (bbd.tgcWeight < MINIMUM_REGISTERED_WEIGHT)
+                action = Aerobics.StepAction.LGROUND_RGROUND;
+            else if (bbd.tgcWeight > 0.7f * mWiiBalanceBoardManager.mTgcWeight)
+			{
+                if ((bbd.GetWeight(2) + bbd.GetWeight(3)) > (0.65 * mWiiBalanceBoardManager.mTgcWeight))
+                    action = Aerobics.StepAction.LBOARD_RAIR;
+                else if ((bbd.GetWeight(0) + bbd.GetWeight(1)) > (0.65 * mWiiBalanceBoardManager.mTgcWeight))
+                    action = Aerobics.StepAction.LAIR_RBOARD;
+				else
+                    action = Aerobics.StepAction.LBOARD_RBOARD;
+			}
+            else if ((bbd.GetWeight(2) + bbd.GetWeight(3)) > (0.35 * mWiiBalanceBoardManager.mTgcWeight))
+			{
+                action = Aerobics.StepAction.LBOARD_RGROUND;
+			}
+            else if ((bbd.GetWeight(0) + bbd.GetWeight(1)) > (0.35 * mWiiBalanceBoardManager.mTgcWeight))
+			{
+                action = Aerobics.StepAction.LGROUND_RBOARD;
+			}
+            actionIs = action;
+            mGameInstance.SendInputEvent(new Aerobics.StepEvent(action));
+		}
+	}
+}

@@ -1,0 +1,112 @@
+using UnityEngine;
+
+public class BballLungePassGameCM : WiiControllerManager 
+{
+	float mPreviousAccZ;
+	public float ACC_THROW_TRIGGER_THRESHOLD = 1.5f;
+	public float ACC_THROW_THRESHOLD_X = 1.0f;
+	
+	protected override void Awake() 
+	{
+		base.Awake();		// here to do initialization stuff
+        mbProcessGestures = false;
+    }
+	
+	protected override void ProcessAndSendEvents ()
+	{
+		WiiDevType devType;
+		WiiInput.Probe(0, out devType);
+		if(devType == WiiDevType.NOTFOUND) {
+			return;
+		}
+			
+		base.ProcessAndSendEvents();		// don't remove this!  (although you can do some pre-processing/etc before calling base)
+		
+		
+		WiiRemote wiiRemote = WiiInput.GetControllerState(mControllerNum);
+		bool passBtnDown = wiiRemote.GetButton(WiiButton.B);
+        BballLungePassGame.PassDirection throwingDir;
+		
+		if(mGameInstance.mInputStyle == InputStyle.BalanceBoard)
+		{
+			
+            if ((wiiRemote.acceleration.x <= 2.0f && wiiRemote.acceleration.x >= -2.0f)
+            && (wiiRemote.acceleration.y <= 2.0f && wiiRemote.acceleration.y >= -2.0f)
+            && (wiiRemote.acceleration.z <= 2.0f && wiiRemote.acceleration.z >= -2.0f))
+            {
+                //−2 < x < 2 and 
+                //−2 < y < 2 and 
+                //−2 < z < 2
+            }
+            else
+            {
+                //  if the wii remote has some excessive acceleration 
+                //  and the player leans to the specific direction
+                //  then send the PassEvent to the game
+                if (LeanRight())
+                {
+                    throwingDir = passBtnDown 
+						? BballLungePassGame.PassDirection.HighRight
+						: BballLungePassGame.PassDirection.LowRight;
+                    mGameInstance.SendInputEvent(new BballLungePassGame.PassEvent(throwingDir));
+                }
+                else if(LeanLeft())
+                {
+                    throwingDir = passBtnDown  
+						? BballLungePassGame.PassDirection.HighLeft
+						: BballLungePassGame.PassDirection.LowLeft;
+                    mGameInstance.SendInputEvent(new BballLungePassGame.PassEvent(throwingDir));
+                }
+            }	
+		}
+		else
+		{
+			if ((wiiRemote.acceleration.z > ACC_THROW_TRIGGER_THRESHOLD) && (mPreviousAccZ < ACC_THROW_TRIGGER_THRESHOLD)) {	
+                UtDebug.Log("wiiRemote.acceleration: " + wiiRemote.acceleration.ToString());
+
+                if (wiiRemote.acceleration.x > ACC_THROW_THRESHOLD_X)
+                {
+                    throwingDir = passBtnDown    
+						? BballLungePassGame.PassDirection.HighRight
+						: BballLungePassGame.PassDirection.LowRight;
+                    mGameInstance.SendInputEvent(new BballLungePassGame.PassEvent(throwingDir));
+                }
+                else if (wiiRemote.acceleration.x < -1.0f * ACC_THROW_THRESHOLD_X)
+                {
+                    throwingDir = passBtnDown
+						? BballLungePassGame.PassDirection.HighLeft
+						: BballLungePassGame.PassDirection.LowLeft;
+                    mGameInstance.SendInputEvent(new BballLungePassGame.PassEvent(throwingDir));
+                }
+            }
+		}
+		
+		mPreviousAccZ = wiiRemote.acceleration.z;
+	}
+	
+    protected bool LeanRight()
+    {
+        if (mGameInstance.mInputStyle != InputStyle.BalanceBoard)
+            return false;
+
+        WiiBalanceBoard mWiiBalanceBoard = WiiInput.GetWiiBalanceBoardState();
+        if ((mWiiBalanceBoard.GetWeight(0) + mWiiBalanceBoard.GetWeight(1)) > 0.7 * mWiiBalanceBoardManager.mTgcWeight)
+        {
+            return true;
+        }
+        return false;
+    }
+
+    protected bool LeanLeft()
+    {
+        if (mGameInstance.mInputStyle != InputStyle.BalanceBoard)
+            return false;
+
+        WiiBalanceBoard mWiiBalanceBoard = WiiInput.GetWiiBalanceBoardState();
+        if ((mWiiBalanceBoard.GetWeight(2) + mWiiBalanceBoard.GetWeight(3)) > 0.7 * mWiiBalanceBoardManager.mTgcWeight)
+        {
+            return true;
+        }
+        return false;
+    }
+}

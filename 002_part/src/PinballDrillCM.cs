@@ -1,0 +1,106 @@
+using UnityEngine;
+
+public class PinballDrillCM : WiiControllerManager
+{
+    protected override void ProcessAndSendEvents()
+    {
+        if ( WiiInput.Probe( ( uint )mControllerNum ) == WiiDevType.WII_DEVTYPE_NOWIIMOTE )
+        {
+            return;
+        }
+
+        base.ProcessAndSendEvents();
+        
+        PinballDrill lPinballGame = ( PinballDrill ) mGameInstance;
+
+        if ( lPinballGame.mGameState == PinballDrill.GameState.BALLINPLAY )
+        {
+            WiiRemote iWiiMote = WiiInput.GetControllerState( mControllerNum );
+
+            if ( mGameInstance.mInputStyle == InputStyle.BoardMotionSensor )
+            {
+                WiiBalanceBoard iWiiBoard = WiiInput.GetWiiBalanceBoardState();
+
+                double lFrontWeight = ( iWiiBoard.GetWeight( 2 ) + iWiiBoard.GetWeight( 3 ) );
+                double lLeftWeight = ( iWiiBoard.GetWeight( 0 ) + iWiiBoard.GetWeight( 1 ) );
+                double lBottomWeight = iWiiBoard.GetWeight( 1 ) + iWiiBoard.GetWeight( 3 );
+                double lTopWeight = iWiiBoard.GetWeight( 0 ) + iWiiBoard.GetWeight( 2 );
+
+                if ( lPinballGame.pPlungerReleased && lPinballGame.pIsTriggerExit )
+                {
+                    if ( lFrontWeight > 0.55 * mWiiBalanceBoardManager.mTgcWeight )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTLEFT ) );
+                    }
+                    if ( lLeftWeight > 0.55 * mWiiBalanceBoardManager.mTgcWeight )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTRIGHT ) );
+                    }
+
+                    if ( lTopWeight > 0.3 * mWiiBalanceBoardManager.mTgcWeight )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTUP ) );
+                    }
+                    if ( lBottomWeight > 0.5 * mWiiBalanceBoardManager.mTgcWeight )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTBOTTOM ) );
+                    }
+                    
+
+                    if ( iWiiMote.GetButton(WiiButton.A) )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.MOVEFLIPPERSUP ) );
+                    }
+                    else if (iWiiMote.GetButtonUp( WiiButton.A ) )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.MOVEFLIPPERSDOWN ) );
+                    }
+                }
+                else if (iWiiBoard.tgcWeight > ( 1.15f * mWiiBalanceBoardManager.mTgcWeight ) && !lPinballGame.pPlungerReleased )
+                {
+                    //First time the ball launch is released, activate game
+                    mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.LEVER_PULLED ) );
+                }
+
+            }
+            else
+            {
+                if ( lPinballGame.pPlungerReleased && lPinballGame.pIsTriggerExit )
+                {
+                    if ( iWiiMote.acceleration.x < -0.4f )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTUP ) );
+                    }
+                    else if ( iWiiMote.acceleration.x > 0.4f )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTBOTTOM ) );
+                    }
+
+                    if ( iWiiMote.acceleration.z > 0.4f )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTLEFT ) );
+                    }
+                    else if ( iWiiMote.acceleration.z < -0.4f )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTRIGHT ) );
+                    }
+                    if ( iWiiMote.GetButton( WiiButton.A ) )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.MOVEFLIPPERSUP ) );
+                    }
+                    else if ( iWiiMote.GetButtonUp( WiiButton.A ) )
+                    {
+                        mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.MOVEFLIPPERSDOWN ) );
+                    }
+                }
+                else if ( iWiiMote.GetButtonDown( WiiButton.PLUS ) && !lPinballGame.pPlungerReleased )
+                {
+                    //First time the ball launch is released, activate game
+                    mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.LEVER_PULLED ) );
+                }
+
+                
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+using Aerobics;
+
+public class UtDataInfo : MonoBehaviour 
+{	
+	#region public members
+
+	public StepRoutine[] _RoutineList;
+
+	#endregion
+}

@@ -1,0 +1,77 @@
+// Stand-in for the engine's Wii layer types that 003_UnityEngine uses and does not declare (not the real engine):
+// plain values that the host sets through EngineHost and the scripts read through WiiInput.
+using System;
+
+namespace UnityEngine
+{
+	public enum WiiButton
+	{
+		A, B, ONE, TWO, PLUS, MINUS, HOME, TOP, BOTTOM, LEFT, RIGHT, NUNCHUK_BUTTON_C, NUNCHUK_BUTTON_Z
+	}
+
+	// the device found on a channel (a remote alone, with a Nunchuk, a classic controller, a balance board)
+	public enum WiiDevType
+	{
+		NONE, CORE, NUNCHUK, CLASSIC_CONTROLLER, MOTION_PLUS, BALANCE, UNKNOWN, INVALID, FAILURE
+	}
+
+	public enum WiiErrorStatus
+	{
+		NO_ERROR, NODEVICE_ERR, COMM_FAILED, INTERNAL_ERR, UNKNOWN_DEVICE
+	}
+
+	public enum WiiDataFormat
+	{
+		CORE, CORE_ACC, CORE_ACC_DPD, FREESTYLE, FREESTYLE_ACC, FREESTYLE_ACC_DPD
+	}
+
+	public enum SensorBarPosition
+	{
+		TOP, BOTTOM
+	}
+
+	public struct WiiNunchuk
+	{
+		public Vector2 stick;
+		public Vector3 acceleration;
+	}
+
+	public struct WiiRemote
+	{
+		internal int mButtons, mPrevButtons;
+		public WiiErrorStatus error;
+		public WiiDevType deviceType;
+		public WiiDataFormat dataFormat;
+		public Vector3 acceleration;
+		public float accelerationSpeed;
+		public Vector2 position, positionDiff, positionSpeed;
+		public Vector2 horizon, horizonDiff, horizonSpeed;
+		public float distance, distanceDiff, distanceSpeed;
+		public Vector2 verticalOrientation;
+		public WiiNunchuk nunchuk;
+
+		public float accelerationMagnitude { get { return acceleration.magnitude; } }
+		public bool GetButton(WiiButton button) { return (mButtons & (1 << (int)button)) != 0; }
+		public bool GetButtonDown(WiiButton button) { return GetButton(button) && (mPrevButtons & (1 << (int)button)) == 0; }
+		public bool GetButtonUp(WiiButton button) { return !GetButton(button) && (mPrevButtons & (1 << (int)button)) != 0; }
+	}
+
+	public struct WiiBalanceBoard
+	{
+		// the board's sensors in the order the board reports them
+		public const int TOP_RIGHT = 0, BOTTOM_RIGHT = 1, TOP_LEFT = 2, BOTTOM_LEFT = 3;
+		internal double[] mWeights;
+		public WiiErrorStatus error;
+		public double tgcWeight;
+
+		public double GetWeight(int sensor) { return mWeights == null ? 0.0 : mWeights[sensor]; }
+	}
+
+	public struct WiiPadInfo
+	{
+		public WiiErrorStatus asyncResult;
+		public int batteryLevel;
+		public bool lowBattery;
+		public bool soundBufferNearEmpty;
+	}
+}

@@ -14,18 +14,6 @@ namespace UnityEngine
 		public static void Log(object message) { EngineHost.WriteLog(message == null ? "Null" : message.ToString()); }
 	}
 
-	public sealed class AudioClip : Object
-	{
-	}
-
-	public sealed class Error { }
-	public enum Access { READ, WRITE, READ_WRITE }
-	public enum SeekMode { BEGIN, CURRENT, END }
-
 	public class YieldInstruction { }
 
-	public sealed class WaitAsyncOperationFinish : YieldInstruction
-	{
-		public WaitAsyncOperationFinish(IntPtr operation) { }
-	}
 }

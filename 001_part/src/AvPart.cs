@@ -344,7 +344,7 @@ public partial class AvPart
 			}
 			
 			// FIRST FIND & LOAD THE CONTAINING BUNDLE	
-			RsBundle bundle = (RsBundle)RsResourceManager.Load(DATA_LOCATION + resPath[0]);
+			RsBundle bundle = (RsBundle)RsResourceManager.Load(DATA_LOCATION + resPath[0], null);
 			if (bundle == null)
 			{
 				Debug.LogError("ERROR: ASSET BUNDLE NOT LOADED: " + resPath[0]);
@@ -417,7 +417,7 @@ public partial class AvPart
 				}
 				
 				// FIRST FIND & LOAD THE CONTAINING BUNDLE	
-				RsBundle bundle = (RsBundle)RsResourceManager.Load(DATA_LOCATION + resPath[0]);
+				RsBundle bundle = (RsBundle)RsResourceManager.Load(DATA_LOCATION + resPath[0], null);
 				if (bundle == null)
 				{
 					Debug.LogError("ERROR: ASSET BUNDLE NOT LOADED: " + resPath[0]);
@@ -606,7 +606,7 @@ public partial class AvPart // STYLE
                 string[] tex = textureName.Split('/');
                 if (tex.Length == 3)
                 {
-                    Texture texture = RsResourceManager.LoadAssetFromBundle(tex[0] + "/" + tex[1], tex[2]) as Texture;
+                    Texture texture = RsResourceManager.LoadAssetFromBundle(tex[0] + "/" + tex[1], tex[2], null) as Texture;
                     texture.name = tex[2];
                     return texture;
                 }
@@ -1198,12 +1198,12 @@ public partial class AvPart // VARIATION
 
                                 if (pVariationRecord != null)
                                 {
-								    bundle = (RsBundle)	RsResourceManager.Load(DATA_LOCATION + resPath[0]);
+								    bundle = (RsBundle)	RsResourceManager.Load(DATA_LOCATION + resPath[0], null);
                                     refid = resPath[1];
                                 }
                                 else
                                 {
-                                    bundle = (RsBundle) RsResourceManager.Load(resPath[0] + "/" + resPath[1]);
+                                    bundle = (RsBundle) RsResourceManager.Load(resPath[0] + "/" + resPath[1], null);
                                     refid = resPath[2];
                                 }
 								if (bundle != null)

@@ -1,8 +1,8 @@
 /*
  * Implements a hand-built multicast callback for resource loading events as a singly linked list
  * of handlers. Each handler wraps an RsDelegate bound either to a static method (a type plus a
- * method name) or to an instance method (a target plus a method name). Chains grow by appending at
- * the tail. Equals decides duplicates by binding and method name rather than by delegate identity.
+ * method name), to an instance method (a target plus a method name) or given as a delegate. Chains
+ * grow by appending at the tail, also through +=. Equals decides duplicates by binding and method name rather than by delegate identity.
  * DynamicInvoke calls every node from the receiver to the end, in order.
  */
 using System;
@@ -35,6 +35,19 @@ public class RsResourceEventHandler
 		mTarget		= inTarget;
 		mMethodName	= inMethod;
 		mDelegate	= (RsDelegate)System.Delegate.CreateDelegate(typeof(RsDelegate), inTarget, inMethod);
+	}
+	
+	public RsResourceEventHandler(RsDelegate inDelegate)
+	{
+		mTarget		= inDelegate.Target;
+		mStaticType	= (mTarget == null) ? inDelegate.Method.DeclaringType : null;
+		mMethodName	= inDelegate.Method.Name;
+		mDelegate	= inDelegate;
+	}
+	
+	public static RsResourceEventHandler operator +(RsResourceEventHandler inFirst, RsResourceEventHandler inSecond)
+	{
+		return CombineInstances(inFirst, inSecond);
 	}
 	
 	/// Combine two chains.

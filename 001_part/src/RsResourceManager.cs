@@ -142,7 +142,7 @@ public class RsResourceManager
 			}
 
 			if (inCallback != null)
-				inCallback(inURL, RsResourceLoadEvent.COMPLETE, 1f, _object);
+				inCallback.DynamicInvoke(inURL, RsResourceLoadEvent.COMPLETE, 1f, _object);
 
 			Debug.Log("RsResourceManager already loaded " + inURL);
 
@@ -270,12 +270,12 @@ public class RsResourceManager
 					string assetLoadUrl = inBundleURL + "/" + inAssetName;
 
 					if (_return != null)
-						inCallback(assetLoadUrl, 
+						inCallback.DynamicInvoke(assetLoadUrl, 
 								   RsResourceLoadEvent.COMPLETE, 1.0f, _return);
 					else
 					{
 						Debug.LogError("ERROR: Asset not found: " + inAssetName + ", AssetBundle: " + inBundleURL);
-						inCallback(assetLoadUrl, RsResourceLoadEvent.ERROR, 0f, null);
+						inCallback.DynamicInvoke(assetLoadUrl, RsResourceLoadEvent.ERROR, 0f, null);
 					}
 				}
 
@@ -696,7 +696,7 @@ public class RsResourceManager
 					_object = ((WiiResource)_object).GetValue();
 
 				if (mEventDelegate != null)
-					mEventDelegate(mURL, RsResourceLoadEvent.COMPLETE, 1f, _object);
+					mEventDelegate.DynamicInvoke(mURL, RsResourceLoadEvent.COMPLETE, 1f, _object);
 
 				if (mAssets != null)
 				{
@@ -708,7 +708,7 @@ public class RsResourceManager
 				RsResourceManager.mLoadedResources[mURL] = _object; // null now
 
 				if (mEventDelegate != null)
-					mEventDelegate(mURL, RsResourceLoadEvent.ERROR, 1f, _object);
+					mEventDelegate.DynamicInvoke(mURL, RsResourceLoadEvent.ERROR, 1f, _object);
 
 				if (mAssets != null)
 					mAssets.Process(mURL, RsResourceLoadEvent.ERROR, 1f, _object);
@@ -796,13 +796,13 @@ public class RsResourceManager
 					switch (inEvent)
 					{
 						case RsResourceLoadEvent.PROGRESS:
-							mEventDelegate(assetLoadUrl, RsResourceLoadEvent.PROGRESS, inProgress, null);
+							mEventDelegate.DynamicInvoke(assetLoadUrl, RsResourceLoadEvent.PROGRESS, inProgress, null);
 							break;
 						case RsResourceLoadEvent.COMPLETE:
 							if (inBundle.GetType().Equals(typeof(RsBundle)) == false)
 							{
 								Debug.LogError("ERROR: Object not an RsBundle: " + inBundleURL);
-								mEventDelegate(assetLoadUrl, RsResourceLoadEvent.ERROR, 0f, null);
+								mEventDelegate.DynamicInvoke(assetLoadUrl, RsResourceLoadEvent.ERROR, 0f, null);
 							}
 							else
 							{
@@ -813,16 +813,16 @@ public class RsResourceManager
 									_object = ((RsBundle)inBundle).Load(mName);
 
 								if (_object != null)
-									mEventDelegate(assetLoadUrl, RsResourceLoadEvent.COMPLETE, inProgress, _object);
+									mEventDelegate.DynamicInvoke(assetLoadUrl, RsResourceLoadEvent.COMPLETE, inProgress, _object);
 								else
 								{
 									Debug.LogError("ERROR: Asset not found: " + mName + ", AssetBundle: " + inBundleURL);
-									mEventDelegate(assetLoadUrl, RsResourceLoadEvent.ERROR, 0f, null);
+									mEventDelegate.DynamicInvoke(assetLoadUrl, RsResourceLoadEvent.ERROR, 0f, null);
 								}
 							}
 							break;
 						case RsResourceLoadEvent.ERROR:
-							mEventDelegate(assetLoadUrl, RsResourceLoadEvent.ERROR, 0f, null);
+							mEventDelegate.DynamicInvoke(assetLoadUrl, RsResourceLoadEvent.ERROR, 0f, null);
 							break;
 					}
 				}

@@ -123,7 +123,7 @@ public class WiiErrorTest : MonoBehaviour
             }
         }
         
-		lSystemMessage += WiiMessages.GetMessageWithLanguage(pWiiMessage, WiiConsoleSettings.Language.ENGLISH) + "\n";
+		lSystemMessage += WiiMessages.GetMessageWithLanguage(pWiiMessage, WiiConsoleSettings.Language.English) + "\n";
 		
 		int   lIndex	     = lSystemMessage.IndexOf("%");
         if (-1 != lIndex)

@@ -237,8 +237,8 @@ public class WiiInputControl
 		WiiDevType hdevType = WiiDevType.INVALID;
 		for (byte i = WiiInputControl.mDefaultRemoteSupported; i < 4; i++) 
 		{
-			WiiInput.Probe (i, ref hdevType);
-			if (hdevType == WiiDevType.CLASSIC_CONTROLLER || hdevType == WiiDevType.NUNCHUCK) 
+			WiiInput.Probe (i, out hdevType);
+			if (hdevType == WiiDevType.CLASSIC_CONTROLLER || hdevType == WiiDevType.NUNCHUK) 
 			{
 				WiiInput.Disconnect (i);
 			}
@@ -250,7 +250,7 @@ public class WiiInputControl
 		if (hcondition) 
 		{
 			hdevType = WiiDevType.INVALID;
-			WiiInput.Probe (3, ref hdevType);
+			WiiInput.Probe (3, out hdevType);
 			if (hdevType != WiiDevType.BALANCE) 
 			{
 				mInputStylesInfo [inIdx].mError = true;

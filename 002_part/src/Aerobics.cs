@@ -231,6 +231,16 @@ public sealed class Aerobics : GameInstance
         SnChannel.Play(_GameSounds._YouReadyVO, "VO_Pool", true);
 
     }
+    // Finds the instructor and places the spot, where the steps stop, and the timing word beside it.
+    private void SearchAndReference()
+    {
+        mBravilixBurke = GetComponentInChildren(typeof(AvAvatar)) as AvAvatar;
+        mSpotX = (Screen.width / 2) + _DisplaceX_FromCenter;
+        mSpotY = (Screen.height / 2) + _DisplaceY_FromCenter;
+        mSpotTop = mSpotY;
+        mSpotBottom = mSpotTop + _BottomDisplacement;
+        mTimingRect = new Rect(mSpotX + _Spot.width + 20, mSpotY, _Spot.width, _Spot.height);
+    }
     private void GetDifficulty()
     {
         if (GameManager.mDifficulty == GameManager.Difficulty.EASY)

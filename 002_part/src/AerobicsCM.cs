@@ -17,12 +17,12 @@ public class AerobicsCM : WiiControllerManager
         WiiDevType lDevType;
         uint nunchuckSlot = 0;
         WiiInput.Probe(nunchuckSlot, out lDevType);
-        if (lDevType == WiiDevType.inactive)
+        if (lDevType == WiiDevType.NONE)
 			return;
 
 		base.ProcessAndSendEvents();
 
-        if (mGameInstance.mInputStyle == InputStyle.WiiBalanceBoard || mGameInstance.mInputStyle == InputStyle.WiiBalanceBoardLarge)
+        if (mGameInstance.mInputStyle == InputStyle.REMOTE_WITH_BALANCE_BOARD || mGameInstance.mInputStyle == InputStyle.NUNCHUK_WITH_BALANCE_BOARD)
 		{
             WiiBalanceBoard bbd = WiiInput.GetWiiBalanceBoardState();
             Aerobics.StepAction action = Aerobics.StepAction.LGROUND_RGROUND;

@@ -431,7 +431,7 @@ public class AvAvatarController : SplineControl
 		WiiRemote controller = WiiInput.GetControllerState(0);
 
 		if(pAvatar.pSubState != AvAvatarSubState.FLYING && pAvatar.pSubState != AvAvatarSubState.MANTA_RAY ||
-			(Application.isEditor && controller.error != WiiErrorStatus.WII_ERR_NONE))
+			(Application.isEditor && controller.error != WiiErrorStatus.NO_ERROR))
 		{
 			speed = Input.GetAxis("Vertical");
 			mRotation = Input.GetAxis("Horizontal");

@@ -180,7 +180,7 @@ public sealed class BBallBatting: BBallParent
     	mOrgAvatarPos = mAvatarTransform.position;
     	
     	lChild = lRoot.FindChild("PfBravilixLormetorBaseballBat");
-    	mBravilixLormetor = lChild.GetComponent("AvAvatar") as AvAvatar;
+    	mBravilixBurke = lChild.GetComponent("AvAvatar") as AvAvatar;
     	
 		
 		
@@ -250,7 +250,7 @@ public sealed class BBallBatting: BBallParent
     	PlaceBallToWrist(true);
     	ChooseTarget();
 		
-		mBravilixLormetor.PlayAnim("BaseballPitch", WrapMode.Once);
+		mBravilixBurke.PlayAnim("BaseballPitch", WrapMode.Once);
 	}
 
 	private void ResetScene()
@@ -358,7 +358,7 @@ public sealed class BBallBatting: BBallParent
 	
 	private void PlayBravilixDuck()
 	{
-		mBravilixLormetor.PlayAnim("BaseballDuck",WrapMode.Once);
+		mBravilixBurke.PlayAnim("BaseballDuck",WrapMode.Once);
 	}
 	
 	IEnumerator DoHit()
@@ -543,8 +543,8 @@ public sealed class BBallBatting: BBallParent
 		}
 		else
 		{
-			if ( mBravilixLormetor != null && mBravilixLormetor.pAnimation.IsPlaying("BaseballDuck") == false )
-				mBravilixLormetor.PlayAnim("BaseballIdle",WrapMode.Loop);
+			if ( mBravilixBurke != null && mBravilixBurke.pAnimation.IsPlaying("BaseballDuck") == false )
+				mBravilixBurke.PlayAnim("BaseballIdle",WrapMode.Loop);
 		}
 	}
 	
@@ -571,7 +571,7 @@ public sealed class BBallBatting: BBallParent
 		{
 			Transform lChild = null;
 			
-			lChild = mBravilixLormetor.pObject.transform.FindChild(BRAVILIX_RIGHT_WRIST);
+			lChild = mBravilixBurke.pObject.transform.FindChild(BRAVILIX_RIGHT_WRIST);
 			mBall.transform.parent = lChild;
 			mBall.transform.position = lChild.transform.position;
 		}
@@ -587,8 +587,8 @@ public sealed class BBallBatting: BBallParent
 		else
 			StartAnimationSequence("BaseballIdleRight", WrapMode.Loop);
 		
-		if(mBravilixLormetor != null) 
-			mBravilixLormetor.PlayAnim("BaseballIdle",WrapMode.Loop);
+		if(mBravilixBurke != null) 
+			mBravilixBurke.PlayAnim("BaseballIdle",WrapMode.Loop);
 		
 	}
 	
@@ -630,7 +630,7 @@ public sealed class BBallBatting: BBallParent
 	{
 		StopBall();
 		mAvatar.pObject.BroadcastMessage("StopAnimatingEventProcessing");
-		mBravilixLormetor.BroadcastMessage("StopAnimatingEventProcessing");
+		mBravilixBurke.BroadcastMessage("StopAnimatingEventProcessing");
 		
 		PlayIdle();
 		

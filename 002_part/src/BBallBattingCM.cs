@@ -17,8 +17,8 @@ public class BBallBattingCM : WiiControllerManager
 	protected override void ProcessAndSendEvents()
 	{
 		WiiDevType lDevType = new WiiDevType();
-		WiiInput.Probe( mControllerNum , ref lDevType );
-		if ( lDevType == WiiDevType.None )
+		WiiInput.Probe( mControllerNum , out lDevType );
+		if ( lDevType == WiiDevType.NONE )
 		{
 			return;
 		}

@@ -41,7 +41,7 @@ public class BBallCatchingCM : WiiControllerManager
 
 	public bool SteppedOffRight (float nunchuckAccX, float nunchuckAccZ)
 	{
-		if (mGameInstance.mInputStyle == InputStyle.NUNCHUCK)
+		if (mGameInstance.mInputStyle == InputStyle.NUNCHUK)
 		{
 			if (nunchuckAccZ > ACC_CATCH_TRIGGER_THRESHOLD && mPrevNunchukAccZ < ACC_CATCH_TRIGGER_THRESHOLD)
 			{
@@ -57,8 +57,8 @@ public class BBallCatchingCM : WiiControllerManager
 			
 			if ((1.0 < lWiiBoardState.tgcWeight) && (lWiiBoardState.tgcWeight < 0.65 * mWiiBalanceBoardManager.mTgcWeight))
 			{
-				if ((lWiiBoardState.GetWeight(TopRight) > 1.5 * lWiiBoardState.GetWeight(TopLeft)) &&
-				    (lWiiBoardState.GetWeight(BottomRight) > 1.5 * lWiiBoardState.GetWeight(BottomLeft)))
+				if ((lWiiBoardState.GetWeight(WiiBalanceBoard.TOP_RIGHT) > 1.5 * lWiiBoardState.GetWeight(WiiBalanceBoard.TOP_LEFT)) &&
+				    (lWiiBoardState.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT) > 1.5 * lWiiBoardState.GetWeight(WiiBalanceBoard.BOTTOM_LEFT)))
 				{
 					return true;
 				}
@@ -70,7 +70,7 @@ public class BBallCatchingCM : WiiControllerManager
 
 	public bool SteppedOffLeft (float nunchuckAccX, float nunchuckAccZ)
 	{
-		if (mGameInstance.mInputStyle == InputStyle.NUNCHUCK)
+		if (mGameInstance.mInputStyle == InputStyle.NUNCHUK)
 		{
 			if (nunchuckAccZ > ACC_CATCH_TRIGGER_THRESHOLD && mPrevNunchukAccZ < ACC_CATCH_TRIGGER_THRESHOLD)
 			{
@@ -86,8 +86,8 @@ public class BBallCatchingCM : WiiControllerManager
 			
 			if ((1.0 < lWiiBoardState.tgcWeight) && (lWiiBoardState.tgcWeight < 0.65 * mWiiBalanceBoardManager.mTgcWeight))
 			{
-				if ((lWiiBoardState.GetWeight(TopLeft) > 1.5 * lWiiBoardState.GetWeight(TopRight)) &&
-				    (lWiiBoardState.GetWeight(BottomLeft) > 1.5 * lWiiBoardState.GetWeight(BottomRight)))
+				if ((lWiiBoardState.GetWeight(WiiBalanceBoard.TOP_LEFT) > 1.5 * lWiiBoardState.GetWeight(WiiBalanceBoard.TOP_RIGHT)) &&
+				    (lWiiBoardState.GetWeight(WiiBalanceBoard.BOTTOM_LEFT) > 1.5 * lWiiBoardState.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT)))
 				{
 					return true;
 				}

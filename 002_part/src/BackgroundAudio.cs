@@ -143,8 +143,8 @@ public class BackgroundAudio : MonoBehaviour
                     if (mMusicBackground != null)
                     {
                         mMusicBackground.pLoop = true;
-                        // Music follows the listener only in the zipline drill.
-                        if (GameManager.mDrillId == DrillID.ZIPLINE_ADVENTURE)
+                        // Music follows the listener only in the flying-ring drill.
+                        if (GameManager.mDrillId == DrillID.FlyingRingRace)
                         {
                             mMusicBackground.pFollowListener = true;
                         }

@@ -16,7 +16,7 @@ public class BballLungePassGameCM : WiiControllerManager
 	{
 		WiiDevType devType;
 		WiiInput.Probe(0, out devType);
-		if(devType == WiiDevType.NOTFOUND) {
+		if(devType == WiiDevType.NONE) {
 			return;
 		}
 			
@@ -27,7 +27,7 @@ public class BballLungePassGameCM : WiiControllerManager
 		bool passBtnDown = wiiRemote.GetButton(WiiButton.B);
         BballLungePassGame.PassDirection throwingDir;
 		
-		if(mGameInstance.mInputStyle == InputStyle.BalanceBoard)
+		if(mGameInstance.mInputStyle == InputStyle.REMOTE_WITH_BALANCE_BOARD)
 		{
 			
             if ((wiiRemote.acceleration.x <= 2.0f && wiiRemote.acceleration.x >= -2.0f)
@@ -46,15 +46,15 @@ public class BballLungePassGameCM : WiiControllerManager
                 if (LeanRight())
                 {
                     throwingDir = passBtnDown 
-						? BballLungePassGame.PassDirection.HighRight
-						: BballLungePassGame.PassDirection.LowRight;
+						? BballLungePassGame.PassDirection.RIGHT_UP
+						: BballLungePassGame.PassDirection.RIGHT_DOWN;
                     mGameInstance.SendInputEvent(new BballLungePassGame.PassEvent(throwingDir));
                 }
                 else if(LeanLeft())
                 {
                     throwingDir = passBtnDown  
-						? BballLungePassGame.PassDirection.HighLeft
-						: BballLungePassGame.PassDirection.LowLeft;
+						? BballLungePassGame.PassDirection.LEFT_UP
+						: BballLungePassGame.PassDirection.LEFT_DOWN;
                     mGameInstance.SendInputEvent(new BballLungePassGame.PassEvent(throwingDir));
                 }
             }	
@@ -67,15 +67,15 @@ public class BballLungePassGameCM : WiiControllerManager
                 if (wiiRemote.acceleration.x > ACC_THROW_THRESHOLD_X)
                 {
                     throwingDir = passBtnDown    
-						? BballLungePassGame.PassDirection.HighRight
-						: BballLungePassGame.PassDirection.LowRight;
+						? BballLungePassGame.PassDirection.RIGHT_UP
+						: BballLungePassGame.PassDirection.RIGHT_DOWN;
                     mGameInstance.SendInputEvent(new BballLungePassGame.PassEvent(throwingDir));
                 }
                 else if (wiiRemote.acceleration.x < -1.0f * ACC_THROW_THRESHOLD_X)
                 {
                     throwingDir = passBtnDown
-						? BballLungePassGame.PassDirection.HighLeft
-						: BballLungePassGame.PassDirection.LowLeft;
+						? BballLungePassGame.PassDirection.LEFT_UP
+						: BballLungePassGame.PassDirection.LEFT_DOWN;
                     mGameInstance.SendInputEvent(new BballLungePassGame.PassEvent(throwingDir));
                 }
             }
@@ -86,7 +86,7 @@ public class BballLungePassGameCM : WiiControllerManager
 	
     protected bool LeanRight()
     {
-        if (mGameInstance.mInputStyle != InputStyle.BalanceBoard)
+        if (mGameInstance.mInputStyle != InputStyle.REMOTE_WITH_BALANCE_BOARD)
             return false;
 
         WiiBalanceBoard mWiiBalanceBoard = WiiInput.GetWiiBalanceBoardState();
@@ -99,7 +99,7 @@ public class BballLungePassGameCM : WiiControllerManager
 
     protected bool LeanLeft()
     {
-        if (mGameInstance.mInputStyle != InputStyle.BalanceBoard)
+        if (mGameInstance.mInputStyle != InputStyle.REMOTE_WITH_BALANCE_BOARD)
             return false;
 
         WiiBalanceBoard mWiiBalanceBoard = WiiInput.GetWiiBalanceBoardState();

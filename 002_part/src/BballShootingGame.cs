@@ -144,7 +144,7 @@ public class BballShootingGame : GameInstance {
 		
 	void Awake()
 	{
-		mInputStylesSupported = InputSupportType.KEYBOARD | InputSupportType.WII_REMOTE | InputSupportType.MULTIPLAYER_OSC;
+		mInputStylesSupported = (int)InputStyle.REMOTE | (int)InputStyle.REMOTE_WITH_BALANCE_BOARD;
 	}
 
 	public override void Start()

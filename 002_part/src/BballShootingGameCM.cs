@@ -60,7 +60,7 @@ public class BballShootingGameCM : WiiControllerManager
     {
         bool jumped = false;
 
-        if (mGameInstance.mInputStyle == InputStyle.WIIBOARD_NORMAL)
+        if (mGameInstance.mInputStyle == InputStyle.REMOTE_WITH_BALANCE_BOARD)
         {
             // Get Wii balance board state.
             WiiBalanceBoard boardState = WiiInput.GetWiiBalanceBoardState();

@@ -98,15 +98,15 @@ public class BicycleRaceGameCM : WiiControllerManager
         }
 
         // check weight boards
-        if(mGameInstance.mInputStyle == InputStyle.WII_WEIGHT_BOARD)
+        if(mGameInstance.mInputStyle == InputStyle.NUNCHUK_WITH_BALANCE_BOARD)
         {
             WiiBalanceBoard wiiBalanceBoard = WiiInput.GetWiiBalanceBoardState();
             // Weight for the left side: right and left back corners
-            double ltWeight = wiiBalanceBoard.GetWeight(WiiBalanceBoardCorner.RB) +
-                wiiBalanceBoard.GetWeight(WiiBalanceBoardCorner.LB);
+            double ltWeight = wiiBalanceBoard.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT) +
+                wiiBalanceBoard.GetWeight(WiiBalanceBoard.BOTTOM_LEFT);
             // weight for the right side: right and left front corners
-            double rtWeight = wiiBalanceBoard.GetWeight(WiiBalanceBoardCorner.RT) +
-                wiiBalanceBoard.GetWeight(WiiBalanceBoardCorner.LT);
+            double rtWeight = wiiBalanceBoard.GetWeight(WiiBalanceBoard.TOP_RIGHT) +
+                wiiBalanceBoard.GetWeight(WiiBalanceBoard.TOP_LEFT);
             
             // pedal left
             if(ltWeight > 0.7*mWiiBalanceBoardManager.mTgcWeight && 
@@ -154,7 +154,7 @@ public class BicycleRaceGameCM : WiiControllerManager
 
         mGestureManger.mGestureProcessed = true;
 
-        if(mGameInstance.mInputStyle == InputStyle.WII_MOTION)
+        if(mGameInstance.mInputStyle == InputStyle.NUNCHUK)
         {
             if(mGestureManger.mNunGestureDir.y < -0.5f || 
                mGestureManger.mNunGestureDir.y > 0.5f)

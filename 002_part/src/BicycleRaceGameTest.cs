@@ -56,7 +56,7 @@ public class BicycleRaceGameTest : RaceSimulator
 	
 	void Awake()
 	{
-		mInputStylesSupported = (int)(InputStyle.WII_MOTE | InputStyle.WII_BOARDS_4);
+		mInputStylesSupported = (int)(InputStyle.NUNCHUK | InputStyle.NUNCHUK_WITH_BALANCE_BOARD);
 	}
 	
 	public override void Init()

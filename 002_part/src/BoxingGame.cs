@@ -202,7 +202,7 @@ public class BoxingGame : GameInstance
 
     void Awake()
     {
-        mInputStylesSupported = (int)InputStyle.WIRELESS_IGNITE | (int)InputStyle.WIIMUSION;
+        mInputStylesSupported = (int)InputStyle.NUNCHUK | (int)InputStyle.NUNCHUK_WITH_BALANCE_BOARD;
     }
 
     public override void PreInit()
@@ -253,7 +253,7 @@ public class BoxingGame : GameInstance
 
         mScoringInstance.ResetScore();
         mTargetCnt = 8;
-        if (Application.isEditor || (mInputStyle & InputStyle.WIIMUSION) != InputStyle.NONE)
+        if (Application.isEditor || (mInputStyle & InputStyle.NUNCHUK_WITH_BALANCE_BOARD) != InputStyle.NONE)
         {
             mTargetCnt = 10;
         }

@@ -34,7 +34,7 @@ public class BoxingGameCM : WiiControllerManager
 				// If both nunchuk and remote y camera pointing upward, then duck and punch, otherwise punch.
 				if(remote.nunchuk.acceleration.y > BoxingGameCM.DUCK_THRESHOLD && remote.acceleration.y > BoxingGameCM.DUCK_THRESHOLD)
 				{
-					if(mGameInstance.mInputStyle == GameManager.InputStyle.WII_BALANCE_BOARD)
+					if(mGameInstance.mInputStyle == InputStyle.NUNCHUK_WITH_BALANCE_BOARD)
             			mGameInstance.SendInputEvent(new BoxingGame.BoxingEvent(BoxingGame.PunchAction.Duck));
 				}
 				else
@@ -53,7 +53,7 @@ public class BoxingGameCM : WiiControllerManager
 			}
 		}
 
-        if (mGameInstance.mInputStyle == GameManager.InputStyle.WII_BALANCE_BOARD)
+        if (mGameInstance.mInputStyle == InputStyle.NUNCHUK_WITH_BALANCE_BOARD)
         {
 			// Check for Duck
 			if(Duck() == true)

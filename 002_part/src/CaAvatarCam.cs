@@ -163,6 +163,18 @@ public partial class CaAvatarCam : MonoBehaviour
 	
 	
 	/// <summary>
+	/// Moves the camera position in front of anything between the look point and it, unless _IgnoreCollision is set.
+	/// </summary>
+	protected void CollisionCheck(Vector3 inLook, ref Vector3 ioPosition)
+	{
+		Vector3 lDir = ioPosition - inLook;
+		RaycastHit lHit;
+		if (!_IgnoreCollision && Physics.Raycast(inLook, lDir.normalized, out lHit, lDir.magnitude))
+			ioPosition = lHit.point;
+	}
+	
+	
+	/// <summary>
 	/// Resets camera to avatar's current position.
 	/// </summary>
 	public void ResetCamera()

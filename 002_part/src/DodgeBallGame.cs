@@ -337,11 +337,11 @@ public class DodgeBallGame : GameInstance
 	public override void OnProcessDeviceInput()
 	{
 		WiiDevType devType = default(WiiDevType);
-		WiiInput.Probe(0u, ref devType);
+		WiiInput.Probe(0u, out devType);
 		if((mIsGameEnded && mGameState != GameState.COUNTDOWN)) {
 			return;
 		}
-		if(mGameState == GameState.DODGING && devType == WiiDevType.WPAD_DEV_NOT_FOUND) 
+		if(mGameState == GameState.DODGING && devType == WiiDevType.NONE) 
 		{
 			string horizontalAxisID = "Horizontal" + ((mControllerNum <= 0) ? "" : (mControllerNum + 1).ToString());
 			float direction = Input.GetAxis(horizontalAxisID);

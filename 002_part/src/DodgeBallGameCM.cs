@@ -24,11 +24,11 @@ public class DodgeBallGameCM : WiiControllerManager
 		WiiDevType type;
         WiiInput.Probe(0, out type);
 		
-		if (type == WiiDevType.WII_DEV_NONE)
+		if (type == WiiDevType.NONE)
 			return;
 		
         base.ProcessAndSendEvents();
-        if (mGameInstance.mInputStyle == HoopaGame.InputStyle.HAND || mGameInstance.mInputStyle == HoopaGame.InputStyle.DUAL_HAND)
+        if (mGameInstance.mInputStyle == InputStyle.REMOTE || mGameInstance.mInputStyle == InputStyle.NUNCHUK)
         {
             // using Wii remote
             WiiRemote state = WiiInput.GetControllerState(mControllerNum);
@@ -50,12 +50,12 @@ public class DodgeBallGameCM : WiiControllerManager
         {
             // using Wii Balance arch
             WiiBalanceBoard state = WiiInput.GetWiiBalanceBoardState();
-            if (state.GetWeight(WiiBalanceBoard.SW_POSITION.TOP_LEFT) + state.GetWeight(WiiBalanceBoard.SW_POSITION.BOTTOM_LEFT) > WiiBalanceBoardManager.TGC_WEIGHT_RATIO * mWiiBalanceBoardManager.mTgcWeight)
+            if (state.GetWeight(WiiBalanceBoard.TOP_LEFT) + state.GetWeight(WiiBalanceBoard.BOTTOM_LEFT) > WiiBalanceBoardManager.TGC_WEIGHT_RATIO * mWiiBalanceBoardManager.mTgcWeight)
             {
                 // left stepping
                 mGameInstance.SendInputEvent(new DodgeBallGame.DodgeEvent(DodgeBallGame.DodgeDirection.LEFT));
             }
-            else if (state.GetWeight(WiiBalanceBoard.SW_POSITION.TOP_RIGHT) + state.GetWeight(WiiBalanceBoard.SW_POSITION.BOTTOM_RIGHT) > WiiBalanceBoardManager.TGC_WEIGHT_RATIO * mWiiBalanceBoardManager.mTgcWeight)
+            else if (state.GetWeight(WiiBalanceBoard.TOP_RIGHT) + state.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT) > WiiBalanceBoardManager.TGC_WEIGHT_RATIO * mWiiBalanceBoardManager.mTgcWeight)
             {
                 // right stepping
                 mGameInstance.SendInputEvent(new DodgeBallGame.DodgeEvent(DodgeBallGame.DodgeDirection.RIGHT));

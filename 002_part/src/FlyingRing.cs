@@ -611,7 +611,7 @@ public class FlyingRing : GameInstance
 	
 	private void InstantiateClone()
 	{
-		if(GameManager.pGameMode == GameManager.GameMode.SINGLE)
+		if(GameManager.pGameMode == GameManager.GameMode.SinglePlayer)
 		{
 			return;
 		}
@@ -1152,7 +1152,7 @@ public class FlyingRing : GameInstance
 	
 	void SetCloneRef()
 	{
-		if(GameManager.pGameMode == GameManager.GameMode.SINGLE)
+		if(GameManager.pGameMode == GameManager.GameMode.SinglePlayer)
 		{
 			return;
 		}
@@ -1165,7 +1165,7 @@ public class FlyingRing : GameInstance
 	
 	void UpdateClone()
 	{
-		if(GameManager.pGameMode == GameManager.GameMode.SINGLE)
+		if(GameManager.pGameMode == GameManager.GameMode.SinglePlayer)
 		{
 			return;
 		}
@@ -1181,7 +1181,7 @@ public class FlyingRing : GameInstance
 	
 	void UpdateCloneAnimation(string animationName, WrapMode curWrapMode)
 	{
-		if(GameManager.pGameMode == GameManager.GameMode.SINGLE)
+		if(GameManager.pGameMode == GameManager.GameMode.SinglePlayer)
 		{
 			return;
 		}

@@ -20,7 +20,7 @@ public class FlyingRingCM : WiiControllerManager
 			isFlap = false;
 		}		
 		
-		if(mGameInstance.mInputStyle == InputStyle.WIISTREET)
+		if(mGameInstance.mInputStyle == InputStyle.NUNCHUK)
 		{
 			if(mysteryMessWii.accelerationSpeed < 0.15 && mysteryMessWii.nunchuk.accelerationSpeed < 0.15 && isFlap == false)
 			{

@@ -105,7 +105,7 @@ public class FootballRunBackGame : FootballCommon
 
   public void Awake()
   {
-    mInputStylesSupported = (int)GameInstance.InputStyles.JOYSTICK;
+    mInputStylesSupported = (int)InputStyle.NUNCHUK;
     mHasBlocker = true;
     if (_ParticleTouchdown)
     {
@@ -222,7 +222,7 @@ public class FootballRunBackGame : FootballCommon
         mGameCalories.UpdateCalorieCounter(0);
         break;
 
-      case GameInstance.SPECIAL_EVENT_ID_RESTART:
+      case EVENT_ID_RESTART:
 
         RestartGame();
         break;

@@ -4,7 +4,7 @@ public class FootballRunBackGameCM : WiiControllerManager
 {
   private const float SIDE_THRESHOLD = 1.2F;
   private const float RUN_THRESHOLD = 0.3F;
-  private const int EDITOR_NO_DEVICE_TYPE = 253;
+  private const int EDITOR_NO_DEVICE_TYPE = (int)WiiDevType.NONE;
   protected WiiGestureRecManager mGestureManger;
   protected FootballRunBackGame mGameScript;
   protected float mLastStickValue;
@@ -25,13 +25,13 @@ public class FootballRunBackGameCM : WiiControllerManager
     WiiDevType tmp = default(WiiDevType);
     if (Application.isEditor)
     {
-      WiiInput.Probe(0u, ref tmp);
+      WiiInput.Probe(0u, out tmp);
       if ((int)tmp == EDITOR_NO_DEVICE_TYPE)
         return;
     }
     WiiRemote rem = WiiInput.GetControllerState(mControllerNum);
 
-    if (mGameInstance.mInputStyle == GameInstance.InputStyles.JOYSTICK)
+    if (mGameInstance.mInputStyle == InputStyle.NUNCHUK)
     {
       if (mLastStickValue > 0.75F && rem.nunchuk.stick.x < 0.1F)
       {

@@ -199,7 +199,7 @@ public class GameInstance : MonoBehaviour
       {
         //for quick play mode
         if (GameManager.mGamePlayMode == GamePlayMode.QUICK_PLAY ||
-            GameManager.mGamePlayMode == GamePlayMode.CAMPAIGN)
+            GameManager.mGamePlayMode == GamePlayMode.NONE)
         {
           mUi.StartTimer(inGameTime);
         }
@@ -357,7 +357,7 @@ public class GameInstance : MonoBehaviour
       GameManager.mGameManagerState = GameManager.GameManagerState.GameInstanceResults;
 
       if (GameManager.mGamePlayMode == GamePlayMode.QUICK_PLAY || 
-          GameManager.mGamePlayMode == GamePlayMode.CAMPAIGN)
+          GameManager.mGamePlayMode == GamePlayMode.NONE)
       {
         SaveResultData((int)GameManager.mDrillId, mScoringInstance.pScore,
         mGameCalories.pDrillCalories, mGameTime);        
@@ -403,7 +403,7 @@ public class GameInstance : MonoBehaviour
       mScoringInstance.AddBonus();
 
       if (GameManager.mGamePlayMode == GamePlayMode.QUICK_PLAY || 
-          GameManager.mGamePlayMode == GamePlayMode.CAMPAIGN)
+          GameManager.mGamePlayMode == GamePlayMode.NONE)
       {
         StartCoroutine(ShowEndGameMessage());
       }

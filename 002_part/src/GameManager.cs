@@ -371,14 +371,14 @@ public sealed class GameManager : MonoBehaviour
     public void OnControlsSelected(InputStyle inSelectedStyle)
     {
         mBalanceBoardPlayerNum = -1;
-        if (((int)inSelectedStyle & (int)InputStyle.Balanceboard) != 0 || ((int)inSelectedStyle & (int)InputStyle.Balanceboard_and_Nunchuk) != 0)
+        if (((int)inSelectedStyle & (int)InputStyle.REMOTE_WITH_BALANCE_BOARD) != 0 || ((int)inSelectedStyle & (int)InputStyle.NUNCHUK_WITH_BALANCE_BOARD) != 0)
         {
             mBalanceBoardPlayerNum = mCurrentControllerNum;
         }
         // Save the selected input style for the current controller number.
         mInputStylesSelected[mCurrentControllerNum] = inSelectedStyle;
         InputStyle aInputStyle = (InputStyle)mGameInstance[0].mInputStylesSupported;
-        if(inSelectedStyle == InputStyle.Balanceboard && aInputStyle == InputStyle.Balanceboard && pBalanceBoardInitAborted && mGamePlayMode == GamePlayMode.ROUTINE)
+        if(inSelectedStyle == InputStyle.REMOTE_WITH_BALANCE_BOARD && aInputStyle == InputStyle.REMOTE_WITH_BALANCE_BOARD && pBalanceBoardInitAborted && mGamePlayMode == GamePlayMode.ROUTINE)
         {
             SetMessage(true, "Press A button to continue.");
         }
@@ -399,7 +399,7 @@ public sealed class GameManager : MonoBehaviour
         mUiControlsSelection.ShowInputptions(mGameInstance[0].mInputStylesSupported);
 
         ChooseCorrectScheme(true);
-        WiiInputControl.AddInputStyle(0, InputStyle.Wiimote_and_Nunchuk);
+        WiiInputControl.AddInputStyle(0, InputStyle.NUNCHUK);
     }
 
     /**
@@ -407,7 +407,7 @@ public sealed class GameManager : MonoBehaviour
      */
     public void OnBalanceBoardInitComplete()
     {
-        WiiInputControl.AddInputStyle(0, InputStyle.Balanceboard_and_Nunchuk);
+        WiiInputControl.AddInputStyle(0, InputStyle.NUNCHUK_WITH_BALANCE_BOARD);
 
         mGameManagerState = GameManagerState.HelpInit;
     }
@@ -1047,7 +1047,7 @@ public sealed class GameManager : MonoBehaviour
 
                     for (int i = 0; i < playerLength; ++i)
                     {
-                        if (WiiInput.GetControllerState((uint)i).GetButtonUp(WiiButton.WIIBTN_A)
+                        if (WiiInput.GetControllerState((uint)i).GetButtonUp(WiiButton.A)
                             && mGameInstance[i].mUi.IsAcknowledgePending())
                         {
                             mGameInstance[i].mUi.AcknowledgeAPress(i, false);
@@ -1103,7 +1103,7 @@ public sealed class GameManager : MonoBehaviour
         {
             InputStyle aInputStyle = mInputStylesSelected[mCurrentControllerNum];
             InputStyle bInputStyle = (InputStyle)mGameInstance[0].mInputStylesSupported;
-            if (aInputStyle == InputStyle.Balanceboard && bInputStyle == InputStyle.Balanceboard && pBalanceBoardInitAborted && Input.GetButtonUp("WiiMappedA_TestOnly") && mGamePlayMode == GamePlayMode.ROUTINE)
+            if (aInputStyle == InputStyle.REMOTE_WITH_BALANCE_BOARD && bInputStyle == InputStyle.REMOTE_WITH_BALANCE_BOARD && pBalanceBoardInitAborted && Input.GetButtonUp("WiiMappedA_TestOnly") && mGamePlayMode == GamePlayMode.ROUTINE)
             {
                 SetMessage(false, "");
                 InitGame();
@@ -1431,7 +1431,7 @@ public sealed class GameManager : MonoBehaviour
      */
     private string GetCorrectName(InputStyle otherScheme)
     {
-        if (otherScheme == InputStyle.Wiimote)
+        if (otherScheme == InputStyle.REMOTE)
         {
             return "Using Wii Remote controls";
         }
@@ -1445,8 +1445,8 @@ public sealed class GameManager : MonoBehaviour
      */
     private void ChooseCorrectScheme(bool hasSkippedBB) 
     {
-        InputStyle inputStyleSupported = InputStyle.Wiimote_and_Nunchuk;
-        InputStyle inputStyleUserRequest = InputStyle.Wiimote_and_Nunchuk;
+        InputStyle inputStyleSupported = InputStyle.NUNCHUK;
+        InputStyle inputStyleUserRequest = InputStyle.NUNCHUK;
         if (PlayerManager.pInstance != null)
         {
             inputStyleSupported = (InputStyle)mGameInstance[0].mInputStylesSupported;
@@ -1455,38 +1455,38 @@ public sealed class GameManager : MonoBehaviour
         if (_IsSinglePlayer && PlayerManager.pInstance != null)
         {
             // Choose first supported input by user request.
-            if (inputStyleUserRequest == InputStyle.Undefined)
+            if (inputStyleUserRequest == InputStyle.NONE)
             {
-                if (((int)inputStyleSupported & (int)InputStyle.Wiimote) != 0)
+                if (((int)inputStyleSupported & (int)InputStyle.REMOTE) != 0)
                 {
-                    inputStyleUserRequest = InputStyle.Wiimote;
+                    inputStyleUserRequest = InputStyle.REMOTE;
                 }
-                else if (((int)inputStyleSupported & (int)InputStyle.Wiimote_and_Nunchuk) != 0)
+                else if (((int)inputStyleSupported & (int)InputStyle.NUNCHUK) != 0)
                 {
-                    inputStyleUserRequest = InputStyle.Wiimote_and_Nunchuk;
+                    inputStyleUserRequest = InputStyle.NUNCHUK;
                 }
-                else if (((int)inputStyleSupported & (int)InputStyle.Balanceboard) != 0)
+                else if (((int)inputStyleSupported & (int)InputStyle.REMOTE_WITH_BALANCE_BOARD) != 0)
                 {
-                    inputStyleUserRequest = InputStyle.Balanceboard;
+                    inputStyleUserRequest = InputStyle.REMOTE_WITH_BALANCE_BOARD;
                 }
                 else
                 {
-                    inputStyleUserRequest = InputStyle.Balanceboard_and_Nunchuk;
+                    inputStyleUserRequest = InputStyle.NUNCHUK_WITH_BALANCE_BOARD;
                 }
             }
             
-            if(inputStyleUserRequest == InputStyle.Wiimote_and_Nunchuk) 
+            if(inputStyleUserRequest == InputStyle.NUNCHUK) 
             {
-                if(((int)inputStyleSupported & (int)InputStyle.Wiimote_and_Nunchuk) == 0) 
+                if(((int)inputStyleSupported & (int)InputStyle.NUNCHUK) == 0) 
                 {
-                    inputStyleUserRequest = InputStyle.Wiimote;
+                    inputStyleUserRequest = InputStyle.REMOTE;
                 }
             }
-            else if(inputStyleUserRequest == InputStyle.Balanceboard_and_Nunchuk) 
+            else if(inputStyleUserRequest == InputStyle.NUNCHUK_WITH_BALANCE_BOARD) 
             {
-                if(((int)inputStyleSupported & (int)InputStyle.Balanceboard_and_Nunchuk) == 0) 
+                if(((int)inputStyleSupported & (int)InputStyle.NUNCHUK_WITH_BALANCE_BOARD) == 0) 
                 {
-                    inputStyleUserRequest = InputStyle.Balanceboard;
+                    inputStyleUserRequest = InputStyle.REMOTE_WITH_BALANCE_BOARD;
                 }
             }
             if (((int)inputStyleSupported & (int)inputStyleUserRequest) != 0)
@@ -1523,13 +1523,13 @@ public sealed class GameManager : MonoBehaviour
         else
         {
             // Set controller default to player 1 and player 2.
-            if (((int)inputStyleSupported & (int)InputStyle.Wiimote_and_Nunchuk) == 0)
+            if (((int)inputStyleSupported & (int)InputStyle.NUNCHUK) == 0)
             {
-                inputStyleUserRequest = InputStyle.Wiimote;
+                inputStyleUserRequest = InputStyle.REMOTE;
             }
             else
             {
-                inputStyleUserRequest = InputStyle.Wiimote_and_Nunchuk;
+                inputStyleUserRequest = InputStyle.NUNCHUK;
             }
 
             mCurrentControllerNum = 0;
@@ -1572,20 +1572,20 @@ public sealed class GameManager : MonoBehaviour
         bool isInitializeGame = true;
         for (int i = 0; i < numToCheck; ++i)
         {
-            bool inOurNunchukMode = ((int)(mInputStylesSelected[i]) & (int)InputStyle.Wiimote_and_Nunchuk) != 0 || ((int)(mInputStylesSelected[i]) & (int)InputStyle.Balanceboard_and_Nunchuk) != 0;
+            bool inOurNunchukMode = ((int)(mInputStylesSelected[i]) & (int)InputStyle.NUNCHUK) != 0 || ((int)(mInputStylesSelected[i]) & (int)InputStyle.NUNCHUK_WITH_BALANCE_BOARD) != 0;
             WiiDevType outWiiDevType = WiiDevType.UNKNOWN;
-            WiiInput.Probe((uint)i, ref outWiiDevType);
+            WiiInput.Probe((uint)i, out outWiiDevType);
 
             if (inOurNunchukMode)
             {
-                if (outWiiDevType != WiiDevType.FREESTYLE && outWiiDevType != WiiDevType.UNKNOWN)
+                if (outWiiDevType != WiiDevType.NUNCHUK && outWiiDevType != WiiDevType.UNKNOWN)
                 {
                     if (!mUiControlsSelection.enabled)
                     {
                         mUiControlsSelection.enabled = true;
                     }
                     isInitializeGame = false;
-                    SetErrorMsg((outWiiDevType == WiiDevType.NOT_FOUND) ? false : true, "Nunchuk for player " + (i + 1));
+                    SetErrorMsg((outWiiDevType == WiiDevType.NONE) ? false : true, "Nunchuk for player " + (i + 1));
                 }
             }
         }

@@ -175,7 +175,7 @@ public class IceSkatingGame : RaceSimulator
 		{
 			if (inAnim == ANIM_HIT_HIGH || inAnim == ANIM_HIT_LOW)
 			{
-				if (mGameState != GameState.ENDED && mGameState != GameState.PAUSE)
+				if (mGameState != GameState.ENDED && mGameState != GameState.COUNTDOWN)
 				{
 					mGameState = GameState.STUMBLE;
 					mPlayerController.pInvincible = true;
@@ -317,7 +317,7 @@ public class IceSkatingGame : RaceSimulator
 		mSlider.SetVisibility(true);
 		
 		// Controls
-		bool visible = mInputStyle == InputStyle.WIIREMOVE_NUNCHUK_ACCELLEROMETER;
+		bool visible = mInputStyle == InputStyle.NUNCHUK;
 		
 		mSliderNunchuk = (UiAnim2D)mUi.FindItem("SkateSliderNunchuk");
         UtDebug.Assert(mSliderNunchuk != null , "SliderNunchuk not found");
@@ -768,7 +768,7 @@ public class IceSkatingGame : RaceSimulator
 			_SpeedTrailParticleRight.active = false;
 			PlaySFX(_GameSounds._SndSkateDuck);
 			
-			mGameCalories.UpdateCalorieCounter((int)GameCalories.Move.SLIDE);
+			mGameCalories.UpdateCalorieCounter((int)GameEventId.DUCK);
 		}
 		else
 		{
@@ -865,7 +865,7 @@ public class IceSkatingGame : RaceSimulator
 	{
 		mSlider.SetVisibility(enable);
 		mSliderPointer.SetVisibility(enable);
-		if (mInputStyle == InputStyle.WIIREMOVE_NUNCHUK_ACCELLEROMETER)
+		if (mInputStyle == InputStyle.NUNCHUK)
 		{
 			mSliderNunchuk.SetVisibility(enable);
 			mSliderWiimote.SetVisibility(enable);

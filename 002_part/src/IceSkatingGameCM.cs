@@ -71,7 +71,7 @@ public class IceSkatingGameCM : WiiControllerManager
 		base.ProcessAndSendEvents();
 
 		
-		if(mGameInstance.mInputStyle == InputStyle.WII_MOTE)
+		if(mGameInstance.mInputStyle == InputStyle.NUNCHUK)
 		{
 		  WiiRemote wiiState =  WiiInput.GetControllerState(mControllerNum);
 		  
@@ -92,7 +92,7 @@ public class IceSkatingGameCM : WiiControllerManager
 		   mPreviousWiiMoteAccZ = wiiState.acceleration.z;
 		   mPreviousNunchukAccZ = wiiState.nunchuk.acceleration.z;
 		}
-		else if(mGameInstance.mInputStyle == InputStyle.WII_BOARDS_2 || mGameInstance.mInputStyle == InputStyle.WII_BOARDS_4)
+		else if(mGameInstance.mInputStyle == InputStyle.REMOTE_WITH_BALANCE_BOARD || mGameInstance.mInputStyle == InputStyle.NUNCHUK_WITH_BALANCE_BOARD)
 		{
 			WiiBalanceBoard wiiState =  WiiInput.GetWiiBalanceBoardState();
 			

@@ -9,12 +9,35 @@ public partial class PinballCamera : MonoBehaviour
     GameObject mPinball;
     Vector3 mCameraOffset;
     Vector3 mBottomBoundary, mTopBoundary;
+    Vector3 mStartPosition;     // where the scene placed the camera, from its parent
+    bool mStartKnown;
 
     public GameObject pSetPinball { set { mPinball = value; } }
 
     void Start()
     {
         ResetCamera();
+    }
+
+    // Puts the camera back where the scene placed it, over the pinball at the bottom of the table.
+    // That place gives the offset kept from the pinball, the bottom limit and, mirrored, the top one.
+    public void ResetCamera()
+    {
+        if (!mStartKnown)
+        {
+            mStartPosition = this.transform.position - this.transform.parent.position;
+            mStartKnown = true;
+        }
+        this.transform.position = this.transform.parent.position + mStartPosition;
+        mBottomBoundary = mStartPosition;
+        mTopBoundary = new Vector3(mStartPosition.x, mStartPosition.y, -mStartPosition.z);
+        if (mPinball != null)
+        {
+            Vector3 pinballPos = mPinball.transform.position;
+            pinballPos.x = 0;
+            mCameraOffset = this.transform.position - pinballPos;
+            this.transform.LookAt(this.transform.position - mCameraOffset);
+        }
     }
 
 

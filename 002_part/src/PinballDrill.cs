@@ -375,7 +375,7 @@ public class PinballDrill : GameInstance
 			GameUtilities.SetParticleEmit(_NumberParticles[i],false);
 		}
 		
-		GameManager.mDrillId 	=	DrillID.BALL;
+		GameManager.mDrillId 	=	DrillID.BalPinball;
 		Transform obj			=	null;
 		if(mHasTarget)
 		{

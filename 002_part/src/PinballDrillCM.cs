@@ -4,7 +4,9 @@ public class PinballDrillCM : WiiControllerManager
 {
     protected override void ProcessAndSendEvents()
     {
-        if ( WiiInput.Probe( ( uint )mControllerNum ) == WiiDevType.WII_DEVTYPE_NOWIIMOTE )
+        WiiDevType lDevType;
+        WiiInput.Probe( ( uint )mControllerNum, out lDevType );
+        if ( lDevType == WiiDevType.NONE )
         {
             return;
         }
@@ -17,7 +19,7 @@ public class PinballDrillCM : WiiControllerManager
         {
             WiiRemote iWiiMote = WiiInput.GetControllerState( mControllerNum );
 
-            if ( mGameInstance.mInputStyle == InputStyle.BoardMotionSensor )
+            if ( mGameInstance.mInputStyle == InputStyle.REMOTE_WITH_BALANCE_BOARD )
             {
                 WiiBalanceBoard iWiiBoard = WiiInput.GetWiiBalanceBoardState();
 

@@ -149,7 +149,7 @@ public class QBPassGame : FootballCommon
 	// Use this for initialization
 	void Awake()
 	{
-		mInputStylesSupported = (int)InputStyle.MOUSE;
+		mInputStylesSupported = (int)InputStyle.NUNCHUK;
 		mHasTarget = true;
 		DisalbeScoreParticles();
 	}

@@ -68,4 +68,21 @@ public partial class QBPassGameCM : WiiControllerManager
 	void OnGUI()
 	{
 	}
+
+	//Buffers the accelerations of the throw, then sends a short, medium or long throw by their average strength
+	private System.Collections.IEnumerator GestrueRecoginize()
+	{
+		mGestureProgress = true;
+		float lSum = 0.0f;
+		for (mGestureIdx = 0; mGestureIdx < BUFFER_CNT; mGestureIdx++)
+		{
+			mAccBuff[mGestureIdx] = WiiInput.GetControllerState(mControllerNum).acceleration;
+			lSum += mAccBuff[mGestureIdx].magnitude;
+			yield return null;
+		}
+		float lAvg = lSum / BUFFER_CNT;
+		float lSpeed = (lAvg < _ShortThrowAccln) ? QBPassGame.THROW_SHORT_SPEED : ((lAvg < _MediumThrowAccl) ? QBPassGame.THROW_MED_SPEED : QBPassGame.THROW_LONG_SPEED);
+		mGameInstance.SendInputEvent(new QBPassGame.QBPassEvent(lSpeed, QBPassGame.Movement.None));
+		mGestureProgress = false;
+	}
 }

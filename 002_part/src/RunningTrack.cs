@@ -193,7 +193,7 @@ public class RunningTrack : RaceSimulator
         //place the player at the start, as well as waiting to execute any actions
         Transform lAvatarTransform = this.transform.FindChild("PfAvatar");
         AvAvatar  lAvatar = lAvatarTransform.gameObject.GetComponent(typeof(AvAvatar)) as AvAvatar;
-        lAvatar.PlayAnim(AvAvatar.mSprintIdle, WrapMode.Loop);
+        lAvatar.PlayAnim(Anims.ANIM_IDLE, WrapMode.Loop);
 
         mGenGameState = GenGameState.PRE_GAME;
 
@@ -220,7 +220,7 @@ public class RunningTrack : RaceSimulator
         mSecDragCoefficient = _Coefficients._NonPrimary / 100.0f;
 
         //play the Idle animation
-        PlayAnimation(AvAvatar.mSprintIdle, WrapMode.Loop);
+        PlayAnimation(Anims.ANIM_IDLE, WrapMode.Loop);
         mGenGameState = GenGameState.PRE_GAME;
 
         mScoringInstance.ResetScore();
@@ -276,7 +276,7 @@ public class RunningTrack : RaceSimulator
     void SetupAnimEvents()
     {
         RegisterAnimEvent(mPlayer, "Legs", "TakeHit", (int)AnimEventID.ENDED, 0.9f);
-        RegisterAnimEvent(mPlayer, "Legs", AvAvatar.mSprintLandFail, (int)AnimEventID.ENDED, 0.9f);
+        RegisterAnimEvent(mPlayer, "Legs", Anims.ANIM_LAND_FAIL, (int)AnimEventID.ENDED, 0.9f);
     }
     
     void InitParticles()
@@ -495,15 +495,15 @@ public class RunningTrack : RaceSimulator
 
        mJumpHeight = iDistMoved - iDeltaDist;
        
-       if (iPrevJumpHeight > mJumpHeight && mIsFalling == false && mCurrentAnim != AvAvatar.mSprintFallFail && mCurrentAnim != AvAvatar.mSprintFall)
+       if (iPrevJumpHeight > mJumpHeight && mIsFalling == false && mCurrentAnim != Anims.ANIM_FALL_FAIL && mCurrentAnim != Anims.ANIM_FALL)
        {
-       	   if(mCurrentAnim == AvAvatar.mSprintJump)
+       	   if(mCurrentAnim == Anims.ANIM_JUMP)
 		   {
-               PlayAnimation(AvAvatar.mSprintFall, WrapMode.ClampForever);
+               PlayAnimation(Anims.ANIM_FALL, WrapMode.ClampForever);
 		   }
-		   else if(mCurrentAnim == AvAvatar.mSprintJumpFail)
+		   else if(mCurrentAnim == Anims.ANIM_JUMP_FAIL)
 		   {
-               PlayAnimation(AvAvatar.mSprintFallFail, WrapMode.ClampForever);
+               PlayAnimation(Anims.ANIM_FALL_FAIL, WrapMode.ClampForever);
 		   }
            
            mIsFalling = true;
@@ -511,13 +511,13 @@ public class RunningTrack : RaceSimulator
        
        if(mJumpHeight < 0.1f && mIsFalling == true)
        {
-		   if(mCurrentAnim == AvAvatar.mSprintFallFail)
+		   if(mCurrentAnim == Anims.ANIM_FALL_FAIL)
 		   {
-               PlayAnimation(AvAvatar.mSprintLandFail, WrapMode.ClampForever);
+               PlayAnimation(Anims.ANIM_LAND_FAIL, WrapMode.ClampForever);
 		   }
-		   else if(mCurrentAnim == AvAvatar.mSprintFall)
+		   else if(mCurrentAnim == Anims.ANIM_FALL)
 		   {
-               PlayAnimation(AvAvatar.mSprintLand, WrapMode.ClampForever);
+               PlayAnimation(Anims.ANIM_LAND, WrapMode.ClampForever);
 		   }
 	   }
 		
@@ -639,12 +639,12 @@ public class RunningTrack : RaceSimulator
         
         if(mCanJump)
         {
-            if (lNewAnimation == AvAvatar.mSprintIdle)
+            if (lNewAnimation == Anims.ANIM_IDLE)
             {
-                PlayAnimation(lNewAnimation);
+                PlayAnimation(lNewAnimation, WrapMode.Loop);
             }
-            else if (mCurrentAnim == AvAvatar.mWalk || mCurrentAnim == AvAvatar.mSprintJog
-                         || mCurrentAnim == AvAvatar.mSprintRun || mCurrentAnim == AvAvatar.mSprintSprint)
+            else if (mCurrentAnim == Anims.ANIM_RACE_SLOWEST || mCurrentAnim == Anims.ANIM_RACE_SLOW
+                         || mCurrentAnim == Anims.ANIM_RACE_NORMAL || mCurrentAnim == Anims.ANIM_RACE_FAST)
             {
     			if(mPlayerLegs.animation[mCurrentAnim] != null && lNewAnimation != mCurrentAnim)
     			{
@@ -653,17 +653,17 @@ public class RunningTrack : RaceSimulator
     					
                     if((lNormalizedValue) >= 0.95f)
                     {
-                        PlayAnimation(lNewAnimation);
+                        PlayAnimation(lNewAnimation, WrapMode.Loop);
                     }
     			}
             }
             else
             {
-                PlayAnimation(lNewAnimation);
+                PlayAnimation(lNewAnimation, WrapMode.Loop);
             }
             UpdateParticles(iSpeed);
         }
-        if (lNewAnimation == AvAvatar.mSprintIdle)
+        if (lNewAnimation == Anims.ANIM_IDLE)
         {
             SetControllerSpeed(0.0f);
         }
@@ -764,7 +764,7 @@ public class RunningTrack : RaceSimulator
         
         mGameState = GameState.RACING;
         mGenGameState = GenGameState.GAME;
-        mPlayerController.pCurrentAnimation = AvAvatarController.mSkateNormal;
+        mPlayerController.pCurrentAnimation = Anims.ANIM_RACE_NORMAL;
 
         mHitTimer = 0;
 
@@ -779,7 +779,7 @@ public class RunningTrack : RaceSimulator
         mJumpHeight = 0;
         SetControllerSpeed(0);
         mPlayer.pInputEnabled = false;
-        PlayAnimation(AvAvatar.mSprintIdle, WrapMode.Loop);
+        PlayAnimation(Anims.ANIM_IDLE, WrapMode.Loop);
         mGenGameState = GenGameState.POST_GAME;
         mScoringInstance.ResetScore();
 
@@ -813,7 +813,7 @@ public class RunningTrack : RaceSimulator
         mIsFalling = false;
         mJumpTime += deltaTime;
         
-        PlayAnimation(AvAvatar.mSprintJump, WrapMode.ClampForever);
+        PlayAnimation(Anims.ANIM_JUMP, WrapMode.ClampForever);
     }
     
     public override void EndGame()
@@ -827,7 +827,7 @@ public class RunningTrack : RaceSimulator
         ShowResults(mScoringInstance.pScore, mGameCalories.pDrillCalories, _TotalGameTime);
 
         //end of game animations
-        PlayAnimation(AvAvatar.mSprintIdle, WrapMode.Loop);
+        PlayAnimation(Anims.ANIM_IDLE, WrapMode.Loop);
 
         mGenGameState = GenGameState.POST_GAME;
         mCameraSpeedLinesEmitter.minEmission = 0;
@@ -853,7 +853,7 @@ public class RunningTrack : RaceSimulator
         mCurrentAnim = "NONE";
         mPlayer.pState = AvAvatarState.IDLE;
         UpdateSpeed(mSpeed);
-        mPlayerController.pCurrentAnimation = AvAvatarController.mSkateNormal;
+        mPlayerController.pCurrentAnimation = Anims.ANIM_RACE_NORMAL;
         
         foreach (TrackObstacle lTrackObstacle in _Track._Pieces[mCurrentSpline]._Obstacles)
         {
@@ -878,7 +878,7 @@ public class RunningTrack : RaceSimulator
                 switch(lAnimName)
                 {
                   case "TakeHit":
-                  case AvAvatar.mSprintLandFail:
+                  case Anims.ANIM_LAND_FAIL:
                       if (mGameState == GameState.ENDED)
                       {
                           break;
@@ -943,9 +943,9 @@ public class RunningTrack : RaceSimulator
         if (mCanJump == false)                
         {
            if (mIsFalling)
-               PlayAnimation(AvAvatar.mSprintFallFail, WrapMode.ClampForever);
+               PlayAnimation(Anims.ANIM_FALL_FAIL, WrapMode.ClampForever);
             else
-               PlayAnimation(AvAvatar.mSprintJumpFail, WrapMode.ClampForever);
+               PlayAnimation(Anims.ANIM_JUMP_FAIL, WrapMode.ClampForever);
         }
         else
         {
@@ -965,22 +965,22 @@ public class RunningTrack : RaceSimulator
         float iDistance = speed;
         if (iDistance >= MIN_FAST_SPEED)
         {
-            return AvAvatar.mSprintSprint;
+            return Anims.ANIM_RACE_FAST;
         }
         else if (iDistance < MIN_FAST_SPEED && iDistance >= MIN_NORMAL_SPEED)
         {
-            return AvAvatar.mSprintRun;
+            return Anims.ANIM_RACE_NORMAL;
         }
         else if (iDistance < MIN_NORMAL_SPEED  && iDistance >= MIN_SLOW_SPEED)
         {
-            return AvAvatar.mSprintJog;
+            return Anims.ANIM_RACE_SLOW;
         }
         else if (iDistance < MIN_SLOW_SPEED && iDistance >= MIN_SLOWEST_SPEED)
         {
-            return AvAvatar.mWalk;
+            return Anims.ANIM_RACE_SLOWEST;
         } else
         {
-            return AvAvatar.mSprintIdle;
+            return Anims.ANIM_IDLE;
         }
     }
     

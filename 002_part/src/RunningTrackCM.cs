@@ -25,7 +25,7 @@ public class RunningTrackCM : WiiControllerManager
         // Only process input if a controller is connected
         WiiDevType type;
         WiiInput.Probe(0, out type);        
-        if (type == WiiDevType.None)
+        if (type == WiiDevType.NONE)
         {
             // Nothing plugged in, don't do anything
             return;
@@ -52,7 +52,7 @@ public class RunningTrackCM : WiiControllerManager
         mPreviousWiiMoteAccY = state.acceleration.y;
         mPreviousNunchukAccY = state.nunchuk.acceleration.y;
 
-         if (state.GetButtonDown(WiiButton.Up))
+         if (state.GetButtonDown(WiiButton.TOP))
             {
                 // Send the jump event
                 mGameInstance.SendInputEvent(new RunningTrack.GameEvent(RunningTrack.GameEventId.JUMP));}

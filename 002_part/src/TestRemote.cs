@@ -42,9 +42,9 @@ public class TestRemote : MonoBehaviour
 	{		
 		WiiRemote	status = WiiInput.GetControllerState(0);
 		
-		if(status.error == WiiErrorStatus.WiiErrorStatus_None)
+		if(status.error == WiiErrorStatus.NO_ERROR)
 		{
-			if(status.GetButtonUp(WiiButton.WiiButton_PlusPad))
+			if(status.GetButtonUp(WiiButton.PLUS))
 			{
 				mFrameRateLimit += 5;
 				
@@ -54,7 +54,7 @@ public class TestRemote : MonoBehaviour
 				}
 			}
 			
-			if(status.GetButtonUp(WiiButton.WiiButton_MinusPad))
+			if(status.GetButtonUp(WiiButton.MINUS))
 			{
 				mFrameRateLimit -= 5;
 				
@@ -64,7 +64,7 @@ public class TestRemote : MonoBehaviour
 				}
 			}
 			
-			if(status.GetButtonUp(WiiButton.WiiButton_Home))
+			if(status.GetButtonUp(WiiButton.HOME))
 			{
 				mTrigger = false;
 				mTriggerAcceleration = Vector3.zero;
@@ -181,7 +181,7 @@ public class TestRemote : MonoBehaviour
 		mStatus += "VerOr: " + inRemoteStatus.verticalOrientation + "\n";
 		
 		// Nunchuk readings are added only when that device type is reported.
-		if(inRemoteStatus.deviceType == WiiDevType.DevNunchuk)
+		if(inRemoteStatus.deviceType == WiiDevType.NUNCHUK)
 		{
 			mStatus += "NunAccel: " + inRemoteStatus.nunchuk.acceleration + "\n";
 			mStatus += "NunAccMg: " + inRemoteStatus.nunchuk.accelerationValue + "\n";

@@ -178,7 +178,7 @@ public class TireRunGame : GameInstance
 
     public void Awake()
     {
-        mInputStylesSupported = InputStyle.SINGLE_SIDE_BY_SIDE_TRIGGER;
+        mInputStylesSupported = (int)InputStyle.NUNCHUK;
 
         // if the obstacle's parent has a blocker, then all obstacles will share the blocker,
         //otherwise, instantiate a blocker and give it to each obstacle

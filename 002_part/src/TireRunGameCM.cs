@@ -56,11 +56,11 @@ public class TireRunGameCM : WiiControllerManager
 	/// </summary>
 	protected override void ProcessAndSendEvents()
 	{
-		WiiDevType lDevType =  WiiDevType.MotionPlus;
+		WiiDevType lDevType =  WiiDevType.MOTION_PLUS;
 		if( Application.isEditor )
 		{
-			WiiInput.Probe( 0, ref lDevType );
-			if( lDevType == WiiDevType.Unknown )
+			WiiInput.Probe( 0, out lDevType );
+			if( lDevType == WiiDevType.UNKNOWN )
 			{
 				return;
 			}
@@ -68,7 +68,7 @@ public class TireRunGameCM : WiiControllerManager
 
 		//Get the Wii remote and check for side shift
 		WiiRemote lRemote = WiiInput.GetControllerState(mControllerNum);
-		if( lRemote.deviceType == WiiDevType.Nunchuk )
+		if( lRemote.deviceType == WiiDevType.NUNCHUK )
 		{
 			if( mLastStickValue > 0.75f &&
 				lRemote.nunchuk.stick.x < 0.1f )

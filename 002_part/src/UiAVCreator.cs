@@ -139,11 +139,11 @@ public class UiAVCreator : UiInterface
 			ActivateItem(right, "LeftHanded");
 		}
 		
-		// Nunchuk, mouse and keyboard styles all become NUNCHUK and anything else becomes
-		// BALANCE_BOARD, so the stored style always matches one of the two toggles.
+		// Nunchuk, remote and unset styles all become NUNCHUK and anything else becomes
+		// NUNCHUK_WITH_BALANCE_BOARD, so the stored style always matches one of the two toggles.
 		if(mPlayerData.pInputStyle == InputStyle.NUNCHUK ||
-		   mPlayerData.pInputStyle == InputStyle.MOUSE ||
-		   mPlayerData.pInputStyle == InputStyle.KEYBOARD )
+		   mPlayerData.pInputStyle == InputStyle.REMOTE ||
+		   mPlayerData.pInputStyle == InputStyle.NONE )
 		{
 			mPlayerData.pInputStyle = InputStyle.NUNCHUK;
 			UiItem nunchuk = FindItem("Nunchuk");
@@ -152,7 +152,7 @@ public class UiAVCreator : UiInterface
 		}
 		else
 		{
-			mPlayerData.pInputStyle = InputStyle.BALANCE_BOARD;
+			mPlayerData.pInputStyle = InputStyle.NUNCHUK_WITH_BALANCE_BOARD;
 			UiItem balanceboard = FindItem("Balanceboard");
 			((UiToggleButton)balanceboard).SetStateUp(false);
 			ActivateItem(balanceboard, "Nunchuk");
@@ -278,7 +278,7 @@ public class UiAVCreator : UiInterface
 		else if(inItem.GetName() == "Balanceboard")
 		{
 			localOnly = true;
-			mPlayerData.pInputStyle = InputStyle.BALANCE_BOARD;
+			mPlayerData.pInputStyle = InputStyle.NUNCHUK_WITH_BALANCE_BOARD;
 			
 			UiItem balanceboard = FindItem("Balanceboard");
 			ActivateItem(balanceboard, "Nunchuk");	

@@ -50,16 +50,16 @@ public class UiAVMenu : UiMenu
 			{
 				switch(itemData.pState)
 				{
-				case AvPart.State.UNLOADED:
+				case AvPart.State.NOT_LOADED:
 					mAssetsPending = true;
 					itemData.Load();
 					break;
 					
-				case AvPart.State.PENDING:
+				case AvPart.State.LOADING_PREP: case AvPart.State.LOADING:
 					mAssetsPending = true;
 					break;
 				
-				case AvPart.State.LOADED:
+				case AvPart.State.READY:
 					item.SetTexture(itemData.pIcon);
 					item.SetInteractive(true);
 					// Earlier child items are cleared before a lock icon may be added, so badges
@@ -69,11 +69,11 @@ public class UiAVMenu : UiMenu
 					itemData.pAssetsPending = false;
 					
 					if(UiAVCreator._IDSkinStatic != null)
-						item.SetToolTip(itemData.pItemId.ToString(), UiAVCreator._IDSkinStatic, 30.0f, -50.0f);
+						item.SetToolTip(itemData.pItemId.ToString(), UiAVCreator._IDSkinStatic, 30.0f, -50.0f, (AudioClip)null);
 					
 					if (IsLocked(itemData))
 					{
-						UiItem lockIcon = new UiItem(mMainUI._LockTexture, 20, 20);
+						UiItem lockIcon = new UiItem(mMainUI._LockTexture, 20, 20, 0);
                         lockIcon.SetCenterReg(true);
                         lockIcon.SetInteractive(false);
                         item.AddChildItem(lockIcon);

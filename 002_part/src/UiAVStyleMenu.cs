@@ -67,7 +67,7 @@ public class UiAVStyleMenu : UiAVMenu
 		}
 		else
 		{
-			lLoadingItem = new UiButton( null, _ItemRect.x, _ItemRect.y, _Priority );
+			lLoadingItem = new UiButton( (Texture)null, _ItemRect.x, _ItemRect.y, _Priority );
 		}
 		lLoadingItem.SetScaleInPixels( _IconSize.x, _IconSize.y );
 		AddItem( lLoadingItem );
@@ -163,7 +163,7 @@ public class UiAVStyleMenu : UiAVMenu
 			
 			if( UiAVCreator._IDSkinStatic != null )
 			{
-				inItem.SetToolTip(inStyle.pStyleItem.ItemId.ToString(), UiAVCreator._IDSkinStatic, 30, -50, null );
+				inItem.SetToolTip(inStyle.pStyleItem.ItemId.ToString(), UiAVCreator._IDSkinStatic, 30, -50, (AudioClip)null );
 			}
 			Debug.LogError("Added" + inStyle.pStyleItem.ItemId.ToString());
 			// ARE WE LOCKED?
@@ -184,12 +184,12 @@ public class UiAVStyleMenu : UiAVMenu
 	{
 		switch( inType )
 		{
-			case AvPart.EventType.STYLE_ADD:
+			case AvPart.EventType.STYLE_ADDED:
 			{
 				AddStyleMenuItem( (AvPart.Style)inData );
 				break;
 			}
-			case AvPart.EventType.VARIATION_UPDATE:
+			case AvPart.EventType.VARIATION_ADDED:
 			{
 				Debug.Log ( "STYLE MENU VARIATION UPDATE EVENT: " + inName ) ;
 				break ;

@@ -11,7 +11,7 @@ public class UiAVVariationItem : UiItemUserData, UiIAVItem
 	{
 		mVariation = inVariation;
 
-		if (inVariation.pState != AvPart.State.LOADED)
+		if (inVariation.pState != AvPart.State.READY)
 		{
 			mAssetsPending = true;
 		}
@@ -80,14 +80,14 @@ public class UiAVPartMenu : UiAVMenu
 		}
 		else
 		{
-			xItem = new UiButton( null, _ItemRect.x, _ItemRect.y, _Priority );
+			xItem = new UiButton( (Texture)null, _ItemRect.x, _ItemRect.y, _Priority );
 		}
 
 		xItem.SetScaleInPixels( _IconSize.x, _IconSize.y);
 
         if(UiAVCreator._IDSkinStatic != null)
         {
-            xItem.SetToolTip(inVariation.pVariationItem.ItemId.ToString(), UiAVCreator._IDSkinStatic, 30, -50,  null);
+            xItem.SetToolTip(inVariation.pVariationItem.ItemId.ToString(), UiAVCreator._IDSkinStatic, 30, -50,  (AudioClip)null);
         }
 
 		AddItem( xItem );
@@ -151,11 +151,11 @@ public class UiAVPartMenu : UiAVMenu
 	{
 		switch (inType)
 		{
-			case AvPart.EventType.VARIATION_ADD:
+			case AvPart.EventType.VARIATION_ADDED:
 				AddVariationMenuItem((AvPart.Variation)inData);
 				break;
 
-			case AvPart.EventType.STYLE_UPDATE:
+			case AvPart.EventType.STYLE_ADDED:
 				Debug.Log("MENU PART STYLE UPDATE EVENT: " + inName);
 				break;
 		}
@@ -218,7 +218,7 @@ public class UiAVPartMenu : UiAVMenu
 						AvatarData.ApplyAvatarStyle(AvAvatarCreator.mInstance,
 													xPartType,
 													xDefaultStyle.pTextures,
-													xDefaultStyle.pxOffsets,
+													xDefaultStyle._Offsets,
 													AvatarData.GetPartInstance(AvAvatarCreator.mInstance, xCurrentGeometry._ParentBone, xCurrentGeometry._InstanceName));
 					}
 
@@ -712,7 +712,7 @@ public class UiAVStyleItem : UiItemUserData, UiIAVItem
 	{
 		mStyle = inStyle;
 
-		if (inStyle.pState != AvPart.State.LOADED)
+		if (inStyle.pState != AvPart.State.READY)
 		{
 			mAssetsPending = true;
 		}
@@ -865,7 +865,7 @@ public class UiAVMenuStyle : UiAVStyleMenu
 						if (xCategory.name == "Head")
 						{
 
-							Vector3[] xOffsetList = xStyle.pxOffsets;
+							Vector3[] xOffsetList = xStyle._Offsets;
 							if (xOffsetList != null)
 							{
 								if (xOffsetList.Length > 0)

@@ -83,12 +83,12 @@ public class UiControlsMenu : UiInterface
 		
 		//Left
 		WiiRemote wiiRemote = WiiInput.GetControllerState((uint)WiiInput.mouseController);
-        if (wiiRemote.GetButtonUp(WiiButton.Minus) || (Application.isEditor && Input.GetKeyUp(KeyCode.A)))
+        if (wiiRemote.GetButtonUp(WiiButton.MINUS) || (Application.isEditor && Input.GetKeyUp(KeyCode.A)))
         {
             UpdateScroll(true);
         }
         //Right
-        else if (wiiRemote.GetButtonUp(WiiButton.Plus) || (Application.isEditor && Input.GetKeyUp(KeyCode.D)))
+        else if (wiiRemote.GetButtonUp(WiiButton.PLUS) || (Application.isEditor && Input.GetKeyUp(KeyCode.D)))
         {
             UpdateScroll(false);
         }

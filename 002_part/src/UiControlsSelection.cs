@@ -231,9 +231,9 @@ public class UiControlsSelection : UiInterface
         mControllerOptions[1].SetDisabled(true);
         
         int lControlOptions = inControlOptions;
-        if ((lControlOptions & (int) InputStyle.REMOTE_ONLY) != 0)
+        if ((lControlOptions & (int) InputStyle.REMOTE) != 0)
         {
-            GameManager.RemoveInputSupport( ref lControlOptions, InputStyle.REMOTE_ONLY);
+            GameManager.RemoveInputSupport( ref lControlOptions, InputStyle.REMOTE);
             
             if ((lControlOptions & (int) InputStyle.REMOTE_WITH_BALANCE_BOARD) != 0)
             {   
@@ -242,13 +242,13 @@ public class UiControlsSelection : UiInterface
                 inControlOptions  = (byte) lControlOptions;
                 inControlOptions |= (byte) InputStyle.NUNCHUK_WITH_BALANCE_BOARD;
             }
-            inControlOptions |= (byte) InputStyle.NUNCHUK_ONLY;
+            inControlOptions |= (byte) InputStyle.NUNCHUK;
         }
         
         // make group trick can be invoked when single player...
         // group trick mode is invoked on detecting two controller. 
-        if (!GameManager.pIsSinglePlayer && ((int) InputStyle.NUNCHUK_WITH_BALANCE_BOARD == InputSource.GetInputStyle(0) ||
-                                              (int) InputStyle.NUNCHUK_WITH_BALANCE_BOARD == InputSource.GetInputStyle(1)))
+        if (!GameManager.pIsSinglePlayer && ((int) InputStyle.NUNCHUK_WITH_BALANCE_BOARD == (int)WiiInputControl.GetInputStyle(0) ||
+                                              (int) InputStyle.NUNCHUK_WITH_BALANCE_BOARD == (int)WiiInputControl.GetInputStyle(1)))
         {
             lControlOptions = inControlOptions;
             if ((lControlOptions & (int) InputStyle.NUNCHUK_WITH_BALANCE_BOARD) != 0)
@@ -259,13 +259,13 @@ public class UiControlsSelection : UiInterface
         }
         
         int lIdx = 0;
-        if ((inControlOptions & (int) InputStyle.NUNCHUK_ONLY) != 0)
+        if ((inControlOptions & (int) InputStyle.NUNCHUK) != 0)
         {
             mControllerOptions[0].SetDisabled(false);
             if (lIdx == 0)
             {
                 mControllerOptions[0].SetStateUp(false);
-                SendMessage("OnControlsSelected", InputStyle.NUNCHUK_ONLY);
+                SendMessage("OnControlsSelected", InputStyle.NUNCHUK);
             }
         
             lIdx++;

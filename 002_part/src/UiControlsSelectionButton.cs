@@ -30,11 +30,11 @@ public class UiControlsSelectionButton : UiInterface
         mItems[0].SetVisibility(false);
         mItems[1].SetVisibility(false);
         
-        if ((inControlOptions & (int) InputStyle.REMOTE_ONLY) != 0)
+        if ((inControlOptions & (int) InputStyle.REMOTE) != 0)
         {
             mItems[lIdx].SetVisibility(true);
             mItems[lIdx].SetName("REMOTE");
-            mItems[lIdx].SetText(GetMessage(InputStyle.REMOTE_ONLY));
+            mItems[lIdx].SetText(GetMessage(InputStyle.REMOTE));
             if (lIdx == 0)
             {
                 ProcessClicked(mItems[lIdx]);
@@ -43,11 +43,11 @@ public class UiControlsSelectionButton : UiInterface
             lIdx++;
         }
         
-        if ((inControlOptions & (int) InputStyle.NUNCHUK_ONLY) != 0)
+        if ((inControlOptions & (int) InputStyle.NUNCHUK) != 0)
         {
             mItems[lIdx].SetVisibility(true);
             mItems[lIdx].SetName("NUNCHUK");
-            mItems[lIdx].SetText(GetMessage(InputStyle.NUNCHUK_ONLY));
+            mItems[lIdx].SetText(GetMessage(InputStyle.NUNCHUK));
             if (lIdx == 0)
             {
                 ProcessClicked(mItems[lIdx]);
@@ -105,7 +105,7 @@ public class UiControlsSelectionButton : UiInterface
         string lName = inItem.GetName();
         if (lName == "REMOTE")
         {
-            SendMessage("OnControlsSelected", InputStyle.REMOTE_ONLY);
+            SendMessage("OnControlsSelected", InputStyle.REMOTE);
         }
         else if (lName == "REMOTE_WITH_BALANCE_BOARD")
         {
@@ -113,7 +113,7 @@ public class UiControlsSelectionButton : UiInterface
         }
         else if (lName == "NUNCHUK")
         {
-            SendMessage("OnControlsSelected", InputStyle.NUNCHUK_ONLY);
+            SendMessage("OnControlsSelected", InputStyle.NUNCHUK);
         }
         else if (lName == "NUNCHUK_WITH_BALANCE_BOARD")
         {

@@ -25,7 +25,7 @@ public class UiControlsSelectionMenu : UiMenu
     
     public void InitMenu(byte inputStylesSupported)
     {
-        mInputStyle = InputStyle.INVALID;
+        mInputStyle = InputStyle.NONE;
 
         mErrorCheck = false;
         
@@ -34,12 +34,12 @@ public class UiControlsSelectionMenu : UiMenu
             RemoveItem(mMenuItems[lIdx]);
         }
 
-        if ((inputStylesSupported & (int) (InputStyle.REMOTE_ONLY)) != 0)      
+        if ((inputStylesSupported & (int) (InputStyle.REMOTE)) != 0)      
         {
             AddItem(mMenuItems[0]);
         }
 
-        if ((inputStylesSupported & (int) (InputStyle.NUNCHUK_ONLY)) != 0)     
+        if ((inputStylesSupported & (int) (InputStyle.NUNCHUK)) != 0)     
         {
             AddItem(mMenuItems[1]);
         }
@@ -64,13 +64,13 @@ public class UiControlsSelectionMenu : UiMenu
         if (name == "Remote")
         {
             mErrorCheck = false;
-            mInputStyle = InputStyle.REMOTE_ONLY;
+            mInputStyle = InputStyle.REMOTE;
         }
         else if (name == "Nunchuk")
         {		
             mErrorCheck = true;
             _Disabled = true;
-            mInputStyle = InputStyle.NUNCHUK_ONLY;
+            mInputStyle = InputStyle.NUNCHUK;
         }
         else if (name == "RemoteBalanceBoard")
         {
@@ -95,24 +95,24 @@ public class UiControlsSelectionMenu : UiMenu
         {   
             mErrorCheck = !CheckController();
         }
-        else if (mInputStyle != InputStyle.INVALID)
+        else if (mInputStyle != InputStyle.NONE)
         {
             mGameManager.SetErrorMsg(false, "None");
             mErrorCheck = false;
             _Disabled = false;
-            mInputStyle = InputStyle.INVALID;
+            mInputStyle = InputStyle.NONE;
         }   
     }
     
     private bool CheckController()
     {
-        bool lErrFlag = (mInputStyle == InputStyle.NUNCHUK_ONLY) ||
+        bool lErrFlag = (mInputStyle == InputStyle.NUNCHUK) ||
                         (mInputStyle == InputStyle.NUNCHUK_WITH_BALANCE_BOARD);
         // Check nunchuk connection
         WiiDevType   lWiiDevType = (WiiDevType) 0xFF;
         uint lDevIdx = (uint) WiiInput.mouseController;
         
-        WiiInput.Probe( lDevIdx, ref lWiiDevType );
+        WiiInput.Probe( lDevIdx, out lWiiDevType );
         if (lErrFlag && (lWiiDevType != WiiDevType.NUNCHUK)) 
         {   
             mGameManager.SetErrorMsg(true, "Nunchuk");                

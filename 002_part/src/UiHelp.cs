@@ -26,9 +26,9 @@ public class UiHelp : UiInterface
 		{
 			switch (GameManager.pInstance.mInputStylesSelected[0])
 			{
-			case InputStyle.Nunchuk:
-			case InputStyle.WiiRemote:
-			case InputStyle.KeyAccel:
+			case InputStyle.NUNCHUK:
+			case InputStyle.REMOTE:
+			case InputStyle.NONE:
 				mMovieURL = _NunchuckSchemeMovieURL;
 				helpString = _NunchukSchemeText;
 				break;
@@ -75,7 +75,7 @@ public class UiHelp : UiInterface
 			{
 				WiiMoviePlayer.Prepare(mMovieURL, true, 0);
 
-				if(GameManager.pInstance.mAspectRatio == WiiAspectRatio.Normal)
+				if(GameManager.pInstance.mAspectRatio == GameManager.AspectRatio.STANDARD)
 				{
 					WiiMoviePlayer.Play(cMovieX, cMovieY, cMovieWidth, cMovieHeight);
 				}

@@ -156,7 +156,7 @@ public class UiHighScores : UiInterface
 
         if ((mClickProcessedFrame != Time.frameCount) && UiClickTime.HasTimeElapsed())
         {
-            if (wii.GetButtonUp(WiiButton.Button_B) || Application.isEditor && Input.GetKeyUp(KeyCode.B))
+            if (wii.GetButtonUp(WiiButton.B) || Application.isEditor && Input.GetKeyUp(KeyCode.B))
             {
                 ProcessClicked(FindItem("Back"));
                 return;

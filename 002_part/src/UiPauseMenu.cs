@@ -71,7 +71,7 @@ public class UiPauseMenu : UiInterface
 			if (pWii0 != null)
 			{
 				WiiRemote lWii = pWii0.Value;
-				if (lWii.GetButtonUp(WiiButton.Home))
+				if (lWii.GetButtonUp(WiiButton.HOME))
 				{
 					mControllerNum = 0;
 					lPadPressed = true;
@@ -80,7 +80,7 @@ public class UiPauseMenu : UiInterface
 			
 			if (!lPadPressed && pWii1 != null)
 			{
-				if (pWii1.Value.GetButtonUp(WiiButton.Home) == true)
+				if (pWii1.Value.GetButtonUp(WiiButton.HOME) == true)
 				{
 					mControllerNum = 1;
 					lPadPressed = true;
@@ -111,7 +111,7 @@ public class UiPauseMenu : UiInterface
 			{
 				WiiRemote lWii = WiiInput.GetControllerState((uint)mControllerNum);
 				
-				if (lCheckSkipFrame && lWii.GetButtonUp(WiiButton.Home) || (Application.isEditor && Input.GetKeyUp(KeyCode.P)))
+				if (lCheckSkipFrame && lWii.GetButtonUp(WiiButton.HOME) || (Application.isEditor && Input.GetKeyUp(KeyCode.P)))
 				{
 					if (_Visible)
 					{

@@ -33,7 +33,7 @@ public class UiPlayerMenu : UiInterface
 			
 			if (mValidClick >= 1.0f)
 			{
-				bool lPadPressed = WiiInput.GetControllerState(1).error != WiiError.NoWiiMote;
+				bool lPadPressed = WiiInput.GetControllerState(1).error != WiiErrorStatus.NODEVICE_ERR;
 				if (lPadPressed || Input.GetButtonUp("WiiMappedA_TestOnly"))
 				{
 					mIsDialogOn = false;
@@ -87,7 +87,7 @@ public class UiPlayerMenu : UiInterface
 		}
 		else if (itemName == "Multiplayer")
 		{
-			if (WiiInput.GetControllerState(1).error == WiiError.NoWiiMote && !Application.isEditor)
+			if (WiiInput.GetControllerState(1).error == WiiErrorStatus.NODEVICE_ERR && !Application.isEditor)
 			{
 				UiPauseMenu.ShowAButtonDialog(true, this, gameObject, "Connect Player 2 Wii Remote to continue");
 				mIsDialogOn = true;

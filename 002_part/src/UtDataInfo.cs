@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Aerobics;
+using static Aerobics;
 
 public class UtDataInfo : MonoBehaviour 
 {	

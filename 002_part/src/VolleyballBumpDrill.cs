@@ -449,7 +449,7 @@ public class VolleyballBumpDrill : VBVolleyball
 	public override void Awake()
 	{
 		base.Awake();
-		mInputStylesSupported = InputStyle.GESTURES;	// This game only supports Gestures for the input of this mini
+		mInputStylesSupported = (int)InputStyle.NUNCHUK;	// This game only supports Gestures for the input of this mini
 	}
 
 	/// <summary>

@@ -55,7 +55,7 @@ public class VolleyballBumpDrillCM : WiiControllerManager
 				return true;
 		}
 
-		if(mGameInstance.mInputStyle == InputStyle.BALANCEBOARD)
+		if(mGameInstance.mInputStyle == InputStyle.NUNCHUK_WITH_BALANCE_BOARD)
 		{
 			WiiBalanceBoard wiiBBState = WiiInput.GetWiiBalanceBoardState();
 
@@ -77,7 +77,7 @@ public class VolleyballBumpDrillCM : WiiControllerManager
 				return true;
 		}
 
-		if(mGameInstance.mInputStyle == InputStyle.BALANCEBOARD)
+		if(mGameInstance.mInputStyle == InputStyle.NUNCHUK_WITH_BALANCE_BOARD)
 		{
 			WiiBalanceBoard wiiBBState = WiiInput.GetWiiBalanceBoardState();
 			

@@ -265,7 +265,7 @@ public class VolleyballServeDrill : VBVolleyball
 
     private void ProcessTossGestureInput(GestureDirectionDup iGestureDirection)
     {
-        if (pGameState != GameState.GAME || iGestureDirection == GestureDirectionDup.NONE)
+        if (pGameState != GameState.GAME || iGestureDirection == GestureDirectionDup.SETUP_SERVE)
             return;
 
         float tBallAvatarApexDist = GetYDistFromAvatarApex(mMyAvatar.pObject, pBallScript.gameObject);
@@ -291,7 +291,7 @@ public class VolleyballServeDrill : VBVolleyball
         switch (pBallScript.pVBState)
         {
             case VBState.TOSS:
-                if (iGestureDirection != GestureDirectionDup.NONE)
+                if (iGestureDirection != GestureDirectionDup.SETUP_SERVE)
                 {
                     mGestureDir = iGestureDirection;
                     mReceived = true;
@@ -299,7 +299,7 @@ public class VolleyballServeDrill : VBVolleyball
                 break;
 
             case VBState.PRE_TOSS:
-                if (iGestureDirection == GestureDirectionDup.NONE)
+                if (iGestureDirection == GestureDirectionDup.SETUP_SERVE)
                 {
                     TossBall(pBallScript.gameObject);
                     InitJump();
@@ -458,7 +458,7 @@ public class VolleyballServeDrill : VBVolleyball
     public override void Awake()
     {
         base.Awake();
-        mInputStylesSupported = (int)(InputStyleFlags.VBGESTURES);
+        mInputStylesSupported = (int)InputStyle.REMOTE | (int)InputStyle.REMOTE_WITH_BALANCE_BOARD;
     }
 
     #endregion 

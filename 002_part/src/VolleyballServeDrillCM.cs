@@ -29,8 +29,8 @@ public class VolleyballServeDrillCM : WiiControllerManager
     protected override void ProcessAndSendEvents()
     {
         WiiDevType lDevType = default(WiiDevType);
-        WiiInput.Probe(0, ref lDevType);
-        if (lDevType == WiiDevType.BALANCEBOARD)
+        WiiInput.Probe(0, out lDevType);
+        if (lDevType == WiiDevType.BALANCE)
             return;
         
         base.ProcessAndSendEvents();
@@ -61,12 +61,12 @@ public class VolleyballServeDrillCM : WiiControllerManager
             break;
         case UseGestureMgr.UseGestureMgrWithoutNunchuk:
             {
-                if (mGameInstance.mInputStyle == InputStyle.RABBIT_FEET) {
+                if (mGameInstance.mInputStyle == InputStyle.REMOTE_WITH_BALANCE_BOARD) {
                     WiiBalanceBoard lBalanceBoard = WiiInput.GetWiiBalanceBoardState();
-                    double curWeight = lBalanceBoard.GetWeight(WiiBalanceBoardIndex.BOTTOM_LEFT) + lBalanceBoard.GetWeight(WiiBalanceBoardIndex.BOTTOM_RIGHT);
+                    double curWeight = lBalanceBoard.GetWeight(WiiBalanceBoard.BOTTOM_LEFT) + lBalanceBoard.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT);
                     double threshold = mWiiBalanceBoardManager.mTgcWeight * 0.15;
                      if ((curWeight > (mWiiBalanceBoardManager.mTgcWeight * (double) JUMP_THRESHOLD_PERCENTAGE) &&  curWeight < mPrevWeight &&
-                         (lBalanceBoard.GetWeight(WiiBalanceBoardIndex.TOP_LEFT) > threshold) && (lBalanceBoard.GetWeight(WiiBalanceBoardIndex.TOP_RIGHT) > threshold))) {
+                         (lBalanceBoard.GetWeight(WiiBalanceBoard.TOP_LEFT) > threshold) && (lBalanceBoard.GetWeight(WiiBalanceBoard.TOP_RIGHT) > threshold))) {
                             mGameInstance.SendInputEvent(new VBVolleyball.VBEventDup(GestureDirectionDup.SETUP_SERVE));
                         }
                     mPrevWeight = curWeight;
@@ -104,13 +104,13 @@ public class VolleyballServeDrillCM : WiiControllerManager
     protected bool Jump()
     {
         bool jump = false;
-        if (mGameInstance.mInputStyle == InputStyle.RABBIT_FEET) {    
+        if (mGameInstance.mInputStyle == InputStyle.REMOTE_WITH_BALANCE_BOARD) {    
             WiiBalanceBoard lBalanceBoard = WiiInput.GetWiiBalanceBoardState();
             double threshold = mWiiBalanceBoardManager.mTgcWeight * 0.15;
-            double curWeight = lBalanceBoard.GetWeight(WiiBalanceBoardIndex.BOTTOM_LEFT) + lBalanceBoard.GetWeight(WiiBalanceBoardIndex.BOTTOM_RIGHT);
+            double curWeight = lBalanceBoard.GetWeight(WiiBalanceBoard.BOTTOM_LEFT) + lBalanceBoard.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT);
             
              if (curWeight > (mWiiBalanceBoardManager.mTgcWeight * (double)JUMP_THRESHOLD_PERCENTAGE) &&  curWeight < mPrevWeight &&
-                 (lBalanceBoard.GetWeight(WiiBalanceBoardIndex.TOP_LEFT) > threshold) && (lBalanceBoard.GetWeight(WiiBalanceBoardIndex.TOP_RIGHT) > threshold)) {
+                 (lBalanceBoard.GetWeight(WiiBalanceBoard.TOP_LEFT) > threshold) && (lBalanceBoard.GetWeight(WiiBalanceBoard.TOP_RIGHT) > threshold)) {
                      jump = true;
                 }
             mPrevWeight = curWeight;
@@ -135,7 +135,7 @@ public class VolleyballServeDrillCM : WiiControllerManager
         
         if (mGestureManger.mWiiGestureDir != Vector3.zero) {
         
-        if ((mGestureManger.mWiiGestureDir.y < -0.1f) && (mGameInstance.mInputStyle != InputStyle.RABBIT_FEET)) {
+        if ((mGestureManger.mWiiGestureDir.y < -0.1f) && (mGameInstance.mInputStyle != InputStyle.REMOTE_WITH_BALANCE_BOARD)) {
             mGameInstance.SendInputEvent(new VBVolleyball.VBEventDup(GestureDirectionDup.SETUP_SERVE));
         }
         

@@ -23,7 +23,7 @@ public class VolleyballSetDrillCM : WiiControllerManager {
 		WiiInput.Probe(0, out type);
 		
 		// If this controller is not connected, then ignore everything
-		if ((int)type == 253) {
+		if (type == WiiDevType.NONE) {
 			return;
 		}
 		
@@ -56,12 +56,12 @@ public class VolleyballSetDrillCM : WiiControllerManager {
 	public bool IsGestureRight () {
 		WiiRemote remote = WiiInput.GetControllerState(mControllerNum);
 		
-		if(mGameInstance.mInputStyle == InputStyle.REMOTE) {
+		if(mGameInstance.mInputStyle == InputStyle.NUNCHUK) {
 			if(remote.nunchuk.stick.x > 0) {
 				return true;
 			}
 		}
-		else if(mGameInstance.mInputStyle == InputStyle.BALANCE_BOARD) {
+		else if(mGameInstance.mInputStyle == InputStyle.NUNCHUK_WITH_BALANCE_BOARD) {
 			WiiBalanceBoard wbb = WiiInput.GetWiiBalanceBoardState(); 
 			
 			// If both Top-Right and Bottom-Right are being pressed
@@ -78,12 +78,12 @@ public class VolleyballSetDrillCM : WiiControllerManager {
 	public bool IsGestureLeft () {
 		WiiRemote remote = WiiInput.GetControllerState(mControllerNum);
 		
-		if(mGameInstance.mInputStyle == InputStyle.REMOTE) {
+		if(mGameInstance.mInputStyle == InputStyle.NUNCHUK) {
 			if(remote.nunchuk.stick.x < 0) {
 				return true;
 			}
 		}
-		else if(mGameInstance.mInputStyle == InputStyle.BALANCE_BOARD) {
+		else if(mGameInstance.mInputStyle == InputStyle.NUNCHUK_WITH_BALANCE_BOARD) {
 			WiiBalanceBoard wbb = WiiInput.GetWiiBalanceBoardState(); 
 			
 			// If both Top-Left and Bottom-Left are being pressed

@@ -9,6 +9,7 @@ public class WiiBalanceBoardManager : MonoBehaviour
     private const float ANALYZE_TIME_OUT    = 2.5f;
     private const int   TIME_OUT_DURATION   = 10;
     private const int   MAX_FAILURE_ATTEMPTS= 3;
+    public  const float TGC_WEIGHT_RATIO    = 0.7f; // share of the weight on one side that counts as a step to that side
     //[texts]
     private const string ST_STEP_ON                 = "Please step on the Wii Balance Board with your feet placed evenly on the left and right sides.";
     private const string ST_LOW_BATTERY             = "Replace the batteries for the Wii Balance Board.";
@@ -193,8 +194,8 @@ public class WiiBalanceBoardManager : MonoBehaviour
             WiiRemote lRemote = WiiInput.GetControllerState( 3 );
             
             // device reporting error - can't be an error condition during synching
-            if (    lRemote.deviceType != WiiDevType.WiiBalanceBoard && 
-                    lRemote.error == WiiErrorStatus.UnknownDevice &&
+            if (    lRemote.deviceType != WiiDevType.BALANCE && 
+                    lRemote.error == WiiErrorStatus.UNKNOWN_DEVICE &&
                     mManagerState != ManagerState.Synching &&
                     mManagerState != ManagerState.CheckForSynch &&
                     mManagerState != ManagerState.DisconnectMsg)
@@ -227,7 +228,7 @@ public class WiiBalanceBoardManager : MonoBehaviour
         // device reporting error
         for ( int i = 0; i < 2 && !mDisconnectOnLow; i++ )
         {
-            if( lRemote.deviceType != WiiDevType.WiiBalanceBoard && lRemote.error == WiiErrorStatus.UnknownDevice ) mDisconnectOnLow = true;
+            if( lRemote.deviceType != WiiDevType.BALANCE && lRemote.error == WiiErrorStatus.UNKNOWN_DEVICE ) mDisconnectOnLow = true;
 
             yield return new WaitForSeconds( 1f );
         }        
@@ -240,7 +241,7 @@ public class WiiBalanceBoardManager : MonoBehaviour
             WiiRemote lRemote = WiiInput.GetControllerState( 3 );
 
             // device is a Balance board and is operational            
-            if (lRemote.deviceType == WiiDevType.WiiBalanceBoard && lRemote.error == WiiErrorStatus.NoError && !mIsDisconnected)
+            if (lRemote.deviceType == WiiDevType.BALANCE && lRemote.error == WiiErrorStatus.NO_ERROR && !mIsDisconnected)
             {
                 WiiErrorStatus wiiStatus = WiiInput.RequestPadInfo(3);
 
@@ -251,7 +252,7 @@ public class WiiBalanceBoardManager : MonoBehaviour
 
                 yield return StartCoroutine( IsDisconnected());
 
-                if (t.asyncResult == WiiErrorStatus.NoError && wiiStatus == WiiErrorStatus.NoError && !mDisconnectOnLow)
+                if (t.asyncResult == WiiErrorStatus.NO_ERROR && wiiStatus == WiiErrorStatus.NO_ERROR && !mDisconnectOnLow)
                 {
                     if (!mIsLowBattery)
                     {

@@ -26,7 +26,7 @@ public class WiiCursorManager : MonoBehaviour
 		{
             UnityEngine.WiiRemote State = WiiInput.GetControllerState(i);
 
-			if(State.error == WiiError.NoController)
+			if(State.error == WiiErrorStatus.NODEVICE_ERR)
 			{
 				continue;
 			}
@@ -53,19 +53,19 @@ public class WiiCursorManager : MonoBehaviour
 		{		
             UnityEngine.WiiRemote dpadControllerState = WiiInput.GetControllerState ((uint)WiiInput.mouseController);
 
-            if (dpadControllerState.GetButtonUp(UnityEngine.WiiButton.DPadUp))
+            if (dpadControllerState.GetButtonUp(UnityEngine.WiiButton.TOP))
 			{
 				mDPadActive = true;
 			}
-            else if (dpadControllerState.GetButtonUp(UnityEngine.WiiButton.DPadDown))
+            else if (dpadControllerState.GetButtonUp(UnityEngine.WiiButton.BOTTOM))
 			{
 				mDPadActive = true;
 			}
-            else if (dpadControllerState.GetButtonUp(UnityEngine.WiiButton.DPadRight))
+            else if (dpadControllerState.GetButtonUp(UnityEngine.WiiButton.RIGHT))
 			{
 				mDPadActive = true;
 			}
-            else if (dpadControllerState.GetButtonUp(UnityEngine.WiiButton.DPadLeft))
+            else if (dpadControllerState.GetButtonUp(UnityEngine.WiiButton.LEFT))
 			{
 				mDPadActive = true;
 			}
@@ -120,7 +120,7 @@ public class WiiCursorManager : MonoBehaviour
 		{
             UnityEngine.WiiRemote State = WiiInput.GetControllerState(i);
 
-			if(State.error == WiiError.NoController)
+			if(State.error == WiiErrorStatus.NODEVICE_ERR)
 			{
 				continue;
 			}

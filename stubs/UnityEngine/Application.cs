@@ -1,19 +1,84 @@
-// Stand-in for the engine's Application, Debug and asset types (not the real engine).
+// Stand-in for the engine's Application, Time, Debug and Resources (not the real engine).
 using System;
+using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
+	public enum RuntimePlatform { OSXWebPlayer, WindowsWebPlayer, WiiPlayer }
+
 	public sealed class Application
 	{
 		public static bool isEditor { get { return false; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.WiiPlayer; } }
 		public static string loadedLevelName { get; internal set; } = "";
+		public static void LoadLevel(string name) { World.sLoads.Add(new KeyValuePair<string, int>(name, 0)); }
+		public static void LoadLevelAdditive(string name) { World.sLoads.Add(new KeyValuePair<string, int>(name, 1)); }
+		// the console's restart: everything goes and the first level is built again
+		public static void Execute(string args) { World.sLoads.Add(new KeyValuePair<string, int>(null, 2)); }
+		public static void UnloadLevelAssets(string name, bool all) { }
+		public static void EnableLoadingScreen(int mode) { }
+		public static void GarbageCollectUnusedAssets() { }
+	}
+
+	// one frame is 1/60 s of game time, scaled by timeScale; the real time follows the frames too
+	public sealed class Time
+	{
+		internal static int sFrame;
+		internal static double sTime, sLevel;
+		internal static float sDelta = 1f / 60f;
+		internal static bool sInFixed;
+
+		public static float deltaTime { get { return sInFixed ? fixedDeltaTime : sDelta; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float time { get { return (float)sTime; } }
+		public static float timeSinceLevelLoad { get { return (float)(sTime - sLevel); } }
+		public static float timeScale { get; set; } = 1f;
+		public static int frameCount { get { return sFrame; } }
+		public static float realtimeSinceStartup { get { return sFrame / 60f; } }
 	}
 
 	public sealed class Debug
 	{
-		public static void Log(object message) { EngineHost.WriteLog(message == null ? "Null" : message.ToString()); }
+		public static void Log(object message) { EngineHost.WriteLog(Text(message)); }
+		public static void LogWarning(object message) { EngineHost.WriteLog("Warning: " + Text(message)); }
+		public static void LogError(object message) { EngineHost.WriteLog("Error: " + Text(message)); }
+		static string Text(object message) { return message == null ? "Null" : message.ToString(); }
 	}
 
 	public class YieldInstruction { }
 
+	// objects the host registered, else files under EngineHost.ResourcesFolder (text, blank textures and clips)
+	public sealed class Resources
+	{
+		public static Object Load(string path)
+		{
+			Object o;
+			if (World.sResources.TryGetValue(path, out o))
+				return o;
+			string dir = Path.Combine(EngineHost.ResourcesFolder, Path.GetDirectoryName(path)), name = Path.GetFileName(path);
+			if (Directory.Exists(dir))
+				foreach (string f in Directory.GetFiles(dir, name + ".*"))
+				{
+					switch (Path.GetExtension(f).ToLowerInvariant())
+					{
+						case ".txt": case ".xml": case ".bytes": case ".csv":
+							return new TextAsset(name, File.ReadAllBytes(f));
+						case ".png": case ".jpg":
+							o = new Texture2D(1, 1);
+							break;
+						case ".ogg": case ".wav":
+							o = new AudioClip();
+							break;
+						default:
+							continue;
+					}
+					o.name = name;
+					return o;
+				}
+			return null;
+		}
+
+		public static void UnloadAsset(Object assetToUnload) { }
+	}
 }

@@ -1,12 +1,14 @@
-// Stand-in for the engine's NAND and DVD file types (not the real engine).
+// Stand-in for the engine's NAND file types that 003's NVFile uses (not the real engine).
 using System;
 
 namespace UnityEngine
 {
-	public sealed class Error { }
+	// the result of a NAND operation
+	public enum Error { OK, NOEXISTS, EXISTS, ACCESS, INVALID }
 	public enum Access { READ, WRITE, READ_WRITE }
 	public enum SeekMode { BEGIN, CURRENT, END }
 
+	// NAND operations complete at once, so this is already finished: the coroutine goes on at the next frame
 	public sealed class WaitAsyncOperationFinish : YieldInstruction
 	{
 		public WaitAsyncOperationFinish(IntPtr operation) { }

@@ -34,6 +34,10 @@ namespace UnityEngine
 	{
 		public Vector2 stick;
 		public Vector3 acceleration;
+		// how much the acceleration changed since the frame before
+		public float accelerationSpeed;
+
+		public float accelerationValue { get { return acceleration.magnitude; } }
 	}
 
 	public struct WiiRemote
@@ -43,9 +47,13 @@ namespace UnityEngine
 		public WiiDevType deviceType;
 		public WiiDataFormat dataFormat;
 		public Vector3 acceleration;
+		// how much the acceleration changed since the frame before
 		public float accelerationSpeed;
-		public Vector2 position, positionDiff, positionSpeed;
-		public Vector2 horizon, horizonDiff, horizonSpeed;
+		// pointer position on the screen, -1..1
+		public Vector2 position, positionDiff;
+		public float positionSpeed;
+		public Vector2 horizon, horizonDiff;
+		public float horizonSpeed;
 		public float distance, distanceDiff, distanceSpeed;
 		public Vector2 verticalOrientation;
 		public WiiNunchuk nunchuk;
@@ -62,9 +70,11 @@ namespace UnityEngine
 		public const int TOP_RIGHT = 0, BOTTOM_RIGHT = 1, TOP_LEFT = 2, BOTTOM_LEFT = 3;
 		internal double[] mWeights;
 		public WiiErrorStatus error;
+		// the total weight on the board
 		public double tgcWeight;
 
 		public double GetWeight(int sensor) { return mWeights == null ? 0.0 : mWeights[sensor]; }
+		public double GetWeight(uint sensor) { return GetWeight((int)sensor); }
 	}
 
 	public struct WiiPadInfo

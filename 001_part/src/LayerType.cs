@@ -1,0 +1,8 @@
+// Named UI item priorities.
+namespace qualavex
+{
+	public static class LayerType
+	{
+		public const int Invisible = 16;
+	}
+}

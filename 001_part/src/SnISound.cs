@@ -1,0 +1,6 @@
+// A playable sound definition.
+public interface SnISound
+{
+	SnIChannel Play();
+	SnIChannel Play(bool inForce);
+}

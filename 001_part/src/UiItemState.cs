@@ -1,0 +1,7 @@
+// Visual state of a UI item.
+public enum UiItemState
+{
+	NORMAL,
+	HIGHLIGHT,
+	CLICKED,
+}

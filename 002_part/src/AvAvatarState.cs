@@ -1,0 +1,33 @@
+// The avatar's state. AvAvatarController moves the avatar itself only in the states before
+// ON_CANNON (INACTIVE excepted); from ON_CANNON on, a drill, a cannon or a cut-scene drives it.
+public enum AvAvatarState
+{
+	INACTIVE,
+	WALK,
+	FALL,
+	ATTACK,
+	JUMP_BACK,
+	STUNNED,
+	SKATE,
+	IDLE,
+	ON_ZIP,
+	START_ZIP,
+	CANNON,
+	ON_CANNON,
+	END_CANNON,
+	SPIN,
+	FLY,
+	SKI,
+	ACTION,
+	BOARDING,
+	CLIMBING,
+	OBSTACLE_SKILL,
+	NONE,
+	PAUSED,
+	WAITING,
+	STOPPED,
+	FROZEN,
+	STANDING,
+	ACT_ACTION,
+	SPECIAL_2,
+}

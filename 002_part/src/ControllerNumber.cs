@@ -1,0 +1,5 @@
+// Zero-based controller numbers, as mControllerNum holds them.
+public enum ControllerNumber
+{
+	ONE
+}

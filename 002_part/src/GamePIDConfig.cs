@@ -1,0 +1,7 @@
+public enum GamePIDConfig
+{
+	NONE,
+	NOT_APPLICABLE,
+	OBJECTIVE,
+	FLYING
+}

@@ -1,0 +1,6 @@
+public enum GameSIDConfig
+{
+	NONE,
+	OBJECTIVE,
+	FLYING
+}

@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// Carries its object along mSpline at Speed units a second. CurrentPos is the distance travelled
+// along the spline; at the end mEndReached is set and the object stops. ResetSpline builds the
+// spline from the children of SplineObject, in order, and runs whenever the component is enabled.
+public class SplineControl : MonoBehaviour
+{
+	public Transform SplineObject;
+	public float Speed = 0.0f;
+	// Offset of the object from the path, in the path's frame (x right, y up, z forward).
+	public Vector3 _Offset = Vector3.zero;
+	// Turns the object gradually (over about a fifth of a second) instead of snapping to the path.
+	public bool SmoothMovement = false;
+	// Moves on Update calls made by other scripts even while this component is disabled.
+	public bool _AlwaysUpdate = false;
+	public bool _Draw = false;
+
+	public Spline mSpline;
+	public float CurrentPos;
+	public bool mEndReached;
+
+	protected void OnEnable()
+	{
+		if (SplineObject != null)
+		{
+			ResetSpline();
+		}
+	}
+
+	protected void Update()
+	{
+		if (mSpline != null && !mEndReached && (enabled || _AlwaysUpdate))
+		{
+			MoveOnSpline(Time.deltaTime);
+		}
+	}
+
+	public void ResetSpline()
+	{
+		List<Transform> points = new List<Transform>();
+		foreach (Transform t in SplineObject)
+		{
+			points.Add(t);
+		}
+		Spline sp = new Spline(points.Count, false, true, false, false);
+		for (int i = 0; i < points.Count; i++)
+		{
+			sp.SetControlPoint(i, points[i].position, points[i].rotation, 0.0f);
+		}
+		sp.RecalculateSpline();
+		SetSpline(sp);
+	}
+
+	public virtual void SetSpline(Spline inSpline)
+	{
+		mSpline = inSpline;
+		CurrentPos = 0.0f;
+		mEndReached = false;
+	}
+
+	public virtual void SetPosOnSpline(float inPos)
+	{
+		Vector3 pos = Vector3.zero;
+		Quaternion rot = Quaternion.identity;
+		CurrentPos = mSpline.GetPosQuatByDist(inPos, ref pos, ref rot);
+		if (SmoothMovement)
+		{
+			rot = Quaternion.Slerp(transform.rotation, rot, Mathf.Clamp01(Time.deltaTime * 5.0f));
+		}
+		transform.rotation = rot;
+		transform.position = pos + rot * _Offset;
+	}
+
+	public void MoveOnSpline(float inDeltaTime)
+	{
+		SetPosOnSpline(CurrentPos + Speed * inDeltaTime);
+		if (!mSpline.mLoop && CurrentPos >= mSpline.mLinearLength)
+		{
+			mEndReached = true;
+		}
+	}
+
+	protected void OnDrawGizmos()
+	{
+		if (_Draw && mSpline != null)
+		{
+			Vector3 a = Vector3.zero, b = Vector3.zero;
+			Quaternion q = Quaternion.identity;
+			int steps = mSpline.mNodes.Length * 8;
+			mSpline.GetPosQuatByTime(0.0f, ref a, ref q);
+			for (int i = 1; i <= steps; i++)
+			{
+				mSpline.GetPosQuatByTime((float)i / steps, ref b, ref q);
+				Gizmos.DrawRay(a, b - a);
+				a = b;
+			}
+		}
+	}
+}

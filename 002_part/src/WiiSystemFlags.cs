@@ -1,0 +1,7 @@
+using System;
+
+[Flags]
+public enum WiiSystemFlags
+{
+	Paused = 0x1
+}

@@ -1,0 +1,28 @@
+// Stand-in for the native side of 003's WiiPerf, WiiConsoleSettings and WiiOS (not the real engine): plain figures.
+using System;
+
+namespace UnityEngine
+{
+	static class WiiPerfNative
+	{
+		public static uint Memory1Allocated() { return 0x800000; }
+		public static uint Memory2Allocated() { return 0x1000000; }
+		public static uint Memory1Total() { return 0x1800000; }
+		public static uint Memory2Total() { return 0x4000000; }
+		internal static uint[] mFree = new uint[3];
+		public static uint GetLargestFreeBlock(uint heap) { return mFree[heap]; }
+		public static void WriteMemoryAllocationInfo() { }
+	}
+
+	static class WiiConsoleSettingsNative
+	{
+		public static WiiConsoleSettings.Language get_language() { return WiiConsoleSettings.Language.English; }
+		public static WiiConsoleSettings.AspectRatio get_aspectRatio() { return WiiConsoleSettings.AspectRatio.Apect4x3; }
+	}
+
+	static class WiiOSNative
+	{
+		public static bool get_resetButtonState() { return false; }
+		public static bool get_powerButtonState() { return false; }
+	}
+}

@@ -98,5 +98,5 @@ public class ProductConfig
 
     static int mResetFadeTime;
     static Vector2 mResetTextureSize;
-    static string[] mTexturesUsed;
+    static string[] mTexturesUsed = new string[2];
 }

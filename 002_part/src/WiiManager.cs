@@ -47,7 +47,7 @@ public class WiiManager : MonoBehaviour
 	public static bool pStartComplete { get { return mStartComplete; } }
 	public static bool pIsLoaded { get { return mIsLoaded; } }
 	public static bool pLastSaveComplete { get { return !mBusy && !mSaveProduct && !mSaveUserIcons && !mSaveProfiles; } }
-	public static int pSlotIndex { get; set; }
+	public static int pSlotIndex { get; set; } = -1;
 
 	void Awake()
 	{
@@ -60,19 +60,6 @@ public class WiiManager : MonoBehaviour
 		}
 		ProductData.pInstance = new ProductData();
 		ProfileDisplayData.pInstance = new ProfileDisplayData();
-		// a restart keeps the statics: start as a new program
-		pPauseInstance = null;
-		pWiiSystemFlags = 0;
-		pInsideDrill = false;
-		pSlotIndex = -1;
-		mDisableWiiMessageController = -1;
-		mWiiState = WiiState.READY;
-		mWiiMessage = WiiMessageType.None;
-		mControllerNum = 0;
-		mPauseSent = mNandError = mStartComplete = mIsLoaded = mBusy = mResetChecked = false;
-		mSaveProduct = mSaveUserIcons = mSaveProfiles = false;
-		mBatteryWarned = new bool[4];
-		mLoadSlots.Clear();
 	}
 
 	void Update()

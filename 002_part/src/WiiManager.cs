@@ -60,6 +60,7 @@ public class WiiManager : MonoBehaviour
 		}
 		ProductData.pInstance = new ProductData();
 		ProfileDisplayData.pInstance = new ProfileDisplayData();
+		Debug.Log("WiiManager: started, reading the save data");
 	}
 
 	void Update()
@@ -269,7 +270,9 @@ public class WiiManager : MonoBehaviour
 			yield return StartCoroutine(ReadFile(USER_ICON_FILE));
 			ProfileDisplayData lUserIcons = FromData(typeof(ProfileDisplayData)) as ProfileDisplayData;
 			ProfileDisplayData.pInstance = (lUserIcons != null) ? lUserIcons : ProfileDisplayData.pInstance;
-			mStartComplete = mIsLoaded = true;
+			mStartComplete = true;
+			mIsLoaded = (mLoadSlots.Count == 0);
+			Debug.Log("WiiManager: save data read" + (lProduct != null ? "" : " (none yet)"));
 		}
 		if (mSaveProfiles)
 		{

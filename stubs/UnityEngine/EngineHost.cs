@@ -30,13 +30,13 @@ namespace UnityEngine
 		}
 
 		// destroys everything (kept and prefab objects too) and clears time, input, resources and pending loads;
-		// registered levels stay
+		// registered levels stay (the game's statics start afresh last, with PlayerPrefs already empty)
 		public static void Reset()
 		{
-			World.Reset();
 			Exceptions.Clear();
 			ResetWii();
 			ResetPlain();
+			World.Reset();
 		}
 
 		public static void RegisterLevel(string name, Action build)

@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -62,18 +63,29 @@ namespace UnityEngine
 		// (an initializer that needs another one's fields is run again after it)
 		static void ResetGameStatics()
 		{
-			List<Type> types = new List<Type>();
+			List<Type> types = new List<Type>(), game = new List<Type>();
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 				if (a.GetName().Name == "Assembly-CSharp")
 					foreach (Type t in a.GetTypes())
 						if (!t.ContainsGenericParameters && !t.Name.StartsWith("<"))
-						{
-							foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-								if (!f.IsLiteral && !f.IsInitOnly)
-									f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-							if (t.TypeInitializer != null)
-								types.Add(t);
-						}
+							game.Add(t);
+			// the initializers not run yet run first, while the fields they read still hold their values
+			foreach (Type t in game)
+				try
+				{
+					RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+				}
+				catch (TypeInitializationException)
+				{
+				}
+			foreach (Type t in game)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && !f.IsInitOnly)
+						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+				if (t.TypeInitializer != null)
+					types.Add(t);
+			}
 			for (int n = -1; n != types.Count; )
 			{
 				n = types.Count;
@@ -81,15 +93,26 @@ namespace UnityEngine
 				{
 					try
 					{
-						t.TypeInitializer.Invoke(null, null);
+						Rerun(t.TypeInitializer);
 						return true;
 					}
-					catch (TargetInvocationException)
+					catch (Exception)
 					{
 						return false;
 					}
 				});
 			}
+		}
+
+		// the runtime runs a type initializer once (invoking it through reflection again does nothing): a call to it
+		// from a method of our own runs it again
+		static void Rerun(ConstructorInfo init)
+		{
+			DynamicMethod m = new DynamicMethod("Rerun", null, Type.EmptyTypes, init.Module, true);
+			ILGenerator il = m.GetILGenerator();
+			il.Emit(OpCodes.Call, init);
+			il.Emit(OpCodes.Ret);
+			((Action)m.CreateDelegate(typeof(Action)))();
 		}
 
 		internal static void Step()

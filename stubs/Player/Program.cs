@@ -69,8 +69,9 @@ public static class Player
 
 	static string sLevel;
 	static bool sTitle;
+	static WiiMessageType sMessage;
 
-	// runs n frames, telling the level loaded and the title screen shown as they change (the screen's part)
+	// runs n frames, telling the level, the title screen and the system message as they change (the screen's part)
 	static void Run(int n)
 	{
 		for (int i = 0; i < n; i++)
@@ -80,6 +81,8 @@ public static class Player
 				Console.WriteLine("[" + Time.frameCount + "] level loaded: " + (sLevel = Application.loadedLevelName));
 			if ((GameObject.Find("PfTitleScreen") != null) != sTitle)
 				Console.WriteLine("[" + Time.frameCount + "] title screen " + ((sTitle = !sTitle) ? "shown" : "gone"));
+			if (WiiManager.pWiiMessage != sMessage)
+				Console.WriteLine("[" + Time.frameCount + "] system message: " + (sMessage = WiiManager.pWiiMessage));
 		}
 	}
 

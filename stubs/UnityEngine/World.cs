@@ -67,13 +67,19 @@ namespace UnityEngine
 				if (a.GetName().Name == "Assembly-CSharp")
 					foreach (Type t in a.GetTypes())
 						if (!t.ContainsGenericParameters && !t.Name.StartsWith("<"))
-						{
-							foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-								if (!f.IsLiteral && !f.IsInitOnly)
-									f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-							if (t.TypeInitializer != null)
-								types.Add(t);
-						}
+							types.Add(t);
+			// the first run of each initializer comes before any field is cleared: clearing a field of a type not yet
+			// initialized would run its initializer while the fields it reads are cleared
+			foreach (Type t in types)
+				RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (Type t in types.ToArray())
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && !f.IsInitOnly)
+						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+				if (t.TypeInitializer == null)
+					types.Remove(t);
+			}
 			for (int n = -1; n != types.Count; )
 			{
 				n = types.Count;
@@ -81,16 +87,19 @@ namespace UnityEngine
 				{
 					try
 					{
-						t.TypeInitializer.Invoke(null, null);
+						RunInitializer(t.TypeInitializer.MethodHandle.GetFunctionPointer());
 						return true;
 					}
-					catch (TargetInvocationException)
+					catch (Exception)
 					{
 						return false;
 					}
 				});
 			}
 		}
+
+		// runs an initializer's body again (reflection would not: the runtime runs an initializer once)
+		static unsafe void RunInitializer(IntPtr body) { ((delegate*<void>)body)(); }
 
 		internal static void Step()
 		{

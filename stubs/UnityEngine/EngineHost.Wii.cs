@@ -22,7 +22,7 @@ namespace UnityEngine
 		// what WiiPerf reports as the largest free block of MEM1 (heap 1) or MEM2 (heap 2)
 		public static void SetLargestFreeBlock(uint heap, uint bytes) { WiiPerfNative.mFree[heap] = bytes; }
 
-		// remote 0 connected, the others absent, no board, batteries full, plenty of memory, PlayerPrefs empty, no
+		// remote 0 connected, the others absent, no board, batteries full, plenty of memory, no
 		// bundle objects
 		static partial void ResetWii()
 		{
@@ -42,7 +42,6 @@ namespace UnityEngine
 			WiiInputNative.mMouseController = 0;
 			WiiInputNative.mAllowBoard = false;
 			NVDirectoryNative.mCurrent = NVDirectoryNative.mHome;
-			PlayerPrefs.mValues.Clear();
 			mBundleAssets.Clear();
 		}
 

@@ -33,6 +33,8 @@ namespace UnityEngine
 		// registered levels stay
 		public static void Reset()
 		{
+			// PlayerPrefs empty before the game's statics run again: their initializers write their defaults there
+			PlayerPrefs.mValues.Clear();
 			World.Reset();
 			Exceptions.Clear();
 			ResetWii();

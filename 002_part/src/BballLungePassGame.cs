@@ -268,7 +268,7 @@ public class BballLungePassGame : GameInstance
 
 	private float mJumpHeight;
 
-	private float mJumpHeightMax;
+	private float mJumpHeightMax = 0.5f;
 
 	private float mJumpVelocity;
 
@@ -276,7 +276,7 @@ public class BballLungePassGame : GameInstance
 
 	private float mJumpTime;
 
-	private bool mCanJump;
+	private bool mCanJump = true;
 
 	private bool mIsFalling;
 

@@ -20,6 +20,12 @@ public class WiiCursorManager : MonoBehaviour
 	private Vector2    mMousePosWhenActive;
 
 	
+	void Awake()
+	{
+		mCursorPos = new Vector2[WiiInputControl.mDefaultRemoteSupported];
+		mSensitivity = new Vector2(1f, 1f);
+	}
+
 	void Update()
 	{
 		for(uint i=0; i<WiiInputControl.mDefaultRemoteSupported; ++i)

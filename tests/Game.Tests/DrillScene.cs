@@ -1,0 +1,296 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// DrillScene: what every drill level holds as GameManager expects it, and the player's way through a session.
+//   var s = new DrillScene("BballLungePass", DrillID.BBLungPass, gi => { gi.AddComponent<MyGame>(); ... });
+//     builds the first scene's kept objects (WiiManager, PlayerManager with profile 1 "Ann" as player 1, pause menu,
+//     "PfUiGenericDB", ProfileSnap, "PfAchievementData") and registers the level; the hook adds the drill's
+//     GameInstance, controller manager, scoring, calories and scene children to "PfGameInstance".
+//   s.Start(GameManager.Difficulty.EASY) = Load() (quick play: RsResourceManager.LoadLevel, as UiLocationMenu does),
+//     ChooseDifficulty() (a click on UiControlsSelection), SkipHelp() (A), PressA() (remote A), RunCountdown().
+//   The test then drives the drill (EngineHost.SetRemote/SetBoard, Hit(...) for physics messages), reads Score/Meter
+//   from the HUD, and RunToResults() runs until the timer ended and the results screen shows Score/Calories.
+// Controls: set Player.pInputStyle (the profile's preferred controls) before Start; board drills call SetBoard first.
+public class DrillScene
+{
+	public readonly string Level;
+	public PlayerData Player { get { return PlayerManager.pInstance.pPlayers[0]; } }
+	public GameObject Instance { get { return GameObject.Find("PfGameInstance"); } }
+	public GameInstance Game { get { return GameManager.pInstance.pGameInstances[0]; } }
+	public UiGameInstance Hud { get { return Game.mUi; } }
+	public UiDrillHighScore Results { get { return UiDrillHighScore.pInstance; } }
+
+	readonly Texture2D Blank = new Texture2D(40, 40);
+	readonly GUISkin Skin = new GUISkin();
+	int mSlot;
+
+	public DrillScene(string level, DrillID drill, Action<GameObject> buildInstance)
+	{
+		Level = level;
+		GameManager.mDrillId = drill;
+		GameManager.mGamePlayMode = GamePlayMode.QUICK_PLAY;
+		EngineHost.RegisterLevel(WiiLoadTransition.TRANSITION_LEVEL, () => new GameObject("WiiLoadTransition", typeof(WiiLoadTransition)));
+		EngineHost.RegisterLevel(level, () => BuildLevel(buildInstance));
+		EngineHost.Build(BuildFirstScene);
+		EngineHost.Step();
+		ProfileDisplayData.pInstance.pDisplayNames[0] = "Ann";
+		ProfileDisplayData.pInstance.pHeadDataAt[0] = AvatarData.CreateDefault();
+		Player.mProfileID = 1;
+	}
+
+	//------------------------------------------------------------------ the session, as the player goes through it
+	public void Start(GameManager.Difficulty difficulty)
+	{
+		Load();
+		ChooseDifficulty(difficulty);
+		SkipHelp();
+		PressA();
+		RunCountdown();
+	}
+
+	public void Load()
+	{
+		RsResourceManager.LoadLevel(Level);
+		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.ControlsSelection, "controls selection");
+	}
+
+	public void ChooseDifficulty(GameManager.Difficulty difficulty)
+	{
+		Click(GameManager.pInstance.GetComponent<UiControlsSelection>(), new[] { "Easy", "Medium", "Hard" }[(int)difficulty]);
+		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.HelpRunning
+			|| GameManager.mGameManagerState == GameManager.GameManagerState.BalanceBoardSetup, "help or board setup");
+	}
+
+	public void SkipHelp()
+	{
+		EngineHost.PressButton("WiiMappedA_TestOnly");
+		EngineHost.Step();
+		EngineHost.ReleaseButton("WiiMappedA_TestOnly");
+		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.PressA, "press A");
+	}
+
+	public void PressA()
+	{
+		EngineHost.PressWii(0, WiiButton.A);
+		EngineHost.Step();
+		EngineHost.ReleaseWii(0, WiiButton.A);
+		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.GameInstanceInitsCalled, "countdown");
+	}
+
+	public void RunCountdown()
+	{
+		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.GameInstanceRunning, "drill timer");
+	}
+
+	// runs until the timer ends and the results screen shows its first page
+	public void RunToResults()
+	{
+		RunUntil(() => Results.enabled && Results.FindItem("TxtScoreTop").IsVisible(), "results", 60 * 600);
+	}
+
+	public void RunUntil(Func<bool> done, string what, int maxFrames = 60 * 60)
+	{
+		for (int i = 0; i < maxFrames && !done(); i++)
+			EngineHost.Step();
+		Assert.True(EngineHost.Exceptions.Count == 0, string.Join("\n", EngineHost.Exceptions));
+		Assert.True(done(), "never reached: " + what + " (GameManager state " + GameManager.mGameManagerState + ")");
+	}
+
+	// a pointer click on a UiInterface's item (the pointer over its rect, the button down then up)
+	public static void Click(UiInterface ui, string item)
+	{
+		Rect r = ui.FindItem(item).GetRenderRectOnScreen();
+		Vector2 p = ui.GUIToScreenPoint(new Vector2(r.x + r.width / 2f, r.y + r.height / 2f), true);
+		Vector3 pos = new Vector3(p.x, Screen.height - p.y, 0f);
+		EngineHost.SetMouse(pos, true);
+		EngineHost.Step();
+		EngineHost.SetMouse(pos, false);
+		EngineHost.Step();
+	}
+
+	// what the physics engine sends when body touches other (OnCollisionEnter), or enters other's trigger
+	public static void Hit(GameObject body, GameObject other)
+	{
+		body.SendMessage("OnCollisionEnter", EngineHost.NewCollision(other), SendMessageOptions.DontRequireReceiver);
+	}
+
+	public static void Enter(GameObject body, GameObject trigger)
+	{
+		body.SendMessage("OnTriggerEnter", trigger.GetComponent<Collider>(), SendMessageOptions.DontRequireReceiver);
+	}
+
+	//------------------------------------------------------------------ what the HUD and the results show
+	public int Score { get { return int.Parse(Hud.FindItem("Score").GetText()); } }
+	// the meter pointer rises 108 pixels from 128 when full (UiGameInstance.SetMeter)
+	public int Meter
+	{
+		get
+		{
+			GameScoring scoring = Instance.GetComponent<GameScoring>();
+			return Mathf.RoundToInt((128f - Hud.FindItem("MeterPointer").GetPosition().y) * scoring._MaxMeter / 108f);
+		}
+	}
+	public int ResultScore { get { return int.Parse(Results.FindItem("TxtScoreTop").FindChildItemAt(0).GetText()); } }
+	// the second results page (one A press on)
+	public int ResultCalories
+	{
+		get
+		{
+			EngineHost.PressButton("WiiMappedA_TestOnly");
+			EngineHost.Step();
+			EngineHost.ReleaseButton("WiiMappedA_TestOnly");
+			EngineHost.Step();
+			return int.Parse(Results.FindItem("TxtAchievementTop").FindChildItemAt(2).GetText());
+		}
+	}
+
+	//------------------------------------------------------------------ scene building
+	public static GameObject Child(GameObject parent, string name, params Type[] components)
+	{
+		GameObject go = new GameObject(name, components);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	// a drill avatar: AvAvatar, "Legs" with its Animation and AvAvatarAnim, and the bones the drills look up
+	public static GameObject Avatar(GameObject parent, string name)
+	{
+		GameObject avatar = Child(parent, name, typeof(AvAvatar));
+		GameObject legs = Child(avatar, "Legs", typeof(Animation));
+		legs.AddComponent<AvAvatarAnim>()._Events = new AvAvatarAnimEvent[0];
+		GameObject spine = Chain(legs, "Root_J/Top/Root_Con/Spine01_J/Spine02_J/Spine03_J");
+		Chain(spine, "L_Clav_J/L_Bic_J/L_Elb_J/L_Wrst_J");
+		Chain(spine, "R_Clav_J/R_Bic_J/R_Elb_J/R_Wrst_J");
+		Chain(spine, "Neck_J/Head_Con/Head");
+		GameObject hip = Chain(legs.transform.Find("Root_J").gameObject, "Hip_J");
+		Chain(hip, "L_Thigh_J/L_Knee_J/L_Ank_Con");
+		Chain(hip, "R_Thigh_J/R_Knee_J/R_Ank_Con");
+		return avatar;
+	}
+
+	static GameObject Chain(GameObject parent, string path)
+	{
+		foreach (string name in path.Split('/'))
+			parent = Child(parent, name);
+		return parent;
+	}
+
+	// an item of a UiInterface layout; buttons get a place of their own on the screen so that a click finds them
+	public UiItemInfo Item(string name, UiItemType type = UiItemType.BUTTON, int children = 0)
+	{
+		UiItemInfo info = new UiItemInfo { _Name = name, _Type = type, _Bitmap = Blank, _Skin = type == UiItemType.TEXT ? Skin : null, _TextRect = new Rect(0f, 0f, 40f, 40f), _Pos = new Vector3(-1000f, -1000f, 0f) };
+		if (type == UiItemType.BUTTON || type == UiItemType.TOGGLE)
+		{
+			info._Pos = new Vector3(50 * (mSlot % 12), 50 * (mSlot / 12 % 9), 0f);
+			mSlot++;
+		}
+		info._ChildItems = Enumerable.Range(0, children)
+			.Select(i => new UiItemInfoC { _Name = name + "Child" + i, _Type = UiItemType.TEXT, _Bitmap = Blank, _Skin = Skin }).ToArray();
+		return info;
+	}
+
+	static UiItemInfo Hidden(UiItemInfo info)
+	{
+		info._Invisible = true;
+		return info;
+	}
+
+	UiItemInfo[] Texts(params string[] names) { return names.Select(n => Item(n, UiItemType.TEXT)).ToArray(); }
+
+	T Ui<T>(GameObject go, params UiItemInfo[] items) where T : UiInterface
+	{
+		T ui = go.AddComponent<T>();
+		ui._ItemInfo = items;
+		return ui;
+	}
+
+	void BuildFirstScene()
+	{
+		GameObject wii = new GameObject("WiiManager", typeof(WiiErrorTest));
+		wii.AddComponent<WiiManager>()._InterfaceMask = Blank;
+		WiiLoadingScreen loading = new GameObject("WiiLoadingScreen").AddComponent<WiiLoadingScreen>();
+		loading._FadeTexture = Blank;
+		loading._FadeTime = 0.5f;
+		new GameObject("PlayerManager").AddComponent<PlayerManager>()._DefaultPartsData = Resources.Load("DefaultPartsData") as TextAsset;
+		UiItemInfo[] dialog = { Item("TxtDialog", UiItemType.TEXT), Item("AButton"), Item("YesBtn"), Item("NoBtn"), Item("OKBtn"), Item("CloseBtn") };
+		GameObject db = new GameObject("PfUiGenericDB");
+		Ui<UiGenericDB>(db, dialog);
+		Ui<UiGenericMsgBox>(db, dialog);
+		Ui<UiPauseMenu>(new GameObject("PfUiPauseMenu"), Item("Resume"), Item("Quit"), Item("Retry"), Item("Help"));
+		GameObject snap = new GameObject("ProfileSnap");
+		Child(snap, "SnapCamera", typeof(Camera));
+		Child(snap, "Pointlight", typeof(Light));
+		ProfileSnap ps = snap.AddComponent<ProfileSnap>();
+		ps._TargetObject = EngineHost.Prefab(() => new GameObject("PfSnapAvatar", typeof(AvAvatar), typeof(AvAvatarProperties)));
+		ps._TargetTextures = Enumerable.Range(0, 7).Select(i => new RenderTexture(64, 64, 16)).ToArray();
+		AchievementData ach = new GameObject("PfAchievementData").AddComponent<AchievementData>();
+		ach._GameInfo = Enumerable.Range(0, 18).Select(i => new AchievementData.GameInfo
+		{
+			_Drill = (DrillID)i,
+			_Score = new AchievementData.Goals { _Gold = 300, _Silver = 200, _Bronze = 100 },
+			_Calories = new AchievementData.Goals { _Gold = 30, _Silver = 20, _Bronze = 10 },
+			_PlayTime = new AchievementData.Goals { _Gold = 3600, _Silver = 1800, _Bronze = 600 },
+		}).ToArray();
+		ach._CoinTextures = new AchievementData.CoinTextures { _Gold = Blank, _Silver = Blank, _Bronze = Blank };
+	}
+
+	void BuildLevel(Action<GameObject> buildInstance)
+	{
+		mSlot = 0;
+		new GameObject("Main Camera", typeof(Camera), typeof(AudioListener)).tag = "MainCamera";
+
+		GameObject gm = new GameObject("PfGameManager");
+		GameManager manager = gm.AddComponent<GameManager>();
+		manager._CountdownPrefab = EngineHost.Prefab(() =>
+		{
+			GameObject cd = new GameObject("PfCountdown3D", typeof(Camera));
+			Countdown countdown = cd.AddComponent<Countdown>();
+			countdown._CountdownAnim = new Countdown.Animation { _AnimTimePerElement = 0.5f, _IdleTimePerElement = 0.5f,
+				_Elements = new[] { "3", "2", "1" }.Select(n => new GameObject(n)).ToArray() };
+			countdown._TimesUpAnim = new Countdown.Animation { _AnimTimePerElement = 0.5f, _IdleTimePerElement = 0.5f,
+				_Elements = new[] { new GameObject("TimesUp") } };
+			return cd;
+		});
+		manager._ControlBackground3dPrefab = EngineHost.Prefab(() => new GameObject("PfBackground3D"));
+		UiControlsSelection controls = Ui<UiControlsSelection>(gm, Item("ErrorDlg", UiItemType.BITMAP, 1),
+			Item("GameDescription", UiItemType.TEXT), Item("MessageBox", UiItemType.BITMAP, 1), Item("DiffLabel", UiItemType.TEXT),
+			Item("BtnStart"), Item("Easy"), Item("Medium"), Item("Hard"), Item("Controls1", UiItemType.TOGGLE),
+			Item("Controls2", UiItemType.TOGGLE), Item("Back"), Item("LScroll"), Item("RScroll"));
+		controls._DifficultyTexts = new[] { "Easy", "Medium", "Hard" };
+		gm.AddComponent<WiiBalanceBoardManager>();
+		Ui<UiBalanceBoardCalibration>(gm, Item("TextDisplay", UiItemType.TEXT), Item("AButton", UiItemType.BITMAP),
+			Item("BButton", UiItemType.BITMAP)).enabled = false;
+		WiiCursorManager cursors = gm.AddComponent<WiiCursorManager>();
+		cursors._MultiplayerCursorTextures = cursors._MultiplayerCursorDisabledTextures = new Texture[] { Blank, Blank };
+		Ui<UiHelp>(gm, Item("HelpText", UiItemType.TEXT));
+
+		GameObject instance = new GameObject("PfGameInstance");
+		Child(instance, "Camera", typeof(Camera), typeof(AudioListener));
+		new GameObject("PfGameInstanceShared");
+		buildInstance(instance);
+
+		GameObject hud = new GameObject("PfUiGameInstance");
+		Ui<FeedbackText>(hud);
+		foreach (string name in new[] { "PfUiSinglePlayer", "PfUiMultiplayer", "PfUiMultiSplit1", "PfUiMultiSplit2", "PfUiMultiVSplit1", "PfUiMultiVSplit2" })
+		{
+			UiItemInfo[] items = Texts("Score", "Timer", "PlayerName", "Meter", "Multiplier")
+				.Concat(new[] { Hidden(Item("Results", UiItemType.BITMAP)), Item("MeterPointer", UiItemType.BITMAP), Item("ScoreBoard", UiItemType.BITMAP, 3),
+					Item("PressAPlayer1", UiItemType.BITMAP), Item("PressAPlayer2", UiItemType.BITMAP),
+					Item("YouWinPlayer1", UiItemType.BITMAP), Item("YouWinPlayer2", UiItemType.BITMAP) }).ToArray();
+			Ui<UiGameInstance>(Child(hud, name), items).enabled = false;
+		}
+
+		GameObject results = new GameObject("PfUiDrillHighScore");
+		Ui<UiDrillHighScore>(results, Item("DrillHighScores", UiItemType.BITMAP), Item("TxtScoreTop", UiItemType.BITMAP, 3),
+			Item("TxtScore1", UiItemType.BITMAP, 4), Item("TxtScore2", UiItemType.BITMAP, 4), Item("TxtScore3", UiItemType.BITMAP, 4),
+			Item("TxtScoreBottom", UiItemType.BITMAP, 3), Item("DrillAchievements", UiItemType.BITMAP),
+			Item("TxtAchievementTop", UiItemType.BITMAP, 3), Item("Coins", UiItemType.BITMAP, 3), Item("FinalScreen", UiItemType.BITMAP),
+			Item("AButton", UiItemType.BITMAP), Item("Retry"), Item("Quit"));
+		UiFitnessTip tip = Ui<UiFitnessTip>(results, Item("Background", UiItemType.BITMAP), Item("FitnessText", UiItemType.TEXT));
+		tip._BackgroundTextures = new[] { Blank };
+		tip._FitnessTips = new[] { "Drink water." };
+		tip.enabled = false;
+	}
+}

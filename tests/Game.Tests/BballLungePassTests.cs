@@ -73,7 +73,7 @@ public class BballLungePassTests : GameTest
 	// a lunge with the remote: a thrust forward (z) to the side (x), B held for a high pass
 	void Lunge(DrillScene s, bool right, bool high)
 	{
-		Vector3 thrust = new Vector3(right ? 2f : -2f, 0f, 2f);
+		Vector3 thrust = new Vector3(right ? 3f : -3f, 0f, 3f);
 		if (high)
 			EngineHost.SetRemote(0, thrust, WiiButton.B);
 		else
@@ -113,5 +113,31 @@ public class BballLungePassTests : GameTest
 		s.RunToResults();
 		Assert.Equal(29, s.ResultScore);   // the meter left is the bonus
 		Assert.Equal(3, s.ResultCalories);  // 1.5 a pass
+	}
+
+	// board style: a lean to one side with the remote thrust passes to that side (B for a high pass)
+	[Fact]
+	public void OnTheBoardALeanPassesToThatSide()
+	{
+		DrillScene s = new DrillScene("BballLungePass", DrillID.BBLungPass, Build);
+		s.Player.pInputStyle = InputStyle.REMOTE_WITH_BALANCE_BOARD;
+		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);   // the board style is registered as Nunchuk and board
+		s.Load();
+		s.ChooseDifficulty(GameManager.Difficulty.EASY);
+		s.Calibrate(40);
+		s.SkipHelp();
+		s.PressA();
+		s.RunCountdown();
+
+		s.RunUntil(() => Asking() != null, "a mate asking");
+		var ask = Asking().Value;
+		if (ask.right)
+			EngineHost.SetBoard(16, 16, 4, 4);
+		else
+			EngineHost.SetBoard(4, 4, 16, 16);
+		Lunge(s, ask.right, ask.high);
+		Reach(s, mTrigger, 0.3f);
+		DrillScene.Enter(Ball, mTrigger);
+		Assert.Equal(25, s.Score);
 	}
 }

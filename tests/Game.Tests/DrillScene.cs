@@ -12,7 +12,8 @@ using Xunit;
 //     ChooseDifficulty() (a click on UiControlsSelection), SkipHelp() (A), PressA() (remote A), RunCountdown().
 //   The test then drives the drill (EngineHost.SetRemote/SetBoard, Hit(...) for physics messages), reads Score/Meter
 //   from the HUD, and RunToResults() runs until the timer ended and the results screen shows Score/Calories.
-// Controls: set Player.pInputStyle (the profile's preferred controls) before Start; board drills call SetBoard first.
+// Controls: set Player.pInputStyle (the profile's preferred controls) before Load; with a board style, call
+//   Load(), ChooseDifficulty(), Calibrate(kg), SkipHelp(), PressA(), RunCountdown() in turn.
 public class DrillScene
 {
 	public readonly string Level;
@@ -63,6 +64,29 @@ public class DrillScene
 			|| GameManager.mGameManagerState == GameManager.GameManagerState.BalanceBoardSetup, "help or board setup");
 	}
 
+	// the board check before a board drill: off the board, A, on it with kg spread evenly, A when it reports fine
+	public void Calibrate(double kg)
+	{
+		UiBalanceBoardCalibration ui = GameManager.pInstance.GetComponent<UiBalanceBoardCalibration>();
+		Func<string, bool> shows = text => ui.FindItem("TextDisplay").GetText().StartsWith(text);
+		EngineHost.SetBoard(0, 0, 0, 0);
+		RunUntil(() => shows("Please step off"), "board: step off");
+		PressWiiA();
+		RunUntil(() => shows("Please step on"), "board: step on");
+		EngineHost.SetBoard(kg / 4, kg / 4, kg / 4, kg / 4);
+		RunUntil(() => shows("The Wii Balance Board is operating correctly") && ui.FindItem("AButton").IsVisible(), "board: weighed");
+		PressWiiA();
+		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.HelpRunning, "help");
+	}
+
+	static void PressWiiA()
+	{
+		EngineHost.PressWii(0, WiiButton.A);
+		EngineHost.Step();
+		EngineHost.ReleaseWii(0, WiiButton.A);
+		EngineHost.Step();
+	}
+
 	public void SkipHelp()
 	{
 		EngineHost.PressButton("WiiMappedA_TestOnly");
@@ -73,9 +97,7 @@ public class DrillScene
 
 	public void PressA()
 	{
-		EngineHost.PressWii(0, WiiButton.A);
-		EngineHost.Step();
-		EngineHost.ReleaseWii(0, WiiButton.A);
+		PressWiiA();
 		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.GameInstanceInitsCalled, "countdown");
 	}
 

@@ -10,7 +10,7 @@ public class WiiCursorManager : MonoBehaviour
 	public int 	 _ItemYOffset;
 	
 	private Vector2[] mCursorPos = new Vector2[WiiInputControl.mDefaultRemoteSupported];
-	private Vector2   mSensitivity;
+	private Vector2   mSensitivity = new Vector2(1f, 1f);
 	
 	public bool        pDPadActive { set { mDPadActive = value; }}
 	[NonSerialized]

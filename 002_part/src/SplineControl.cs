@@ -61,6 +61,11 @@ public class SplineControl : MonoBehaviour
 
 	public virtual void SetPosOnSpline(float inPos)
 	{
+		PlaceOnSpline(inPos);
+	}
+
+	void PlaceOnSpline(float inPos)
+	{
 		Vector3 pos = Vector3.zero;
 		Quaternion rot = Quaternion.identity;
 		CurrentPos = mSpline.GetPosQuatByDist(inPos, ref pos, ref rot);
@@ -74,7 +79,11 @@ public class SplineControl : MonoBehaviour
 
 	public void MoveOnSpline(float inDeltaTime)
 	{
-		SetPosOnSpline(CurrentPos + Speed * inDeltaTime);
+		// a disabled control, moved by another script's calls, carries its object along the path itself
+		if (enabled)
+			SetPosOnSpline(CurrentPos + Speed * inDeltaTime);
+		else
+			PlaceOnSpline(CurrentPos + Speed * inDeltaTime);
 		if (!mSpline.mLoop && CurrentPos >= mSpline.mLinearLength)
 		{
 			mEndReached = true;

@@ -58,12 +58,15 @@ namespace UnityEngine
 				t.mGo.SetActiveRecursively(state);
 		}
 
+		// a leading '/' finds a root object only
 		public static GameObject Find(string name)
 		{
+			bool root = name.StartsWith("/");
+			name = name.TrimStart('/');
 			int i = name.IndexOf('/');
 			foreach (GameObject g in World.sObjects)
 			{
-				Transform t = g.mDead || g.name != (i < 0 ? name : name.Substring(0, i)) ? null : i < 0 ? g.mTransform : g.mTransform.Find(name.Substring(i + 1));
+				Transform t = g.mDead || g.name != (i < 0 ? name : name.Substring(0, i)) || root && g.mTransform.parent != null ? null : i < 0 ? g.mTransform : g.mTransform.Find(name.Substring(i + 1));
 				if (t is not null && t.mGo.mActive)
 					return t.mGo;
 			}

@@ -1,5 +1,6 @@
 // Stand-in for the engine's physics (not the real engine): bodies keep their velocity and move by it under gravity;
-// there is no collision geometry, so casts find nothing and collision messages come only from the host.
+// there is no collision geometry, so casts find only what the host says (EngineHost.Raycast) and collision messages come
+// only from the host.
 using System;
 using System.Collections.Generic;
 
@@ -16,13 +17,18 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask = -1)
 		{
 			hitInfo = default(RaycastHit);
-			return false;
+			Collider c = EngineHost.Raycast?.Invoke(new Ray(origin, direction), distance);
+			if (c is null)
+				return false;
+			// the hit is where the ray passes the collider's object
+			float along = Vector3.Dot(c.transform.position - origin, direction.normalized);
+			hitInfo = new RaycastHit { collider = c, rigidbody = c.GetComponent<Rigidbody>(), transform = c.transform, point = origin + direction.normalized * along, distance = along };
+			return true;
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask = -1)
 		{
-			hitInfo = default(RaycastHit);
-			return false;
+			return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask);
 		}
 	}
 

@@ -26,8 +26,8 @@ public class BoxingTests : GameTest
 		mAvatar.AddComponent<BoxCollider>();
 		mAvatar.transform.Find("Legs").GetComponent<AvAvatarAnim>()._Events = new[] { new AvAvatarAnimEvent {
 			_Animation = game._GreetAnim, _Times = new[] { new AnimData { _Time = 1f } }, _Function = "OnAnimationEvent", _Target = gi } };
-		mGloveL = DrillScene.Child(Bone(mAvatar, "L_Wrst_J"), "PfAvatarBoxingGloveL", typeof(BoxCollider));
-		mGloveR = DrillScene.Child(Bone(mAvatar, "R_Wrst_J"), "PfAvatarBoxingGloveR", typeof(BoxCollider));
+		mGloveL = DrillScene.Child(SportScene.Bone(mAvatar, "L_Wrst_J"), "PfAvatarBoxingGloveL", typeof(BoxCollider));
+		mGloveR = DrillScene.Child(SportScene.Bone(mAvatar, "R_Wrst_J"), "PfAvatarBoxingGloveR", typeof(BoxCollider));
 		game._NPCTarget = DrillScene.Child(gi, "NpcTarget");
 		mNpc = DrillScene.Avatar(game._NPCTarget, "PfBravilixBoxing");
 		mPad = DrillScene.Child(mNpc, "Pad", typeof(BoxCollider));
@@ -46,11 +46,6 @@ public class BoxingTests : GameTest
 		game._GameTime = 30;
 	}
 
-	static GameObject Bone(GameObject avatar, string name)
-	{
-		return avatar.GetComponentsInChildren(typeof(Transform)).Cast<Transform>().First(t => t.name == name).gameObject;
-	}
-
 	// the target the trainer holds up (what the player sees), once it is up
 	BoxingGame.Action? Target()
 	{
@@ -61,12 +56,8 @@ public class BoxingTests : GameTest
 	// a punch: a thrust forward of the Nunchuk (left hand) or the remote (right hand)
 	static void Punch(bool left)
 	{
-		if (left)
-			EngineHost.WiiRemotes[0].nunchuk.acceleration = new Vector3(0f, 0f, 3f);
-		else
-			EngineHost.WiiRemotes[0].acceleration = new Vector3(0f, 0f, 3f);
-		EngineHost.Step();
-		EngineHost.WiiRemotes[0].nunchuk.acceleration = EngineHost.WiiRemotes[0].acceleration = Vector3.zero;
+		Vector3 thrust = new Vector3(0f, 0f, 3f);
+		SportScene.Move(left ? Vector3.zero : thrust, left ? thrust : Vector3.zero);
 	}
 
 	// the player's answer to each target until the timer ends; returns the meter shown before the end
@@ -75,16 +66,14 @@ public class BoxingTests : GameTest
 		int meter = 0;
 		while (true)
 		{
-			s.RunUntil(() => Target() != null || !Running, "a target");
-			if (!Running)
+			s.RunUntil(() => Target() != null || !SportScene.Running, "a target");
+			if (!SportScene.Running)
 				return meter;
 			answer(Target().ToString());
 			meter = s.Meter;
-			s.RunUntil(() => Target() == null || !Running, "the next target");
+			s.RunUntil(() => Target() == null || !SportScene.Running, "the next target");
 		}
 	}
-
-	static bool Running { get { return GameManager.mGameManagerState == GameManager.GameManagerState.GameInstanceRunning; } }
 
 	// a good run punches each target at once with its hand and the glove hits the pad; a poor one punches with the
 	// other hand; a swipe can't be ducked with the remote and Nunchuk and hits the player

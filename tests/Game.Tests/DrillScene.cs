@@ -23,6 +23,9 @@ public class DrillScene
 	public UiGameInstance Hud { get { return Game.mUi; } }
 	public UiDrillHighScore Results { get { return UiDrillHighScore.pInstance; } }
 
+	// the items a drill adds to its HUD layouts (made afresh for each layout)
+	public Func<UiItemInfo[]> HudItems = () => new UiItemInfo[0];
+
 	readonly Texture2D Blank = new Texture2D(40, 40);
 	readonly GUISkin Skin = new GUISkin();
 	int mSlot;
@@ -300,7 +303,7 @@ public class DrillScene
 			UiItemInfo[] items = Texts("Score", "Timer", "PlayerName", "Meter", "Multiplier")
 				.Concat(new[] { Hidden(Item("Results", UiItemType.BITMAP)), Item("MeterPointer", UiItemType.BITMAP), Item("ScoreBoard", UiItemType.BITMAP, 3),
 					Item("PressAPlayer1", UiItemType.BITMAP), Item("PressAPlayer2", UiItemType.BITMAP),
-					Item("YouWinPlayer1", UiItemType.BITMAP), Item("YouWinPlayer2", UiItemType.BITMAP) }).ToArray();
+					Item("YouWinPlayer1", UiItemType.BITMAP), Item("YouWinPlayer2", UiItemType.BITMAP) }).Concat(HudItems()).ToArray();
 			Ui<UiGameInstance>(Child(hud, name), items).enabled = false;
 		}
 

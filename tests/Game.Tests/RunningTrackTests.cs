@@ -17,20 +17,8 @@ public class RunningTrackTests : GameTest
 		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 4)
 			.Select(i => new GameCalorie.EventCalories { _Calories = 0.1f }).ToArray();
 
-		GameObject avatar = DrillScene.Avatar(gi, "PfAvatar");
-		avatar.AddComponent<CharacterController>();
-		avatar.AddComponent<AvAvatarProperties>();
-		avatar.AddComponent<AvAvatarController>();
-		gi.transform.Find("Camera").gameObject.AddComponent<CaAvatarCam>();
-		game._PlayerMarker = DrillScene.Child(gi, "PlayerMarker").transform;
-
-		GameObject[] pieces = Enumerable.Range(0, 4).Select(i => Piece(gi, "Track" + i, 20f)).ToArray();
-		game._Track = new RaceSimulator.Track { _Pieces = pieces.Select(p => new RaceSimulator.TrackPiece { _PieceObject = p, _Obstacles = new RaceSimulator.TrackObstacle[0] }).ToArray() };
-		game._TrackOffset = new Vector3(0f, 0f, 20f);
-		RaceSimulator.TrackPiece[] withBarriers = pieces.Skip(1).Select(p => new RaceSimulator.TrackPiece { _PieceObject = p,
-			_Obstacles = new[] { new RaceSimulator.TrackObstacle { _Position = new Vector3(0f, 0f, 10f) } } }).ToArray();
-		game._ObstacleInfo = new RaceSimulator.ObstacleInfo { _Easy = withBarriers, _Medium = withBarriers, _Hard = withBarriers };
-		game._Obstacles = Enumerable.Range(0, 4).Select(i => DrillScene.Child(gi, "Barrier" + i, typeof(BoxCollider), typeof(RunTrackBarrier))).ToArray();
+		SportScene.Racer(gi);
+		SportScene.Track(game, gi, 20f, new Vector3(0f, 0f, 10f), name => DrillScene.Child(gi, name, typeof(BoxCollider), typeof(RunTrackBarrier)));
 		game._DustParticle = EngineHost.Prefab(() => new GameObject("Dust", typeof(ParticleEmitter)));
 		game._CameraSpeedLines = DrillScene.Child(gi, "CameraSpeedLines", typeof(ParticleEmitter));
 		game._RunningSpeedLines = DrillScene.Child(gi, "RunningSpeedLines", typeof(ParticleEmitter));
@@ -38,29 +26,12 @@ public class RunningTrackTests : GameTest
 		game._TotalGameTime = 30;
 	}
 
-	// a straight piece of track: its spline runs length ahead
-	static GameObject Piece(GameObject gi, string name, float length)
-	{
-		GameObject piece = DrillScene.Child(gi, name);
-		GameObject spline = DrillScene.Child(piece, "Spline");
-		DrillScene.Child(spline, "Start");
-		DrillScene.Child(spline, "End").transform.localPosition = new Vector3(0f, 0f, length);
-		return piece;
-	}
-
 	// an arm swung up: the remote (right) or the Nunchuk (left)
 	static void Swing(bool right)
 	{
-		if (right)
-			EngineHost.WiiRemotes[0].acceleration = new Vector3(0f, 2f, 0f);
-		else
-			EngineHost.WiiRemotes[0].nunchuk.acceleration = new Vector3(0f, 2f, 0f);
-		EngineHost.Step();
-		EngineHost.WiiRemotes[0].nunchuk.acceleration = EngineHost.WiiRemotes[0].acceleration = Vector3.zero;
-		EngineHost.Step();
+		Vector3 up = new Vector3(0f, 2f, 0f);
+		SportScene.Move(right ? up : Vector3.zero, right ? Vector3.zero : up);
 	}
-
-	static bool Running { get { return GameManager.mGameManagerState == GameManager.GameManagerState.GameInstanceRunning; } }
 
 	DrillScene Start()
 	{
@@ -74,7 +45,7 @@ public class RunningTrackTests : GameTest
 	int Run(DrillScene s, int every, System.Func<bool> until)
 	{
 		int meter = 0;
-		for (int i = 0; Running && until(); i++)
+		for (int i = 0; SportScene.Running && until(); i++)
 		{
 			Swing(i % 2 == 0);
 			if (s.Hud.mTimer > 0f)

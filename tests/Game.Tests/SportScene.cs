@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+// Scene parts and moves that several drills share (with DrillScene): the race drills' racer and looping track, a
+// bone of an avatar, a quick move of the remote or the Nunchuk, the drill timer's state.
+public static class SportScene
+{
+	public static bool Running { get { return GameManager.mGameManagerState == GameManager.GameManagerState.GameInstanceRunning; } }
+
+	public static GameObject Bone(GameObject avatar, string name)
+	{
+		return avatar.GetComponentsInChildren(typeof(Transform)).Cast<Transform>().First(t => t.name == name).gameObject;
+	}
+
+	// the remote (and the Nunchuk) moved with these accelerations for a frame, then still for a frame
+	public static void Move(Vector3 remote, Vector3 nunchuk)
+	{
+		EngineHost.WiiRemotes[0].acceleration = remote;
+		EngineHost.WiiRemotes[0].nunchuk.acceleration = nunchuk;
+		EngineHost.Step();
+		EngineHost.WiiRemotes[0].nunchuk.acceleration = EngineHost.WiiRemotes[0].acceleration = Vector3.zero;
+		EngineHost.Step();
+	}
+
+	// a race drill's racer "PfAvatar", carried by its controller along the track's splines, followed by the camera
+	public static GameObject Racer(GameObject gi)
+	{
+		GameObject avatar = DrillScene.Avatar(gi, "PfAvatar");
+		avatar.AddComponent<CharacterController>();
+		avatar.AddComponent<AvAvatarProperties>();
+		avatar.AddComponent<AvAvatarController>();
+		gi.transform.Find("Camera").gameObject.AddComponent<CaAvatarCam>();
+		return avatar;
+	}
+
+	// the start marker and four straight pieces of track (each with its spline, length long), the three that loop
+	// with an obstacle at obstacleAt on the piece; the pool of obstacles
+	public static void Track(RaceSimulator game, GameObject gi, float length, Vector3 obstacleAt, Func<string, GameObject> obstacle)
+	{
+		game._PlayerMarker = DrillScene.Child(gi, "PlayerMarker").transform;
+		GameObject[] pieces = Enumerable.Range(0, 4).Select(i => Piece(gi, "Track" + i, length)).ToArray();
+		game._Track = new RaceSimulator.Track { _Pieces = pieces.Select(p => new RaceSimulator.TrackPiece { _PieceObject = p, _Obstacles = new RaceSimulator.TrackObstacle[0] }).ToArray() };
+		game._TrackOffset = new Vector3(0f, 0f, length);
+		RaceSimulator.TrackPiece[] looping = pieces.Skip(1).Select(p => new RaceSimulator.TrackPiece { _PieceObject = p,
+			_Obstacles = new[] { new RaceSimulator.TrackObstacle { _Position = obstacleAt } } }).ToArray();
+		game._ObstacleInfo = new RaceSimulator.ObstacleInfo { _Easy = looping, _Medium = looping, _Hard = looping };
+		game._Obstacles = Enumerable.Range(0, 4).Select(i => obstacle("Obstacle" + i)).ToArray();
+	}
+
+	static GameObject Piece(GameObject gi, string name, float length)
+	{
+		GameObject piece = DrillScene.Child(gi, name);
+		GameObject spline = DrillScene.Child(piece, "Spline");
+		DrillScene.Child(spline, "Start");
+		DrillScene.Child(spline, "End").transform.localPosition = new Vector3(0f, 0f, length);
+		return piece;
+	}
+}

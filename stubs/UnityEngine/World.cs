@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -62,29 +63,40 @@ namespace UnityEngine
 		// (an initializer that needs another one's fields is run again after it)
 		static void ResetGameStatics()
 		{
-			List<Type> types = new List<Type>();
+			List<Type> types = new List<Type>(), game = new List<Type>();
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 				if (a.GetName().Name == "Assembly-CSharp")
 					foreach (Type t in a.GetTypes())
 						if (!t.ContainsGenericParameters && !t.Name.StartsWith("<"))
-						{
-							foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-								if (!f.IsLiteral && !f.IsInitOnly)
-									f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-							if (t.TypeInitializer != null)
-								types.Add(t);
-						}
+							game.Add(t);
+			// the runtime runs a type's initializer at its first use (clearing its fields is one): run each once before
+			// any field is cleared, so that none runs on the cleared fields of another
+			foreach (Type t in game)
+				RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (Type t in game)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && !f.IsInitOnly)
+						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+				if (t.TypeInitializer != null)
+					types.Add(t);
+			}
 			for (int n = -1; n != types.Count; )
 			{
 				n = types.Count;
 				types.RemoveAll(t =>
 				{
+					// the runtime runs an initializer once only, reflection's Invoke included: call its body again
+					DynamicMethod run = new DynamicMethod("cctor", null, Type.EmptyTypes, typeof(World).Module, true);
+					ILGenerator il = run.GetILGenerator();
+					il.Emit(OpCodes.Call, t.TypeInitializer);
+					il.Emit(OpCodes.Ret);
 					try
 					{
-						t.TypeInitializer.Invoke(null, null);
+						((Action)run.CreateDelegate(typeof(Action)))();
 						return true;
 					}
-					catch (TargetInvocationException)
+					catch (Exception)
 					{
 						return false;
 					}

@@ -250,6 +250,7 @@ public class UiItem
 
         switch (id._Type)
         {
+            case UiItemType.NORMAL:
             case UiItemType.BITMAP:
                 item = new UiItem(id);
                 break;

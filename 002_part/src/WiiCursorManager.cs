@@ -9,7 +9,7 @@ public class WiiCursorManager : MonoBehaviour
 	public int   _ItemXOffset;
 	public int 	 _ItemYOffset;
 	
-	private Vector2[] mCursorPos;
+	private Vector2[] mCursorPos = new Vector2[WiiInputControl.mDefaultRemoteSupported];
 	private Vector2   mSensitivity;
 	
 	public bool        pDPadActive { set { mDPadActive = value; }}

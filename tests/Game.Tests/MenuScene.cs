@@ -1,0 +1,244 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// What the "GameMenu" scene holds, with the objects that persist from the first scene, in their plainest form;
+// and the player's hand on the pointer, the D-pad and the buttons.
+public abstract class MenuTest : GameTest
+{
+	protected UiGameMenu Menu;
+	protected UiMainMenu Main;
+	protected UiDrillMode Drills;
+	protected UiDrillSubMenu SubMenu;
+	protected UiProfiles Profiles;
+	protected UiTexturePopup Popup;
+	protected UiPopBackGround PopupBack;
+	protected UiHighScores Scores;
+	protected UiAchievements Medals;
+	protected UiOptions Options;
+	protected UiGetMovingCredits Credits;
+	protected UiBalanceBoardCalibration BoardUi;
+	protected UiPlayerMenu Players;
+	protected UiLocationMenu Locations;
+	protected UiSelection Selection;
+	protected UiRoutines Routines;
+	protected UiControlsMenu Difficulty;
+	protected UiGenericDB Dialog;
+
+	protected static readonly string[] LocationNames = { "Back", "Random", "Beach", "Dinosaur", "Moon", "Park", "Gym", "Stadium", "Pier", "Desert", "Forest", "City", "Arena" };
+
+	// the first scene's lasting objects, the profiles (slot, name) saved on the NAND, then the game menu at its main menu
+	protected void StartMenu(params (int slot, string name)[] profiles)
+	{
+		EngineHost.RegisterLevel("Startup", BuildStartup);
+		EngineHost.RegisterLevel("GameMenu", BuildGameMenu);
+		EngineHost.RegisterLevel(WiiLoadTransition.TRANSITION_LEVEL, () => new GameObject("PfLoadTransition", typeof(WiiLoadTransition)));
+		EngineHost.LoadFirstLevel("Startup");
+		EngineHost.RunFrames(3);
+		foreach ((int slot, string name) p in profiles)
+			SaveProfile(p.slot, p.name, null);
+		Application.LoadLevel("GameMenu");
+		Settle();
+	}
+
+	// a profile as the avatar creator leaves it: its name and head, and its data saved on the NAND
+	protected static void SaveProfile(int slot, string name, Action<ProfileData> stats)
+	{
+		ProfileDisplayData.pInstance.SetDisplayName(slot - 1, name);
+		ProfileDisplayData.pInstance.SetAvatarDataAtIdx(slot - 1, AvatarData.CreateDefault());
+		PlayerData spare = PlayerManager.pInstance.pPlayers[3];
+		spare.ResetData();
+		if (stats != null)
+			stats(spare.pProfileData);
+		PlayerManager.SaveProfileData(slot, false, 3);
+		ProfileDisplayData.Save();
+		SaveDone();
+		spare.mProfileID = -1;
+	}
+
+	protected static void SaveDone()
+	{
+		for (int i = 0; i < 600 && !(WiiManager.pLastSaveComplete && WiiManager.pIsLoaded); i++)
+			EngineHost.Step();
+	}
+
+	static void BuildStartup()
+	{
+		new GameObject("WiiManager", typeof(WiiManager));
+		GameObject pm = new GameObject("PlayerManager");
+		((PlayerManager)pm.AddComponent(typeof(PlayerManager)))._DefaultPartsData = Resources.Load("DefaultPartsData") as TextAsset;
+
+		GameObject db = new GameObject("PfUiGenericDB");
+		UiGenericDB dialog = Ui<UiGenericDB>(db, Item("TxtDialog", UiItemType.TEXT), Item("YesBtn"), Item("NoBtn"), Item("OKBtn"), Item("CloseBtn"), Item("AButton"));
+		dialog._YesMessage = "OnYesButton";
+		dialog._NoMessage = "OnNoButton";
+		Ui<UiGenericMsgBox>(db, Item("TxtDialog", UiItemType.TEXT));
+		new GameObject("PfUiPauseMenu", typeof(UiPauseMenu));
+
+		GameObject head = new GameObject("PfSnapAvatar", typeof(AvAvatarProperties));
+		GameObject snap = new GameObject("PfProfileSnap");
+		new GameObject("SnapCamera", typeof(Camera)).transform.parent = snap.transform;
+		new GameObject("Pointlight", typeof(Light)).transform.parent = snap.transform;
+		ProfileSnap ps = (ProfileSnap)snap.AddComponent(typeof(ProfileSnap));
+		ps._TargetObject = head;
+		ps._TargetTextures = new RenderTexture[7];
+		for (int i = 0; i < 7; i++)
+			ps._TargetTextures[i] = new RenderTexture(64, 64, 16);
+
+		AchievementData medals = (AchievementData)new GameObject("PfAchievementData").AddComponent(typeof(AchievementData));
+		medals._CoinTextures = new AchievementData.CoinTextures { _Gold = new Texture2D(8, 8), _Silver = new Texture2D(8, 8), _Bronze = new Texture2D(8, 8) };
+		medals._GameInfo = new AchievementData.GameInfo[DrillData.MAX_DRILL_COUNT];
+		for (int i = 0; i < medals._GameInfo.Length; i++)
+			medals._GameInfo[i] = new AchievementData.GameInfo { _Drill = (DrillID)i, _Score = Goals(300, 200, 100), _Calories = Goals(30, 20, 10), _PlayTime = Goals(600, 300, 60) };
+	}
+
+	static AchievementData.Goals Goals(int gold, int silver, int bronze) { return new AchievementData.Goals { _Gold = gold, _Silver = silver, _Bronze = bronze }; }
+
+	void BuildGameMenu()
+	{
+		GameObject root = new GameObject("PfUiGameMenu", typeof(UiClickTime));
+		Menu = Ui<UiGameMenu>(root);
+		WiiCursorManager cursors = (WiiCursorManager)new GameObject("PfWiiCursorManager").AddComponent(typeof(WiiCursorManager));
+		cursors._MultiplayerCursorTextures = new Texture[] { new Texture2D(8, 8), new Texture2D(8, 8) };
+		cursors._MultiplayerCursorDisabledTextures = cursors._MultiplayerCursorTextures;
+
+		Main = Menu_<UiMainMenu>("PfUiMainMenu", Items("Play", "Routines", "Profiles", "HighScores", "Achievements", "Options", "Credits"));
+
+		GameObject drills = new GameObject("PfUiDrills");
+		Drills = Menu_<UiDrillMode>(drills, Items("Back", "Bball", "Boxing", "RunningTrack", "StepAerobics", "Pinball"));
+		SubMenu = Menu_<UiDrillSubMenu>(drills, Items("Back", "BballLungePass", "AnimBballLungePass", "BballShooting", "AnimBballShooting"));
+
+		GameObject profiles = new GameObject("PfUiProfiles");
+		Profiles = Menu_<UiProfiles>(profiles, Item("Back"), Item("TxtDeleteMsg"), Item("TxtTitle"),
+			Item("SaveSlot1", UiItemType.BUTTON, "Id", "Icon"), Item("SaveSlot2", UiItemType.BUTTON, "Id", "Icon"), Item("SaveSlot3", UiItemType.BUTTON, "Id", "Icon"),
+			Item("SaveSlot4", UiItemType.BUTTON, "Id", "Icon"), Item("SaveSlot5", UiItemType.BUTTON, "Id", "Icon"), Item("SaveSlot6", UiItemType.BUTTON, "Id", "Icon"), Item("BtnIcon"));
+		Profiles._Player1Tex = new Texture2D(8, 8);
+		Profiles._Player2Tex = new Texture2D(8, 8);
+		Popup = (UiTexturePopup)profiles.AddComponent(typeof(UiTexturePopup));
+		Popup._ItemInfo = new UiItemInfo[0];
+		Popup._BitmapList = new Texture[0];
+		Popup._ParentInterfaceName = "UiProfiles";
+		Popup._ParentBtnName = "BtnIcon";
+		Popup._ScrollPrevBtnName = Popup._ScrollNextBtnName = Popup._SliderName = "";
+		Popup._Textures = new Texture2D[] { new Texture2D(32, 32), new Texture2D(32, 32) };
+		Popup._Visible = false;
+		Popup._NumRowOrCol = 2;
+		Popup._MenuRect = new Rect(200, 200, 200, 100);
+		Popup._ItemRect = new Rect(0, 0, 50, 50);
+		PopupBack = Ui<UiPopBackGround>(profiles, Item("BtnOK"));
+
+		Scores = Menu_<UiHighScores>("PfUiHighScores", Item("Back"), Item("Drills"), Item("Routines"), Item("BkgHighScores", UiItemType.BITMAP, "TxtPrv", "TxtNext", "TxtUp", "TxtDown"),
+			Item("BkgHighScoresDrill", UiItemType.BITMAP), Item("BkgHighScoresRoutines", UiItemType.BITMAP), Item("TxtDrillName"),
+			Item("Score1", UiItemType.BITMAP, "Name", "Score"), Item("Score2", UiItemType.BITMAP, "Name", "Score"), Item("Score3", UiItemType.BITMAP, "Name", "Score"),
+			Item("Score4", UiItemType.BITMAP, "Name", "Score"), Item("Score5", UiItemType.BITMAP, "Name", "Score"));
+		Medals = Menu_<UiAchievements>("PfUiAchievements", Item("Back"), Item("BkgAchievements", UiItemType.BITMAP, "Drills", "Routines"), Item("BkgAchievementsDrill", UiItemType.BITMAP),
+			Item("Coins", UiItemType.BITMAP, "Calories", "Score", "PlayTime"), Item("TxtDrillName"), Item("LScroll"), Item("RScroll"));
+
+		GameObject options = new GameObject("PfUiCredits");
+		Options = Menu_<UiOptions>(options, Items("BBCheck", "Credits", "CloseBtn"));
+		Credits = Menu_<UiGetMovingCredits>(options, Item("CloseBtn"));
+		((WiiBalanceBoardManager)options.AddComponent(typeof(WiiBalanceBoardManager))).enabled = false;
+		BoardUi = Menu_<UiBalanceBoardCalibration>(options, Item("TextDisplay", UiItemType.TEXT), Item("AButton"), Item("BButton"));
+		GameObject scroll = new GameObject("PfUiCreditsScroll");
+		scroll.transform.parent = options.transform;
+		Menu_<UiCreditsScroll>(scroll, Item("TxtCredits", UiItemType.TEXT));
+
+		GameObject players = new GameObject("PfUiPlayers");
+		Players = Menu_<UiPlayerMenu>(players, Items("Singleplayer", "Multiplayer", "Back"));
+		Locations = Menu_<UiLocationMenu>(players, Items(LocationNames));
+		Selection = Menu_<UiSelection>(players, Item("Player1", UiItemType.BITMAP, "Avatar"), Item("Player2", UiItemType.BITMAP, "Avatar"), Item("OK"), Item("Change"), Item("Back"));
+
+		Routines = Menu_<UiRoutines>("PfUiRoutines", Item("Back"), Item("BtnRoutine1"), Item("BtnRoutine2"), Item("BtnRoutine3"), Item("BtnRoutine4"), Item("BtnRoutine5"),
+			Item("BtnWfRoutinesUp"), Item("BtnWfRoutinesDown"), Item("BkgRoutinesSubMenu", UiItemType.BITMAP, "TxtRoutineName", "TxtRoutineDrill1", "TxtRoutineDrill2", "TxtRoutineDrill3", "TxtRoutineDrill4", "TxtRoutineDrill5"));
+		Difficulty = Menu_<UiControlsMenu>("PfUiRoutineDifficulty", Items("DiffLabel", "Easy", "Medium", "Hard", "Back"));
+
+		Menu._MainMenu = Main.gameObject;
+		Menu._DrillsMenu = drills;
+		Menu._ProfilesMenu = profiles;
+		Menu._HighScores = Scores.gameObject;
+		Menu._Achievements = Medals.gameObject;
+		Menu._CreditsMenu = options;
+		Menu._PlayersMenu = players;
+		Menu._RoutinesMenu = Routines.gameObject;
+		Menu._RoutineDifficulty = Difficulty.gameObject;
+		Menu._GameMenuBackgroundObjs = new GameObject[] { new GameObject("BkgMainMenu"), new GameObject("BkgProfiles"), new GameObject("BkgDrills") };
+		Menu._CursorManager = cursors;
+	}
+
+	// a sub-menu of the game menu: off until the game menu turns to it, D-pad focus on
+	T Menu_<T>(string objectName, params UiItemInfo[] items) where T : UiInterface { return Menu_<T>(new GameObject(objectName), items); }
+
+	static T Menu_<T>(GameObject go, params UiItemInfo[] items) where T : UiInterface
+	{
+		T ui = Ui<T>(go, items);
+		ui._IsFocusEffectEnabled = true;
+		ui.enabled = false;
+		return ui;
+	}
+
+	static T Ui<T>(GameObject go, params UiItemInfo[] items) where T : UiInterface
+	{
+		T ui = (T)go.AddComponent(typeof(T));
+		ui._ItemInfo = items;
+		for (int i = 0; i < items.Length; i++)
+			items[i]._Pos = new Vector3(20 + (i % 4) * 190, 20 + (i / 4) * 56, 0);
+		return ui;
+	}
+
+	static UiItemInfo[] Items(params string[] names) { return Array.ConvertAll(names, n => Item(n)); }
+
+	// an item of a 40x40 placeholder bitmap (a text item: a 40x40 text rect), its children 12x12 plain items to its right;
+	// the items of an interface are laid out in four columns
+	protected static UiItemInfo Item(string name, UiItemType type = UiItemType.BUTTON, params string[] children)
+	{
+		UiItemInfo info = new UiItemInfo { _Name = name, _Type = type };
+		if (type == UiItemType.TEXT)
+		{
+			info._Skin = new GUISkin();
+			info._TextRect = new Rect(0, 0, 40, 40);
+		}
+		else
+			info._Bitmap = new Texture2D(40, 40);
+		info._ChildItems = Array.ConvertAll(children, (c) => new UiItemInfoC { _Name = c, _Bitmap = new Texture2D(12, 12) });
+		for (int i = 0; i < children.Length; i++)
+			info._ChildItems[i]._Pos = new Vector3(45 + 14 * i, 0, 0);
+		return info;
+	}
+
+	//--------------------------------------------------------------------- the player's hand
+
+	// what a menu change takes: the old menu slides out, the new one slides in
+	protected static void Settle() { EngineHost.RunFrames(60); }
+
+	// points at the item, presses and lets go of the A button (the pointer's click), then lets the menu settle
+	protected static void Click(UiInterface ui, string name)
+	{
+		UiItem item = ui.FindItem(name);
+		Assert.NotNull(item);
+		Rect r = item.GetRenderRectOnScreen();
+		Vector2 p = ui.GUIToScreenPoint(new Vector2(r.x + r.width / 2, r.y + r.height / 2), true);
+		Vector3 pointer = new Vector3(p.x, Screen.height - p.y, 0);
+		EngineHost.SetMouse(pointer, false);
+		EngineHost.Step();
+		EngineHost.SetMouse(pointer, true);
+		EngineHost.Step();
+		EngineHost.SetMouse(pointer, false);
+		Settle();
+	}
+
+	protected static void Press(string button)
+	{
+		EngineHost.PressButton(button);
+		EngineHost.Step();
+		EngineHost.ReleaseButton(button);
+		Settle();
+	}
+
+	protected static void PressWii(int remote, WiiButton button, int frames = 60)
+	{
+		EngineHost.PressWii(remote, button);
+		EngineHost.Step();
+		EngineHost.ReleaseWii(remote, button);
+		EngineHost.RunFrames(frames);
+	}
+}

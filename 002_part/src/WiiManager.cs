@@ -306,7 +306,8 @@ public class WiiManager : MonoBehaviour
 					ProfileData lData = FromData(typeof(ProfileData)) as ProfileData;
 					lPlayer.pProfileData.mToBeLoaded = false;
 					lPlayer.pProfileData = (lData != null) ? lData : lPlayer.pProfileData;
-					mNandError |= (lData == null && !mLoadQuiet);
+					// a slot without a name has no save yet: its fresh profile stands
+					mNandError |= (lData == null && !mLoadQuiet && !string.IsNullOrEmpty(ProfileDisplayData.pInstance.GetDisplayName(lSlot - 1)));
 				}
 			}
 			mIsLoaded = (mLoadSlots.Count == 0 && !mNandError);

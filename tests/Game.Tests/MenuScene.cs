@@ -125,7 +125,7 @@ public abstract class MenuTest : GameTest
 		Popup._NumRowOrCol = 2;
 		Popup._MenuRect = new Rect(200, 200, 200, 100);
 		Popup._ItemRect = new Rect(0, 0, 50, 50);
-		PopupBack = Ui<UiPopBackGround>(profiles, Item("BtnOK"));
+		PopupBack = Ui<UiPopBackGround>(profiles, 12, Item("BtnOK"));
 
 		Scores = Menu_<UiHighScores>("PfUiHighScores", Item("Back"), Item("Drills"), Item("Routines"), Item("BkgHighScores", UiItemType.BITMAP, "TxtPrv", "TxtNext", "TxtUp", "TxtDown"),
 			Item("BkgHighScoresDrill", UiItemType.BITMAP), Item("BkgHighScoresRoutines", UiItemType.BITMAP), Item("TxtDrillName"),
@@ -138,7 +138,7 @@ public abstract class MenuTest : GameTest
 		Options = Menu_<UiOptions>(options, Items("BBCheck", "Credits", "CloseBtn"));
 		Credits = Menu_<UiGetMovingCredits>(options, Item("CloseBtn"));
 		((WiiBalanceBoardManager)options.AddComponent(typeof(WiiBalanceBoardManager))).enabled = false;
-		BoardUi = Menu_<UiBalanceBoardCalibration>(options, Item("TextDisplay", UiItemType.TEXT), Item("AButton"), Item("BButton"));
+		BoardUi = Menu_<UiBalanceBoardCalibration>(options, 4, Item("TextDisplay", UiItemType.TEXT), Item("AButton"), Item("BButton"));
 		GameObject scroll = new GameObject("PfUiCreditsScroll");
 		scroll.transform.parent = options.transform;
 		Menu_<UiCreditsScroll>(scroll, Item("TxtCredits", UiItemType.TEXT));
@@ -150,6 +150,7 @@ public abstract class MenuTest : GameTest
 
 		Routines = Menu_<UiRoutines>("PfUiRoutines", Item("Back"), Item("BtnRoutine1"), Item("BtnRoutine2"), Item("BtnRoutine3"), Item("BtnRoutine4"), Item("BtnRoutine5"),
 			Item("BtnWfRoutinesUp"), Item("BtnWfRoutinesDown"), Item("BkgRoutinesSubMenu", UiItemType.BITMAP, "TxtRoutineName", "TxtRoutineDrill1", "TxtRoutineDrill2", "TxtRoutineDrill3", "TxtRoutineDrill4", "TxtRoutineDrill5"));
+		Routines._ItemInfo[8]._Invisible = true;
 		Difficulty = Menu_<UiControlsMenu>("PfUiRoutineDifficulty", Items("DiffLabel", "Easy", "Medium", "Hard", "Back"));
 
 		Menu._MainMenu = Main.gameObject;
@@ -168,27 +169,31 @@ public abstract class MenuTest : GameTest
 	// a sub-menu of the game menu: off until the game menu turns to it, D-pad focus on
 	T Menu_<T>(string objectName, params UiItemInfo[] items) where T : UiInterface { return Menu_<T>(new GameObject(objectName), items); }
 
-	static T Menu_<T>(GameObject go, params UiItemInfo[] items) where T : UiInterface
+	static T Menu_<T>(GameObject go, params UiItemInfo[] items) where T : UiInterface { return Menu_<T>(go, 0, items); }
+
+	static T Menu_<T>(GameObject go, int cell, params UiItemInfo[] items) where T : UiInterface
 	{
-		T ui = Ui<T>(go, items);
+		T ui = Ui<T>(go, cell, items);
 		ui._IsFocusEffectEnabled = true;
 		ui.enabled = false;
 		return ui;
 	}
 
-	static T Ui<T>(GameObject go, params UiItemInfo[] items) where T : UiInterface
+	// the items are laid out in four columns from the given cell on (interfaces on one object take other cells)
+	static T Ui<T>(GameObject go, params UiItemInfo[] items) where T : UiInterface { return Ui<T>(go, 0, items); }
+
+	static T Ui<T>(GameObject go, int cell, params UiItemInfo[] items) where T : UiInterface
 	{
 		T ui = (T)go.AddComponent(typeof(T));
 		ui._ItemInfo = items;
 		for (int i = 0; i < items.Length; i++)
-			items[i]._Pos = new Vector3(20 + (i % 4) * 190, 20 + (i / 4) * 56, 0);
+			items[i]._Pos = new Vector3(20 + ((i + cell) % 4) * 190, 20 + ((i + cell) / 4) * 56, 0);
 		return ui;
 	}
 
 	static UiItemInfo[] Items(params string[] names) { return Array.ConvertAll(names, n => Item(n)); }
 
-	// an item of a 40x40 placeholder bitmap (a text item: a 40x40 text rect), its children 12x12 plain items to its right;
-	// the items of an interface are laid out in four columns
+	// an item of a 40x40 placeholder bitmap (a text item: a 40x40 text rect), its children 12x12 plain items to its right
 	protected static UiItemInfo Item(string name, UiItemType type = UiItemType.BUTTON, params string[] children)
 	{
 		UiItemInfo info = new UiItemInfo { _Name = name, _Type = type };
@@ -210,8 +215,11 @@ public abstract class MenuTest : GameTest
 	// what a menu change takes: the old menu slides out, the new one slides in
 	protected static void Settle() { EngineHost.RunFrames(60); }
 
-	// points at the item, presses and lets go of the A button (the pointer's click), then lets the menu settle
-	protected static void Click(UiInterface ui, string name)
+	// the menu shown now
+	protected UiInterface Current { get { return Menu.GetUiInterfaceFromState(Menu.pMenuState); } }
+
+	// points at the middle of the item
+	protected static Vector3 Point(UiInterface ui, string name)
 	{
 		UiItem item = ui.FindItem(name);
 		Assert.NotNull(item);
@@ -220,6 +228,13 @@ public abstract class MenuTest : GameTest
 		Vector3 pointer = new Vector3(p.x, Screen.height - p.y, 0);
 		EngineHost.SetMouse(pointer, false);
 		EngineHost.Step();
+		return pointer;
+	}
+
+	// points at the item, presses and lets go of the A button (the pointer's click), then lets the menu settle
+	protected static void Click(UiInterface ui, string name)
+	{
+		Vector3 pointer = Point(ui, name);
 		EngineHost.SetMouse(pointer, true);
 		EngineHost.Step();
 		EngineHost.SetMouse(pointer, false);

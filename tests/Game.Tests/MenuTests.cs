@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -22,6 +23,331 @@ public class MenuTests : MenuTest
 		Press("WiiMappedA_TestOnly");
 		Assert.Equal(MenuState.PROFILES, Menu.pMenuState);
 		Assert.Equal(MenuState.PROFILES, UiProfiles.mCurrentSelection);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void OnePlayerPicksAProfileAndConfirms()
+	{
+		StartMenu((2, "Bob"));
+		Click(Main, "Play");
+		Assert.Equal(MenuState.PLAYERSMENU, Menu.pMenuState);
+		Click(Players, "Singleplayer");
+		Assert.Equal(MenuState.PROFILES, Menu.pMenuState);
+		Assert.True(PlayerManager.pInstance.pIsSinglePlayer);
+		Assert.Equal(1u, WiiInputControl.pNbControllers);
+		Assert.Equal("Select Profile 1", Profiles.FindItem("TxtTitle").GetText());
+
+		Click(Profiles, "SaveSlot2");
+		Assert.Equal(MenuState.SELECTION, Menu.pMenuState);
+		Assert.Equal(2, PlayerManager.pInstance.pPlayers[0].mProfileID);
+		Assert.Equal("Bob", Selection.FindItem("Player1").GetText());
+		Assert.False(Selection.FindItem("Player2").IsVisible());
+
+		Click(Selection, "OK");
+		Assert.Equal(MenuState.DRILLS, Menu.pMenuState);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TwoPlayersPickAProfileEach()
+	{
+		StartMenu((1, "Ann"));
+		EngineHost.ConnectRemote(1, WiiDevType.CORE);
+		Click(Main, "Play");
+		Click(Players, "Multiplayer");
+		Assert.False(PlayerManager.pInstance.pIsSinglePlayer);
+		Assert.Equal(2u, WiiInputControl.pNbControllers);
+
+		Click(Profiles, "SaveSlot1");
+		Assert.Equal(MenuState.PROFILES, Menu.pMenuState);
+		Assert.Equal("Select Profile 2", Profiles.FindItem("TxtTitle").GetText());
+		Assert.True(Profiles.FindItem("SaveSlot1").IsDisabled());
+		Click(Profiles, "SaveSlot6");
+		Assert.Equal(MenuState.SELECTION, Menu.pMenuState);
+		Assert.Equal("Ann", Selection.FindItem("Player1").GetText());
+		Assert.Equal("Guest A", Selection.FindItem("Player2").GetText());
+		Assert.True(PlayerManager.pInstance.pPlayers[1].mIsGuest);
+		AssertNoExceptions();
+	}
+
+	[Theory]
+	[InlineData("Play", MenuState.MAINMENU)]
+	[InlineData("Play,Singleplayer", MenuState.PLAYERSMENU)]
+	[InlineData("Profiles", MenuState.MAINMENU)]
+	[InlineData("Play,Singleplayer,SaveSlot1", MenuState.PROFILES)]
+	[InlineData("Play,Singleplayer,SaveSlot1,OK", MenuState.SELECTION)]
+	[InlineData("Play,Singleplayer,SaveSlot1,OK,Boxing", MenuState.DRILLS)]
+	[InlineData("Play,Singleplayer,SaveSlot1,OK,Bball", MenuState.DRILLS)]
+	[InlineData("Play,Singleplayer,SaveSlot1,OK,Bball,BballShooting", MenuState.DRILLSUBMENU)]
+	[InlineData("Routines,Singleplayer,SaveSlot1,OK", MenuState.SELECTION)]
+	[InlineData("Routines,Singleplayer,SaveSlot1,OK,BtnRoutine1,A,Moon", MenuState.LOCATIONS)]
+	[InlineData("Achievements,SaveSlot1", MenuState.PROFILES)]
+	[InlineData("Options", MenuState.MAINMENU)]
+	public void BackReturnsToThePreviousMenu(string path, MenuState back)
+	{
+		StartMenu((1, "Ann"));
+		foreach (string step in path.Split(','))
+		{
+			if (step == "A")
+				Press("WiiMappedA_TestOnly");
+			else
+				Click(Current, step);
+		}
+		Press("WiiMappedB_TestOnly");
+		Assert.Equal(back, Menu.pMenuState);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void TwoPlayersWaitForTheSecondRemote()
+	{
+		StartMenu();
+		Click(Main, "Play");
+		Click(Players, "Multiplayer");
+		Assert.Equal(MenuState.PLAYERSMENU, Menu.pMenuState);
+		Assert.True(UiGenericDB.pIsEnabled && Players._Disabled);
+		Assert.Equal("Connect Player 2 Wii Remote to continue", UiPauseMenu.mGenericDB.FindItem("TxtDialog").GetText());
+
+		EngineHost.ConnectRemote(1, WiiDevType.CORE);
+		Settle();
+		Assert.False(UiGenericDB.pIsEnabled || Players._Disabled);
+		Click(Players, "Multiplayer");
+		Assert.Equal(MenuState.PROFILES, Menu.pMenuState);
+		AssertNoExceptions();
+	}
+
+	[Theory]
+	[InlineData(3, true)]
+	[InlineData(4, false)]
+	public void ProfilesMenuOpensOrCreatesAProfileInTheAvatarCreator(int slot, bool named)
+	{
+		StartMenu((3, "Cy"));
+		Click(Main, "Profiles");
+		Click(Profiles, "SaveSlot" + slot);
+		Assert.Equal("AvatarCreator", Application.loadedLevelName);
+		Assert.Equal(named, UiProfiles.pValidProfile);
+		Assert.Equal(slot, PlayerManager.pInstance.pPlayers[0].mProfileID);
+
+		RsResourceManager.LoadLevel("GameMenu");
+		Settle();
+		Assert.Equal(MenuState.PROFILES, Menu.pMenuState);
+		Assert.Equal(-1, PlayerManager.pInstance.pPlayers[0].mProfileID);
+		AssertNoExceptions();
+	}
+
+	[Theory]
+	[InlineData("YesBtn", null)]
+	[InlineData("NoBtn", "Bob")]
+	public void DeletingAProfileAsksFirst(string answer, string left)
+	{
+		StartMenu((2, "Bob"), (3, "Cy"));
+		ProductData.pInstance.CheckScoreAndUpdateHighScores(0, 2, 150);
+		Click(Main, "Profiles");
+		Point(Profiles, "SaveSlot2");
+		Press("WiiMappedMinus_TestOnly");
+		Assert.True(UiGenericDB.pIsEnabled && Profiles._Disabled);
+		Assert.Equal("Delete this save?", UiPauseMenu.mGenericDB.FindItem("TxtDialog").GetText());
+
+		Click(UiPauseMenu.mGenericDB, answer);
+		SaveDone();
+		Assert.False(UiGenericDB.pIsEnabled || Profiles._Disabled);
+		Assert.Equal(left, ProfileDisplayData.pInstance.GetDisplayName(1));
+		Assert.Equal(left ?? "", Profiles.FindItem("SaveSlot2").GetText());
+		Assert.Equal(left == null ? -1 : 2, ProductData.pInstance.GetHighScores(0).mEntries[0].mProfileID);
+		Assert.Equal(left != null, System.IO.File.ReadAllText(System.IO.Path.Combine(EngineHost.NandFolder, "usericon_file")).Contains("Bob"));
+		Assert.Equal("Cy", ProfileDisplayData.pInstance.GetDisplayName(2));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void SaveIconPopupClosesToTheMainMenuAndSavesTheIcons()
+	{
+		StartMenu((1, "Ann"));
+		Click(Main, "Profiles");
+		Click(Profiles, "BtnIcon");
+		Assert.NotNull(Popup.FindItem("BtnTexture_1"));
+		Assert.True(PopupBack._Visible && !PopupBack._Disabled);
+		System.IO.File.Delete(System.IO.Path.Combine(EngineHost.NandFolder, "usericon_file"));
+
+		Click(PopupBack, "BtnOK");
+		SaveDone();
+		Assert.Equal(MenuState.MAINMENU, Menu.pMenuState);
+		Assert.False(PopupBack._Visible);
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(EngineHost.NandFolder, "usericon_file")));
+		AssertNoExceptions();
+	}
+
+	// the players chosen, then the drills menu
+	void ToDrills(bool single)
+	{
+		StartMenu((1, "Ann"));
+		EngineHost.ConnectRemote(1, WiiDevType.CORE);
+		Click(Main, "Play");
+		Click(Players, single ? "Singleplayer" : "Multiplayer");
+		Click(Profiles, "SaveSlot1");
+		if (!single)
+			Click(Profiles, "SaveSlot6");
+		Click(Selection, "OK");
+		Assert.Equal(MenuState.DRILLS, Menu.pMenuState);
+	}
+
+	[Fact]
+	public void QuickPlayPicksADrillAndALocationAndLoadsTheDrill()
+	{
+		ToDrills(true);
+		Click(Drills, "Bball");
+		Assert.Equal(MenuState.DRILLSUBMENU, Menu.pMenuState);
+		Assert.False(SubMenu.FindItem("Back").IsVisible() == false);
+		Click(SubMenu, "BballShooting");
+		Assert.Equal(MenuState.LOCATIONS, Menu.pMenuState);
+		Assert.Equal(DrillID.BBShoot, GameManager.mDrillId);
+
+		Click(Locations, "Moon");
+		Assert.Equal("Moon", GameManager.mLocation);
+		Assert.False(GameManager.mIsSkybox);
+		Assert.Equal(GamePlayMode.QUICK_PLAY, GameManager.mGamePlayMode);
+		Assert.Equal("BballShooting", Application.loadedLevelName);
+		AssertNoExceptions();
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void DrillsHiddenInMultiplayerAreOfferedToOnePlayerOnly(bool single)
+	{
+		ToDrills(single);
+		Assert.Equal(single, Drills.FindItem("StepAerobics").IsVisible());
+		Assert.Equal(single, Drills.FindItem("Pinball").IsVisible());
+		Assert.True(Drills.FindItem("Boxing").IsVisible());
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void RoutinePicksARoutineALocationAndADifficultyAndStartsIt()
+	{
+		StartMenu((1, "Ann"));
+		Click(Main, "Routines");
+		Click(Players, "Singleplayer");
+		Click(Profiles, "SaveSlot1");
+		Click(Selection, "OK");
+		Assert.Equal(MenuState.ROUTINES, Menu.pMenuState);
+		Assert.Equal("Basketball Workout", Routines.FindItem("BtnRoutine2").GetText());
+
+		Click(Routines, "BtnRoutine2");
+		Assert.Equal("Basketball Workout", Routines.FindItem("TxtRoutineName").GetText());
+		Assert.Equal("3 Point Shot", Routines.FindItem("TxtRoutineDrill2").GetText());
+		Press("WiiMappedA_TestOnly");
+		Assert.Equal(MenuState.LOCATIONS, Menu.pMenuState);
+		Click(Locations, "Beach");
+		Assert.Equal(MenuState.ROUTINEDIFFICULTY, Menu.pMenuState);
+		Click(Difficulty, "Medium");
+		Assert.Equal("Beach", GameManager.mLocation);
+		Assert.Equal("Basketball Workout", RoutineData.pInstance.pCurrentRoutine._Name);
+		Assert.Equal(GameManager.Difficulty.MEDIUM, RoutineData.pInstance.pCurrentRoutine.pDifficulty);
+		Assert.Equal("BballLungePass", Application.loadedLevelName);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void HighScoresShowEachDrillsTable()
+	{
+		StartMenu((1, "Ann"), (2, "Bob"));
+		ProductData.pInstance.CheckScoreAndUpdateHighScores(0, 1, 120);
+		ProductData.pInstance.CheckScoreAndUpdateHighScores(0, 2, 300);
+		Click(Main, "HighScores");
+		Click(Scores, "Drills");
+		Assert.Equal("Lunge Pass", Scores.FindItem("TxtDrillName").GetText());
+		Assert.Equal(new[] { "Bob", "300", "Ann", "120", "NA", "-" }, Row(1).Concat(Row(2)).Concat(Row(3)));
+
+		Click(Scores, "TxtNext");
+		Assert.Equal("3 Point Shot", Scores.FindItem("TxtDrillName").GetText());
+		Assert.Equal(new[] { "NA", "-" }, Row(1));
+		PressWii(0, WiiButton.B);
+		Click(Scores, "Routines");
+		Assert.Equal("Warm Up", Scores.FindItem("TxtDrillName").GetText());
+		AssertNoExceptions();
+	}
+
+	string[] Row(int i)
+	{
+		UiItem row = Scores.FindItem("Score" + i);
+		return new[] { row.FindChildItemAt(0).GetText(), row.FindChildItemAt(1).GetText() };
+	}
+
+	[Fact]
+	public void AchievementsShowAProfilesMedals()
+	{
+		EngineHost.RegisterLevel("Startup", () => { });
+		StartMenu();
+		SaveProfile(1, "Ann", p => { GameData d = p.pGameStats[0]; d.mTotalCalories = 35; d.mBestScore = 250; d.mPlayTime = 100; });
+		Click(Main, "Achievements");
+		Assert.Equal(MenuState.PROFILES, Menu.pMenuState);
+		Assert.True(Profiles.FindItem("SaveSlot2").IsDisabled());
+		Click(Profiles, "SaveSlot1");
+		Assert.Equal(MenuState.ACHIEVEMENTS, Menu.pMenuState);
+
+		Click(Medals, "Drills");
+		AchievementData.CoinTextures coins = GameObject.Find("PfAchievementData").GetComponent<AchievementData>()._CoinTextures;
+		UiItem medals = Medals.FindItem("Coins");
+		Assert.Equal("Lunge Pass", Medals.FindItem("TxtDrillName").GetText());
+		Assert.Same(coins._Gold, medals.FindChildItemAt(0).GetTexture());
+		Assert.Same(coins._Silver, medals.FindChildItemAt(1).GetTexture());
+		Assert.Same(coins._Bronze, medals.FindChildItemAt(2).GetTexture());
+		Click(Medals, "RScroll");
+		Assert.Equal("3 Point Shot", Medals.FindItem("TxtDrillName").GetText());
+		Assert.Null(medals.FindChildItemAt(1).GetTexture());
+		AssertNoExceptions();
+	}
+
+	// the balance board check, with the board empty until the player is asked to step on
+	string CheckBoard(double topRight, double bottomRight, double topLeft, double bottomLeft)
+	{
+		StartMenu();
+		EngineHost.SetBoard(0, 0, 0, 0);
+		Click(Main, "Options");
+		Click(Options, "BBCheck");
+		Assert.False(Options.FindItem("BBCheck").IsVisible());
+		EngineHost.RunFrames(150);
+		Assert.Equal("Please step off the Wii Balance Board. \n\n Press the A button to continue.", BoardUi.FindItem("TextDisplay").GetText());
+		PressWii(0, WiiButton.A, 200);
+		Assert.StartsWith("Please step on", BoardUi.FindItem("TextDisplay").GetText());
+		EngineHost.SetBoard(topRight, bottomRight, topLeft, bottomLeft);
+		EngineHost.RunFrames(300);
+		return BoardUi.FindItem("TextDisplay").GetText();
+	}
+
+	[Theory]
+	[InlineData(15, 15, 15, 15, "The Wii Balance Board is operating correctly.")]
+	[InlineData(40, 40, 40, 40, "A load has been applied that exceeds the allowable range.")]
+	[InlineData(20, 20, 20, 0, "The Wii Balance Board is not operating correctly")]
+	public void OptionsChecksTheBalanceBoard(double tr, double br, double tl, double bl, string verdict)
+	{
+		Assert.Equal(verdict, CheckBoard(tr, br, tl, bl));
+		Click(Options, "CloseBtn");
+		Assert.True(Options.FindItem("BBCheck").IsVisible());
+		Assert.False(BoardUi.enabled);
+		Click(Options, "CloseBtn");
+		Assert.Equal(MenuState.MAINMENU, Menu.pMenuState);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void CreditsScrollUntilClosedThenOptionsReturn()
+	{
+		StartMenu();
+		Click(Main, "Options");
+		Click(Options, "Credits");
+		UiCreditsScroll scroll = GameObject.Find("PfUiCreditsScroll").GetComponent<UiCreditsScroll>();
+		Assert.True(Credits.enabled && scroll.enabled && !Options.enabled);
+		float y = scroll._Pos.y;
+		EngineHost.RunFrames(30);
+		Assert.True(scroll._Pos.y < y);
+
+		Press("WiiMappedB_TestOnly");
+		Assert.False(Credits.enabled || scroll.enabled);
+		Assert.Equal(MenuState.OPTIONS, Menu.pMenuState);
+		Assert.True(Options.enabled);
 		AssertNoExceptions();
 	}
 }

@@ -155,7 +155,11 @@ namespace UnityEngine
 		internal static void Load(string name, int mode)
 		{
 			if (name == null)
+			{
+				// the scripts start afresh in the first level: their initializers see it loaded
+				Application.loadedLevelName = sFirst;
 				ResetGameStatics();
+			}
 			name = name ?? sFirst;
 			if (mode != 1)
 			{

@@ -28,7 +28,10 @@ public abstract class MenuTest : GameTest
 	protected static readonly string[] LocationNames = { "Back", "Random", "Beach", "Dinosaur", "Moon", "Park", "Gym", "Stadium", "Pier", "Desert", "Forest", "City", "Arena" };
 
 	// the first scene's lasting objects, the profiles (slot, name) saved on the NAND, then the game menu at its main menu
-	protected void StartMenu(params (int slot, string name)[] profiles)
+	protected void StartMenu(params (int slot, string name)[] profiles) { StartMenu(null, profiles); }
+
+	// ... with what the game left before it went back to the menu
+	protected void StartMenu(Action before, params (int slot, string name)[] profiles)
 	{
 		EngineHost.RegisterLevel("Startup", BuildStartup);
 		EngineHost.RegisterLevel("GameMenu", BuildGameMenu);
@@ -37,7 +40,9 @@ public abstract class MenuTest : GameTest
 		EngineHost.RunFrames(3);
 		foreach ((int slot, string name) p in profiles)
 			SaveProfile(p.slot, p.name, null);
-		Application.LoadLevel("GameMenu");
+		if (before != null)
+			before();
+		RsResourceManager.LoadLevel("GameMenu");
 		Settle();
 	}
 

@@ -350,4 +350,77 @@ public class MenuTests : MenuTest
 		Assert.True(Options.enabled);
 		AssertNoExceptions();
 	}
+
+	[Theory]
+	[InlineData(GamePlayMode.QUICK_PLAY, true, false, MenuState.DRILLS)]
+	[InlineData(GamePlayMode.QUICK_PLAY, false, true, MenuState.MAINMENU)]
+	[InlineData(GamePlayMode.QUICK_PLAY, false, false, MenuState.LOCATIONS)]
+	[InlineData(GamePlayMode.ROUTINE, true, false, MenuState.ROUTINES)]
+	[InlineData(GamePlayMode.ROUTINE, false, true, MenuState.MAINMENU)]
+	public void BackFromAGameTheMenuOpensWhereThePlayerLeft(GamePlayMode mode, bool quitGame, bool quitToMain, MenuState shown)
+	{
+		StartMenu(() =>
+		{
+			GameManager.mGamePlayMode = mode;
+			UiGameMenu.pQuitFromGameOrPause = quitGame;
+			UiGameMenu.pQuitToMainMenu = quitToMain;
+		});
+		Assert.Equal(shown, Menu.pMenuState);
+		Assert.False(UiGameMenu.pQuitFromGameOrPause || UiGameMenu.pQuitToMainMenu);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ProfilesSavedBeforeARestartAreOfferedAfterIt()
+	{
+		StartMenu((2, "Bob"));
+		Application.Execute("");
+		EngineHost.RunFrames(3);
+		RsResourceManager.LoadLevel("GameMenu");
+		Settle();
+		Click(Main, "Play");
+		Click(Players, "Singleplayer");
+		Assert.Equal("Bob", Profiles.FindItem("SaveSlot2").GetText());
+		Assert.Equal("", Profiles.FindItem("SaveSlot3").GetText());
+		Click(Profiles, "SaveSlot2");
+		Assert.Equal(MenuState.SELECTION, Menu.pMenuState);
+		Assert.Equal("Bob", Selection.FindItem("Player1").GetText());
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ANamedProfileWhoseSaveIsLostIsClearedAfterTheMessage()
+	{
+		StartMenu(() => ProfileDisplayData.pInstance.SetDisplayName(4, "Eve"));
+		Click(Main, "Play");
+		Click(Players, "Singleplayer");
+		Click(Profiles, "SaveSlot5");
+		Assert.Equal(WiiMessageType.NO_SAVE_DATA_14, WiiManager.pWiiMessage);
+		PressWii(0, WiiButton.A);
+		Assert.Equal(WiiMessageType.None, WiiManager.pWiiMessage);
+		Assert.Null(ProfileDisplayData.pInstance.GetDisplayName(4));
+		Assert.Equal("", Profiles.FindItem("SaveSlot5").GetText());
+		Assert.Equal(MenuState.PROFILES, Menu.pMenuState);
+		Assert.Equal(0, UiPlayerMenu.pPlayerCount);
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void APlayerPickingAnEmptySlotMakesTheProfileThenConfirms()
+	{
+		StartMenu();
+		Click(Main, "Play");
+		Click(Players, "Singleplayer");
+		Click(Profiles, "SaveSlot4");
+		Assert.Equal("AvatarCreator", Application.loadedLevelName);
+		Assert.Equal(4, PlayerManager.pInstance.pPlayers[0].mProfileID);
+
+		ProfileDisplayData.pInstance.SetDisplayName(3, "Dee");
+		ProfileDisplayData.pInstance.SetAvatarDataAtIdx(3, AvatarData.CreateDefault());
+		RsResourceManager.LoadLevel("GameMenu");
+		Settle();
+		Assert.Equal(MenuState.SELECTION, Menu.pMenuState);
+		Assert.Equal("Dee", Selection.FindItem("Player1").GetText());
+		AssertNoExceptions();
+	}
 }

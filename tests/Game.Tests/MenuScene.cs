@@ -23,9 +23,8 @@ public abstract class MenuTest : GameTest
 	protected UiSelection Selection;
 	protected UiRoutines Routines;
 	protected UiControlsMenu Difficulty;
-	protected UiGenericDB Dialog;
 
-	protected static readonly string[] LocationNames = { "Back", "Random", "Beach", "Dinosaur", "Moon", "Park", "Gym", "Stadium", "Pier", "Desert", "Forest", "City", "Arena" };
+	static readonly string[] LocationNames = { "Back", "Random", "Beach", "Dinosaur", "Moon", "Park", "Gym", "Stadium", "Pier", "Desert", "Forest", "City", "Arena" };
 
 	// the first scene's lasting objects, the profiles (slot, name) saved on the NAND, then the game menu at its main menu
 	protected void StartMenu(params (int slot, string name)[] profiles) { StartMenu(null, profiles); }
@@ -107,14 +106,14 @@ public abstract class MenuTest : GameTest
 		cursors._MultiplayerCursorTextures = new Texture[] { new Texture2D(8, 8), new Texture2D(8, 8) };
 		cursors._MultiplayerCursorDisabledTextures = cursors._MultiplayerCursorTextures;
 
-		Main = Menu_<UiMainMenu>("PfUiMainMenu", Items("Play", "Routines", "Profiles", "HighScores", "Achievements", "Options", "Credits"));
+		Main = Sub<UiMainMenu>("PfUiMainMenu", Items("Play", "Routines", "Profiles", "HighScores", "Achievements", "Options", "Credits"));
 
 		GameObject drills = new GameObject("PfUiDrills");
-		Drills = Menu_<UiDrillMode>(drills, Items("Back", "Bball", "Boxing", "RunningTrack", "StepAerobics", "Pinball"));
-		SubMenu = Menu_<UiDrillSubMenu>(drills, Items("Back", "BballLungePass", "AnimBballLungePass", "BballShooting", "AnimBballShooting"));
+		Drills = Sub<UiDrillMode>(drills, Items("Back", "Bball", "Boxing", "RunningTrack", "StepAerobics", "Pinball"));
+		SubMenu = Sub<UiDrillSubMenu>(drills, Items("Back", "BballLungePass", "AnimBballLungePass", "BballShooting", "AnimBballShooting"));
 
 		GameObject profiles = new GameObject("PfUiProfiles");
-		Profiles = Menu_<UiProfiles>(profiles, Item("Back"), Item("TxtDeleteMsg"), Item("TxtTitle"),
+		Profiles = Sub<UiProfiles>(profiles, Item("Back"), Item("TxtDeleteMsg"), Item("TxtTitle"),
 			Item("SaveSlot1", UiItemType.BUTTON, "Id", "Icon"), Item("SaveSlot2", UiItemType.BUTTON, "Id", "Icon"), Item("SaveSlot3", UiItemType.BUTTON, "Id", "Icon"),
 			Item("SaveSlot4", UiItemType.BUTTON, "Id", "Icon"), Item("SaveSlot5", UiItemType.BUTTON, "Id", "Icon"), Item("SaveSlot6", UiItemType.BUTTON, "Id", "Icon"), Item("BtnIcon"));
 		Profiles._Player1Tex = new Texture2D(8, 8);
@@ -132,31 +131,31 @@ public abstract class MenuTest : GameTest
 		Popup._ItemRect = new Rect(0, 0, 50, 50);
 		PopupBack = Ui<UiPopBackGround>(profiles, 12, Item("BtnOK"));
 
-		Scores = Menu_<UiHighScores>("PfUiHighScores", Item("Back"), Item("Drills"), Item("Routines"), Item("BkgHighScores", UiItemType.BITMAP, "TxtPrv", "TxtNext", "TxtUp", "TxtDown"),
+		Scores = Sub<UiHighScores>("PfUiHighScores", Item("Back"), Item("Drills"), Item("Routines"), Item("BkgHighScores", UiItemType.BITMAP, "TxtPrv", "TxtNext", "TxtUp", "TxtDown"),
 			Item("BkgHighScoresDrill", UiItemType.BITMAP), Item("BkgHighScoresRoutines", UiItemType.BITMAP), Item("TxtDrillName"),
 			Item("Score1", UiItemType.BITMAP, "Name", "Score"), Item("Score2", UiItemType.BITMAP, "Name", "Score"), Item("Score3", UiItemType.BITMAP, "Name", "Score"),
 			Item("Score4", UiItemType.BITMAP, "Name", "Score"), Item("Score5", UiItemType.BITMAP, "Name", "Score"));
-		Medals = Menu_<UiAchievements>("PfUiAchievements", Item("Back"), Item("BkgAchievements", UiItemType.BITMAP, "Drills", "Routines"), Item("BkgAchievementsDrill", UiItemType.BITMAP),
+		Medals = Sub<UiAchievements>("PfUiAchievements", Item("Back"), Item("BkgAchievements", UiItemType.BITMAP, "Drills", "Routines"), Item("BkgAchievementsDrill", UiItemType.BITMAP),
 			Item("Coins", UiItemType.BITMAP, "Calories", "Score", "PlayTime"), Item("TxtDrillName"), Item("LScroll"), Item("RScroll"));
 
 		GameObject options = new GameObject("PfUiCredits");
-		Options = Menu_<UiOptions>(options, Items("BBCheck", "Credits", "CloseBtn"));
-		Credits = Menu_<UiGetMovingCredits>(options, Item("CloseBtn"));
+		Options = Sub<UiOptions>(options, Items("BBCheck", "Credits", "CloseBtn"));
+		Credits = Sub<UiGetMovingCredits>(options, Item("CloseBtn"));
 		((WiiBalanceBoardManager)options.AddComponent(typeof(WiiBalanceBoardManager))).enabled = false;
-		BoardUi = Menu_<UiBalanceBoardCalibration>(options, 4, Item("TextDisplay", UiItemType.TEXT), Item("AButton"), Item("BButton"));
+		BoardUi = Sub<UiBalanceBoardCalibration>(options, 4, Item("TextDisplay", UiItemType.TEXT), Item("AButton"), Item("BButton"));
 		GameObject scroll = new GameObject("PfUiCreditsScroll");
 		scroll.transform.parent = options.transform;
-		Menu_<UiCreditsScroll>(scroll, Item("TxtCredits", UiItemType.TEXT));
+		Sub<UiCreditsScroll>(scroll, Item("TxtCredits", UiItemType.TEXT));
 
 		GameObject players = new GameObject("PfUiPlayers");
-		Players = Menu_<UiPlayerMenu>(players, Items("Singleplayer", "Multiplayer", "Back"));
-		Locations = Menu_<UiLocationMenu>(players, Items(LocationNames));
-		Selection = Menu_<UiSelection>(players, Item("Player1", UiItemType.BITMAP, "Avatar"), Item("Player2", UiItemType.BITMAP, "Avatar"), Item("OK"), Item("Change"), Item("Back"));
+		Players = Sub<UiPlayerMenu>(players, Items("Singleplayer", "Multiplayer", "Back"));
+		Locations = Sub<UiLocationMenu>(players, Items(LocationNames));
+		Selection = Sub<UiSelection>(players, Item("Player1", UiItemType.BITMAP, "Avatar"), Item("Player2", UiItemType.BITMAP, "Avatar"), Item("OK"), Item("Change"), Item("Back"));
 
-		Routines = Menu_<UiRoutines>("PfUiRoutines", Item("Back"), Item("BtnRoutine1"), Item("BtnRoutine2"), Item("BtnRoutine3"), Item("BtnRoutine4"), Item("BtnRoutine5"),
+		Routines = Sub<UiRoutines>("PfUiRoutines", Item("Back"), Item("BtnRoutine1"), Item("BtnRoutine2"), Item("BtnRoutine3"), Item("BtnRoutine4"), Item("BtnRoutine5"),
 			Item("BtnWfRoutinesUp"), Item("BtnWfRoutinesDown"), Item("BkgRoutinesSubMenu", UiItemType.BITMAP, "TxtRoutineName", "TxtRoutineDrill1", "TxtRoutineDrill2", "TxtRoutineDrill3", "TxtRoutineDrill4", "TxtRoutineDrill5"));
 		Routines._ItemInfo[8]._Invisible = true;
-		Difficulty = Menu_<UiControlsMenu>("PfUiRoutineDifficulty", Items("DiffLabel", "Easy", "Medium", "Hard", "Back"));
+		Difficulty = Sub<UiControlsMenu>("PfUiRoutineDifficulty", Items("DiffLabel", "Easy", "Medium", "Hard", "Back"));
 
 		Menu._MainMenu = Main.gameObject;
 		Menu._DrillsMenu = drills;
@@ -172,11 +171,11 @@ public abstract class MenuTest : GameTest
 	}
 
 	// a sub-menu of the game menu: off until the game menu turns to it, D-pad focus on
-	T Menu_<T>(string objectName, params UiItemInfo[] items) where T : UiInterface { return Menu_<T>(new GameObject(objectName), items); }
+	T Sub<T>(string objectName, params UiItemInfo[] items) where T : UiInterface { return Sub<T>(new GameObject(objectName), items); }
 
-	static T Menu_<T>(GameObject go, params UiItemInfo[] items) where T : UiInterface { return Menu_<T>(go, 0, items); }
+	static T Sub<T>(GameObject go, params UiItemInfo[] items) where T : UiInterface { return Sub<T>(go, 0, items); }
 
-	static T Menu_<T>(GameObject go, int cell, params UiItemInfo[] items) where T : UiInterface
+	static T Sub<T>(GameObject go, int cell, params UiItemInfo[] items) where T : UiInterface
 	{
 		T ui = Ui<T>(go, cell, items);
 		ui._IsFocusEffectEnabled = true;

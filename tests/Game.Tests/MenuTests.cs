@@ -17,6 +17,7 @@ public class MenuTests : MenuTest
 		PressWii(0, WiiButton.B);
 		Assert.Equal(MenuState.MAINMENU, Menu.pMenuState);
 
+		EngineHost.SetMouse(Vector3.zero, false);
 		PressWii(0, WiiButton.BOTTOM, 2);
 		PressWii(0, WiiButton.BOTTOM, 2);
 		PressWii(0, WiiButton.BOTTOM, 2);
@@ -97,6 +98,27 @@ public class MenuTests : MenuTest
 		Press("WiiMappedB_TestOnly");
 		Assert.Equal(back, Menu.pMenuState);
 		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void BackRightAfterAMenuChangeWaitsHalfASecond()
+	{
+		StartMenu();
+		Vector3 play = Point(Main, "Play");
+		EngineHost.SetMouse(play, true);
+		EngineHost.Step();
+		EngineHost.SetMouse(play, false);
+		EngineHost.RunFrames(20);
+		Assert.Equal(MenuState.PLAYERSMENU, Menu.pMenuState);
+		EngineHost.PressButton("WiiMappedB_TestOnly");
+		EngineHost.Step();
+		EngineHost.ReleaseButton("WiiMappedB_TestOnly");
+		EngineHost.RunFrames(2);
+		Assert.False(UiClickTime.HasTimeElapsed());
+		Settle();
+		Assert.Equal(MenuState.PLAYERSMENU, Menu.pMenuState);
+		Press("WiiMappedB_TestOnly");
+		Assert.Equal(MenuState.MAINMENU, Menu.pMenuState);
 	}
 
 	[Fact]
@@ -198,7 +220,7 @@ public class MenuTests : MenuTest
 		ToDrills(true);
 		Click(Drills, "Bball");
 		Assert.Equal(MenuState.DRILLSUBMENU, Menu.pMenuState);
-		Assert.False(SubMenu.FindItem("Back").IsVisible() == false);
+		Assert.True(SubMenu.FindItem("BballShooting").IsVisible());
 		Click(SubMenu, "BballShooting");
 		Assert.Equal(MenuState.LOCATIONS, Menu.pMenuState);
 		Assert.Equal(DrillID.BBShoot, GameManager.mDrillId);
@@ -278,7 +300,6 @@ public class MenuTests : MenuTest
 	[Fact]
 	public void AchievementsShowAProfilesMedals()
 	{
-		EngineHost.RegisterLevel("Startup", () => { });
 		StartMenu();
 		SaveProfile(1, "Ann", p => { GameData d = p.pGameStats[0]; d.mTotalCalories = 35; d.mBestScore = 250; d.mPlayTime = 100; });
 		Click(Main, "Achievements");

@@ -200,24 +200,24 @@ public class MenuTests : MenuTest
 		AssertNoExceptions();
 	}
 
-	// the players chosen, then the drills menu
-	void ToDrills(bool single)
+	// "Play" or "Routines", then Ann alone or with a guest, confirmed
+	void ChoosePlayers(string mode, bool single)
 	{
 		StartMenu((1, "Ann"));
 		EngineHost.ConnectRemote(1, WiiDevType.CORE);
-		Click(Main, "Play");
+		Click(Main, mode);
 		Click(Players, single ? "Singleplayer" : "Multiplayer");
 		Click(Profiles, "SaveSlot1");
 		if (!single)
 			Click(Profiles, "SaveSlot6");
 		Click(Selection, "OK");
-		Assert.Equal(MenuState.DRILLS, Menu.pMenuState);
+		Assert.Equal(mode == "Play" ? MenuState.DRILLS : MenuState.ROUTINES, Menu.pMenuState);
 	}
 
 	[Fact]
 	public void QuickPlayPicksADrillAndALocationAndLoadsTheDrill()
 	{
-		ToDrills(true);
+		ChoosePlayers("Play", true);
 		Click(Drills, "Bball");
 		Assert.Equal(MenuState.DRILLSUBMENU, Menu.pMenuState);
 		Assert.True(SubMenu.FindItem("BballShooting").IsVisible());
@@ -238,7 +238,7 @@ public class MenuTests : MenuTest
 	[InlineData(false)]
 	public void DrillsHiddenInMultiplayerAreOfferedToOnePlayerOnly(bool single)
 	{
-		ToDrills(single);
+		ChoosePlayers("Play", single);
 		Assert.Equal(single, Drills.FindItem("StepAerobics").IsVisible());
 		Assert.Equal(single, Drills.FindItem("Pinball").IsVisible());
 		Assert.True(Drills.FindItem("Boxing").IsVisible());
@@ -248,12 +248,7 @@ public class MenuTests : MenuTest
 	[Fact]
 	public void RoutinePicksARoutineALocationAndADifficultyAndStartsIt()
 	{
-		StartMenu((1, "Ann"));
-		Click(Main, "Routines");
-		Click(Players, "Singleplayer");
-		Click(Profiles, "SaveSlot1");
-		Click(Selection, "OK");
-		Assert.Equal(MenuState.ROUTINES, Menu.pMenuState);
+		ChoosePlayers("Routines", true);
 		Assert.Equal("Basketball Workout", Routines.FindItem("BtnRoutine2").GetText());
 
 		Click(Routines, "BtnRoutine2");
@@ -268,6 +263,19 @@ public class MenuTests : MenuTest
 		Assert.Equal("Basketball Workout", RoutineData.pInstance.pCurrentRoutine._Name);
 		Assert.Equal(GameManager.Difficulty.MEDIUM, RoutineData.pInstance.pCurrentRoutine.pDifficulty);
 		Assert.Equal("BballLungePass", Application.loadedLevelName);
+		AssertNoExceptions();
+	}
+
+	[Theory]
+	[InlineData(true, "Balance Challenge")]
+	[InlineData(false, "Sky and Wheels")]
+	public void RoutinesHoldingADrillHiddenInMultiplayerAreOfferedToOnePlayerOnly(bool single, string fifth)
+	{
+		ChoosePlayers("Routines", single);
+		for (int i = 0; i < 5; i++)
+			Click(Routines, "BtnWfRoutinesDown");
+		Assert.Equal("Track Day", Routines.FindItem("BtnRoutine1").GetText());
+		Assert.Equal(fifth, Routines.FindItem("BtnRoutine5").GetText());
 		AssertNoExceptions();
 	}
 
@@ -318,6 +326,9 @@ public class MenuTests : MenuTest
 		Click(Medals, "RScroll");
 		Assert.Equal("3 Point Shot", Medals.FindItem("TxtDrillName").GetText());
 		Assert.Null(medals.FindChildItemAt(1).GetTexture());
+		Press("WiiMappedB_TestOnly");
+		Click(Medals, "Routines");
+		Assert.Equal("Warm Up", Medals.FindItem("TxtDrillName").GetText());
 		AssertNoExceptions();
 	}
 

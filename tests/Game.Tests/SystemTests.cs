@@ -129,6 +129,7 @@ public class SystemTests : GameTest
 	{
 		SystemScene.Start();
 		File.WriteAllBytes(Path.Combine(EngineHost.NandFolder, "user1_file"), new byte[] { 4, 0, 0, 0, 1, 2, 3, 4 });
+		ProfileDisplayData.pInstance.SetDisplayName(0, "Ann");
 		SystemScene.Player(1).mToBeLoaded = true;
 		WiiManager.LoadUserDataBySlot(1);
 		EngineHost.RunFrames(10);

@@ -42,7 +42,17 @@ namespace UnityEngine
 			if (mUnloaded)
 				return found.ToArray();
 			if (EngineHost.mBundleAssets.TryGetValue(mKey, out registered))
-				found.AddRange(registered.FindAll(o => Named(o.name, name) && type.IsInstanceOfType(o)));
+				foreach (Object o in registered)
+				{
+					// a prefab loads as its GameObject or as one of its components, whichever is asked for
+					Object asset = o;
+					if (!type.IsInstanceOfType(o) && o is Component c)
+						asset = c.gameObject;
+					if (!type.IsInstanceOfType(asset) && asset is GameObject g && typeof(Component).IsAssignableFrom(type))
+						asset = g.GetComponent(type);
+					if (Named(o.name, name) && type.IsInstanceOfType(asset))
+						found.Add(asset);
+				}
 			string folder = WiiDVDFile.DvdPath(mKey);
 			if (Directory.Exists(folder))
 				foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))

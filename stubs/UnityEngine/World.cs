@@ -60,9 +60,16 @@ namespace UnityEngine
 
 		// a restart runs the game's scripts afresh: their static fields go back to what their initializers give
 		// (an initializer that needs another one's fields is run again after it)
-		static void ResetGameStatics()
+		static unsafe void ResetGameStatics()
 		{
 			List<Type> types = new List<Type>();
+			// first the runtime's own run of every initializer, before any field is cleared: setting a field later
+			// must not start one that reads cleared fields
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				if (a.GetName().Name == "Assembly-CSharp")
+					foreach (Type t in a.GetTypes())
+						if (!t.ContainsGenericParameters)
+							try { RuntimeHelpers.RunClassConstructor(t.TypeHandle); } catch (TypeInitializationException) { }
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 				if (a.GetName().Name == "Assembly-CSharp")
 					foreach (Type t in a.GetTypes())
@@ -81,10 +88,11 @@ namespace UnityEngine
 				{
 					try
 					{
-						t.TypeInitializer.Invoke(null, null);
+						// a call of the initializer's body (reflection's Invoke does not run it a second time)
+						((delegate*<void>)t.TypeInitializer.MethodHandle.GetFunctionPointer())();
 						return true;
 					}
-					catch (TargetInvocationException)
+					catch (Exception)
 					{
 						return false;
 					}

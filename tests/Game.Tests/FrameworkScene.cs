@@ -3,7 +3,8 @@ using UnityEngine;
 // What the scenes of the framework jobs hold, built in their plainest form, and the pointer that clicks their items.
 public static class FrameworkScene
 {
-	// an item of a UiInterface layout: each on its own row, 60 x 20 GUI units
+	// an item of a UiInterface layout: each on its own row, 60 x 20 GUI units (a button with no bitmap takes its place
+	// and size from _TextRect)
 	public static UiItemInfo Item(string name, UiItemType type, params UiItemInfoC[] children)
 	{
 		sRow = (sRow + 1) % 20;
@@ -43,16 +44,117 @@ public static class FrameworkScene
 		return db;
 	}
 
-	// the pointer pressed and released over the item (its centre), one frame each, after a frame that places the item
+	// the pointer pressed and released over the item, one frame each, after a frame that places the item
 	public static void Click(UiInterface ui, string item)
 	{
 		EngineHost.Step();
-		UiItem it = ui.FindItem(item);
-		Vector2 p = ui.GUIToScreenPoint(it.LocalToRootPoint(new Vector2(30, 10)), true);
+		Click(ui.FindItem(item));
+	}
+
+	public static void Click(UiItem it)
+	{
+		Vector2 p = it.GetInterface().GUIToScreenPoint(it.LocalToRootPoint(it.GetCenterReg() ? Vector2.zero : new Vector2(2, 2)), true);
 		Vector3 mouse = new Vector3(p.x, Screen.height - p.y, 0);
 		EngineHost.SetMouse(mouse, true);
 		EngineHost.Step();
 		EngineHost.SetMouse(mouse, false);
 		EngineHost.Step();
+	}
+
+	public const string HEAD_BONE = AvatarData.HEAD_BONE;
+
+	// a part prefab of the AvParts bundle: an object with a renderer
+	public static Transform PartPrefab(string name)
+	{
+		GameObject part = EngineHost.Prefab(() =>
+		{
+			GameObject go = new GameObject(name);
+			go.AddComponent(typeof(Renderer));
+			return go;
+		});
+		EngineHost.AddBundleAsset("unity/Data/AvParts", name, part.transform);
+		return part.transform;
+	}
+
+	// an avatar object with its bones, down to the head (which has a renderer) on Head_Con
+	public static GameObject Avatar(string name)
+	{
+		GameObject avatar = new GameObject(name);
+		Transform bone = avatar.transform;
+		foreach (string b in (HEAD_BONE + "/Head").Split('/'))
+		{
+			Transform child = new GameObject(b).transform;
+			child.parent = bone;
+			bone = child;
+		}
+		bone.gameObject.AddComponent(typeof(SkinnedMeshRenderer));
+		avatar.AddComponent(typeof(AvAvatar));
+		((AvAvatarProperties)avatar.AddComponent(typeof(AvAvatarProperties)))._Modifiable = true;
+		return avatar;
+	}
+
+	// the players of the first scene: slot 1 bound to player 0, the profile names as loaded
+	public static PlayerManager Players(string slot1Name)
+	{
+		PlayerManager pm = null;
+		EngineHost.Build(() =>
+		{
+			pm = (PlayerManager)new GameObject("PlayerManager").AddComponent(typeof(PlayerManager));
+			pm._DefaultPartsData = (TextAsset)Resources.Load("DefaultPartsData");
+		});
+		pm.pPlayers[0].mProfileID = 1;
+		ProfileDisplayData.pInstance = new ProfileDisplayData();
+		ProfileDisplayData.pInstance.SetDisplayName(0, slot1Name);
+		// what the profiles menu leaves when it opens slot 1 for editing: an existing profile has a name
+		PlayerPrefs.SetInt("Fu_mSlotIdx", 1);
+		UiProfiles.mCurrentSelection = MenuState.PROFILES;
+		typeof(UiProfiles).GetField("mValidProfile", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, slot1Name != null);
+		return pm;
+	}
+
+	// the "AvatarCreator" level: the avatar, the creator and its UI with the hair menu, the name keyboard
+	public static UiAVCreator AvatarCreator(bool useDB = true)
+	{
+		UiAVCreator ui = null;
+		EngineHost.Build(() =>
+		{
+			Avatar("PfBuildAvatar");
+			((AvAvatarCreator)new GameObject("PfAvatarCreator").AddComponent(typeof(AvAvatarCreator)))._ExitToScene = "GameMenu";
+			GameObject go = new GameObject("PfUiAVCreator");
+			ui = Ui<UiAVCreator>(go, Button("BtnOK"), Item("Loading", UiItemType.BITMAP), Item("Keyboard", UiItemType.BUTTON, Text("Name")),
+				Text("Handedness"), Item("LeftHanded", UiItemType.TOGGLE), Item("RightHanded", UiItemType.TOGGLE),
+				Item("Nunchuk", UiItemType.TOGGLE), Item("Balanceboard", UiItemType.TOGGLE), Button("BtnHair"));
+			ui._AvatarPartsTable = (TextAsset)Resources.Load("AvatarPartsTable");
+			ui._StoreIDs = new[] { ItemsInStoreData.STORE_TYPE_AVATAR };
+			ui._DlgSettings = new SnSettings();
+			ui._UseDB = useDB;
+			if (!useDB)
+				((AvPartAssets)new GameObject("PfPartAssets").AddComponent(typeof(AvPartAssets)))._LoadMasterTable = true;
+			UiAVMenuHair hair = (UiAVMenuHair)go.AddComponent(typeof(UiAVMenuHair));
+			hair._ParentInterfaceName = "UiAVCreator";
+			hair._ParentBtnName = "BtnHair";
+			hair._ScrollPrevBtnName = hair._SliderName = hair._LoadingItemName = "";
+			hair._BitmapList = new Texture[0];
+			hair._ItemInfo = new UiItemInfo[0];
+			hair._MenuRect = new Rect(400, 100, 300, 300);
+			hair._ItemRect = new Rect(0, 0, 100, 100);
+			hair._NumRowOrCol = 3;
+			hair._Visible = false;
+			Keyboard();
+		});
+		return ui;
+	}
+
+	// the name keyboard ("PfUiKbKeyboard"): its keys are the children of "Keys"
+	public static UiKbKeyboard Keyboard()
+	{
+		UiItemInfoC[] keys = new UiItemInfoC[36];
+		for (int i = 0; i < keys.Length; i++)
+			keys[i] = new UiItemInfoC { _Name = "Key" + i, _Type = UiItemType.BUTTON, _TextRect = new Rect(70 + 30 * (i % 10), 30 * (i / 10), 28, 28) };
+		UiKbKeyboard kb = Ui<UiKbKeyboard>(new GameObject("PfUiKbKeyboard"), Text("TxtName"), Item("Keys", UiItemType.BITMAP, keys),
+			Button("OKBtn"), Button("CancelBtn"), Button("CapsBtn"), Button("ShiftBtn"), Button("BackSpaceBtn"), Button("SpacebarBtn"));
+		kb._SlideDuration = 0.25f;
+		kb._Visible = false;
+		return kb;
 	}
 }

@@ -33,4 +33,63 @@ public class AvatarCreatorTests : GameTest
 		Assert.Equal("GameMenu", WiiLoadTransition.mNextLevel); // through the load transition
 		AssertNoExceptions();
 	}
+
+	[Fact]
+	public void HandednessAndControlsChosenInTheCreatorAreSavedWithTheProfile()
+	{
+		PlayerManager players = FrameworkScene.Players("Ann");
+		UiAVCreator ui = FrameworkScene.AvatarCreator();
+		EngineHost.RunFrames(3);
+		Assert.Equal("Handedness: Right", ui.FindItem("Handedness").GetText());
+
+		FrameworkScene.Click(ui, "LeftHanded");
+		FrameworkScene.Click(ui, "Balanceboard");
+		FrameworkScene.Click(ui, "BtnOK");
+
+		ProfileData profile = players.pPlayers[0].pProfileData;
+		Assert.True(profile.pLeftHanded && profile.mToBeSaved);
+		Assert.Equal(InputStyle.NUNCHUK_WITH_BALANCE_BOARD, profile.pInputStyle);
+	}
+
+	[Fact]
+	public void HoldingTheArrowTurnsTheAvatarAtItsSpeed()
+	{
+		FrameworkScene.Players("Ann");
+		UiAVCreator ui = FrameworkScene.AvatarCreator();
+		EngineHost.RunFrames(3);
+		UiItem arrow = ui.FindItem("BtnAmAvatarScrollLt");
+		Vector2 p = ui.GUIToScreenPoint(arrow.LocalToRootPoint(new Vector2(2, 2)), true);
+
+		EngineHost.SetMouse(new Vector3(p.x, Screen.height - p.y, 0), true);
+		EngineHost.RunFrames(60);
+
+		Assert.Equal(ui._RotationSpeed, AvAvatarCreator.mInstance.transform.eulerAngles.y, 1);
+	}
+
+	[Fact]
+	public void AnAvatarBuiltFromAProfilesPartsWearsThemOnceTheyLoad()
+	{
+		FrameworkScene.PartPrefab("PfHair01");
+		AvatarData.SetDefault(((TextAsset)Resources.Load("DefaultPartsData")).bytes);
+		AvatarData data = AvatarData.CreateDefault();
+		data.SetGeometry("Hair", "AvParts.unity3d/PfHair01", 0);
+		data.SetStyleTexture("Hair", "AvTextures.unity3d/TxHair01");
+		data.SetGeometry("Hat", "NULL", 0);
+		data.SetGeometry("Top", "AvParts.unity3d/PfTop99", 0);
+		data.SetStyleTexture("Eyes", "AvTextures.unity3d/TxEyesOpen01", 0);
+		GameObject avatar = FrameworkScene.Avatar("Avatar");
+		Transform head = avatar.transform.Find(FrameworkScene.HEAD_BONE);
+		new GameObject("Hat").transform.parent = head;
+
+		data.Init(avatar);
+		Assert.False(data.pIsInitialized);
+		EngineHost.RunFrames(3); // one bundle a frame
+
+		Assert.True(data.pIsInitialized);
+		Renderer hair = (Renderer)head.Find("Hair").GetComponent(typeof(Renderer));
+		Assert.Equal("TxHair01", hair.material.mainTexture.name);
+		Assert.Null(head.Find("Hat")); // "NULL" takes the part off
+		Assert.NotNull(avatar.transform.Find("Legs/Root_J/Top")); // a part that did not load leaves the avatar's own
+		Assert.Equal("TxEyesOpen01", ((Renderer)head.Find("Head").GetComponent(typeof(Renderer))).material.GetTexture(AvPart.SHADER_PROP_EYES).name);
+	}
 }

@@ -14,6 +14,15 @@ public static class FrameworkScene
 	static int sRow;
 
 	public static UiItemInfo Button(string name) { return Item(name, UiItemType.BUTTON); }
+	// a toggle takes its size from its skin's button background
+	public static UiItemInfo Toggle(string name)
+	{
+		UiItemInfo toggle = Item(name, UiItemType.TOGGLE);
+		toggle._Skin = new GUISkin();
+		toggle._Skin.GetStyle("Button").normal.background = toggle._Skin.GetStyle("Toggle").normal.background = new Texture2D(60, 20);
+		return toggle;
+	}
+
 	public static UiItemInfo Text(string name)
 	{
 		UiItemInfo text = Item(name, UiItemType.TEXT);
@@ -122,8 +131,8 @@ public static class FrameworkScene
 			((AvAvatarCreator)new GameObject("PfAvatarCreator").AddComponent(typeof(AvAvatarCreator)))._ExitToScene = "GameMenu";
 			GameObject go = new GameObject("PfUiAVCreator");
 			ui = Ui<UiAVCreator>(go, Button("BtnOK"), Item("Loading", UiItemType.BITMAP), Item("Keyboard", UiItemType.BUTTON, Text("Name")),
-				Text("Handedness"), Item("LeftHanded", UiItemType.TOGGLE), Item("RightHanded", UiItemType.TOGGLE),
-				Item("Nunchuk", UiItemType.TOGGLE), Item("Balanceboard", UiItemType.TOGGLE), Button("BtnHair"));
+				Text("Handedness"), Toggle("LeftHanded"), Toggle("RightHanded"),
+				Toggle("Nunchuk"), Toggle("Balanceboard"), Button("BtnHair"), Button("BtnAmAvatarScrollLt"));
 			ui._AvatarPartsTable = (TextAsset)Resources.Load("AvatarPartsTable");
 			ui._StoreIDs = new[] { ItemsInStoreData.STORE_TYPE_AVATAR };
 			ui._DlgSettings = new SnSettings();

@@ -166,4 +166,26 @@ public static class FrameworkScene
 		kb._Visible = false;
 		return kb;
 	}
+
+	// the persistent snapshot maker of the first scene: its avatar, one render texture a slot, its camera and light
+	public static ProfileSnap Snap()
+	{
+		ProfileSnap snap = null;
+		EngineHost.Build(() =>
+		{
+			GameObject go = new GameObject("ProfileSnap");
+			snap = (ProfileSnap)go.AddComponent(typeof(ProfileSnap));
+			snap._TargetObject = Avatar("PfSnapAvatar");
+			snap._TargetTextures = new RenderTexture[7];
+			for (int i = 0; i < 7; i++)
+				snap._TargetTextures[i] = new RenderTexture(64, 64, 16);
+			GameObject cam = new GameObject("SnapCamera");
+			cam.AddComponent(typeof(Camera));
+			cam.transform.parent = go.transform;
+			GameObject light = new GameObject("Pointlight");
+			light.AddComponent(typeof(Light));
+			light.transform.parent = go.transform;
+		});
+		return snap;
+	}
 }

@@ -188,4 +188,39 @@ public static class FrameworkScene
 		});
 		return snap;
 	}
+
+	// a drill's avatar: its controller (with the tuning of the walking and flying substates, no gravity as there is
+	// no ground here), its animations, and a follow camera
+	public static AvAvatarController DrillAvatar(AvAvatarControlMode mode)
+	{
+		AvAvatarController controller = null;
+		EngineHost.Build(() =>
+		{
+			GameObject avatar = Avatar("PfAvatar");
+			avatar.AddComponent(typeof(CharacterController));
+			avatar.AddComponent(typeof(Animation));
+			avatar.AddComponent(typeof(AvAvatarAnim));
+			controller = (AvAvatarController)avatar.AddComponent(typeof(AvAvatarController));
+			controller._ControlMode = mode;
+			controller._AttackAnims = new AvAvatarAttackAnims[0];
+			controller._StateData = new[] { StateData(AvAvatarSubState.NORMAL), StateData(AvAvatarSubState.FLYING) };
+			GameObject cam = new GameObject("AvatarCam");
+			cam.AddComponent(typeof(Camera));
+			CaAvatarCam follow = (CaAvatarCam)cam.AddComponent(typeof(CaAvatarCam));
+			follow._Avatar = avatar;
+			follow._Offset = new Vector3(0, 2, -5);
+			follow._Speed = 5;
+			follow._FocusHeight = 1;
+			((AvAvatar)avatar.GetComponent(typeof(AvAvatar))).pAvatarCam = cam;
+		});
+		return controller;
+	}
+
+	static AvAvatarStateData StateData(AvAvatarSubState state)
+	{
+		AvAvatarStateData data = new AvAvatarStateData { _State = state, _Gravity = 0f };
+		data._StateAnims = new AvAvatarStateAnims { _State = state, _Idle = "Idle", _Walk = "Walk", _Run = "Run", _RunLeft = "Run", _RunRight = "Run", _FaceIn = "", _FaceIdle = "", _Fidgets = new string[0] };
+		data._JumpValues = new AvAvatarJump { _JumpAnim = "Jump", _SuperJumpAnim = "Jump", _FallAnim = "Fall", _LandAnim = "Land" };
+		return data;
+	}
 }

@@ -209,8 +209,10 @@ public class UiAVPartMenu : UiAVMenu
 				{
 					AvPart.Geometry xCurrentGeometry = xGeometryList[i];
 
-					// go get the geometry data
-					AvatarData.ApplyAvatarGeometry(AvAvatarCreator.mInstance, xCurrentGeometry, xCurrentGeometry._ParentBone, xCurrentGeometry._InstanceName, mPartData._MashSwapEnabled);
+					// go get the geometry data (a mesh-swapped part takes its new mesh through the menu)
+					Transform xInstance = AvatarData.GetPartInstance(AvAvatarCreator.mInstance, xCurrentGeometry._ParentBone, xCurrentGeometry._InstanceName);
+					if (xInstance == null || !OnMeshSwap(xInstance, xCurrentGeometry))
+						AvatarData.ApplyAvatarGeometry(AvAvatarCreator.mInstance, xCurrentGeometry, xCurrentGeometry._ParentBone, xCurrentGeometry._InstanceName, mPartData._MashSwapEnabled);
 
 					if (xDefaultStyle != null)
 					{

@@ -35,6 +35,28 @@ public class AvatarCreatorTests : GameTest
 	}
 
 	[Fact]
+	public void ANewHeadKeepsTheFaceTheAvatarHad()
+	{
+		Transform headPrefab = FrameworkScene.PartPrefab("PfHead01");
+		((SkinnedMeshRenderer)headPrefab.GetComponent(typeof(SkinnedMeshRenderer))).sharedMesh = new Mesh();
+		FrameworkScene.Players("Ann");
+		UiAVCreator ui = FrameworkScene.AvatarCreator();
+		EngineHost.RunFrames(3);
+		Renderer head = (Renderer)AvAvatarCreator.mInstance.transform.Find(FrameworkScene.HEAD_BONE + "/Head").GetComponent(typeof(Renderer));
+		Texture eyes = new Texture2D(8, 8);
+		head.material.SetTexture(AvPart.SHADER_PROP_EYES, eyes);
+
+		FrameworkScene.Click(ui, "BtnHead");
+		EngineHost.RunFrames(10);
+		FrameworkScene.Click(((UiAVMenuHeads)ui.GetComponent(typeof(UiAVMenuHeads))).FindItemAt(0));
+
+		Assert.Same(((SkinnedMeshRenderer)headPrefab.GetComponent(typeof(SkinnedMeshRenderer))).sharedMesh, ((SkinnedMeshRenderer)head).sharedMesh);
+		Assert.Equal("TxHead01", head.material.mainTexture.name);
+		Assert.Same(eyes, head.material.GetTexture(AvPart.SHADER_PROP_EYES));
+		AssertNoExceptions();
+	}
+
+	[Fact]
 	public void HandednessAndControlsChosenInTheCreatorAreSavedWithTheProfile()
 	{
 		PlayerManager players = FrameworkScene.Players("Ann");

@@ -72,13 +72,13 @@ public static class FrameworkScene
 
 	public const string HEAD_BONE = AvatarData.HEAD_BONE;
 
-	// a part prefab of the AvParts bundle: an object with a renderer
+	// a part prefab of the AvParts bundle: an object with a renderer (a skinned one for a mesh-swapped part)
 	public static Transform PartPrefab(string name)
 	{
 		GameObject part = EngineHost.Prefab(() =>
 		{
 			GameObject go = new GameObject(name);
-			go.AddComponent(typeof(Renderer));
+			go.AddComponent(name.StartsWith("PfHead") ? typeof(SkinnedMeshRenderer) : typeof(Renderer));
 			return go;
 		});
 		EngineHost.AddBundleAsset("unity/Data/AvParts", name, part.transform);
@@ -132,26 +132,33 @@ public static class FrameworkScene
 			GameObject go = new GameObject("PfUiAVCreator");
 			ui = Ui<UiAVCreator>(go, Button("BtnOK"), Item("Loading", UiItemType.BITMAP), Item("Keyboard", UiItemType.BUTTON, Text("Name")),
 				Text("Handedness"), Toggle("LeftHanded"), Toggle("RightHanded"),
-				Toggle("Nunchuk"), Toggle("Balanceboard"), Button("BtnHair"), Button("BtnAmAvatarScrollLt"));
+				Toggle("Nunchuk"), Toggle("Balanceboard"), Button("BtnHair"), Button("BtnHead"), Button("BtnAmAvatarScrollLt"));
 			ui._AvatarPartsTable = (TextAsset)Resources.Load("AvatarPartsTable");
 			ui._StoreIDs = new[] { ItemsInStoreData.STORE_TYPE_AVATAR };
 			ui._DlgSettings = new SnSettings();
 			ui._UseDB = useDB;
 			if (!useDB)
 				((AvPartAssets)new GameObject("PfPartAssets").AddComponent(typeof(AvPartAssets)))._LoadMasterTable = true;
-			UiAVMenuHair hair = (UiAVMenuHair)go.AddComponent(typeof(UiAVMenuHair));
-			hair._ParentInterfaceName = "UiAVCreator";
-			hair._ParentBtnName = "BtnHair";
-			hair._ScrollPrevBtnName = hair._SliderName = hair._LoadingItemName = "";
-			hair._BitmapList = new Texture[0];
-			hair._ItemInfo = new UiItemInfo[0];
-			hair._MenuRect = new Rect(400, 100, 300, 300);
-			hair._ItemRect = new Rect(0, 0, 100, 100);
-			hair._NumRowOrCol = 3;
-			hair._Visible = false;
+			PartMenu<UiAVMenuHair>(go, "BtnHair");
+			PartMenu<UiAVMenuHeads>(go, "BtnHead");
 			Keyboard();
 		});
 		return ui;
+	}
+
+	// a part menu of the creator, shown by its tab
+	static void PartMenu<T>(GameObject go, string tab) where T : UiAVPartMenu
+	{
+		T menu = (T)go.AddComponent(typeof(T));
+		menu._ParentInterfaceName = "UiAVCreator";
+		menu._ParentBtnName = tab;
+		menu._ScrollPrevBtnName = menu._SliderName = menu._LoadingItemName = "";
+		menu._BitmapList = new Texture[0];
+		menu._ItemInfo = new UiItemInfo[0];
+		menu._MenuRect = new Rect(400, 100, 300, 300);
+		menu._ItemRect = new Rect(0, 0, 100, 100);
+		menu._NumRowOrCol = 3;
+		menu._Visible = false;
 	}
 
 	// the name keyboard ("PfUiKbKeyboard"): its keys are the children of "Keys"

@@ -9,7 +9,7 @@ public class AvatarCreatorTests : GameTest
 	[InlineData(false)]
 	public void APickedHairIsWornSavedWithTheProfileAndTheCreatorReturnsToTheMenu(bool useDB)
 	{
-		Transform hairPrefab = FrameworkScene.PartPrefab("PfHair01");
+		FrameworkScene.PartPrefab("PfHair01");
 		PlayerManager players = FrameworkScene.Players("Ann");
 		UiAVCreator ui = FrameworkScene.AvatarCreator(useDB);
 		EngineHost.RunFrames(3);
@@ -53,6 +53,25 @@ public class AvatarCreatorTests : GameTest
 		Assert.Same(((SkinnedMeshRenderer)headPrefab.GetComponent(typeof(SkinnedMeshRenderer))).sharedMesh, ((SkinnedMeshRenderer)head).sharedMesh);
 		Assert.Equal("TxHead01", head.material.mainTexture.name);
 		Assert.Same(eyes, head.material.GetTexture(AvPart.SHADER_PROP_EYES));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void PickedEyesOpenAndBlinkOnTheHeadAndAreSaved()
+	{
+		FrameworkScene.Players("Ann");
+		UiAVCreator ui = FrameworkScene.AvatarCreator();
+		EngineHost.RunFrames(3);
+		Transform head = AvAvatarCreator.mInstance.transform.Find(FrameworkScene.HEAD_BONE + "/Head");
+		AvAvatarBlink blink = (AvAvatarBlink)head.gameObject.AddComponent(typeof(AvAvatarBlink));
+
+		FrameworkScene.Click(ui, "BtnEyes");
+		EngineHost.RunFrames(10);
+		FrameworkScene.Click(((UiAVMenuEyes)ui.GetComponent(typeof(UiAVMenuEyes))).FindItemAt(0));
+
+		Assert.Equal("TxEyesOpen01", blink._EyesOpen.name);
+		Assert.Equal("TxEyesClosed01", blink._EyesClosed.name);
+		Assert.Contains(AvAvatarCreator.mAvatarData.pParts, p => p.PartType == "Eyes" && p.Textures[0] == "AvTextures.unity3d/TxEyesOpen01" && p.Textures[1] == "AvTextures.unity3d/TxEyesClosed01");
 		AssertNoExceptions();
 	}
 

@@ -7,7 +7,7 @@ public static class FrameworkScene
 	// and size from _TextRect)
 	public static UiItemInfo Item(string name, UiItemType type, params UiItemInfoC[] children)
 	{
-		sRow = (sRow + 1) % 20;
+		sRow++;
 		return new UiItemInfo { _Name = name, _Type = type, _Pos = new Vector3(0, sRow * 24), _TextRect = new Rect(0, sRow * 24, 60, 20), _ChildItems = children };
 	}
 
@@ -34,6 +34,7 @@ public static class FrameworkScene
 	{
 		T ui = (T)go.AddComponent(typeof(T));
 		ui._ItemInfo = items;
+		sRow = 0; // the next interface's rows start again at the top
 		return ui;
 	}
 
@@ -132,7 +133,7 @@ public static class FrameworkScene
 			GameObject go = new GameObject("PfUiAVCreator");
 			ui = Ui<UiAVCreator>(go, Button("BtnOK"), Item("Loading", UiItemType.BITMAP), Item("Keyboard", UiItemType.BUTTON, Text("Name")),
 				Text("Handedness"), Toggle("LeftHanded"), Toggle("RightHanded"),
-				Toggle("Nunchuk"), Toggle("Balanceboard"), Button("BtnHair"), Button("BtnHead"), Button("BtnAmAvatarScrollLt"));
+				Toggle("Nunchuk"), Toggle("Balanceboard"), Button("BtnHair"), Button("BtnHead"), Button("BtnEyes"), Button("BtnAmAvatarScrollLt"));
 			ui._AvatarPartsTable = (TextAsset)Resources.Load("AvatarPartsTable");
 			ui._StoreIDs = new[] { ItemsInStoreData.STORE_TYPE_AVATAR };
 			ui._DlgSettings = new SnSettings();
@@ -141,13 +142,14 @@ public static class FrameworkScene
 				((AvPartAssets)new GameObject("PfPartAssets").AddComponent(typeof(AvPartAssets)))._LoadMasterTable = true;
 			PartMenu<UiAVMenuHair>(go, "BtnHair");
 			PartMenu<UiAVMenuHeads>(go, "BtnHead");
+			PartMenu<UiAVMenuEyes>(go, "BtnEyes");
 			Keyboard();
 		});
 		return ui;
 	}
 
-	// a part menu of the creator, shown by its tab
-	static void PartMenu<T>(GameObject go, string tab) where T : UiAVPartMenu
+	// a part or style menu of the creator, shown by its tab
+	static void PartMenu<T>(GameObject go, string tab) where T : UiAVMenu
 	{
 		T menu = (T)go.AddComponent(typeof(T));
 		menu._ParentInterfaceName = "UiAVCreator";

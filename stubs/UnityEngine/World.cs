@@ -46,6 +46,8 @@ namespace UnityEngine
 			sPending.Clear();
 			sRoutines.Clear();
 			sFirst = null;
+			sLevels.Clear();
+			sLevelNames.Clear();
 			sDefer = sAsset = 0;
 			sFixed = 0;
 			Application.loadedLevelName = "";

@@ -409,7 +409,7 @@ public class GameInstance : MonoBehaviour
       }
       else
       {
-        ContinueRoutine(inScore, inCalories, inPlayTime);
+        ContinueRoutine(mScoringInstance.pScore, inCalories, inPlayTime);
       }
     }
 

@@ -5,10 +5,10 @@ using Xunit;
 public class BballLungePassTests : GameTest
 {
 	BballLungePassGame mGame;
-	GameObject mTrigger, mNpcLeft, mNpcRight, mNetting;
+	internal GameObject mTrigger, mNpcLeft, mNpcRight, mNetting;
 
 	// the lunge pass scene: the player, the two team mates, the ball, the pass trigger, the basket and the props
-	void Build(GameObject gi)
+	internal void Build(GameObject gi)
 	{
 		BballLungePassGame game = mGame = gi.AddComponent<BballLungePassGame>();
 		gi.AddComponent<BballLungePassGameCM>();
@@ -50,10 +50,10 @@ public class BballLungePassTests : GameTest
 	}
 
 	// the ball in play
-	GameObject Ball { get { return mGame._Ball; } }
+	internal GameObject Ball { get { return mGame._Ball; } }
 
 	// the team mate who asks for the ball, and how high (what the player sees)
-	(bool right, bool high)? Asking()
+	internal (bool right, bool high)? Asking()
 	{
 		foreach (GameObject npc in new[] { mNpcLeft, mNpcRight })
 		{
@@ -65,13 +65,13 @@ public class BballLungePassTests : GameTest
 	}
 
 	// the ball flies until it reaches target, where the physics engine reports the contact
-	void Reach(DrillScene s, GameObject target, float within)
+	internal void Reach(DrillScene s, GameObject target, float within)
 	{
 		s.RunUntil(() => !Ball.rigidbody.isKinematic && (Ball.transform.position - target.transform.position).magnitude < within, "the ball at " + target.name);
 	}
 
 	// a lunge with the remote: a thrust forward (z) to the side (x), B held for a high pass
-	void Lunge(DrillScene s, bool right, bool high)
+	internal void Lunge(DrillScene s, bool right, bool high)
 	{
 		Vector3 thrust = new Vector3(right ? 3f : -3f, 0f, 3f);
 		if (high)

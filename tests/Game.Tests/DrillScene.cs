@@ -14,6 +14,8 @@ using Xunit;
 //   from the HUD, and RunToResults() runs until the timer ended and the results screen shows Score/Calories.
 // Controls: set Player.pInputStyle (the profile's preferred controls) before Load; with a board style, call
 //   Load(), ChooseDifficulty(), Calibrate(kg), SkipHelp(), PressA(), RunCountdown() in turn.
+// Two players: AddSecondPlayer() before Load ("Bob", profile 2, on remote 1); PressA() then presses A on both remotes.
+// Press(chan, button) / Press(name): a remote's button or a mapped button pressed for a frame.
 public class DrillScene
 {
 	public readonly string Level;
@@ -97,7 +99,13 @@ public class DrillScene
 
 	public void PressA()
 	{
-		PressWiiA();
+		int players = GameManager.pIsSinglePlayer ? 1 : 2;   // each player presses A on his remote
+		for (int i = 0; i < players; i++)
+			EngineHost.PressWii(i, WiiButton.A);
+		EngineHost.Step();
+		for (int i = 0; i < players; i++)
+			EngineHost.ReleaseWii(i, WiiButton.A);
+		EngineHost.Step();
 		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.GameInstanceInitsCalled, "countdown");
 	}
 
@@ -110,6 +118,35 @@ public class DrillScene
 	public void RunToResults()
 	{
 		RunUntil(() => Results.enabled && Results.FindItem("TxtScoreTop").IsVisible(), "results", 60 * 600);
+	}
+
+	// a second player, "Bob" (profile 2) on remote 1: a session for two players (before Load)
+	public void AddSecondPlayer()
+	{
+		PlayerManager.pInstance.pIsSinglePlayer = false;
+		WiiInputControl.pNbControllers = 2;
+		EngineHost.ConnectRemote(1, WiiDevType.CORE);
+		ProfileDisplayData.pInstance.pDisplayNames[1] = "Bob";
+		ProfileDisplayData.pInstance.pHeadDataAt[1] = AvatarData.CreateDefault();
+		PlayerManager.pInstance.pPlayers[1].mProfileID = 2;
+	}
+
+	// a button of remote chan pressed for a frame, then released
+	public static void Press(int chan, WiiButton button)
+	{
+		EngineHost.PressWii(chan, button);
+		EngineHost.Step();
+		EngineHost.ReleaseWii(chan, button);
+		EngineHost.Step();
+	}
+
+	// a mapped button ("WiiMappedA_TestOnly"...) pressed for a frame, then released
+	public static void Press(string button)
+	{
+		EngineHost.PressButton(button);
+		EngineHost.Step();
+		EngineHost.ReleaseButton(button);
+		EngineHost.Step();
 	}
 
 	public void RunUntil(Func<bool> done, string what, int maxFrames = 60 * 60)
@@ -213,6 +250,14 @@ public class DrillScene
 		return info;
 	}
 
+	// the HUD's own countdown (used when the level has no 3D countdown): a three-second animation
+	UiItemInfo Countdown()
+	{
+		UiItemInfo info = Hidden(Item("Countdown", UiItemType.ANIM2D));
+		info._AnimInfo = new[] { new UiAnimInfo { _Name = "Countdown", _Bitmaps = new Texture[] { Blank }, _Length = 3f } };
+		return info;
+	}
+
 	static UiItemInfo Hidden(UiItemInfo info)
 	{
 		info._Invisible = true;
@@ -265,6 +310,7 @@ public class DrillScene
 
 		GameObject gm = new GameObject("PfGameManager");
 		GameManager manager = gm.AddComponent<GameManager>();
+		gm.AddComponent<UiClickTime>();   // the click delay runs while some scene holds one
 		manager._CountdownPrefab = EngineHost.Prefab(() =>
 		{
 			GameObject cd = new GameObject("PfCountdown3D", typeof(Camera));
@@ -300,7 +346,7 @@ public class DrillScene
 			UiItemInfo[] items = Texts("Score", "Timer", "PlayerName", "Meter", "Multiplier")
 				.Concat(new[] { Hidden(Item("Results", UiItemType.BITMAP)), Item("MeterPointer", UiItemType.BITMAP), Item("ScoreBoard", UiItemType.BITMAP, 3),
 					Item("PressAPlayer1", UiItemType.BITMAP), Item("PressAPlayer2", UiItemType.BITMAP),
-					Item("YouWinPlayer1", UiItemType.BITMAP), Item("YouWinPlayer2", UiItemType.BITMAP) }).ToArray();
+					Item("YouWinPlayer1", UiItemType.BITMAP), Item("YouWinPlayer2", UiItemType.BITMAP), Countdown() }).ToArray();
 			Ui<UiGameInstance>(Child(hud, name), items).enabled = false;
 		}
 

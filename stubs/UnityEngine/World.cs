@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -59,7 +60,9 @@ namespace UnityEngine
 		}
 
 		// a restart runs the game's scripts afresh: their static fields go back to what their initializers give
-		// (an initializer that needs another one's fields is run again after it)
+		// (an initializer that needs another one's fields is run again after it). Each type is first set up as the
+		// running game would, before any field is cleared; the runtime runs an initializer once only, so it is run
+		// again through a call of its own.
 		static void ResetGameStatics()
 		{
 			List<Type> types = new List<Type>();
@@ -67,13 +70,14 @@ namespace UnityEngine
 				if (a.GetName().Name == "Assembly-CSharp")
 					foreach (Type t in a.GetTypes())
 						if (!t.ContainsGenericParameters && !t.Name.StartsWith("<"))
-						{
-							foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-								if (!f.IsLiteral && !f.IsInitOnly)
-									f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-							if (t.TypeInitializer != null)
-								types.Add(t);
-						}
+							types.Add(t);
+			foreach (Type t in types)
+				RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (Type t in types)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && !f.IsInitOnly)
+						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			types.RemoveAll(t => t.TypeInitializer == null);
 			for (int n = -1; n != types.Count; )
 			{
 				n = types.Count;
@@ -81,10 +85,14 @@ namespace UnityEngine
 				{
 					try
 					{
-						t.TypeInitializer.Invoke(null, null);
+						DynamicMethod call = new DynamicMethod("", null, Type.EmptyTypes, t.Module, true);
+						ILGenerator il = call.GetILGenerator();
+						il.Emit(OpCodes.Call, t.TypeInitializer);
+						il.Emit(OpCodes.Ret);
+						((Action)call.CreateDelegate(typeof(Action)))();
 						return true;
 					}
-					catch (TargetInvocationException)
+					catch (Exception)
 					{
 						return false;
 					}

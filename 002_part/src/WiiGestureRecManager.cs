@@ -73,6 +73,8 @@ public class WiiGestureRecManager
 			do{
 				if( false == mMoteGestureInProgress){
 					if( ACC_TRIGGER_THRESHOLD < inputSrc.acceleration.magnitude ){
+						init_sample();
+						mGestureProcessed = false;
 						WiiGestureRecManager.last_acc  = inputSrc.acceleration;
 						mMoteGestureInProgress = true;
 					}
@@ -204,7 +206,6 @@ public class WiiGestureRecManager
 											
 						break;
 					}while(true);
-					break;
 	sample_collecting:
 					dir_nrm_pass_count++;
 					
@@ -224,6 +225,7 @@ public class WiiGestureRecManager
 						goto is_gesture_end;
 					}
 						yield return 0;
+					acc = WiiInput.GetControllerState(inControllerNum).acceleration;
 				}while(true);
 				
 	is_gesture_end:
@@ -239,7 +241,9 @@ public class WiiGestureRecManager
 				}
 				else{
 					mTempCoWiiCnt = 0;
-					goto collecting_remote;
+					yield return 0;
+					acc = WiiInput.GetControllerState(inControllerNum).acceleration;
+					goto is_gesture_end;
 				}
 				break;
 				
@@ -247,7 +251,7 @@ public class WiiGestureRecManager
         
 		
 			
-			yield return 0;
+			yield break;
 		}while(true);
     }
       
@@ -280,6 +284,8 @@ public class WiiGestureRecManager
 				// trigger to start
 				if( false == mNunchukGestureInProgress){
 					if( ACC_TRIGGER_THRESHOLD < inputSrc.nunchuk.acceleration.magnitude ){
+						init_sample();
+						mGestureProcessed = false;
 						WiiGestureRecManager.last_acc = inputSrc.nunchuk.acceleration;
 						mNunchukGestureInProgress = true;
 					}
@@ -413,7 +419,6 @@ public class WiiGestureRecManager
 											
 						break;
 					}while(true);
-					break;
 	sample_collecting:
 					dir_nrm_pass_count++;
 					
@@ -435,8 +440,10 @@ public class WiiGestureRecManager
 						break;
 					}
 						yield return 0;
+					acc = WiiInput.GetControllerState(inControllerNum).nunchuk.acceleration;
 				}while(true);
 			
+	is_gesture_end:
 				// check trigger to end
 				if( ACC_TRIGGER_THRESHOLD >= acc.magnitude){
 					mTempCoNunCnt ++;
@@ -450,21 +457,23 @@ public class WiiGestureRecManager
 				}
 				else{
 					mTempCoNunCnt = 0;
-					goto collecting_nun;
+					yield return 0;
+					acc = WiiInput.GetControllerState(inControllerNum).nunchuk.acceleration;
+					goto is_gesture_end;
 				}
 				break;
 				
 			}while(true);
 				
-			yield return 0;
+			yield break;
 		}while(true);
     }
 	
 	public System.Collections.IEnumerator GestureRecognize(uint inControllerNum){
 		do{
-			yield return GestureRecognizeWiiMote(inControllerNum);
-			yield return GestureRecognizeNunChuck(inControllerNum);
-			yield return 0;
+			for( IEnumerator e = GestureRecognizeWiiMote(inControllerNum); e.MoveNext();) yield return e.Current;
+			for( IEnumerator e = GestureRecognizeNunChuck(inControllerNum); e.MoveNext();) yield return e.Current;
+			yield break;
 		}while(true);
 	}
       
@@ -474,6 +483,7 @@ public class WiiGestureRecManager
 	}
 
 	private void init_sample(){
+			mWiiGestureDir = mNunGestureDir = Vector3.zero;
 			dir_nrm.x = 1f;
 			dir_nrm.y = 0f;
 			dir_nrm.z = 0f;

@@ -347,7 +347,9 @@ namespace UnityEngine
 			c.mEnd = y is WaitForEndOfFrame;
 			c.mFrame = c.mEnd ? Time.sFrame : Time.sFrame + 1;
 			c.mTime = y is WaitForSeconds w ? Time.sTime + w.mSeconds : 0;
-			c.mChild = y as Coroutine ?? (y is IEnumerator e ? StartRoutine(c.mOwner, e, null) : null);
+			// as in the engine of the time, only a Coroutine is waited for: any other value, an IEnumerator too, is not
+			// run and the routine goes on next frame
+			c.mChild = y as Coroutine;
 		}
 
 		static void Routines(bool end)

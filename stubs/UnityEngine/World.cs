@@ -61,8 +61,8 @@ namespace UnityEngine
 
 		// a restart runs the game's scripts afresh: their static fields go back to what their initializers give
 		// (an initializer that needs another one's fields is run again after it). Each type is first set up as the
-		// running game would, before any field is cleared; the runtime runs an initializer once only, so it is run
-		// again through a call of its own.
+		// running game would, before any field is cleared (one whose initializer fails stays as the runtime left it);
+		// the runtime runs an initializer once only, so it is run again through a call of its own.
 		static void ResetGameStatics()
 		{
 			List<Type> types = new List<Type>();
@@ -71,8 +71,18 @@ namespace UnityEngine
 					foreach (Type t in a.GetTypes())
 						if (!t.ContainsGenericParameters && !t.Name.StartsWith("<"))
 							types.Add(t);
-			foreach (Type t in types)
-				RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			types.RemoveAll(t =>
+			{
+				try
+				{
+					RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+					return false;
+				}
+				catch (TypeInitializationException)
+				{
+					return true;
+				}
+			});
 			foreach (Type t in types)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					if (!f.IsLiteral && !f.IsInitOnly)

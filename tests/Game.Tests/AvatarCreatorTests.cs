@@ -1,0 +1,136 @@
+using UnityEngine;
+using Xunit;
+
+public class AvatarCreatorTests : GameTest
+{
+	// the part catalogue comes from the avatar store's data or from the parts tables
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void APickedHairIsWornSavedWithTheProfileAndTheCreatorReturnsToTheMenu(bool useDB)
+	{
+		FrameworkScene.PartPrefab("PfHair01");
+		PlayerManager players = FrameworkScene.Players("Ann");
+		UiAVCreator ui = FrameworkScene.AvatarCreator(useDB);
+		EngineHost.RunFrames(3);
+
+		FrameworkScene.Click(ui, "BtnHair");
+		UiAVMenuHair menu = (UiAVMenuHair)ui.GetComponent(typeof(UiAVMenuHair));
+		EngineHost.RunFrames(10); // the icons load, one bundle a frame
+		FrameworkScene.Click(menu.FindItemAt(0));
+
+		Transform hair = AvAvatarCreator.mInstance.transform.Find(FrameworkScene.HEAD_BONE + "/Hair");
+		Assert.NotNull(hair);
+		Assert.Equal("TxHair01", ((Renderer)hair.GetComponent(typeof(Renderer))).material.mainTexture.name);
+
+		FrameworkScene.Click(ui, "BtnOK");
+		EngineHost.RunFrames(5);
+
+		AvatarData saved = players.pPlayers[0].pProfileData.pAvatarParts;
+		Assert.Same(saved, ProfileDisplayData.pInstance.pHeadDataAt[0]);
+		Assert.Contains(saved.pParts, p => p.PartType == "Hair" && p.Geometries[0] == "AvParts.unity3d/PfHair01" && p.Textures[0] == "AvTextures.unity3d/TxHair01");
+		Assert.Equal("Ann", ProfileDisplayData.pInstance.GetDisplayName(0));
+		Assert.Equal("GameMenu", WiiLoadTransition.mNextLevel); // through the load transition
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void ANewHeadKeepsTheFaceTheAvatarHad()
+	{
+		Transform headPrefab = FrameworkScene.PartPrefab("PfHead01");
+		((SkinnedMeshRenderer)headPrefab.GetComponent(typeof(SkinnedMeshRenderer))).sharedMesh = new Mesh();
+		FrameworkScene.Players("Ann");
+		UiAVCreator ui = FrameworkScene.AvatarCreator();
+		EngineHost.RunFrames(3);
+		Renderer head = (Renderer)AvAvatarCreator.mInstance.transform.Find(FrameworkScene.HEAD_BONE + "/Head").GetComponent(typeof(Renderer));
+		Texture eyes = new Texture2D(8, 8);
+		head.material.SetTexture(AvPart.SHADER_PROP_EYES, eyes);
+
+		FrameworkScene.Click(ui, "BtnHead");
+		EngineHost.RunFrames(10);
+		FrameworkScene.Click(((UiAVMenuHeads)ui.GetComponent(typeof(UiAVMenuHeads))).FindItemAt(0));
+
+		Assert.Same(((SkinnedMeshRenderer)headPrefab.GetComponent(typeof(SkinnedMeshRenderer))).sharedMesh, ((SkinnedMeshRenderer)head).sharedMesh);
+		Assert.Equal("TxHead01", head.material.mainTexture.name);
+		Assert.Same(eyes, head.material.GetTexture(AvPart.SHADER_PROP_EYES));
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void PickedEyesOpenAndBlinkOnTheHeadAndAreSaved()
+	{
+		FrameworkScene.Players("Ann");
+		UiAVCreator ui = FrameworkScene.AvatarCreator();
+		EngineHost.RunFrames(3);
+		Transform head = AvAvatarCreator.mInstance.transform.Find(FrameworkScene.HEAD_BONE + "/Head");
+		AvAvatarBlink blink = (AvAvatarBlink)head.gameObject.AddComponent(typeof(AvAvatarBlink));
+
+		FrameworkScene.Click(ui, "BtnEyes");
+		EngineHost.RunFrames(10);
+		FrameworkScene.Click(((UiAVMenuEyes)ui.GetComponent(typeof(UiAVMenuEyes))).FindItemAt(0));
+
+		Assert.Equal("TxEyesOpen01", blink._EyesOpen.name);
+		Assert.Equal("TxEyesClosed01", blink._EyesClosed.name);
+		Assert.Contains(AvAvatarCreator.mAvatarData.pParts, p => p.PartType == "Eyes" && p.Textures[0] == "AvTextures.unity3d/TxEyesOpen01" && p.Textures[1] == "AvTextures.unity3d/TxEyesClosed01");
+		AssertNoExceptions();
+	}
+
+	[Fact]
+	public void HandednessAndControlsChosenInTheCreatorAreSavedWithTheProfile()
+	{
+		PlayerManager players = FrameworkScene.Players("Ann");
+		UiAVCreator ui = FrameworkScene.AvatarCreator();
+		EngineHost.RunFrames(3);
+		Assert.Equal("Handedness: Right", ui.FindItem("Handedness").GetText());
+
+		FrameworkScene.Click(ui, "LeftHanded");
+		FrameworkScene.Click(ui, "Balanceboard");
+		FrameworkScene.Click(ui, "BtnOK");
+
+		ProfileData profile = players.pPlayers[0].pProfileData;
+		Assert.True(profile.pLeftHanded && profile.mToBeSaved);
+		Assert.Equal(InputStyle.NUNCHUK_WITH_BALANCE_BOARD, profile.pInputStyle);
+	}
+
+	[Fact]
+	public void HoldingTheArrowTurnsTheAvatarAtItsSpeed()
+	{
+		FrameworkScene.Players("Ann");
+		UiAVCreator ui = FrameworkScene.AvatarCreator();
+		EngineHost.RunFrames(3);
+		UiItem arrow = ui.FindItem("BtnAmAvatarScrollLt");
+		Vector2 p = ui.GUIToScreenPoint(arrow.LocalToRootPoint(new Vector2(2, 2)), true);
+
+		EngineHost.SetMouse(new Vector3(p.x, Screen.height - p.y, 0), true);
+		EngineHost.RunFrames(60);
+
+		Assert.Equal(ui._RotationSpeed, AvAvatarCreator.mInstance.transform.eulerAngles.y, 1);
+	}
+
+	[Fact]
+	public void AnAvatarBuiltFromAProfilesPartsWearsThemOnceTheyLoad()
+	{
+		FrameworkScene.PartPrefab("PfHair01");
+		AvatarData.SetDefault(((TextAsset)Resources.Load("DefaultPartsData")).bytes);
+		AvatarData data = AvatarData.CreateDefault();
+		data.SetGeometry("Hair", "AvParts.unity3d/PfHair01", 0);
+		data.SetStyleTexture("Hair", "AvTextures.unity3d/TxHair01");
+		data.SetGeometry("Hat", "NULL", 0);
+		data.SetGeometry("Top", "AvParts.unity3d/PfTop99", 0);
+		data.SetStyleTexture("Eyes", "AvTextures.unity3d/TxEyesOpen01", 0);
+		GameObject avatar = FrameworkScene.Avatar("Avatar");
+		Transform head = avatar.transform.Find(FrameworkScene.HEAD_BONE);
+		new GameObject("Hat").transform.parent = head;
+
+		data.Init(avatar);
+		Assert.False(data.pIsInitialized);
+		EngineHost.RunFrames(3); // one bundle a frame
+
+		Assert.True(data.pIsInitialized);
+		Renderer hair = (Renderer)head.Find("Hair").GetComponent(typeof(Renderer));
+		Assert.Equal("TxHair01", hair.material.mainTexture.name);
+		Assert.Null(head.Find("Hat")); // "NULL" takes the part off
+		Assert.NotNull(avatar.transform.Find("Legs/Root_J/Top")); // a part that did not load leaves the avatar's own
+		Assert.Equal("TxEyesOpen01", ((Renderer)head.Find("Head").GetComponent(typeof(Renderer))).material.GetTexture(AvPart.SHADER_PROP_EYES).name);
+	}
+}

@@ -22,7 +22,7 @@ namespace UnityEngine
 		internal static int sDefer, sAsset;
 		static List<Component> sPending = new List<Component>();
 		static readonly List<Coroutine> sRoutines = new List<Coroutine>();
-		static readonly Dictionary<(Type, string), MethodInfo> sMethods = new Dictionary<(Type, string), MethodInfo>();
+		static readonly Dictionary<(Type, string, Type), MethodInfo> sMethods = new Dictionary<(Type, string, Type), MethodInfo>();
 		static readonly object sNone = new object();
 		static double sFixed;
 		const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -295,15 +295,19 @@ namespace UnityEngine
 
 		internal static bool Send(Component c, string name, object arg) { return c is MonoBehaviour m && Call(m, name, arg) != sNone; }
 
-		// calls the script's method of that name (any access, the most derived declaration, 0 or 1 parameter)
+		// calls the script's method of that name (any access, the most derived declaration, 0 or 1 parameter; of two
+		// overloads, the one that takes the argument)
 		internal static object Call(MonoBehaviour b, string name, object arg)
 		{
 			MethodInfo m;
-			if (!sMethods.TryGetValue((b.GetType(), name), out m))
+			if (!sMethods.TryGetValue((b.GetType(), name, arg?.GetType()), out m))
 			{
 				for (Type t = b.GetType(); m == null && t != typeof(MonoBehaviour); t = t.BaseType)
-					m = Array.Find(t.GetMethods(All), x => x.Name == name && x.GetParameters().Length < 2);
-				sMethods[(b.GetType(), name)] = m;
+				{
+					MethodInfo[] all = Array.FindAll(t.GetMethods(All), x => x.Name == name && x.GetParameters().Length < 2);
+					m = Array.Find(all, x => x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType.IsInstanceOfType(arg)) ?? (all.Length > 0 ? all[0] : null);
+				}
+				sMethods[(b.GetType(), name, arg?.GetType())] = m;
 			}
 			if (m == null)
 				return sNone;

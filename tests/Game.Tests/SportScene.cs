@@ -23,6 +23,21 @@ public static class SportScene
 		EngineHost.Step();
 	}
 
+	// a swing that the gesture recognizer takes: the remote (or the Nunchuk) drawn back, through it for two frames,
+	// then at rest for a frame
+	public static void Swing(bool nunchuk, Vector3 direction)
+	{
+		Vector3 rest = new Vector3(0f, 0f, 1f);
+		foreach (Vector3 a in new[] { rest - 2.2f * direction, rest + 3f * direction, rest + 3f * direction, rest })
+		{
+			if (nunchuk)
+				EngineHost.WiiRemotes[0].nunchuk.acceleration = a;
+			else
+				EngineHost.WiiRemotes[0].acceleration = a;
+			EngineHost.Step();
+		}
+	}
+
 	// a race drill's racer "PfAvatar", carried by its controller along the track's splines, followed by the camera
 	public static GameObject Racer(GameObject gi)
 	{

@@ -21,7 +21,7 @@ public class IceSkatingTests : GameTest
 			.Select(i => new GameCalorie.EventCalories { _Calories = 0.5f }).ToArray();
 
 		SportScene.Racer(gi);
-		SportScene.Track(game, gi, 30f, new Vector3(0f, 1.5f, 15f), name => DrillScene.Child(gi, name, typeof(BoxCollider), typeof(Obstacle)));
+		SportScene.Track(game, gi, new Vector3(0f, 0f, 30f), new Vector3(0f, 1.5f, 15f), name => DrillScene.Child(gi, name, typeof(BoxCollider), typeof(Obstacle)));
 		DrillScene.Child(new GameObject("PfSoundChannels"), "MusicChannel");
 		foreach (string name in new[] { "_SpeedTrailParticleLeft", "_SpeedTrailParticleRight", "_ParticleGlideLeft", "_ParticleGlideRight", "_ImpactParticle", "_CameraSpeedLines", "_RunningSpeedLines" })
 			typeof(IceSkatingGame).GetField(name).SetValue(game, DrillScene.Child(gi, name, typeof(ParticleEmitter)));

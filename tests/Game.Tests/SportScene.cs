@@ -49,26 +49,27 @@ public static class SportScene
 		return avatar;
 	}
 
-	// the start marker and four straight pieces of track (each with its spline, length long), the three that loop
-	// with an obstacle at obstacleAt on the piece; the pool of obstacles
-	public static void Track(RaceSimulator game, GameObject gi, float length, Vector3 obstacleAt, Func<string, GameObject> obstacle)
+	// the start marker and four straight pieces of track (each with its spline from its start to its end, piece), the
+	// three that loop with an obstacle at obstacleAt on the piece; the pool of obstacles
+	public static void Track(RaceSimulator game, GameObject gi, Vector3 piece, Vector3 obstacleAt, Func<string, GameObject> obstacle)
 	{
 		game._PlayerMarker = DrillScene.Child(gi, "PlayerMarker").transform;
-		GameObject[] pieces = Enumerable.Range(0, 4).Select(i => Piece(gi, "Track" + i, length)).ToArray();
+		game._PlayerMarker.rotation = Quaternion.LookRotation(piece);
+		GameObject[] pieces = Enumerable.Range(0, 4).Select(i => Piece(gi, "Track" + i, piece)).ToArray();
 		game._Track = new RaceSimulator.Track { _Pieces = pieces.Select(p => new RaceSimulator.TrackPiece { _PieceObject = p, _Obstacles = new RaceSimulator.TrackObstacle[0] }).ToArray() };
-		game._TrackOffset = new Vector3(0f, 0f, length);
+		game._TrackOffset = piece;
 		RaceSimulator.TrackPiece[] looping = pieces.Skip(1).Select(p => new RaceSimulator.TrackPiece { _PieceObject = p,
 			_Obstacles = new[] { new RaceSimulator.TrackObstacle { _Position = obstacleAt } } }).ToArray();
 		game._ObstacleInfo = new RaceSimulator.ObstacleInfo { _Easy = looping, _Medium = looping, _Hard = looping };
 		game._Obstacles = Enumerable.Range(0, 4).Select(i => obstacle("Obstacle" + i)).ToArray();
 	}
 
-	static GameObject Piece(GameObject gi, string name, float length)
+	static GameObject Piece(GameObject gi, string name, Vector3 along)
 	{
 		GameObject piece = DrillScene.Child(gi, name);
 		GameObject spline = DrillScene.Child(piece, "Spline");
 		DrillScene.Child(spline, "Start");
-		DrillScene.Child(spline, "End").transform.localPosition = new Vector3(0f, 0f, length);
+		DrillScene.Child(spline, "End").transform.localPosition = along;
 		return piece;
 	}
 }

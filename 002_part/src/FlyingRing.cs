@@ -111,8 +111,8 @@ public class FlyingRing : GameInstance
 	
 	FlyingRingScoring mScoring;
 	
-	List<ObjectInfo> mRings;
-	List<ObjectInfo> mBlockers;
+	List<ObjectInfo> mRings = new List<ObjectInfo>();
+	List<ObjectInfo> mBlockers = new List<ObjectInfo>();
 	
 	Difficulty mCurrentDifficulty;
 	
@@ -121,7 +121,7 @@ public class FlyingRing : GameInstance
 	Transform mAvatarLegs;
 	Transform mWingPack;
 	
-	Vector3 mOffSet;
+	Vector3 mOffSet = new Vector3(0f, 0f, -SINGLE_TILE_LENGTH);
 	Vector3 mMaxOffSet;
 	Vector3 mAvatarPos;
 	

@@ -1,0 +1,143 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PinballTests : GameTest
+{
+	PinballDrill mGame;
+	GameObject mBall, mLane, mSpinner, mBumper, mWell, mStart, mFlipper;
+	float mFlipperSpin;
+	DrillScene mScene;
+	int mMeter;   // the meter shown last before the end
+
+	// the pinball scene: the table's first layout (its bumpers by difficulty, the flippers, the playing field, the
+	// plunger, the launch lane's one-way box, the start marker, a spinner, a big bumper, the drain), the two other
+	// layouts, the ball, the target that the drill copies along its target group, the camera
+	void Build(GameObject gi)
+	{
+		PinballDrill game = mGame = gi.AddComponent<PinballDrill>();
+		gi.AddComponent<PinballDrillCM>();
+		PinballScoring scoring = gi.AddComponent<PinballScoring>();
+		scoring._SpinnerHit = new GameScoring.ActionEntry { _ScoreValue = 5 };
+		scoring._OvalBumperHit = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 1 };
+		scoring._TargetHit = new GameScoring.ActionEntry { _ScoreValue = 20, _MeterValue = 2 };
+		scoring._TriangleBumperHit = scoring._DoubleStickBumperHit = new GameScoring.ActionEntry { _ScoreValue = 10 };
+		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 10)
+			.Select(i => new GameCalorie.EventCalories { _Calories = 0.5f }).ToArray();
+
+		GameObject layout = DrillScene.Child(gi, "PfGamelayout01");
+		DrillScene.Child(gi, "PfGamelayout02");
+		DrillScene.Child(gi, "PfGamelayout03");
+		GameObject bumpers = DrillScene.Child(layout, "Bumpers");
+		foreach (string level in new[] { "Easy", "Medium", "Hard" })
+			DrillScene.Child(bumpers, level);
+		mBumper = DrillScene.Child(bumpers.transform.Find("Easy").gameObject, "BigBumper", typeof(SphereCollider), typeof(PBBumperScript));
+		GameObject flippers = DrillScene.Child(layout, "Flippers");
+		mFlipper = DrillScene.Child(flippers, "PfFlipperLeft", typeof(Rigidbody), typeof(BoxCollider));
+		DrillScene.Child(flippers, "PfFlipperRight", typeof(Rigidbody), typeof(BoxCollider));
+		DrillScene.Child(DrillScene.Child(layout, "PfPinballDraw01"), "PlayingField");
+		DrillScene.Child(layout, "PrSpringPlunger");
+		DrillScene.Child(layout, "TargetObjects");
+		DrillScene.Child(DrillScene.Child(layout, "Vertical_TargetGroup_Left"), "Slot");
+		mStart = DrillScene.Child(layout, "StartMarker", typeof(BoxCollider));
+		mLane = DrillScene.Child(DrillScene.Child(layout, "Triggers"), "OneWayBox", typeof(BoxCollider));
+		mLane.collider.isTrigger = true;
+		mSpinner = DrillScene.Child(layout, "Spinner", typeof(PinballSpinnerScore));
+		mWell = DrillScene.Child(layout, "BottomWellTrigger", typeof(BoxCollider));
+		mBall = DrillScene.Child(gi, "Pinball", typeof(Rigidbody), typeof(SphereCollider), typeof(PBBallBehaviourScript));
+		DrillScene.Child(gi, "PfTarget");
+		gi.transform.Find("Camera").gameObject.AddComponent<PinballCamera>();
+		game._NumberParticles = new GameObject[0];
+		game._GameSounds = new PinballDrill.GameSounds();
+		game._MaxDistanceForPlunger = 1f;
+		game._GameTime = 30;
+	}
+
+	// the player's launch of each ball (the Plus button), then the physics, as the ball runs the table: up the lane and out of it, through the spinner (turned over), off the
+	// big bumper, through the first target, down to the flippers, where a flipper swinging sends it up again
+	void Roll(bool flip, System.Action launch)
+	{
+		DrillScene.Enter(mBall, mStart);
+		while (SportScene.Running && !mGame.pPlungerReleased)
+		{
+			launch();
+			Frames(1, flip);
+		}
+		Frames(20, flip);
+		mBall.SendMessage("OnTriggerExit", mLane.collider);
+		while (SportScene.Running)
+		{
+			foreach (Vector3 forward in new[] { Vector3.up, Vector3.down, Vector3.forward })
+			{
+				mSpinner.transform.forward = forward;
+				Frames(1, flip);
+			}
+			DrillScene.Hit(mBumper, mBall);
+			DrillScene.Enter(mBall, mScene.Instance.transform.Find("PfGamelayout01/Vertical_TargetGroup_Left/PfTarget0").gameObject);
+			mFlipperSpin = mFlipper.rigidbody.angularVelocity.magnitude;
+			if (!Frames(40, flip))
+			{
+				DrillScene.Enter(mBall, mWell);
+				return;
+			}
+		}
+	}
+
+	// frames as the ball rolls down, the player holding A (the flippers up) for the last ten when flip; whether a
+	// flipper swung
+	bool Frames(int n, bool flip)
+	{
+		for (int i = 0; i < n && SportScene.Running; i++)
+		{
+			if (flip && n - i == 10)
+				EngineHost.SetRemote(0, Vector3.zero, WiiButton.A);
+			EngineHost.Step();
+			if (mGame.mUi.mTimer > 0f)
+				mMeter = mScene.Meter;
+		}
+		EngineHost.SetRemote(0, Vector3.zero);
+		return mFlipper.rigidbody.angularVelocity.magnitude > mFlipperSpin;
+	}
+
+	// a good run launches each ball (Plus) and holds A as it comes down to the flippers; a poor one lets it drain
+	[Theory]
+	[InlineData(true, 1445, 10, 1)]   // 35 a run down the table (spinner 5, bumper 10, target 20), 0.5 a pull or release
+	[InlineData(false, 675, 10, 20)]  // a launch for each run
+	public void FlippersKeepTheBallScoring(bool flip, int score, int meter, int calories)
+	{
+		DrillScene s = mScene = new DrillScene("Pinball", DrillID.BalPinball, Build);
+		s.Start(GameManager.Difficulty.EASY);
+		while (SportScene.Running)
+			Roll(flip, () =>
+			{
+				EngineHost.SetRemote(0, Vector3.zero, WiiButton.PLUS);
+				EngineHost.Step();
+			});
+		s.RunToResults();
+		Assert.Equal((score, meter, calories), (s.ResultScore, mMeter, s.ResultCalories));
+	}
+
+	// on the board a dip that loads it launches the ball, and the weight on the board tilts the table
+	[Fact]
+	public void OnTheBoardADipLaunches()
+	{
+		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
+		DrillScene s = mScene = new DrillScene("Pinball", DrillID.BalPinball, Build);
+		s.Player.pInputStyle = InputStyle.REMOTE_WITH_BALANCE_BOARD;
+		s.Load();
+		s.ChooseDifficulty(GameManager.Difficulty.EASY);
+		s.Calibrate(40);
+		s.SkipHelp();
+		s.PressA();
+		s.RunCountdown();
+		while (SportScene.Running)
+			Roll(true, () =>
+			{
+				EngineHost.SetBoard(12, 12, 12, 12);
+				EngineHost.Step();
+				EngineHost.SetBoard(10, 10, 10, 10);
+			});
+		s.RunToResults();
+		Assert.Equal((1445, 2), (s.ResultScore, s.ResultCalories));   // the good run; standing tilts the table up once
+	}
+}

@@ -19,7 +19,8 @@ public class BicycleTrackTests : GameTest
 			.Select(i => new GameCalorie.EventCalories { _Calories = 0.25f }).ToArray();
 
 		SportScene.Bone(SportScene.Racer(gi), "Top").AddComponent<Animation>();   // the upper body leans on its own
-		SportScene.Track(game, gi, new Vector3(0f, 0f, -40f), new Vector3(0f, 0f, -20f), name => DrillScene.Child(gi, "Jump" + name, typeof(BoxCollider), typeof(Obstacle)));
+		SportScene.Track(game, gi, new Vector3(0f, 0f, -40f), new Vector3(0f, 0f, -20f),
+			name => DrillScene.Child(gi, "Jump" + name, typeof(BoxCollider), typeof(Obstacle)));
 		game._Bike = DrillScene.Child(gi, "Bike", typeof(Animation));
 		GameObject frame = DrillScene.Child(DrillScene.Child(game._Bike, "MainRoot"), "Bike_J");
 		DrillScene.Child(DrillScene.Child(frame, "Handle_J"), "F_Wheel_J").transform.localPosition = new Vector3(0f, 0.3f, 0.6f);
@@ -91,13 +92,7 @@ public class BicycleTrackTests : GameTest
 	public void OnTheBoardRockingPedals()
 	{
 		DrillScene s = Scene();
-		s.Player.pInputStyle = InputStyle.NUNCHUK_WITH_BALANCE_BOARD;
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		SportScene.StartOnBoard(s, InputStyle.NUNCHUK_WITH_BALANCE_BOARD);
 		Ride(s, 10, true, i =>
 		{
 			// onto the heels (or the toes), and the weight going off them again

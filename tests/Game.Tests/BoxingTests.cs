@@ -108,18 +108,15 @@ public class BoxingTests : GameTest
 	{
 		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		DrillScene s = new DrillScene("Boxing", DrillID.Boxing, Build);
-		s.Player.pInputStyle = InputStyle.NUNCHUK_WITH_BALANCE_BOARD;
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		SportScene.StartOnBoard(s, InputStyle.NUNCHUK_WITH_BALANCE_BOARD);
 		int score = 0;
 		Play(s, target =>
 		{
 			if (target.StartsWith("Kick"))
-				EngineHost.SetBoard(target.EndsWith("Left") ? 15 : 0, target.EndsWith("Left") ? 25 : 0, target.EndsWith("Left") ? 0 : 15, target.EndsWith("Left") ? 0 : 25);
+			{
+				bool left = target.EndsWith("Left");   // onto the other foot: the right (sensors 0, 1) or the left (2, 3)
+				EngineHost.SetBoard(left ? 15 : 0, left ? 25 : 0, left ? 0 : 15, left ? 0 : 25);
+			}
 			else if (target.StartsWith("Swipe"))
 				EngineHost.SetBoard(12, 12, 12, 12);
 			else

@@ -36,7 +36,8 @@ public class DodgeBallTests : GameTest
 		game._ThrowableMarker = DrillScene.Child(gi, "ThrowableMarker").transform;
 		game._ThrowableMarker.position = new Vector3(0f, 1f, 7f);
 		game._ThrowableMarker.rotation = game._Npc.transform.rotation;
-		game._ThrowableObjects = new[] { "Pail", "Octopus" }.Select(n => DrillScene.Child(gi, n, typeof(Rigidbody), typeof(SphereCollider), typeof(ThrowableObject))).ToArray();
+		game._ThrowableObjects = new[] { "Pail", "Octopus" }
+			.Select(n => DrillScene.Child(gi, n, typeof(Rigidbody), typeof(SphereCollider), typeof(ThrowableObject))).ToArray();
 		game._Ball = DrillScene.Child(gi, "BeachBall", typeof(Rigidbody), typeof(SphereCollider), typeof(ThrowableObject));
 		game._ThrowableShadowObjects = Enumerable.Range(0, 3).Select(i => DrillScene.Child(gi, "Shadow" + i, typeof(BlobToObject))).ToArray();
 		game._NpcShadowObject = DrillScene.Child(gi, "KickerShadow", typeof(BlobToObject));
@@ -71,7 +72,10 @@ public class DodgeBallTests : GameTest
 		}
 	}
 
-	IEnumerable<GameObject> Throwables { get { return mAvatar.transform.parent.GetComponentsInChildren(typeof(ThrowableObject)).Cast<ThrowableObject>().Select(t => t.gameObject); } }
+	IEnumerable<GameObject> Throwables
+	{
+		get { return mAvatar.transform.parent.GetComponentsInChildren(typeof(ThrowableObject)).Cast<ThrowableObject>().Select(t => t.gameObject); }
+	}
 
 	// the player's dodge: where each flying object will meet the player's front (across), the dodge that keeps the
 	// body (at +0.6 for a dodge left, -0.6 for a dodge right) clear of the pails and octopuses and in line with the balls
@@ -83,7 +87,8 @@ public class DodgeBallTests : GameTest
 			float value = 0f;
 			foreach (GameObject thrown in Throwables.Where(t => t.rigidbody.useGravity && !mThrown.Contains(t)))
 			{
-				Vector3 at = mAvatar.transform.InverseTransformPoint(thrown.transform.position), v = mAvatar.transform.InverseTransformDirection(thrown.rigidbody.velocity);
+				Vector3 at = mAvatar.transform.InverseTransformPoint(thrown.transform.position);
+				Vector3 v = mAvatar.transform.InverseTransformDirection(thrown.rigidbody.velocity);
 				if (v.z < 0f && Mathf.Abs(at.x + v.x * at.z / -v.z - body) < 0.5f)
 					value += thrown.name.Contains("BeachBall") ? 1f : -2f;
 			}
@@ -120,7 +125,8 @@ public class DodgeBallTests : GameTest
 	{
 		DrillScene s = new DrillScene("BallDodge", DrillID.BalBallDodge, Build);
 		s.Start(GameManager.Difficulty.EASY);
-		int lastMeter = Play(s, dodge ? body => EngineHost.WiiRemotes[0].verticalOrientation = new Vector2(0f, body > 0f ? -1f : body < 0f ? 1f : 0f) : null);
+		System.Action<float> turn = body => EngineHost.WiiRemotes[0].verticalOrientation = new Vector2(0f, body > 0f ? -1f : body < 0f ? 1f : 0f);
+		int lastMeter = Play(s, dodge ? turn : null);
 		s.RunToResults();
 		Assert.Equal((score, meter, calories), (s.ResultScore, lastMeter, s.ResultCalories));
 	}
@@ -131,13 +137,7 @@ public class DodgeBallTests : GameTest
 	{
 		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		DrillScene s = new DrillScene("BallDodge", DrillID.BalBallDodge, Build);
-		s.Player.pInputStyle = InputStyle.REMOTE_WITH_BALANCE_BOARD;
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 		Play(s, body => EngineHost.SetBoard(body < 0f ? 15 : 5, body < 0f ? 15 : 5, body > 0f ? 15 : 5, body > 0f ? 15 : 5));
 		s.RunToResults();
 		Assert.Equal(180, s.ResultScore);   // as the good run with the remote

@@ -25,7 +25,8 @@ public class FlyingRaceTests : GameTest
 		mAvatar.AddComponent<CharacterController>();
 		mAvatar.AddComponent<AvAvatarProperties>();
 		mAvatar.AddComponent<AvatarCollision>()._GameInstance = gi;
-		GameObject pivot = DrillScene.Child(DrillScene.Child(DrillScene.Child(mAvatar.transform.Find("Legs").gameObject, "WingPack", typeof(Animation)), "MainRoot"), "Pivot_J");
+		GameObject wings = DrillScene.Child(mAvatar.transform.Find("Legs").gameObject, "WingPack", typeof(Animation));
+		GameObject pivot = DrillScene.Child(DrillScene.Child(wings, "MainRoot"), "Pivot_J");
 		foreach (string side in new[] { "L", "R" })
 			DrillScene.Child(DrillScene.Child(DrillScene.Child(pivot, side + "_Wing01_J"), side + "_Wing02_J"), side + "_Wing03_J");
 		gi.transform.Find("Camera").gameObject.AddComponent<CaAvatarCam>();
@@ -102,13 +103,7 @@ public class FlyingRaceTests : GameTest
 	{
 		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		DrillScene s = new DrillScene("FlyingRingRace", DrillID.FlyingRingRace, Build);
-		s.Player.pInputStyle = InputStyle.NUNCHUK_WITH_BALANCE_BOARD;
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		SportScene.StartOnBoard(s, InputStyle.NUNCHUK_WITH_BALANCE_BOARD);
 		EngineHost.SetBoard(5, 5, 15, 15);
 		Fly(s, true, 0f);
 		s.RunToResults();

@@ -21,9 +21,11 @@ public class IceSkatingTests : GameTest
 			.Select(i => new GameCalorie.EventCalories { _Calories = 0.5f }).ToArray();
 
 		SportScene.Racer(gi);
-		SportScene.Track(game, gi, new Vector3(0f, 0f, 30f), new Vector3(0f, 1.5f, 15f), name => DrillScene.Child(gi, name, typeof(BoxCollider), typeof(Obstacle)));
+		SportScene.Track(game, gi, new Vector3(0f, 0f, 30f), new Vector3(0f, 1.5f, 15f),
+			name => DrillScene.Child(gi, name, typeof(BoxCollider), typeof(Obstacle)));
 		DrillScene.Child(new GameObject("PfSoundChannels"), "MusicChannel");
-		foreach (string name in new[] { "_SpeedTrailParticleLeft", "_SpeedTrailParticleRight", "_ParticleGlideLeft", "_ParticleGlideRight", "_ImpactParticle", "_CameraSpeedLines", "_RunningSpeedLines" })
+		foreach (string name in new[] { "_SpeedTrailParticleLeft", "_SpeedTrailParticleRight", "_ParticleGlideLeft", "_ParticleGlideRight",
+			"_ImpactParticle", "_CameraSpeedLines", "_RunningSpeedLines" })
 			typeof(IceSkatingGame).GetField(name).SetValue(game, DrillScene.Child(gi, name, typeof(ParticleEmitter)));
 		game._GameSounds = new IceSkatingGame.GameSounds { _SndSkatePush = new AudioClip[0] };
 		game._DifficultyOptions = new[] { new IceSkatingGame.DifficultyOptions { _OptimalZone = 0.2f, _SliderSpeed = 100f } };
@@ -121,13 +123,7 @@ public class IceSkatingTests : GameTest
 	public void OnTheBoardLeansSkateAndADipDucks()
 	{
 		DrillScene s = Scene();
-		s.Player.pInputStyle = InputStyle.REMOTE_WITH_BALANCE_BOARD;
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 		System.Action<double, double, double, double> weigh = (tr, br, tl, bl) =>
 		{
 			EngineHost.SetBoard(tr, br, tl, bl);

@@ -53,8 +53,9 @@ public class PinballTests : GameTest
 		game._GameTime = 30;
 	}
 
-	// the player's launch of each ball (the Plus button), then the physics, as the ball runs the table: up the lane and out of it, through the spinner (turned over), off the
-	// big bumper, through the first target, down to the flippers, where a flipper swinging sends it up again
+	// the player's launch of each ball, then the physics, as the ball runs the table: up the lane and out of it, through
+	// the spinner (turned over), off the big bumper, through the first target, down to the flippers, where a flipper
+	// swinging sends it up again
 	void Roll(bool flip, System.Action launch)
 	{
 		DrillScene.Enter(mBall, mStart);
@@ -123,13 +124,7 @@ public class PinballTests : GameTest
 	{
 		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		DrillScene s = mScene = new DrillScene("Pinball", DrillID.BalPinball, Build);
-		s.Player.pInputStyle = InputStyle.REMOTE_WITH_BALANCE_BOARD;
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 		while (SportScene.Running)
 			Roll(true, () =>
 			{

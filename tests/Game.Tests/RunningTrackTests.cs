@@ -18,7 +18,8 @@ public class RunningTrackTests : GameTest
 			.Select(i => new GameCalorie.EventCalories { _Calories = 0.1f }).ToArray();
 
 		SportScene.Racer(gi);
-		SportScene.Track(game, gi, new Vector3(0f, 0f, 20f), new Vector3(0f, 0f, 10f), name => DrillScene.Child(gi, name, typeof(BoxCollider), typeof(RunTrackBarrier)));
+		SportScene.Track(game, gi, new Vector3(0f, 0f, 20f), new Vector3(0f, 0f, 10f),
+			name => DrillScene.Child(gi, name, typeof(BoxCollider), typeof(RunTrackBarrier)));
 		game._DustParticle = EngineHost.Prefab(() => new GameObject("Dust", typeof(ParticleEmitter)));
 		game._CameraSpeedLines = DrillScene.Child(gi, "CameraSpeedLines", typeof(ParticleEmitter));
 		game._RunningSpeedLines = DrillScene.Child(gi, "RunningSpeedLines", typeof(ParticleEmitter));

@@ -8,6 +8,19 @@ public static class SportScene
 {
 	public static bool Running { get { return GameManager.mGameManagerState == GameManager.GameManagerState.GameInstanceRunning; } }
 
+	// a board drill started as the player goes through it: the board style, easy, the board check (40 kg spread evenly),
+	// the help, A, the countdown
+	public static void StartOnBoard(DrillScene s, InputStyle style)
+	{
+		s.Player.pInputStyle = style;
+		s.Load();
+		s.ChooseDifficulty(GameManager.Difficulty.EASY);
+		s.Calibrate(40);
+		s.SkipHelp();
+		s.PressA();
+		s.RunCountdown();
+	}
+
 	public static GameObject Bone(GameObject avatar, string name)
 	{
 		return avatar.GetComponentsInChildren(typeof(Transform)).Cast<Transform>().First(t => t.name == name).gameObject;
@@ -56,7 +69,8 @@ public static class SportScene
 		game._PlayerMarker = DrillScene.Child(gi, "PlayerMarker").transform;
 		game._PlayerMarker.rotation = Quaternion.LookRotation(piece);
 		GameObject[] pieces = Enumerable.Range(0, 4).Select(i => Piece(gi, "Track" + i, piece)).ToArray();
-		game._Track = new RaceSimulator.Track { _Pieces = pieces.Select(p => new RaceSimulator.TrackPiece { _PieceObject = p, _Obstacles = new RaceSimulator.TrackObstacle[0] }).ToArray() };
+		game._Track = new RaceSimulator.Track { _Pieces = pieces
+			.Select(p => new RaceSimulator.TrackPiece { _PieceObject = p, _Obstacles = new RaceSimulator.TrackObstacle[0] }).ToArray() };
 		game._TrackOffset = piece;
 		RaceSimulator.TrackPiece[] looping = pieces.Skip(1).Select(p => new RaceSimulator.TrackPiece { _PieceObject = p,
 			_Obstacles = new[] { new RaceSimulator.TrackObstacle { _Position = obstacleAt } } }).ToArray();

@@ -72,12 +72,7 @@ public class StepAerobicsTests : GameTest
 	{
 		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		DrillScene s = new DrillScene("StepAerobics", DrillID.StepAerobics, Build);
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 		int lastMeter = 0;
 		while (SportScene.Running)
 		{

@@ -68,7 +68,12 @@ public class TireRunTests : GameTest
 	void Settle(DrillScene s)
 	{
 		Vector3 before = Vector3.one * 1000f;
-		s.RunUntil(() => { bool still = (mAvatar.transform.position - before).sqrMagnitude < 1e-6f; before = mAvatar.transform.position; return still || !SportScene.Running; }, "the runner still");
+		s.RunUntil(() =>
+		{
+			bool still = (mAvatar.transform.position - before).sqrMagnitude < 1e-6f;
+			before = mAvatar.transform.position;
+			return still || !SportScene.Running;
+		}, "the runner still");
 	}
 
 	// each swing of the remote or the Nunchuk runs a row on (the feet in turn); a good run steps aside (the stick) from a

@@ -1,0 +1,67 @@
+using System;
+using System.Linq;
+using UnityEngine;
+
+// VolleyballScene: what the volleyball drills' levels hold in common (VBVolleyball's fields and children): the
+// player avatar (_Jumpee), the NPC (_BravilixNPC) with its head and palm bones, the target and the left and right
+// target spots, the balls, "AvatarStartMarker", the scoring (primary 5, meter 1; secondary 10, meter 2; each fail
+// drains 1) and a calorie for each direction (right, left, middle). The player stands at the start marker (0,0,12)
+// facing the NPC's side (-z): the player's left is +x.
+public static class VolleyballScene
+{
+	public const string Head = "MainRoot/Root_J/Spine01_J/Spine02_J/Spine03_J/Neck_J/Head_J";
+	public const string Palm = "MainRoot/Root_J/Spine01_J/Spine02_J/Spine03_J/L_Clav_J/L_Bic_J/L_Elb_J/L_ForArm_J/L_Wrst_J/L_Mid01_J";
+
+	public static T Build<T>(GameObject gi, string avatar, Type ball, int balls) where T : VBVolleyball
+	{
+		T game = gi.AddComponent<T>();
+		VolleyBallScoring scoring = gi.AddComponent<VolleyBallScoring>();
+		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 5, _MeterValue = 1, _NegativeMeterValue = 1 };
+		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 2, _NegativeMeterValue = 1 };
+		gi.AddComponent<GameCalorie>()._EventCalories = new[] { 0f, 1f, 1f, 1f }
+			.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
+		game._GameTime = 30;
+		game._NextBallTime = new VBVolleyball.NextBallTime();
+
+		game._Jumpee = DrillScene.Avatar(gi, avatar);
+		GameObject marker = DrillScene.Child(gi, "AvatarStartMarker");
+		marker.transform.position = new Vector3(0f, 0f, 12f);
+		marker.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+		game._BravilixNPC = Npc(gi, "PfBravilix");
+		game._TargetObject = DrillScene.Child(gi, "Target");
+		game._TargetLeft = DrillScene.Child(gi, "TargetLeft").transform;
+		game._TargetRight = DrillScene.Child(gi, "TargetRight").transform;
+		game._Ball = Enumerable.Range(0, balls).Select(i => DrillScene.Child(gi, "Volleyball" + i, typeof(Rigidbody), typeof(SphereCollider), ball)).ToArray();
+		return game;
+	}
+
+	// an NPC: AvAvatar, its animation and animation events on its root, the head and the palm bones
+	public static GameObject Npc(GameObject gi, string name)
+	{
+		GameObject npc = DrillScene.Child(gi, name, typeof(AvAvatar), typeof(Animation));
+		npc.AddComponent<AvAvatarAnim>()._Events = new AvAvatarAnimEvent[0];
+		foreach (string path in new[] { Head, Palm })
+		{
+			GameObject bone = npc;
+			foreach (string part in path.Split('/'))
+				bone = bone.transform.Find(part) != null ? bone.transform.Find(part).gameObject : DrillScene.Child(bone, part);
+		}
+		return npc;
+	}
+
+	// the ball in a state (the one served to the player: SERVE)
+	public static VBall Ball(VBVolleyball game, VBState state)
+	{
+		return game._Ball.Select(b => b.GetComponent<VBall>()).FirstOrDefault(b => b.pVBState == state);
+	}
+
+	// a swing of the remote (z over 1) with the Nunchuk stick to one side (x: +1 right, -1 left, 0 middle)
+	public static void Swing(float stick)
+	{
+		EngineHost.WiiRemotes[0].nunchuk.stick = new Vector2(stick, 0f);
+		EngineHost.SetRemote(0, new Vector3(0f, 0f, 2f));
+		EngineHost.Step();
+		EngineHost.SetRemote(0, Vector3.zero);
+		EngineHost.WiiRemotes[0].nunchuk.stick = Vector2.zero;
+	}
+}

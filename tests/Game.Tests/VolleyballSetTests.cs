@@ -1,0 +1,113 @@
+using UnityEngine;
+using Xunit;
+
+public class VolleyballSetTests : GameTest
+{
+	VolleyballSetDrill mGame;
+	GameObject mCourt;
+
+	// the set scene: the serving NPC across the net (at the origin), the player's team mate who runs to the left or
+	// the right spot by the net and spikes the set ball at the target on that side, the middle of the net
+	void Build(GameObject gi)
+	{
+		mGame = VolleyballScene.Build<VolleyballSetDrill>(gi, "PfAvatarVBallSet", typeof(VBallSet), 2);
+		gi.AddComponent<VolleyballSetDrillCM>();
+		mGame._BravilixNPC.AddComponent<CharacterController>();
+		GameObject server = mGame._JumpeeNPC = DrillScene.Avatar(gi, "PfJumpeeNPC");
+		Transform top = server.transform.Find("Legs/Root_J/Top");
+		top.gameObject.AddComponent<Animation>();
+		top.gameObject.AddComponent<AvAvatarAnim>()._Events = new AvAvatarAnimEvent[0];
+		foreach (string side in new[] { "L", "R" })
+			DrillScene.Child(top.Find("Root_Con/Spine01_J/Spine02_J/Spine03_J/" + side + "_Clav_J/" + side + "_Bic_J/" + side + "_Elb_J/" + side + "_Wrst_J").gameObject, side + "_Ind01_J");
+		mGame._TargetLeft.position = new Vector3(5f, 0f, 2f);
+		mGame._TargetRight.position = new Vector3(-5f, 0f, 2f);
+		mGame._BravilixLeft = Spot(gi, "BravilixLeft", new Vector3(3f, 0f, 10f));
+		mGame._BravilixRight = Spot(gi, "BravilixRight", new Vector3(-3f, 0f, 10f));
+		mGame._SpikePosL = Spot(gi, "SpikeLeft", new Vector3(3f, 3f, 9f));
+		mGame._SpikePosR = Spot(gi, "SpikeRight", new Vector3(-3f, 3f, 9f));
+		mGame._MiddleNet = Spot(gi, "MiddleNet", new Vector3(0f, 2f, 6f));
+		mCourt = DrillScene.Child(gi, "Court", typeof(BoxCollider));
+		mGame._Sounds = new VolleyballSetDrill.VBSetSounds();
+		mGame._SetDifficultyOptions = new VolleyballSetDrill.DifficultyOptions { _ValidSetDistance = new VolleyballSetDrill.ValidDistance { _Easy = 8f, _Medium = 8f, _Hard = 8f } };
+		mGame._ServeSpeed = 0.6f;
+		mGame._SetSpeed = 1f;
+		mGame._SpikeSpeed = 1f;
+		mGame._BravilixRepositionSpeed = 5f;
+		mGame._BravilixSpikeSpeed = 5f;
+	}
+
+	static Transform Spot(GameObject gi, string name, Vector3 at)
+	{
+		Transform spot = DrillScene.Child(gi, name).transform;
+		spot.position = at;
+		return spot;
+	}
+
+	DrillScene Start()
+	{
+		DrillScene s = new DrillScene("VolleyBallSet", DrillID.VBSet, Build);
+		s.Player.pInputStyle = InputStyle.NUNCHUK;
+		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
+		s.Start(GameManager.Difficulty.EASY);
+		return s;
+	}
+
+	// the served ball, once it is that close to the player
+	VBall Served(DrillScene s, float within)
+	{
+		VBall ball = null;
+		s.RunUntil(() => (ball = VolleyballScene.Ball(mGame, VBState.SERVE)) != null
+			&& (ball.transform.position - mGame._Jumpee.transform.position).magnitude < within, "the serve");
+		return ball;
+	}
+
+	// the stick to the side of the target that the drill holds up
+	float TowardsTarget { get { return mGame.mTarget == mGame.pTargetObjectL.transform ? -1f : 1f; } }
+
+	void Set(DrillScene s)
+	{
+		Served(s, 7f);
+		VolleyballScene.Swing(TowardsTarget);
+		s.RunUntil(() => s.Score > 0, "the spike on the target");
+	}
+
+	[Fact]
+	public void ASetThatTheMateSpikesOnTheTargetScoresAndABallThatHitsThePlayerDoesNot()
+	{
+		DrillScene s = Start();
+
+		// a set: the swing towards the target's side as the ball comes in reach; the mate spikes it onto the target
+		Set(s);
+		Assert.Equal(10, s.Score);
+		Assert.Equal(2, s.Meter);
+
+		// a miss: no swing, the ball hits the player
+		VBall ball = Served(s, 30f);
+		s.RunUntil(() => ball.transform.position.z > 11.5f, "the ball at the player");
+		DrillScene.Hit(ball.gameObject, mGame._Jumpee);
+		Assert.Equal(10, s.Score);
+		Assert.Equal(1, s.Meter);
+
+		s.RunToResults();
+		Assert.Equal(11, s.ResultScore);
+		Assert.Equal(1, s.ResultCalories);   // one set
+	}
+
+	// a set to the other side lands at the other mate's spot, one straight ahead in the net: no spike, the meter drops
+	[Theory]
+	[InlineData(-1f)]
+	[InlineData(0f)]
+	public void ASetAwayFromTheTargetIsNotSpiked(float side)
+	{
+		DrillScene s = Start();
+		Set(s);
+		VBall ball = Served(s, 7f);
+		Vector3 to = side == 0f ? mGame._MiddleNet.position : TowardsTarget < 0f ? mGame._BravilixRight.position : mGame._BravilixLeft.position;
+		VolleyballScene.Swing(side * TowardsTarget);
+		s.RunUntil(() => (ball.transform.position - to).magnitude < 0.3f, "the ball at " + to);
+		Assert.Equal(VBState.SET, ball.pVBState);
+		DrillScene.Hit(ball.gameObject, side == 0f ? mGame._MiddleNet.gameObject : mCourt);
+		Assert.Equal(10, s.Score);
+		Assert.Equal(1, s.Meter);
+	}
+}

@@ -67,7 +67,7 @@ public class VolleyballServeDrill : VBVolleyball
     private AvAvatarController mAvatarController;
     private Vector3 mUpVelocity;
     private float mDistFromGround = 0;
-    private VBServeAnims mVBServeAnims = null;
+    private VBServeAnims mVBServeAnims = new VBServeAnims();
     private bool mIsTargetPosSelected = false;
     private bool mServeThrowEventTriggered = false;
     private VBall mBallScript = null;

@@ -49,6 +49,16 @@ public static class VolleyballScene
 		return npc;
 	}
 
+	// a server's index-finger bones (the ball is held between them) and its upper body animated on its own
+	public static void Server(GameObject avatar)
+	{
+		Transform top = avatar.transform.Find("Legs/Root_J/Top");
+		top.gameObject.AddComponent<Animation>();
+		top.gameObject.AddComponent<AvAvatarAnim>()._Events = new AvAvatarAnimEvent[0];
+		foreach (string side in new[] { "L", "R" })
+			DrillScene.Child(top.Find("Root_Con/Spine01_J/Spine02_J/Spine03_J/" + side + "_Clav_J/" + side + "_Bic_J/" + side + "_Elb_J/" + side + "_Wrst_J").gameObject, side + "_Ind01_J");
+	}
+
 	// the ball in a state (the one served to the player: SERVE)
 	public static VBall Ball(VBVolleyball game, VBState state)
 	{

@@ -13,12 +13,7 @@ public class VolleyballSetTests : GameTest
 		mGame = VolleyballScene.Build<VolleyballSetDrill>(gi, "PfAvatarVBallSet", typeof(VBallSet), 2);
 		gi.AddComponent<VolleyballSetDrillCM>();
 		mGame._BravilixNPC.AddComponent<CharacterController>();
-		GameObject server = mGame._JumpeeNPC = DrillScene.Avatar(gi, "PfJumpeeNPC");
-		Transform top = server.transform.Find("Legs/Root_J/Top");
-		top.gameObject.AddComponent<Animation>();
-		top.gameObject.AddComponent<AvAvatarAnim>()._Events = new AvAvatarAnimEvent[0];
-		foreach (string side in new[] { "L", "R" })
-			DrillScene.Child(top.Find("Root_Con/Spine01_J/Spine02_J/Spine03_J/" + side + "_Clav_J/" + side + "_Bic_J/" + side + "_Elb_J/" + side + "_Wrst_J").gameObject, side + "_Ind01_J");
+		VolleyballScene.Server(mGame._JumpeeNPC = DrillScene.Avatar(gi, "PfJumpeeNPC"));
 		mGame._TargetLeft.position = new Vector3(5f, 0f, 2f);
 		mGame._TargetRight.position = new Vector3(-5f, 0f, 2f);
 		mGame._BravilixLeft = Spot(gi, "BravilixLeft", new Vector3(3f, 0f, 10f));

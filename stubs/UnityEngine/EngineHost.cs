@@ -29,8 +29,8 @@ namespace UnityEngine
 			WriteLog("Exception: " + e);
 		}
 
-		// destroys everything (kept and prefab objects too) and clears time, input, resources and pending loads;
-		// registered levels stay (the game's statics start afresh last, with PlayerPrefs already empty)
+		// destroys everything (kept and prefab objects too) and clears time, input, resources, pending loads and the
+		// registered levels (the game's statics start afresh last, with PlayerPrefs already empty)
 		public static void Reset()
 		{
 			Exceptions.Clear();

@@ -121,7 +121,7 @@ public class QBPassGame : FootballCommon
 	int mNumOfAi = 0;
 	
 	bool mIsLefHanded = false;
-	bool mBallAvailable = false;
+	bool mBallAvailable = true;
 	bool mLeftMove = false;
 	
 	GameState mGameState = GameState.Countdown;
@@ -346,6 +346,32 @@ public class QBPassGame : FootballCommon
 		{
 			SendInputEvent( new QBPassEvent( 0.0f, Movement.Right ) );
 		}
+	}
+	
+	// A throw (no movement) of the given speed while the ball is in hand; a side step towards the left or right end,
+	// with or without the ball, which goes on until the end is near
+	public override void OnInputEvent( InputEvent inEvent )
+	{
+		QBPassEvent evt = inEvent as QBPassEvent;
+		if( evt == null || ( mGameState != GameState.Idle && mGameState != GameState.Move && mGameState != GameState.Wait ) )
+		{
+			return;
+		}
+		
+		if( evt.pMove == Movement.None )
+		{
+			if( mBallAvailable && mGameState != GameState.Wait )
+			{
+				mBallSpeed = evt.pThreshold;
+				ChangeState( GameState.Throw );
+			}
+			return;
+		}
+		
+		mLeftMove = ( evt.pMove == Movement.Left );
+		mEndPos = mLeftMove ? _LeftEnd.transform.position : _RightEnd.transform.position;
+		mPlane = new Plane( mLeftMove ? -mAvatar.transform.right : mAvatar.transform.right, mEndPos );
+		ChangeState( GameState.Move );
 	}
 	
 	public override void OnRestartGame()

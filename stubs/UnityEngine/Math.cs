@@ -404,6 +404,12 @@ namespace UnityEngine
 		public Vector3 normal;
 		public float distance;
 
+		public Plane(Vector3 inNormal, Vector3 inPoint)
+		{
+			normal = inNormal.normalized;
+			distance = -Vector3.Dot(normal, inPoint);
+		}
+
 		public bool GetSide(Vector3 point) => Vector3.Dot(normal, point) + distance > 0f;
 	}
 }

@@ -318,7 +318,7 @@ public class AvPartAssets : MonoBehaviour
 			if (mCurStoreIdx == (mStoreIDs.Length - 1))
 				return;
 			mCurStoreIdx++;
-			ItemsInStoreData.Load(mStoreIDs[mCurStoreIdx], gameObject);
+			ItemsInStoreData.Load(mStoreIDs[mCurStoreIdx], _AvatarPartsTable.bytes, gameObject);
 		}
 	}
 

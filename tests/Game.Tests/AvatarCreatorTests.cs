@@ -34,6 +34,22 @@ public class AvatarCreatorTests : GameTest
 		AssertNoExceptions();
 	}
 
+	// each store the creator is given is loaded in turn; the catalogue is ready after the last
+	[Fact]
+	public void EveryStoreGivenIsLoadedBeforeTheCatalogueIsReady()
+	{
+		FrameworkScene.Players("Ann");
+		UiAVCreator ui = FrameworkScene.AvatarCreator();
+		ui._StoreIDs = new[] { ItemsInStoreData.STORE_TYPE_AVATAR, ItemsInStoreData.STORE_TYPE_ITEM };
+		EngineHost.RunFrames(3);
+		FrameworkScene.Click(ui, "BtnHair"); // the first part menu shown loads the catalogue
+		EngineHost.RunFrames(3);
+
+		Assert.False(AvPartAssets.mIsLoading);
+		Assert.NotNull(ItemsInStoreData.FindStore(ItemsInStoreData.STORE_TYPE_ITEM).mItems);
+		AssertNoExceptions();
+	}
+
 	[Fact]
 	public void ANewHeadKeepsTheFaceTheAvatarHad()
 	{

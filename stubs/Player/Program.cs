@@ -1,3 +1,4 @@
+// Stand-in for the host program that loads the game (not the real engine player): the start.
 using System;
 using System.IO;
 using UnityEngine;

@@ -1,3 +1,4 @@
+// Stand-in for the engine scenes "Startup" and "LoadTransition" (not the real scenes): built in code by the start and the tests.
 using UnityEngine;
 
 // What the first scene ("Startup") holds, the objects that live through level changes, and the "LoadTransition"

@@ -2,13 +2,10 @@
 using UnityEngine;
 
 [System.Serializable]
-public class ItemResNameData
+public abstract class ItemResNameData
 {
 	public string _ResName = "";
 	public string _ResBundleName = "";
 
-	public virtual Object LoadRes(RsBundle bd)
-	{
-		return bd.Load(_ResName);
-	}
+	public abstract Object LoadRes(RsBundle bd);
 }

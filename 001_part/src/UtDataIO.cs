@@ -20,7 +20,7 @@ public static class UtDataIO
 			}
 			else if (table == null && name != null)
 			{
-				table = new UtTable(name, line);
+				table = new UtTable(line);
 				inTables[name] = table;
 			}
 			else if (table != null)

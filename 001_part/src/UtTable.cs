@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Text;
 using UnityEngine;
 
 public class UtTable : IEnumerable
@@ -67,14 +66,12 @@ public class UtTable : IEnumerable
 		}
 	}
 
-	private string mName;
 	private string[] mFields;
 	private string[] mTypes;
 	private List<object[]> mRows = new List<object[]>();
 
-	public UtTable(string inName, string inHeader)
+	public UtTable(string inHeader)
 	{
-		mName = inName;
 		string[] cols = inHeader.Split('\t');
 		mFields = new string[cols.Length];
 		mTypes = new string[cols.Length];
@@ -152,20 +149,5 @@ public class UtTable : IEnumerable
 	{
 		for (int i = 0; i < mRows.Count; i++)
 			yield return new Record(this, i);
-	}
-
-	public override string ToString()
-	{
-		StringBuilder sb = new StringBuilder("[" + mName + "] " + string.Join("\t", mFields));
-		foreach (object[] row in mRows)
-		{
-			sb.Append('\n');
-			for (int i = 0; i < row.Length; i++)
-			{
-				object[] a = row[i] as object[];
-				sb.Append((i > 0 ? "\t" : "") + ((a != null) ? string.Join("|", a) : Convert.ToString(row[i], CultureInfo.InvariantCulture)));
-			}
-		}
-		return sb.ToString();
 	}
 }

@@ -60,7 +60,6 @@ public class WiiManager : MonoBehaviour
 		}
 		ProductData.pInstance = new ProductData();
 		ProfileDisplayData.pInstance = new ProfileDisplayData();
-		Debug.Log("WiiManager: started, reading the save data");
 	}
 
 	void Update()
@@ -272,7 +271,6 @@ public class WiiManager : MonoBehaviour
 			ProfileDisplayData.pInstance = (lUserIcons != null) ? lUserIcons : ProfileDisplayData.pInstance;
 			mStartComplete = true;
 			mIsLoaded = (mLoadSlots.Count == 0);
-			Debug.Log("WiiManager: save data read" + (lProduct != null ? "" : " (none yet)"));
 		}
 		if (mSaveProfiles)
 		{

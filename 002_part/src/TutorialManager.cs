@@ -14,14 +14,11 @@ public class TutorialManager : MonoBehaviour
 	private static List<string> mPlayed = new List<string>();
 
 	private UtTable mTable = null;
-	private string mName = "";
 	private int mPriority = 0;
-	private GameObject mMsgObject = null;
 	private int mStep = -1;
 	private float mStepEnd = 0.0f;
 	private string mText = "";
 
-	// inMsgObject, when given, receives "OnTutorialDone" with the tutorial's name at its end.
 	public static bool StartTutorial(TextAsset inTables, string inName, bool inPlayOnce, int inPriority, GameObject inMsgObject)
 	{
 		if (inPlayOnce && mPlayed.Contains(inName))
@@ -45,9 +42,7 @@ public class TutorialManager : MonoBehaviour
 		}
 		mPlayed.Add(inName);
 		mInstance.mTable = table;
-		mInstance.mName = inName;
 		mInstance.mPriority = inPriority;
-		mInstance.mMsgObject = inMsgObject;
 		mInstance.mStep = -1;
 		mInstance.mStepEnd = 0.0f;
 		return true;
@@ -75,10 +70,6 @@ public class TutorialManager : MonoBehaviour
 			return;
 		}
 		mTable = null;
-		if (mMsgObject != null)
-		{
-			mMsgObject.SendMessage("OnTutorialDone", mName, SendMessageOptions.DontRequireReceiver);
-		}
 	}
 
 	void OnGUI()

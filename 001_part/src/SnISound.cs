@@ -1,6 +1,4 @@
 // A playable sound definition.
 public interface SnISound
 {
-	SnIChannel Play();
-	SnIChannel Play(bool inForce);
 }

@@ -15,7 +15,6 @@ public class CoIdleManager : MonoBehaviour
 
 	public void StartIdles()
 	{
-		StopCoroutine("PlayIdles");
 		StartCoroutine("PlayIdles");
 	}
 

@@ -1,6 +1,5 @@
 // A panel registered with its parent interface (component named _ParentInterfaceName on the same object): hidden until the parent's item _OpenBtnName is clicked.
 using System;
-using UnityEngine;
 
 public class UiPopup : UiInterface
 {
@@ -12,11 +11,6 @@ public class UiPopup : UiInterface
 	public override void Start()
 	{
 		UiInterface parentInt = (UiInterface)gameObject.GetComponent(_ParentInterfaceName);
-		if (parentInt == null)
-		{
-			Debug.LogError("Popup parent " + _ParentInterfaceName + " not found");
-			return;
-		}
 		mOpenItem = parentInt.FindItem(_OpenBtnName);
 		parentInt.AddPopup(this);
 	}

@@ -128,7 +128,6 @@ public class SnChannel : MonoBehaviour, SnIChannel
 			GameObject go = new GameObject(inPool.name + "Channel" + channels.Length);
 			go.transform.parent = inPool;
 			go.transform.localPosition = Vector3.zero;
-			go.AddComponent(typeof(AudioSource));
 			return go.AddComponent(typeof(SnChannel)) as SnChannel;
 		}
 		return inForce ? steal : null;

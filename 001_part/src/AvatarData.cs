@@ -405,28 +405,18 @@ public class AvatarData
 	// The data's entry for a part type, added (from the defaults) when missing.
 	private AvatarDataPart GetPart(string inPartType)
 	{
-		if (mParts != null)
+		AvatarDataPart part = FindPart(mParts, inPartType);
+		if (part == null)
 		{
-			foreach (AvatarDataPart part in mParts)
-			{
-				if (part.PartType == inPartType)
-				{
-					return part;
-				}
-			}
+			AvatarDataPart def = FindPart(mDefault.mParts, inPartType);
+			part = AddPart((def != null) ? CopyPart(def) : new AvatarDataPart(inPartType));
 		}
-		AvatarDataPart added = null;
-		if (mDefault.mParts != null)
-		{
-			foreach (AvatarDataPart part in mDefault.mParts)
-			{
-				if (part.PartType == inPartType)
-				{
-					added = CopyPart(part);
-				}
-			}
-		}
-		return AddPart(added ?? new AvatarDataPart(inPartType));
+		return part;
+	}
+
+	private static AvatarDataPart FindPart(AvatarDataPart[] inParts, string inPartType)
+	{
+		return (inParts == null) ? null : Array.Find(inParts, p => p.PartType == inPartType);
 	}
 
 	private AvatarDataPart AddPart(AvatarDataPart inPart)

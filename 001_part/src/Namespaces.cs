@@ -1,28 +1,5 @@
 // These namespaces are imported by some files but nothing from them is used: they only need to exist.
-namespace RENTELIO.Social
-{
-	internal static class NamespaceAnchor
-	{
-	}
-}
-
-namespace VeldaLin.Common
-{
-	internal static class NamespaceAnchor
-	{
-	}
-}
-
-namespace VeldaLin.Wii
-{
-	internal static class NamespaceAnchor
-	{
-	}
-}
-
-namespace VeldaLin.Iphone
-{
-	internal static class NamespaceAnchor
-	{
-	}
-}
+namespace RENTELIO.Social { }
+namespace VeldaLin.Common { }
+namespace VeldaLin.Wii { }
+namespace VeldaLin.Iphone { }

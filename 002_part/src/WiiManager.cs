@@ -324,21 +324,15 @@ public class WiiManager : MonoBehaviour
 		NVFile lFile = new NVFile();
 		yield return lFile.Create(inName, NAND_PERM_OWNER_RW, 0);
 		yield return lFile.Open(inName, Access.WRITE);
-		bool lOk = lFile.success;
-		if (lOk)
+		if (lFile.success)
 		{
 			AlignedBuffer lBuffer = new AlignedBuffer((lData.Length + 4 + 31) & ~31, AlignedBuffer.Memory.Mem2, 32);
 			lBuffer.CopyFrom(BitConverter.GetBytes(lData.Length), 0, 0, 4);
 			lBuffer.CopyFrom(lData, 0, 4, lData.Length);
 			yield return lFile.Write(lBuffer, lBuffer.length);
-			lOk = lFile.success;
 			yield return lFile.Close();
 		}
 		lFile.Dispose();
-		if (!lOk)
-		{
-			Debug.LogError("WiiManager: could not write " + inName);
-		}
 	}
 
 	IEnumerator ReadFile(string inName)
@@ -380,9 +374,8 @@ public class WiiManager : MonoBehaviour
 		{
 			return new DataContractSerializer(inType).ReadObject(new MemoryStream(mReadData));
 		}
-		catch (Exception e)
+		catch (Exception)
 		{
-			Debug.LogError("WiiManager: bad save data: " + e.Message);
 			return null;
 		}
 	}

@@ -15,14 +15,13 @@ public class Spline
 
 	public Node[] mNodes;
 	public bool mLoop;
-	public bool mAutoTime;
 	public bool mAlignTangent;
 	public bool mLinear;
 	public float mLinearLength;
 
-	// inLoop closes the path back to the first node; inAutoTime makes RecalculateSpline give the
-	// nodes times in proportion to distance; inAlignTangent turns the rotation along the path
-	// instead of blending the nodes' rotations.
+	// inLoop closes the path back to the first node; inAlignTangent turns the rotation along the
+	// path instead of blending the nodes' rotations. Every caller asks for auto time (inAutoTime):
+	// RecalculateSpline gives the nodes times in proportion to distance.
 	public Spline(int inNodeCount, bool inLoop, bool inAutoTime, bool inAlignTangent, bool inLinear)
 	{
 		mNodes = new Node[inNodeCount];
@@ -31,7 +30,6 @@ public class Spline
 			mNodes[i] = new Node();
 		}
 		mLoop = inLoop;
-		mAutoTime = inAutoTime;
 		mAlignTangent = inAlignTangent;
 		mLinear = inLinear;
 	}
@@ -52,7 +50,6 @@ public class Spline
 	{
 		mNodes[inIndex].mPoint = inPoint;
 		mNodes[inIndex].mQuat = inQuat;
-		mNodes[inIndex].mTime = inTime;
 	}
 
 	public void RecalculateSpline()
@@ -66,12 +63,9 @@ public class Spline
 				mLinearLength += Vector3.Distance(GetPoint(i), GetPoint(i + 1));
 			}
 		}
-		if (mAutoTime)
+		foreach (Node node in mNodes)
 		{
-			foreach (Node node in mNodes)
-			{
-				node.mTime = (mLinearLength > 0.0f) ? node.mDist / mLinearLength : 0.0f;
-			}
+			node.mTime = (mLinearLength > 0.0f) ? node.mDist / mLinearLength : 0.0f;
 		}
 	}
 

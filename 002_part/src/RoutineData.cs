@@ -125,13 +125,12 @@ public class RoutineData
 	public AchievementData.GameInfo GetGameInfo(DrillID inRoutineId)
 	{
 		Routine routine = GetRoutine(inRoutineId);
-		GameObject dataObject = GameObject.Find("PfAchievementData");
-		if (routine == null || dataObject == null)
+		if (routine == null)
 		{
 			return null;
 		}
 
-		AchievementData data = dataObject.GetComponent(typeof(AchievementData)) as AchievementData;
+		AchievementData data = GameObject.Find("PfAchievementData").GetComponent(typeof(AchievementData)) as AchievementData;
 		AchievementData.GameInfo info = new AchievementData.GameInfo();
 		info._Drill = inRoutineId;
 		info._Score = new AchievementData.Goals();

@@ -8,7 +8,7 @@ public static class UtDataIO
 	{
 		UtTable table = null;
 		string name = null;
-		foreach (string raw in Encoding.UTF8.GetString(inData).TrimStart('\uFEFF').Split('\n'))
+		foreach (string raw in Encoding.UTF8.GetString(inData).Split('\n'))
 		{
 			string line = raw.TrimEnd('\r');
 			if (line.Trim().Length == 0 || line.StartsWith("//"))

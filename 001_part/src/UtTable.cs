@@ -89,7 +89,7 @@ public class UtTable : IEnumerable
 		object[] row = new object[mFields.Length];
 		for (int i = 0; i < row.Length && i < cells.Length; i++)
 		{
-			string cell = cells[i].TrimEnd('\r');
+			string cell = cells[i];
 			if (mTypes[i].EndsWith("[]"))
 			{
 				string type = mTypes[i].Substring(0, mTypes[i].Length - 2);

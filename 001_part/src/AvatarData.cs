@@ -243,7 +243,9 @@ public class AvatarData
 				continue;
 			}
 			AvatarDataPart part = GetPart(type);
-			foreach (string name in Concat(part.Geometries, part.Textures))
+			List<string> names = new List<string>(part.Geometries ?? new string[0]);
+			names.AddRange(part.Textures ?? new string[0]);
+			foreach (string name in names)
 			{
 				if (IsAssetName(name) && !mAssets.ContainsKey(name))
 				{
@@ -370,20 +372,6 @@ public class AvatarData
 	private static bool IsAssetName(string inName)
 	{
 		return inName != null && inName != EMPTY && inName.Contains("/");
-	}
-
-	private static string[] Concat(string[] inA, string[] inB)
-	{
-		List<string> all = new List<string>();
-		if (inA != null)
-		{
-			all.AddRange(inA);
-		}
-		if (inB != null)
-		{
-			all.AddRange(inB);
-		}
-		return all.ToArray();
 	}
 
 	private static string[] SetAt(string[] inArray, int inIndex, string inValue)

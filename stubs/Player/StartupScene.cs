@@ -7,9 +7,10 @@ public static class StartupScene
 {
 	public const string FIRST_LEVEL = "Startup";
 
-	public static void Register()
+	// dress: what a test adds to the first scene's objects before they wake
+	public static void Register(System.Action dress = null)
 	{
-		EngineHost.RegisterLevel(FIRST_LEVEL, Build);
+		EngineHost.RegisterLevel(FIRST_LEVEL, () => { Build(); if (dress != null) dress(); });
 		EngineHost.RegisterLevel(WiiLoadTransition.TRANSITION_LEVEL, () => new GameObject("PfWiiLoadTransition", typeof(WiiLoadTransition)));
 	}
 

@@ -5,9 +5,9 @@ using Xunit;
 
 // DrillScene: what every drill level holds as GameManager expects it, and the player's way through a session.
 //   var s = new DrillScene("BballLungePass", DrillID.BBLungPass, gi => { gi.AddComponent<MyGame>(); ... });
-//     builds the first scene's kept objects (WiiManager, PlayerManager with profile 1 "Ann" as player 1, pause menu,
-//     "PfUiGenericDB", ProfileSnap, "PfAchievementData") and registers the level; the hook adds the drill's
-//     GameInstance, controller manager, scoring, calories and scene children to "PfGameInstance".
+//     starts the first scene as the program does (SystemScene.Start), profile 1 "Ann" as player 1, and registers the
+//     level; the hook adds the drill's GameInstance, controller manager, scoring, calories and scene children to
+//     "PfGameInstance".
 //   s.Start(GameManager.Difficulty.EASY) = Load() (quick play: RsResourceManager.LoadLevel, as UiLocationMenu does),
 //     ChooseDifficulty() (a click on UiControlsSelection), SkipHelp() (A), PressA() (remote A), RunCountdown().
 //   The test then drives the drill (EngineHost.SetRemote/SetBoard, Hit(...) for physics messages), reads Score/Meter
@@ -37,10 +37,8 @@ public class DrillScene
 		Level = level;
 		GameManager.mDrillId = drill;
 		GameManager.mGamePlayMode = GamePlayMode.QUICK_PLAY;
-		EngineHost.RegisterLevel(WiiLoadTransition.TRANSITION_LEVEL, () => new GameObject("WiiLoadTransition", typeof(WiiLoadTransition)));
 		EngineHost.RegisterLevel(level, () => BuildLevel(buildInstance));
-		EngineHost.Build(BuildFirstScene);
-		EngineHost.Step();
+		SystemScene.Start();
 		ProfileDisplayData.pInstance.pDisplayNames[0] = "Ann";
 		ProfileDisplayData.pInstance.pHeadDataAt[0] = AvatarData.CreateDefault();
 		Player.mProfileID = 1;
@@ -274,36 +272,6 @@ public class DrillScene
 		T ui = go.AddComponent<T>();
 		ui._ItemInfo = items;
 		return ui;
-	}
-
-	void BuildFirstScene()
-	{
-		GameObject wii = new GameObject("WiiManager", typeof(WiiErrorTest));
-		wii.AddComponent<WiiManager>()._InterfaceMask = Blank;
-		WiiLoadingScreen loading = new GameObject("WiiLoadingScreen").AddComponent<WiiLoadingScreen>();
-		loading._FadeTexture = Blank;
-		loading._FadeTime = 0.5f;
-		new GameObject("PlayerManager").AddComponent<PlayerManager>()._DefaultPartsData = Resources.Load("DefaultPartsData") as TextAsset;
-		UiItemInfo[] dialog = { Item("TxtDialog", UiItemType.TEXT), Item("AButton"), Item("YesBtn"), Item("NoBtn"), Item("OKBtn"), Item("CloseBtn") };
-		GameObject db = new GameObject("PfUiGenericDB");
-		Ui<UiGenericDB>(db, dialog);
-		Ui<UiGenericMsgBox>(db, dialog);
-		Ui<UiPauseMenu>(new GameObject("PfUiPauseMenu"), Item("Resume"), Item("Quit"), Item("Retry"), Item("Help"));
-		GameObject snap = new GameObject("ProfileSnap");
-		Child(snap, "SnapCamera", typeof(Camera));
-		Child(snap, "Pointlight", typeof(Light));
-		ProfileSnap ps = snap.AddComponent<ProfileSnap>();
-		ps._TargetObject = EngineHost.Prefab(() => new GameObject("PfSnapAvatar", typeof(AvAvatar), typeof(AvAvatarProperties)));
-		ps._TargetTextures = Enumerable.Range(0, 7).Select(i => new RenderTexture(64, 64, 16)).ToArray();
-		AchievementData ach = new GameObject("PfAchievementData").AddComponent<AchievementData>();
-		ach._GameInfo = Enumerable.Range(0, 18).Select(i => new AchievementData.GameInfo
-		{
-			_Drill = (DrillID)i,
-			_Score = new AchievementData.Goals { _Gold = 300, _Silver = 200, _Bronze = 100 },
-			_Calories = new AchievementData.Goals { _Gold = 30, _Silver = 20, _Bronze = 10 },
-			_PlayTime = new AchievementData.Goals { _Gold = 3600, _Silver = 1800, _Bronze = 600 },
-		}).ToArray();
-		ach._CoinTextures = new AchievementData.CoinTextures { _Gold = Blank, _Silver = Blank, _Bronze = Blank };
 	}
 
 	void BuildLevel(Action<GameObject> buildInstance)

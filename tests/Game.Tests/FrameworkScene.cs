@@ -7,8 +7,14 @@ public static class FrameworkScene
 	// and size from _TextRect)
 	public static UiItemInfo Item(string name, UiItemType type, params UiItemInfoC[] children)
 	{
-		sRow++;
-		return new UiItemInfo { _Name = name, _Type = type, _Pos = new Vector3(0, sRow * 24), _TextRect = new Rect(0, sRow * 24, 60, 20), _ChildItems = children };
+		return Place(new UiItemInfo { _Name = name, _Type = type, _ChildItems = children }, ++sRow);
+	}
+
+	public static UiItemInfo Place(UiItemInfo item, int row)
+	{
+		item._Pos = new Vector3(0, row * 24);
+		item._TextRect = new Rect(0, row * 24, 60, 20);
+		return item;
 	}
 
 	static int sRow;

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// What the "GameMenu" scene holds, with the objects that persist from the first scene, in their plainest form;
+// What the "GameMenu" scene holds, in its plainest form, reached from the first scene as the program builds it;
 // and the player's hand on the pointer, the D-pad and the buttons.
 public abstract class MenuTest : GameTest
 {
@@ -26,22 +26,27 @@ public abstract class MenuTest : GameTest
 
 	static readonly string[] LocationNames = { "Back", "Random", "Beach", "Dinosaur", "Moon", "Park", "Gym", "Stadium", "Pier", "Desert", "Forest", "City", "Arena" };
 
-	// the first scene's lasting objects, the profiles (slot, name) saved on the NAND, then the game menu at its main menu
+	// the first scene (SystemScene.Start), the profiles (slot, name) saved on the NAND, then the game menu at its main menu
 	protected void StartMenu(params (int slot, string name)[] profiles) { StartMenu(null, profiles); }
 
 	// ... with what the game left before it went back to the menu
 	protected void StartMenu(Action before, params (int slot, string name)[] profiles)
 	{
-		EngineHost.RegisterLevel("Startup", BuildStartup);
 		EngineHost.RegisterLevel("GameMenu", BuildGameMenu);
-		EngineHost.RegisterLevel(WiiLoadTransition.TRANSITION_LEVEL, () => new GameObject("PfLoadTransition", typeof(WiiLoadTransition)));
-		EngineHost.LoadFirstLevel("Startup");
-		EngineHost.RunFrames(3);
+		SystemScene.Start();
 		foreach ((int slot, string name) p in profiles)
 			SaveProfile(p.slot, p.name, null);
 		if (before != null)
 			before();
+		ToMenu();
+	}
+
+	// the game menu loaded: the fade out, "LoadTransition", the menu, the fade in
+	protected static void ToMenu()
+	{
 		RsResourceManager.LoadLevel("GameMenu");
+		for (int i = 0; i < 600 && (Application.loadedLevelName != "GameMenu" || WiiLoadingScreen.pActive); i++)
+			EngineHost.Step();
 		Settle();
 	}
 
@@ -65,38 +70,6 @@ public abstract class MenuTest : GameTest
 		for (int i = 0; i < 600 && !(WiiManager.pLastSaveComplete && WiiManager.pIsLoaded); i++)
 			EngineHost.Step();
 	}
-
-	static void BuildStartup()
-	{
-		new GameObject("WiiManager", typeof(WiiManager));
-		GameObject pm = new GameObject("PlayerManager");
-		((PlayerManager)pm.AddComponent(typeof(PlayerManager)))._DefaultPartsData = Resources.Load("DefaultPartsData") as TextAsset;
-
-		GameObject db = new GameObject("PfUiGenericDB");
-		UiGenericDB dialog = Ui<UiGenericDB>(db, Item("TxtDialog", UiItemType.TEXT), Item("YesBtn"), Item("NoBtn"), Item("OKBtn"), Item("CloseBtn"), Item("AButton"));
-		dialog._YesMessage = "OnYesButton";
-		dialog._NoMessage = "OnNoButton";
-		Ui<UiGenericMsgBox>(db, Item("TxtDialog", UiItemType.TEXT));
-		new GameObject("PfUiPauseMenu", typeof(UiPauseMenu));
-
-		GameObject head = new GameObject("PfSnapAvatar", typeof(AvAvatarProperties));
-		GameObject snap = new GameObject("PfProfileSnap");
-		new GameObject("SnapCamera", typeof(Camera)).transform.parent = snap.transform;
-		new GameObject("Pointlight", typeof(Light)).transform.parent = snap.transform;
-		ProfileSnap ps = (ProfileSnap)snap.AddComponent(typeof(ProfileSnap));
-		ps._TargetObject = head;
-		ps._TargetTextures = new RenderTexture[7];
-		for (int i = 0; i < 7; i++)
-			ps._TargetTextures[i] = new RenderTexture(64, 64, 16);
-
-		AchievementData medals = (AchievementData)new GameObject("PfAchievementData").AddComponent(typeof(AchievementData));
-		medals._CoinTextures = new AchievementData.CoinTextures { _Gold = new Texture2D(8, 8), _Silver = new Texture2D(8, 8), _Bronze = new Texture2D(8, 8) };
-		medals._GameInfo = new AchievementData.GameInfo[DrillData.MAX_DRILL_COUNT];
-		for (int i = 0; i < medals._GameInfo.Length; i++)
-			medals._GameInfo[i] = new AchievementData.GameInfo { _Drill = (DrillID)i, _Score = Goals(300, 200, 100), _Calories = Goals(30, 20, 10), _PlayTime = Goals(600, 300, 60) };
-	}
-
-	static AchievementData.Goals Goals(int gold, int silver, int bronze) { return new AchievementData.Goals { _Gold = gold, _Silver = silver, _Bronze = bronze }; }
 
 	void BuildGameMenu()
 	{

@@ -151,8 +151,7 @@ public class MenuTests : MenuTest
 		Assert.Equal(named, UiProfiles.pValidProfile);
 		Assert.Equal(slot, PlayerManager.pInstance.pPlayers[0].mProfileID);
 
-		RsResourceManager.LoadLevel("GameMenu");
-		Settle();
+		ToMenu();
 		Assert.Equal(MenuState.PROFILES, Menu.pMenuState);
 		Assert.Equal(-1, PlayerManager.pInstance.pPlayers[0].mProfileID);
 		AssertNoExceptions();
@@ -408,8 +407,7 @@ public class MenuTests : MenuTest
 		StartMenu((2, "Bob"));
 		Application.Execute("");
 		EngineHost.RunFrames(3);
-		RsResourceManager.LoadLevel("GameMenu");
-		Settle();
+		ToMenu();
 		Click(Main, "Play");
 		Click(Players, "Singleplayer");
 		Assert.Equal("Bob", Profiles.FindItem("SaveSlot2").GetText());
@@ -449,8 +447,7 @@ public class MenuTests : MenuTest
 
 		ProfileDisplayData.pInstance.SetDisplayName(3, "Dee");
 		ProfileDisplayData.pInstance.SetAvatarDataAtIdx(3, AvatarData.CreateDefault());
-		RsResourceManager.LoadLevel("GameMenu");
-		Settle();
+		ToMenu();
 		Assert.Equal(MenuState.SELECTION, Menu.pMenuState);
 		Assert.Equal("Dee", Selection.FindItem("Player1").GetText());
 		AssertNoExceptions();

@@ -21,22 +21,6 @@ public class DebugOverlayTests : GameTest
 
 	static string Text(WiiDebugStats stats) { return Field<System.Text.StringBuilder>(stats, "mStringBuilder").ToString(); }
 
-	static void ClickButton(string name)
-	{
-		EngineHost.PressButton(name);
-		EngineHost.Step();
-		EngineHost.ReleaseButton(name);
-		EngineHost.Step();
-	}
-
-	static void ClickWii(WiiButton button)
-	{
-		EngineHost.PressWii(0, button);
-		EngineHost.Step();
-		EngineHost.ReleaseWii(0, button);
-		EngineHost.Step();
-	}
-
 	static void TapKey(KeyCode key)
 	{
 		EngineHost.PressKey(key);
@@ -62,9 +46,9 @@ public class DebugOverlayTests : GameTest
 		EngineHost.Build(() => stats = DebugStatsObject().GetComponent<WiiDebugStats>());
 		EngineHost.RunFrames(130);
 		for (int i = 0; i < 4; i++)
-			ClickButton("NextDebugView");
+			SystemScene.Press("NextDebugView", 1);
 		Assert.True(stats.pDebugLog._Visible);
-		ClickButton("NextDebugView");
+		SystemScene.Press("NextDebugView", 1);
 		Assert.False(stats.pDebugLog._Visible);
 		Assert.Equal("FPS = 60.50\n Lowest FPS = 60.50 \n Last Trans FPS = 0.00\n Average FPS = 60.50", Text(stats));
 
@@ -80,7 +64,7 @@ public class DebugOverlayTests : GameTest
 
 		stats._DisplayMode = WiiDebugStats.DisplayMode.OBJECTS;
 		stats._EnableObjectDump = true;
-		ClickButton("DumpObjectStats");
+		SystemScene.Press("DumpObjectStats", 1);
 		Assert.Contains("GameObjects 2\nComponents 4", Text(stats));
 		Assert.Equal(new[] { "UiDebugLog\t= 1", "UnityEngine.GameObject\t= 2", "UnityEngine.Transform\t= 2", "WiiDebugStats\t= 1", ">>>>>>>>>> TypeCount: 4" },
 			mLog.GetRange(mLog.IndexOf(">>>>>>>>>> Format: Type = Count") + 1, 5));
@@ -116,9 +100,9 @@ public class DebugOverlayTests : GameTest
 		EngineHost.WiiRemotes[0].acceleration = new Vector3(1f, 2f, 2f);
 		EngineHost.WiiRemotes[0].position = new Vector2(0.5f, -0.5f);
 		EngineHost.WiiRemotes[0].nunchuk.acceleration = new Vector3(0f, 0f, -1f);
-		ClickWii(WiiButton.PLUS);
-		ClickWii(WiiButton.PLUS);
-		ClickWii(WiiButton.MINUS);
+		SystemScene.PressWii(0, WiiButton.PLUS, 1);
+		SystemScene.PressWii(0, WiiButton.PLUS, 1);
+		SystemScene.PressWii(0, WiiButton.MINUS, 1);
 
 		string status = Field<string>(test, "mStatus");
 		Assert.Contains("FrameRateLimit: 65\n", status);
@@ -189,10 +173,10 @@ public class DebugOverlayTests : GameTest
 	public void MemoryStatusWritesTheAllocationOnItsButtonOnceEnabled()
 	{
 		EngineHost.Build(() => new GameObject("WiiMemoryStatus").AddComponent<WiiMemoryStatus>());
-		ClickButton("DumpMemoryStats");
+		SystemScene.Press("DumpMemoryStats", 1);
 		Assert.Empty(mLog);
 		WiiMemoryStatus.mEnabled = true;
-		ClickButton("DumpMemoryStats");
+		SystemScene.Press("DumpMemoryStats", 1);
 		Assert.Equal(new[] { "MEM1 allocated 8388608 of 25165824, MEM2 allocated 16777216 of 67108864" }, mLog);
 	}
 }

@@ -74,27 +74,17 @@ public class DrillScene
 		Func<string, bool> shows = text => ui.FindItem("TextDisplay").GetText().StartsWith(text);
 		EngineHost.SetBoard(0, 0, 0, 0);
 		RunUntil(() => shows("Please step off"), "board: step off");
-		PressWiiA();
+		Press(0, WiiButton.A);
 		RunUntil(() => shows("Please step on"), "board: step on");
 		EngineHost.SetBoard(kg / 4, kg / 4, kg / 4, kg / 4);
 		RunUntil(() => shows("The Wii Balance Board is operating correctly") && ui.FindItem("AButton").IsVisible(), "board: weighed");
-		PressWiiA();
+		Press(0, WiiButton.A);
 		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.HelpRunning, "help");
-	}
-
-	static void PressWiiA()
-	{
-		EngineHost.PressWii(0, WiiButton.A);
-		EngineHost.Step();
-		EngineHost.ReleaseWii(0, WiiButton.A);
-		EngineHost.Step();
 	}
 
 	public void SkipHelp()
 	{
-		EngineHost.PressButton("WiiMappedA_TestOnly");
-		EngineHost.Step();
-		EngineHost.ReleaseButton("WiiMappedA_TestOnly");
+		SystemScene.Press("WiiMappedA_TestOnly", 0);
 		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.PressA, "press A");
 	}
 
@@ -133,22 +123,10 @@ public class DrillScene
 	}
 
 	// a button of remote chan pressed for a frame, then released
-	public static void Press(int chan, WiiButton button)
-	{
-		EngineHost.PressWii(chan, button);
-		EngineHost.Step();
-		EngineHost.ReleaseWii(chan, button);
-		EngineHost.Step();
-	}
+	public static void Press(int chan, WiiButton button) { SystemScene.PressWii(chan, button, 1); }
 
 	// a mapped button ("WiiMappedA_TestOnly"...) pressed for a frame, then released
-	public static void Press(string button)
-	{
-		EngineHost.PressButton(button);
-		EngineHost.Step();
-		EngineHost.ReleaseButton(button);
-		EngineHost.Step();
-	}
+	public static void Press(string button) { SystemScene.Press(button, 1); }
 
 	public void RunUntil(Func<bool> done, string what, int maxFrames = 60 * 60)
 	{
@@ -198,10 +176,7 @@ public class DrillScene
 	{
 		get
 		{
-			EngineHost.PressButton("WiiMappedA_TestOnly");
-			EngineHost.Step();
-			EngineHost.ReleaseButton("WiiMappedA_TestOnly");
-			EngineHost.Step();
+			Press("WiiMappedA_TestOnly");
 			return int.Parse(Results.FindItem("TxtAchievementTop").FindChildItemAt(2).GetText());
 		}
 	}

@@ -218,19 +218,7 @@ public abstract class MenuTest : GameTest
 		Settle();
 	}
 
-	protected static void Press(string button)
-	{
-		EngineHost.PressButton(button);
-		EngineHost.Step();
-		EngineHost.ReleaseButton(button);
-		Settle();
-	}
+	protected static void Press(string button) { SystemScene.Press(button, 60); }
 
-	protected static void PressWii(int remote, WiiButton button, int frames = 60)
-	{
-		EngineHost.PressWii(remote, button);
-		EngineHost.Step();
-		EngineHost.ReleaseWii(remote, button);
-		EngineHost.RunFrames(frames);
-	}
+	protected static void PressWii(int remote, WiiButton button, int frames = 60) { SystemScene.PressWii(remote, button, frames); }
 }

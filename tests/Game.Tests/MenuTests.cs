@@ -110,10 +110,7 @@ public class MenuTests : MenuTest
 		EngineHost.SetMouse(play, false);
 		EngineHost.RunFrames(20);
 		Assert.Equal(MenuState.PLAYERSMENU, Menu.pMenuState);
-		EngineHost.PressButton("WiiMappedB_TestOnly");
-		EngineHost.Step();
-		EngineHost.ReleaseButton("WiiMappedB_TestOnly");
-		EngineHost.RunFrames(2);
+		SystemScene.Press("WiiMappedB_TestOnly", 2);
 		Assert.False(UiClickTime.HasTimeElapsed());
 		Settle();
 		Assert.Equal(MenuState.PLAYERSMENU, Menu.pMenuState);

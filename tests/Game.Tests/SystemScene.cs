@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// The first scene as the Player builds it, run to the title screen, and the input the system jobs use.
+// The first scene as the Player builds it, run to the title screen, and a button pressed for a frame (for every test).
 static class SystemScene
 {
 	public static void Start(int frames = 45)

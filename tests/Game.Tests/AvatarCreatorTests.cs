@@ -115,9 +115,8 @@ public class AvatarCreatorTests : GameTest
 		UiAVCreator ui = FrameworkScene.AvatarCreator();
 		EngineHost.RunFrames(3);
 		UiItem arrow = ui.FindItem("BtnAmAvatarScrollLt");
-		Vector2 p = ui.GUIToScreenPoint(arrow.LocalToRootPoint(new Vector2(2, 2)), true);
 
-		EngineHost.SetMouse(new Vector3(p.x, Screen.height - p.y, 0), true);
+		EngineHost.SetMouse(FrameworkScene.Over(arrow), true);
 		EngineHost.RunFrames(60);
 
 		Assert.Equal(ui._RotationSpeed, AvAvatarCreator.mInstance.transform.eulerAngles.y, 1);

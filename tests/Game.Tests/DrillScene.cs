@@ -137,16 +137,7 @@ public class DrillScene
 	}
 
 	// a pointer click on a UiInterface's item (the pointer over its rect, the button down then up)
-	public static void Click(UiInterface ui, string item)
-	{
-		Rect r = ui.FindItem(item).GetRenderRectOnScreen();
-		Vector2 p = ui.GUIToScreenPoint(new Vector2(r.x + r.width / 2f, r.y + r.height / 2f), true);
-		Vector3 pos = new Vector3(p.x, Screen.height - p.y, 0f);
-		EngineHost.SetMouse(pos, true);
-		EngineHost.Step();
-		EngineHost.SetMouse(pos, false);
-		EngineHost.Step();
-	}
+	public static void Click(UiInterface ui, string item) { FrameworkScene.Click(ui.FindItem(item)); }
 
 	// what the physics engine sends when body touches other (OnCollisionEnter), or enters other's trigger
 	public static void Hit(GameObject body, GameObject other)

@@ -67,14 +67,21 @@ public static class FrameworkScene
 		Click(ui.FindItem(item));
 	}
 
-	public static void Click(UiItem it)
+	public static void Click(UiItem it) { Click(Over(it)); }
+
+	public static void Click(Vector3 mouse)
 	{
-		Vector2 p = it.GetInterface().GUIToScreenPoint(it.LocalToRootPoint(it.GetCenterReg() ? Vector2.zero : new Vector2(2, 2)), true);
-		Vector3 mouse = new Vector3(p.x, Screen.height - p.y, 0);
 		EngineHost.SetMouse(mouse, true);
 		EngineHost.Step();
 		EngineHost.SetMouse(mouse, false);
 		EngineHost.Step();
+	}
+
+	// where the pointer is over the item on the screen: inside its top left corner (its middle if centred there)
+	public static Vector3 Over(UiItem it)
+	{
+		Vector2 p = it.GetInterface().GUIToScreenPoint(it.LocalToRootPoint(it.GetCenterReg() ? Vector2.zero : new Vector2(2, 2)), true);
+		return new Vector3(p.x, Screen.height - p.y, 0);
 	}
 
 	public const string HEAD_BONE = AvatarData.HEAD_BONE;

@@ -200,9 +200,7 @@ public abstract class MenuTest : GameTest
 	{
 		UiItem item = ui.FindItem(name);
 		Assert.NotNull(item);
-		Rect r = item.GetRenderRectOnScreen();
-		Vector2 p = ui.GUIToScreenPoint(new Vector2(r.x + r.width / 2, r.y + r.height / 2), true);
-		Vector3 pointer = new Vector3(p.x, Screen.height - p.y, 0);
+		Vector3 pointer = FrameworkScene.Over(item);
 		EngineHost.SetMouse(pointer, false);
 		EngineHost.Step();
 		return pointer;
@@ -211,10 +209,7 @@ public abstract class MenuTest : GameTest
 	// points at the item, presses and lets go of the A button (the pointer's click), then lets the menu settle
 	protected static void Click(UiInterface ui, string name)
 	{
-		Vector3 pointer = Point(ui, name);
-		EngineHost.SetMouse(pointer, true);
-		EngineHost.Step();
-		EngineHost.SetMouse(pointer, false);
+		FrameworkScene.Click(Point(ui, name));
 		Settle();
 	}
 

@@ -104,11 +104,8 @@ public class MenuTests : MenuTest
 	public void BackRightAfterAMenuChangeWaitsHalfASecond()
 	{
 		StartMenu();
-		Vector3 play = Point(Main, "Play");
-		EngineHost.SetMouse(play, true);
-		EngineHost.Step();
-		EngineHost.SetMouse(play, false);
-		EngineHost.RunFrames(20);
+		FrameworkScene.Click(Point(Main, "Play"));
+		EngineHost.RunFrames(19);
 		Assert.Equal(MenuState.PLAYERSMENU, Menu.pMenuState);
 		SystemScene.Press("WiiMappedB_TestOnly", 2);
 		Assert.False(UiClickTime.HasTimeElapsed());

@@ -17,26 +17,7 @@ public class VolleyballBumpTests : GameTest
 			_ValidDistance = new VolleyballBumpDrill.ValidDistance { _Easy = 8f, _Medium = 8f, _Hard = 8f } };
 	}
 
-	DrillScene Start()
-	{
-		DrillScene s = new DrillScene("VolleyBallBump", DrillID.VBBump, Build);
-		s.Player.pInputStyle = InputStyle.NUNCHUK;
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Start(GameManager.Difficulty.EASY);
-		return s;
-	}
-
-	// the served ball, once it is that close to the player
-	VBall Served(DrillScene s, float within)
-	{
-		VBall ball = null;
-		s.RunUntil(() => (ball = VolleyballScene.Ball(mGame, VBState.SERVE)) != null
-			&& (ball.transform.position - mGame._Jumpee.transform.position).magnitude < within, "the serve");
-		return ball;
-	}
-
-	// the stick to the side of the target that the drill holds up
-	float TowardsTarget { get { return mGame.mTarget == mGame.pTargetObjectL.transform ? -1f : 1f; } }
+	DrillScene Start() { return VolleyballScene.Start("VolleyBallBump", DrillID.VBBump, Build); }
 
 	[Fact]
 	public void ABumpToTheTargetScoresAndABallThatHitsThePlayerDoesNot()
@@ -44,16 +25,13 @@ public class VolleyballBumpTests : GameTest
 		DrillScene s = Start();
 
 		// a bump: the swing towards the target as the ball comes in reach; the ball reaches the target
-		Served(s, 7f);
-		VolleyballScene.Swing(TowardsTarget);
+		VolleyballScene.Meet(s, mGame, 1f);
 		s.RunUntil(() => s.Score > 0, "the ball at the target");
 		Assert.Equal(15, s.Score);   // the contact and the target
 		Assert.Equal(3, s.Meter);
 
 		// a miss: no swing, the ball hits the player
-		VBall ball = Served(s, 30f);
-		s.RunUntil(() => ball.transform.position.z > 11.5f, "the ball at the player");
-		DrillScene.Hit(ball.gameObject, mGame._Jumpee);
+		VolleyballScene.HitsPlayer(s, mGame, VolleyballScene.Served(s, mGame, 30f));
 		Assert.Equal(15, s.Score);
 		Assert.Equal(2, s.Meter);
 
@@ -69,8 +47,7 @@ public class VolleyballBumpTests : GameTest
 	public void ABumpAwayFromTheTargetScoresTheContactAlone(float side)
 	{
 		DrillScene s = Start();
-		Served(s, 7f);
-		VolleyballScene.Swing(side * TowardsTarget);
+		VolleyballScene.Meet(s, mGame, side);
 		s.RunUntil(() => s.Score > 0, "the ball's landing");
 		Assert.Equal(5, s.Score);
 		Assert.Equal(0, s.Meter);
@@ -81,11 +58,10 @@ public class VolleyballBumpTests : GameTest
 	public void ASwingBeforeTheBallIsInReachDoesNotBump()
 	{
 		DrillScene s = Start();
-		VBall ball = Served(s, 30f);
+		VBall ball = VolleyballScene.Served(s, mGame, 30f);
 		s.RunUntil(() => (ball.transform.position - mGame._Jumpee.transform.position).magnitude > 9f, "the ball out of reach");
-		VolleyballScene.Swing(TowardsTarget);
-		s.RunUntil(() => ball.transform.position.z > 11.5f, "the ball at the player");
-		DrillScene.Hit(ball.gameObject, mGame._Jumpee);
+		VolleyballScene.Swing(VolleyballScene.TowardsTarget(mGame));
+		VolleyballScene.HitsPlayer(s, mGame, ball);
 		Assert.True(mGame._Jumpee.transform.Find("Legs").animation.IsPlaying("VBallTakeHit"));
 		Assert.Equal(0, s.Score);
 	}

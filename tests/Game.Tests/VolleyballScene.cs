@@ -59,6 +59,42 @@ public static class VolleyballScene
 			DrillScene.Child(top.Find("Root_Con/Spine01_J/Spine02_J/Spine03_J/" + side + "_Clav_J/" + side + "_Bic_J/" + side + "_Elb_J/" + side + "_Wrst_J").gameObject, side + "_Ind01_J");
 	}
 
+	// a Nunchuk drill started on easy
+	public static DrillScene Start(string level, DrillID drill, Action<GameObject> build)
+	{
+		DrillScene s = new DrillScene(level, drill, build);
+		s.Player.pInputStyle = InputStyle.NUNCHUK;
+		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
+		s.Start(GameManager.Difficulty.EASY);
+		return s;
+	}
+
+	// the served ball, once it is that close to the player
+	public static VBall Served(DrillScene s, VBVolleyball game, float within)
+	{
+		VBall ball = null;
+		s.RunUntil(() => (ball = Ball(game, VBState.SERVE)) != null
+			&& (ball.transform.position - game._Jumpee.transform.position).magnitude < within, "the serve");
+		return ball;
+	}
+
+	// the swing as the served ball comes in reach: to the target's side (1), to the other (-1) or straight ahead (0)
+	public static void Meet(DrillScene s, VBVolleyball game, float side)
+	{
+		Served(s, game, 7f);
+		Swing(side * TowardsTarget(game));
+	}
+
+	// the ball let through: it hits the player
+	public static void HitsPlayer(DrillScene s, VBVolleyball game, VBall ball)
+	{
+		s.RunUntil(() => ball.transform.position.z > 11.5f, "the ball at the player");
+		DrillScene.Hit(ball.gameObject, game._Jumpee);
+	}
+
+	// the stick to the side of the target that the drill holds up
+	public static float TowardsTarget(VBVolleyball game) { return game.mTarget == game.pTargetObjectL.transform ? -1f : 1f; }
+
 	// the ball in a state (the one served to the player: SERVE)
 	public static VBall Ball(VBVolleyball game, VBState state)
 	{

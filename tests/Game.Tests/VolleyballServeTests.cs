@@ -113,14 +113,8 @@ public class VolleyballServeTests : GameTest
 	public void OnTheBoardAJumpTossesTheBall()
 	{
 		DrillScene s = new DrillScene("VolleyBallServe", DrillID.VBServe, Build);
-		s.Player.pInputStyle = InputStyle.REMOTE_WITH_BALANCE_BOARD;
 		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 
 		s.RunUntil(() => Ball.pVBState == VBState.PRE_TOSS, "the ball in hand");
 		EngineHost.SetBoard(7, 14, 7, 14);

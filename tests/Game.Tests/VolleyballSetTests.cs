@@ -38,31 +38,11 @@ public class VolleyballSetTests : GameTest
 		return spot;
 	}
 
-	DrillScene Start()
-	{
-		DrillScene s = new DrillScene("VolleyBallSet", DrillID.VBSet, Build);
-		s.Player.pInputStyle = InputStyle.NUNCHUK;
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Start(GameManager.Difficulty.EASY);
-		return s;
-	}
-
-	// the served ball, once it is that close to the player
-	VBall Served(DrillScene s, float within)
-	{
-		VBall ball = null;
-		s.RunUntil(() => (ball = VolleyballScene.Ball(mGame, VBState.SERVE)) != null
-			&& (ball.transform.position - mGame._Jumpee.transform.position).magnitude < within, "the serve");
-		return ball;
-	}
-
-	// the stick to the side of the target that the drill holds up
-	float TowardsTarget { get { return mGame.mTarget == mGame.pTargetObjectL.transform ? -1f : 1f; } }
+	DrillScene Start() { return VolleyballScene.Start("VolleyBallSet", DrillID.VBSet, Build); }
 
 	void Set(DrillScene s)
 	{
-		Served(s, 7f);
-		VolleyballScene.Swing(TowardsTarget);
+		VolleyballScene.Meet(s, mGame, 1f);
 		s.RunUntil(() => s.Score > 0, "the spike on the target");
 	}
 
@@ -77,9 +57,7 @@ public class VolleyballSetTests : GameTest
 		Assert.Equal(2, s.Meter);
 
 		// a miss: no swing, the ball hits the player
-		VBall ball = Served(s, 30f);
-		s.RunUntil(() => ball.transform.position.z > 11.5f, "the ball at the player");
-		DrillScene.Hit(ball.gameObject, mGame._Jumpee);
+		VolleyballScene.HitsPlayer(s, mGame, VolleyballScene.Served(s, mGame, 30f));
 		Assert.Equal(10, s.Score);
 		Assert.Equal(1, s.Meter);
 
@@ -96,9 +74,10 @@ public class VolleyballSetTests : GameTest
 	{
 		DrillScene s = Start();
 		Set(s);
-		VBall ball = Served(s, 7f);
-		Vector3 to = side == 0f ? mGame._MiddleNet.position : TowardsTarget < 0f ? mGame._BravilixRight.position : mGame._BravilixLeft.position;
-		VolleyballScene.Swing(side * TowardsTarget);
+		VBall ball = VolleyballScene.Served(s, mGame, 7f);
+		float towards = VolleyballScene.TowardsTarget(mGame);
+		Vector3 to = side == 0f ? mGame._MiddleNet.position : towards < 0f ? mGame._BravilixRight.position : mGame._BravilixLeft.position;
+		VolleyballScene.Swing(side * towards);
 		s.RunUntil(() => (ball.transform.position - to).magnitude < 0.3f, "the ball at " + to);
 		Assert.Equal(VBState.SET, ball.pVBState);
 		DrillScene.Hit(ball.gameObject, side == 0f ? mGame._MiddleNet.gameObject : mCourt);

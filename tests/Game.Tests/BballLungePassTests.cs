@@ -120,14 +120,8 @@ public class BballLungePassTests : GameTest
 	public void OnTheBoardALeanPassesToThatSide()
 	{
 		DrillScene s = new DrillScene("BballLungePass", DrillID.BBLungPass, Build);
-		s.Player.pInputStyle = InputStyle.REMOTE_WITH_BALANCE_BOARD;
 		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);   // the board style is registered as Nunchuk and board
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 
 		s.RunUntil(() => Asking() != null, "a mate asking");
 		var ask = Asking().Value;

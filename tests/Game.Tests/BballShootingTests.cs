@@ -122,14 +122,8 @@ public class BballShootingTests : GameTest
 	public void OnTheBoardAJumpThenAFlickShoots()
 	{
 		DrillScene s = new DrillScene("BballShooting", DrillID.BBShoot, Build);
-		s.Player.pInputStyle = InputStyle.REMOTE_WITH_BALANCE_BOARD;
 		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 
 		Ready(s);
 		Flick(0f);   // the remote does not jump on the board

@@ -12,8 +12,8 @@ using Xunit;
 //     ChooseDifficulty() (a click on UiControlsSelection), SkipHelp() (A), PressA() (remote A), RunCountdown().
 //   The test then drives the drill (EngineHost.SetRemote/SetBoard, Hit(...) for physics messages), reads Score/Meter
 //   from the HUD, and RunToResults() runs until the timer ended and the results screen shows Score/Calories.
-// Controls: set Player.pInputStyle (the profile's preferred controls) before Load; with a board style, call
-//   Load(), ChooseDifficulty(), Calibrate(kg), SkipHelp(), PressA(), RunCountdown() in turn.
+// Controls: set Player.pInputStyle (the profile's preferred controls) before Load; with a board style, Start(difficulty,
+//   kg) adds Calibrate(kg) after ChooseDifficulty().
 // Two players: AddSecondPlayer() before Load ("Bob", profile 2, on remote 1); PressA() then presses A on both remotes.
 // Press(chan, button) / Press(name): a remote's button or a mapped button pressed for a frame.
 public class DrillScene
@@ -45,10 +45,13 @@ public class DrillScene
 	}
 
 	//------------------------------------------------------------------ the session, as the player goes through it
-	public void Start(GameManager.Difficulty difficulty)
+	// (a board drill: with the board check, the player weighing kg)
+	public void Start(GameManager.Difficulty difficulty, double kg = 0)
 	{
 		Load();
 		ChooseDifficulty(difficulty);
+		if (kg > 0)
+			Calibrate(kg);
 		SkipHelp();
 		PressA();
 		RunCountdown();

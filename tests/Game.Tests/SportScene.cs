@@ -13,12 +13,7 @@ public static class SportScene
 	public static void StartOnBoard(DrillScene s, InputStyle style)
 	{
 		s.Player.pInputStyle = style;
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		s.Start(GameManager.Difficulty.EASY, 40);
 	}
 
 	public static GameObject Bone(GameObject avatar, string name)

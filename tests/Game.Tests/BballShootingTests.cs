@@ -129,10 +129,7 @@ public class BballShootingTests : GameTest
 		Flick(0f);   // the remote does not jump on the board
 		Flick(1f);
 		Assert.Equal(0, s.Score);
-		EngineHost.SetBoard(7, 7, 14, 14);
-		EngineHost.Step();
-		EngineHost.SetBoard(7, 7, 13, 13);
-		EngineHost.Step();
+		SportScene.Jump(2, 3);
 		Flick(1f);
 		s.RunUntil(() => !Ball.rigidbody.isKinematic, "the shot");
 		Assert.Equal(5, s.Score);

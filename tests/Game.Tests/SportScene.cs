@@ -16,6 +16,19 @@ public static class SportScene
 		s.Start(GameManager.Difficulty.EASY, 40);
 	}
 
+	// a jump on the board (40 kg, as StartOnBoard weighs): the weight on two sensors (0 top right, 1 bottom right, 2 top
+	// left, 3 bottom left) over 65% of it, then falling, a frame each
+	public static void Jump(int a, int b)
+	{
+		foreach (double w in new[] { 14.0, 13.0 })
+		{
+			double[] kg = { 7, 7, 7, 7 };
+			kg[a] = kg[b] = w;
+			EngineHost.SetBoard(kg[0], kg[1], kg[2], kg[3]);
+			EngineHost.Step();
+		}
+	}
+
 	public static GameObject Bone(GameObject avatar, string name)
 	{
 		return avatar.GetComponentsInChildren(typeof(Transform)).Cast<Transform>().First(t => t.name == name).gameObject;

@@ -117,10 +117,7 @@ public class VolleyballServeTests : GameTest
 		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 
 		s.RunUntil(() => Ball.pVBState == VBState.PRE_TOSS, "the ball in hand");
-		EngineHost.SetBoard(7, 14, 7, 14);
-		EngineHost.Step();
-		EngineHost.SetBoard(7, 13, 7, 13);
-		EngineHost.Step();
+		SportScene.Jump(1, 3);
 		Assert.Equal(VBState.TOSS, Ball.pVBState);
 		Serve(TowardsTarget);
 		s.RunUntil(() => s.Score > 0, "the ball at the target");

@@ -9,7 +9,8 @@ using Xunit;
 //     level; the hook adds the drill's GameInstance, controller manager, scoring, calories and scene children to
 //     "PfGameInstance".
 //   s.Start(GameManager.Difficulty.EASY) = Load() (quick play: RsResourceManager.LoadLevel, as UiLocationMenu does),
-//     ChooseDifficulty() (a click on UiControlsSelection), SkipHelp() (A), PressA() (remote A), RunCountdown().
+//     ChooseDifficulty() (a click on UiControlsSelection), FromHelp() = SkipHelp() (A), PressA() (remote A),
+//     RunCountdown().
 //   The test then drives the drill (EngineHost.SetRemote/SetBoard, Hit(...) for physics messages), reads Score/Meter
 //   from the HUD, and RunToResults() runs until the timer ended and the results screen shows Score/Calories.
 // Controls: set Player.pInputStyle (the profile's preferred controls) before Load; with a board style, Start(difficulty,
@@ -52,6 +53,12 @@ public class DrillScene
 		ChooseDifficulty(difficulty);
 		if (kg > 0)
 			Calibrate(kg);
+		FromHelp();
+	}
+
+	// from the help on: the help skipped, A, the countdown
+	public void FromHelp()
+	{
 		SkipHelp();
 		PressA();
 		RunCountdown();

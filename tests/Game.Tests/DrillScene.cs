@@ -243,13 +243,6 @@ public class DrillScene
 
 	UiItemInfo[] Texts(params string[] names) { return names.Select(n => Item(n, UiItemType.TEXT)).ToArray(); }
 
-	T Ui<T>(GameObject go, params UiItemInfo[] items) where T : UiInterface
-	{
-		T ui = go.AddComponent<T>();
-		ui._ItemInfo = items;
-		return ui;
-	}
-
 	void BuildLevel(Action<GameObject> buildInstance)
 	{
 		mSlot = 0;
@@ -269,17 +262,17 @@ public class DrillScene
 			return cd;
 		});
 		manager._ControlBackground3dPrefab = EngineHost.Prefab(() => new GameObject("PfBackground3D"));
-		UiControlsSelection controls = Ui<UiControlsSelection>(gm, Item("ErrorDlg", UiItemType.BITMAP, 1),
+		UiControlsSelection controls = FrameworkScene.Ui<UiControlsSelection>(gm, Item("ErrorDlg", UiItemType.BITMAP, 1),
 			Item("GameDescription", UiItemType.TEXT), Item("MessageBox", UiItemType.BITMAP, 1), Item("DiffLabel", UiItemType.TEXT),
 			Item("BtnStart"), Item("Easy"), Item("Medium"), Item("Hard"), Item("Controls1", UiItemType.TOGGLE),
 			Item("Controls2", UiItemType.TOGGLE), Item("Back"), Item("LScroll"), Item("RScroll"));
 		controls._DifficultyTexts = new[] { "Easy", "Medium", "Hard" };
 		gm.AddComponent<WiiBalanceBoardManager>();
-		Ui<UiBalanceBoardCalibration>(gm, Item("TextDisplay", UiItemType.TEXT), Item("AButton", UiItemType.BITMAP),
+		FrameworkScene.Ui<UiBalanceBoardCalibration>(gm, Item("TextDisplay", UiItemType.TEXT), Item("AButton", UiItemType.BITMAP),
 			Item("BButton", UiItemType.BITMAP)).enabled = false;
 		WiiCursorManager cursors = gm.AddComponent<WiiCursorManager>();
 		cursors._MultiplayerCursorTextures = cursors._MultiplayerCursorDisabledTextures = new Texture[] { Blank, Blank };
-		Ui<UiHelp>(gm, Item("HelpText", UiItemType.TEXT));
+		FrameworkScene.Ui<UiHelp>(gm, Item("HelpText", UiItemType.TEXT));
 
 		GameObject instance = new GameObject("PfGameInstance");
 		Child(instance, "Camera", typeof(Camera), typeof(AudioListener));
@@ -287,23 +280,23 @@ public class DrillScene
 		buildInstance(instance);
 
 		GameObject hud = new GameObject("PfUiGameInstance");
-		Ui<FeedbackText>(hud);
+		FrameworkScene.Ui<FeedbackText>(hud);
 		foreach (string name in new[] { "PfUiSinglePlayer", "PfUiMultiplayer", "PfUiMultiSplit1", "PfUiMultiSplit2", "PfUiMultiVSplit1", "PfUiMultiVSplit2" })
 		{
 			UiItemInfo[] items = Texts("Score", "Timer", "PlayerName", "Meter", "Multiplier")
 				.Concat(new[] { Hidden(Item("Results", UiItemType.BITMAP)), Item("MeterPointer", UiItemType.BITMAP), Item("ScoreBoard", UiItemType.BITMAP, 3),
 					Item("PressAPlayer1", UiItemType.BITMAP), Item("PressAPlayer2", UiItemType.BITMAP),
 					Item("YouWinPlayer1", UiItemType.BITMAP), Item("YouWinPlayer2", UiItemType.BITMAP), Countdown() }).Concat(HudItems()).ToArray();
-			Ui<UiGameInstance>(Child(hud, name), items).enabled = false;
+			FrameworkScene.Ui<UiGameInstance>(Child(hud, name), items).enabled = false;
 		}
 
 		GameObject results = new GameObject("PfUiDrillHighScore");
-		Ui<UiDrillHighScore>(results, Item("DrillHighScores", UiItemType.BITMAP), Item("TxtScoreTop", UiItemType.BITMAP, 3),
+		FrameworkScene.Ui<UiDrillHighScore>(results, Item("DrillHighScores", UiItemType.BITMAP), Item("TxtScoreTop", UiItemType.BITMAP, 3),
 			Item("TxtScore1", UiItemType.BITMAP, 4), Item("TxtScore2", UiItemType.BITMAP, 4), Item("TxtScore3", UiItemType.BITMAP, 4),
 			Item("TxtScoreBottom", UiItemType.BITMAP, 3), Item("DrillAchievements", UiItemType.BITMAP),
 			Item("TxtAchievementTop", UiItemType.BITMAP, 3), Item("Coins", UiItemType.BITMAP, 3), Item("FinalScreen", UiItemType.BITMAP),
 			Item("AButton", UiItemType.BITMAP), Item("Retry"), Item("Quit"));
-		UiFitnessTip tip = Ui<UiFitnessTip>(results, Item("Background", UiItemType.BITMAP), Item("FitnessText", UiItemType.TEXT));
+		UiFitnessTip tip = FrameworkScene.Ui<UiFitnessTip>(results, Item("Background", UiItemType.BITMAP), Item("FitnessText", UiItemType.TEXT));
 		tip._BackgroundTextures = new[] { Blank };
 		tip._FitnessTips = new[] { "Drink water." };
 		tip.enabled = false;

@@ -161,11 +161,9 @@ public abstract class MenuTest : GameTest
 
 	static T Ui<T>(GameObject go, int cell, params UiItemInfo[] items) where T : UiInterface
 	{
-		T ui = (T)go.AddComponent(typeof(T));
-		ui._ItemInfo = items;
 		for (int i = 0; i < items.Length; i++)
 			items[i]._Pos = new Vector3(20 + ((i + cell) % 4) * 190, 20 + ((i + cell) / 4) * 56, 0);
-		return ui;
+		return FrameworkScene.Ui<T>(go, items);
 	}
 
 	static UiItemInfo[] Items(params string[] names) { return Array.ConvertAll(names, n => Item(n)); }

@@ -18,7 +18,8 @@ public class DialogTests : GameTest
 	[InlineData("NoBtn", "No")]
 	public void AYesNoDialogSendsTheAnswerToItsCaller(string button, string answer)
 	{
-		UiGenericDB db = FrameworkScene.GenericDB();
+		SystemScene.Start();
+		UiGenericDB db = UiPauseMenu.mGenericDB;
 		Asker asker = (Asker)new GameObject("Asker").AddComponent(typeof(Asker));
 		EngineHost.Step();
 
@@ -40,7 +41,8 @@ public class DialogTests : GameTest
 	[InlineData("A", "AButton")]
 	public void EachDialogShowsItsOwnButtonsAndHoldsItsCallerBack(string kind, string shown)
 	{
-		UiGenericDB db = FrameworkScene.GenericDB();
+		SystemScene.Start();
+		UiGenericDB db = UiPauseMenu.mGenericDB;
 		UiInterface caller = FrameworkScene.Ui<UiInterface>(new GameObject("Caller"));
 		EngineHost.Step();
 
@@ -61,8 +63,7 @@ public class DialogTests : GameTest
 	[Fact]
 	public void TheMessageBoxShowsItsTextUntilTakenDown()
 	{
-		FrameworkScene.GenericDB();
-		EngineHost.Step();
+		SystemScene.Start();
 
 		UiPauseMenu.ShowGenericMsgBox("Connect the Nunchuk");
 		Assert.True(UiPauseMenu.mGenericMsgBox.enabled);

@@ -44,22 +44,6 @@ public static class FrameworkScene
 		return ui;
 	}
 
-	// the persistent dialog object and the pause menu that finds it, as the first scene holds them
-	public static UiGenericDB GenericDB()
-	{
-		UiGenericDB db = null;
-		EngineHost.Build(() =>
-		{
-			GameObject go = new GameObject("PfUiGenericDB");
-			db = Ui<UiGenericDB>(go, Text("TxtDialog"), Button("YesBtn"), Button("NoBtn"), Button("OKBtn"), Button("CloseBtn"), Button("AButton"));
-			db._YesMessage = "OnYesButton";
-			db._NoMessage = "OnNoButton";
-			Ui<UiGenericMsgBox>(go, Text("TxtDialog"));
-			Ui<UiPauseMenu>(new GameObject("PfUiPauseMenu"));
-		});
-		return db;
-	}
-
 	// the pointer pressed and released over the item, one frame each, after a frame that places the item
 	public static void Click(UiInterface ui, string item)
 	{
@@ -116,15 +100,16 @@ public static class FrameworkScene
 		return avatar;
 	}
 
-	// the players of the first scene: slot 1 bound to player 0, the profile names as loaded
+	// the players of the first scene (made here if there is none): slot 1 bound to player 0, the profile names as loaded
 	public static PlayerManager Players(string slot1Name)
 	{
-		PlayerManager pm = null;
-		EngineHost.Build(() =>
-		{
-			pm = (PlayerManager)new GameObject("PlayerManager").AddComponent(typeof(PlayerManager));
-			pm._DefaultPartsData = (TextAsset)Resources.Load("DefaultPartsData");
-		});
+		PlayerManager pm = PlayerManager.pInstance;
+		if (pm == null)
+			EngineHost.Build(() =>
+			{
+				pm = (PlayerManager)new GameObject("PlayerManager").AddComponent(typeof(PlayerManager));
+				pm._DefaultPartsData = (TextAsset)Resources.Load("DefaultPartsData");
+			});
 		pm.pPlayers[0].mProfileID = 1;
 		ProfileDisplayData.pInstance = new ProfileDisplayData();
 		ProfileDisplayData.pInstance.SetDisplayName(0, slot1Name);

@@ -10,8 +10,8 @@ public class KeyboardTests : GameTest
 	void NewProfile()
 	{
 		FrameworkScene.PartPrefab("PfHair01");
+		SystemScene.Start();
 		FrameworkScene.Players(null);
-		FrameworkScene.GenericDB();
 		mCreator = FrameworkScene.AvatarCreator();
 		mKeyboard = (UiKbKeyboard)GameObject.Find("PfUiKbKeyboard").GetComponent(typeof(UiKbKeyboard));
 		EngineHost.RunFrames(30); // the keyboard slides in

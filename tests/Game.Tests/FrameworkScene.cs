@@ -84,9 +84,10 @@ public static class FrameworkScene
 	}
 
 	// an avatar object with its bones, down to the head (which has a renderer) on Head_Con
-	public static GameObject Avatar(string name)
+	public static GameObject Avatar(string name) { return Avatar(new GameObject(name)); }
+
+	public static GameObject Avatar(GameObject avatar)
 	{
-		GameObject avatar = new GameObject(name);
 		Transform bone = avatar.transform;
 		foreach (string b in (HEAD_BONE + "/Head").Split('/'))
 		{
@@ -172,28 +173,6 @@ public static class FrameworkScene
 		kb._SlideDuration = 0.25f;
 		kb._Visible = false;
 		return kb;
-	}
-
-	// the persistent snapshot maker of the first scene: its avatar, one render texture a slot, its camera and light
-	public static ProfileSnap Snap()
-	{
-		ProfileSnap snap = null;
-		EngineHost.Build(() =>
-		{
-			GameObject go = new GameObject("ProfileSnap");
-			snap = (ProfileSnap)go.AddComponent(typeof(ProfileSnap));
-			snap._TargetObject = Avatar("PfSnapAvatar");
-			snap._TargetTextures = new RenderTexture[7];
-			for (int i = 0; i < 7; i++)
-				snap._TargetTextures[i] = new RenderTexture(64, 64, 16);
-			GameObject cam = new GameObject("SnapCamera");
-			cam.AddComponent(typeof(Camera));
-			cam.transform.parent = go.transform;
-			GameObject light = new GameObject("Pointlight");
-			light.AddComponent(typeof(Light));
-			light.transform.parent = go.transform;
-		});
-		return snap;
 	}
 
 	// a drill's avatar: its controller (with the tuning of the walking and flying substates, no gravity as there is

@@ -8,7 +8,8 @@ public class ProfileSnapTests : GameTest
 	{
 		FrameworkScene.PartPrefab("PfHair01");
 		AvatarData.SetDefault(((TextAsset)Resources.Load("DefaultPartsData")).bytes);
-		ProfileSnap snap = FrameworkScene.Snap();
+		SystemScene.Start();
+		ProfileSnap snap = ProfileSnap.mInstance;
 		AvatarData data = AvatarData.CreateDefault();
 		data.SetGeometry("Hair", "AvParts.unity3d/PfHair01", 0);
 		data.SetGeometry("Top", "AvParts.unity3d/PfHair01", 0);

@@ -12,7 +12,7 @@ static class SystemScene
 
 	// what the tests' clicks, medals and snapshots need of the first scene (the stand-in holds no art): the dialogs' and
 	// the pause menu's items on rows of their own, goals for each drill and their coins, seven snapshot textures and
-	// an avatar to dress
+	// an avatar with bones to dress (FrameworkScene.Avatar)
 	static void Dress()
 	{
 		foreach (string name in new[] { "PfUiGenericDB", "PfUiPauseMenu" })
@@ -25,8 +25,7 @@ static class SystemScene
 		for (int i = 0; i < medals._GameInfo.Length; i++)
 			medals._GameInfo[i] = new AchievementData.GameInfo { _Drill = (DrillID)i, _Score = Goals(300, 200, 100), _Calories = Goals(30, 20, 10), _PlayTime = Goals(600, 300, 60) };
 		ProfileSnap snap = GameObject.Find("PfProfileSnap").GetComponent<ProfileSnap>();
-		snap._TargetObject.AddComponent<AvAvatar>();
-		snap._TargetObject.AddComponent<AvAvatarProperties>();
+		FrameworkScene.Avatar(snap._TargetObject);
 		snap._TargetTextures = new RenderTexture[7];
 		for (int i = 0; i < 7; i++)
 			snap._TargetTextures[i] = new RenderTexture(64, 64, 16);

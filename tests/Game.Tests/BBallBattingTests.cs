@@ -20,8 +20,7 @@ public class BBallBattingTests : GameTest
 		BBallScoring scoring = gi.AddComponent<BBallScoring>();
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 5, _MeterValue = 1, _NegativeMeterValue = 1 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 2 };
-		gi.AddComponent<GameCalorie>()._EventCalories = new[] { 0f, 0f, 0f, 1f }
-			.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
+		DrillScene.Calories(gi, 0f, 0f, 0f, 1f);
 		BBallBatting.Difficulty pitch = new BBallBatting.Difficulty { _PitchSpeed = 0.5f };
 		game._Difficulties = new BBallBatting.Difficulties { _Easy = pitch, _Medium = pitch, _Hard = pitch };
 		game._GameSounds = new BBallBatting.GameSounds();

@@ -17,8 +17,7 @@ public class BBallCatchingTests : GameTest
 		BBallScoring scoring = gi.AddComponent<BBallScoring>();
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 2, _NegativeMeterValue = 1 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 5, _MeterValue = 1 };
-		gi.AddComponent<GameCalorie>()._EventCalories = new[] { 1f, 1f, 1f, 0f }
-			.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
+		DrillScene.Calories(gi, 1f, 1f, 1f, 0f);
 		BBallCatching.Difficulty pitch = new BBallCatching.Difficulty { _HitFrequency = 4f, _HitSpeed = 1f };
 		game._Difficulties = new BBallCatching.Difficulties { _Easy = pitch, _Medium = pitch, _Hard = pitch };
 		game._GameSounds = new BBallCatching.GameSounds { _ThrowBall = new AudioClip[3] };

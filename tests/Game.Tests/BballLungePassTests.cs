@@ -15,8 +15,7 @@ public class BballLungePassTests : GameTest
 		BasketBallScoring scoring = gi.AddComponent<BasketBallScoring>();
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 2, _NegativeMeterValue = 1 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 5, _MeterValue = 1 };
-		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 4)
-			.Select(i => new GameCalorie.EventCalories { _Calories = 1.5f }).ToArray();
+		DrillScene.Calories(gi, Enumerable.Repeat(1.5f, 4).ToArray());
 
 		DrillScene.Avatar(gi, "PfAvatarBBallPass");
 		mNpcLeft = DrillScene.Avatar(gi, "NpcLeft");

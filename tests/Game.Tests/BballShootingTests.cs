@@ -15,8 +15,7 @@ public class BballShootingTests : GameTest
 		BasketBallScoring scoring = gi.AddComponent<BasketBallScoring>();
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 5, _MeterValue = 1, _NegativeMeterValue = 1 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 2, _NegativeMeterValue = 2 };
-		gi.AddComponent<GameCalorie>()._EventCalories = new[] { 1f, 0.5f }
-			.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
+		DrillScene.Calories(gi, 1f, 0.5f);
 
 		mAvatar = DrillScene.Avatar(gi, "PfAvatarBBallShoot");
 		mAvatar.AddComponent<CharacterController>();

@@ -15,8 +15,7 @@ public class BicycleTrackTests : GameTest
 		BicycleRaceGameScore scoring = gi.AddComponent<BicycleRaceGameScore>();
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 20, _MeterValue = 2, _NegativeMeterValue = 2 };
 		scoring._DistanceMeterAction = new GameScoring.ActionEntry { _ScoreValue = 1 };
-		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 4)
-			.Select(i => new GameCalorie.EventCalories { _Calories = 0.25f }).ToArray();
+		DrillScene.Calories(gi, Enumerable.Repeat(0.25f, 4).ToArray());
 
 		SportScene.Bone(SportScene.Racer(gi), "Top").AddComponent<Animation>();   // the upper body leans on its own
 		SportScene.Track(game, gi, new Vector3(0f, 0f, -40f), new Vector3(0f, 0f, -20f),

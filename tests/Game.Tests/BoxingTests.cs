@@ -16,8 +16,7 @@ public class BoxingTests : GameTest
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 1, _NegativeMeterValue = 1 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 20, _MeterValue = 2 };
 		scoring._TertiaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 1 };
-		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 6)
-			.Select(i => new GameCalorie.EventCalories { _Calories = 0.5f }).ToArray();
+		DrillScene.Calories(gi, Enumerable.Repeat(0.5f, 6).ToArray());
 		// every animation name is the field's name
 		foreach (var f in typeof(BoxingGame).GetFields().Where(f => f.FieldType == typeof(string) && f.GetValue(game) == null))
 			f.SetValue(game, f.Name.Substring(1));

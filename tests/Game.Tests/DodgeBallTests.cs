@@ -19,8 +19,7 @@ public class DodgeBallTests : GameTest
 		DodgeBallScoring scoring = gi.AddComponent<DodgeBallScoring>();
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 1, _NegativeMeterValue = 2 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 20, _MeterValue = 2 };
-		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 3)
-			.Select(i => new GameCalorie.EventCalories { _Calories = 0.5f }).ToArray();
+		DrillScene.Calories(gi, Enumerable.Repeat(0.5f, 3).ToArray());
 
 		mAvatar = DrillScene.Avatar(gi, "PfAvatarDodgeBall");
 		mAvatar.AddComponent<CharacterController>();

@@ -190,6 +190,12 @@ public class DrillScene
 		return go;
 	}
 
+	// the drill's calories: what each of its events burns
+	public static void Calories(GameObject gi, params float[] events)
+	{
+		gi.AddComponent<GameCalorie>()._EventCalories = events.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
+	}
+
 	// a drill avatar: AvAvatar, "Legs" with its Animation and AvAvatarAnim, and the bones the drills look up
 	public static GameObject Avatar(GameObject parent, string name)
 	{

@@ -18,8 +18,7 @@ public class FlyingRaceTests : GameTest
 		scoring._MediumRingScore = new GameScoring.ActionEntry { _ScoreValue = 20, _MeterValue = 2 };
 		scoring._SmallRingScore = new GameScoring.ActionEntry { _ScoreValue = 30, _MeterValue = 3 };
 		scoring._DistanceScore = new GameScoring.ActionEntry { _ScoreValue = 1 };
-		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 5)
-			.Select(i => new GameCalorie.EventCalories { _Calories = 0.05f }).ToArray();
+		DrillScene.Calories(gi, Enumerable.Repeat(0.05f, 5).ToArray());
 
 		mAvatar = DrillScene.Avatar(gi, "PfAvatarTrack");
 		mAvatar.AddComponent<CharacterController>();

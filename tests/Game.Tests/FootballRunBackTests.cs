@@ -22,7 +22,7 @@ public class FootballRunBackTests : GameTest
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 2 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _NegativeMeterValue = 3 };
 		scoring._PrimaryMeterUpdate = new GameScoring.ActionEntry { _MeterValue = 0 };
-		gi.AddComponent<GameCalorie>()._EventCalories = new[] { 1f, 1f }.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
+		DrillScene.Calories(gi, 1f, 1f);
 		game._GameTime = 30;
 		game._LaneShiftTime = game._HitBackTime = 10f;
 		game._AiSpawnDelay = mAiDelay;

@@ -17,8 +17,7 @@ public class IceSkatingTests : GameTest
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 1 };
 		scoring._TertiaryAction = new GameScoring.ActionEntry { _ScoreValue = 20, _MeterValue = 2, _NegativeMeterValue = 2 };
 		scoring._DistanceMeterAction = new GameScoring.ActionEntry { _ScoreValue = 1 };
-		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 7)
-			.Select(i => new GameCalorie.EventCalories { _Calories = 0.5f }).ToArray();
+		DrillScene.Calories(gi, Enumerable.Repeat(0.5f, 7).ToArray());
 
 		SportScene.Racer(gi);
 		SportScene.Track(game, gi, new Vector3(0f, 0f, 30f), new Vector3(0f, 1.5f, 15f),

@@ -22,8 +22,7 @@ public class PinballTests : GameTest
 		scoring._OvalBumperHit = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 1 };
 		scoring._TargetHit = new GameScoring.ActionEntry { _ScoreValue = 20, _MeterValue = 2 };
 		scoring._TriangleBumperHit = scoring._DoubleStickBumperHit = new GameScoring.ActionEntry { _ScoreValue = 10 };
-		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 10)
-			.Select(i => new GameCalorie.EventCalories { _Calories = 0.5f }).ToArray();
+		DrillScene.Calories(gi, Enumerable.Repeat(0.5f, 10).ToArray());
 
 		GameObject layout = DrillScene.Child(gi, "PfGamelayout01");
 		DrillScene.Child(gi, "PfGamelayout02");

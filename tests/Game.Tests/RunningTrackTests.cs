@@ -14,8 +14,7 @@ public class RunningTrackTests : GameTest
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 0, _NegativeMeterValue = 1 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 20, _MeterValue = 2, _NegativeMeterValue = 2 };
 		scoring._DistanceAction = new GameScoring.ActionEntry { _ScoreValue = 1 };
-		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 4)
-			.Select(i => new GameCalorie.EventCalories { _Calories = 0.1f }).ToArray();
+		DrillScene.Calories(gi, Enumerable.Repeat(0.1f, 4).ToArray());
 
 		SportScene.Racer(gi);
 		SportScene.Track(game, gi, new Vector3(0f, 0f, 20f), new Vector3(0f, 0f, 10f),

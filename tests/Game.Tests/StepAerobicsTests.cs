@@ -18,8 +18,7 @@ public class StepAerobicsTests : GameTest
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 30, _MeterValue = 2, _NegativeMeterValue = 1 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 20, _MeterValue = 1 };
 		scoring._TertiaryAction = new GameScoring.ActionEntry { _ScoreValue = 10 };
-		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 6)
-			.Select(i => new GameCalorie.EventCalories { _Calories = 0.25f }).ToArray();
+		DrillScene.Calories(gi, Enumerable.Repeat(0.25f, 6).ToArray());
 
 		DrillScene.Child(gi, "PfBravilixBurke", typeof(AvAvatar), typeof(Animation));
 		Texture2D icon = new Texture2D(40, 40);

@@ -17,8 +17,7 @@ public class TireRunTests : GameTest
 		TireRunScoring scoring = gi.AddComponent<TireRunScoring>();
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 10 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 5 };
-		gi.AddComponent<GameCalorie>()._EventCalories = Enumerable.Range(0, 5)
-			.Select(i => new GameCalorie.EventCalories { _Calories = 0.5f }).ToArray();
+		DrillScene.Calories(gi, Enumerable.Repeat(0.5f, 5).ToArray());
 		foreach (var f in typeof(TireRunGame).GetFields().Where(f => f.FieldType == typeof(string) && f.GetValue(game) == null))
 			f.SetValue(game, f.Name.Substring(1));
 

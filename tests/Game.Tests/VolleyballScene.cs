@@ -18,8 +18,7 @@ public static class VolleyballScene
 		VolleyBallScoring scoring = gi.AddComponent<VolleyBallScoring>();
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 5, _MeterValue = 1, _NegativeMeterValue = 1 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 2, _NegativeMeterValue = 1 };
-		gi.AddComponent<GameCalorie>()._EventCalories = new[] { 0f, 1f, 1f, 1f }
-			.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
+		DrillScene.Calories(gi, 0f, 1f, 1f, 1f);
 		game._GameTime = 30;
 		game._NextBallTime = new VBVolleyball.NextBallTime();
 

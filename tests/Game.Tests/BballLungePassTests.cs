@@ -119,7 +119,6 @@ public class BballLungePassTests : GameTest
 	public void OnTheBoardALeanPassesToThatSide()
 	{
 		DrillScene s = new DrillScene("BballLungePass", DrillID.BBLungPass, Build);
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);   // the board style is registered as Nunchuk and board
 		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 
 		s.RunUntil(() => Asking() != null, "a mate asking");

@@ -121,7 +121,6 @@ public class BballShootingTests : GameTest
 	public void OnTheBoardAJumpThenAFlickShoots()
 	{
 		DrillScene s = new DrillScene("BballShooting", DrillID.BBShoot, Build);
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 
 		Ready(s);

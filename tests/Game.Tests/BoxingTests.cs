@@ -105,7 +105,6 @@ public class BoxingTests : GameTest
 	[Fact]
 	public void OnTheBoardKicksAndDucksScore()
 	{
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		DrillScene s = new DrillScene("Boxing", DrillID.Boxing, Build);
 		SportScene.StartOnBoard(s, InputStyle.NUNCHUK_WITH_BALANCE_BOARD);
 		int score = 0;

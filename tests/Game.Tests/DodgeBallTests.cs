@@ -134,7 +134,6 @@ public class DodgeBallTests : GameTest
 	[Fact]
 	public void OnTheBoardALeanDodges()
 	{
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		DrillScene s = new DrillScene("BallDodge", DrillID.BalBallDodge, Build);
 		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 		Play(s, body => EngineHost.SetBoard(body < 0f ? 15 : 5, body < 0f ? 15 : 5, body > 0f ? 15 : 5, body > 0f ? 15 : 5));

@@ -100,7 +100,6 @@ public class FlyingRaceTests : GameTest
 	[Fact]
 	public void OnTheBoardALeanSteers()
 	{
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		DrillScene s = new DrillScene("FlyingRingRace", DrillID.FlyingRingRace, Build);
 		SportScene.StartOnBoard(s, InputStyle.NUNCHUK_WITH_BALANCE_BOARD);
 		EngineHost.SetBoard(5, 5, 15, 15);

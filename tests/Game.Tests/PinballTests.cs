@@ -121,7 +121,6 @@ public class PinballTests : GameTest
 	[Fact]
 	public void OnTheBoardADipLaunches()
 	{
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		DrillScene s = mScene = new DrillScene("Pinball", DrillID.BalPinball, Build);
 		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 		while (SportScene.Running)

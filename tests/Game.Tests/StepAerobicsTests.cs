@@ -69,7 +69,6 @@ public class StepAerobicsTests : GameTest
 	[InlineData(0, true, 0, 0, 0)]
 	public void MovesOnTheBeatScore(int late, bool wrong, int score, int meter, int calories)
 	{
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		DrillScene s = new DrillScene("StepAerobics", DrillID.StepAerobics, Build);
 		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 		int lastMeter = 0;

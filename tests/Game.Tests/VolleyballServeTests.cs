@@ -113,7 +113,6 @@ public class VolleyballServeTests : GameTest
 	public void OnTheBoardAJumpTossesTheBall()
 	{
 		DrillScene s = new DrillScene("VolleyBallServe", DrillID.VBServe, Build);
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 
 		s.RunUntil(() => Ball.pVBState == VBState.PRE_TOSS, "the ball in hand");

@@ -113,10 +113,7 @@ public class BBallCatchingTests : GameTest
 	[Fact]
 	public void ABallCaughtOnItsSideScoresAndThrownBackScoresAgainAndAMissDoesNot()
 	{
-		DrillScene s = new DrillScene("BBallCatching", DrillID.BCatch, Build);
-		s.Player.pInputStyle = InputStyle.NUNCHUK;
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Start(GameManager.Difficulty.EASY);
+		DrillScene s = SportScene.StartWithNunchuk(new DrillScene("BBallCatching", DrillID.BCatch, Build));
 
 		GameObject ball = CatchAndThrowBack(s);
 		Assert.Equal(15, s.Score);
@@ -144,10 +141,8 @@ public class BBallCatchingTests : GameTest
 	{
 		mHand = "L";
 		DrillScene s = new DrillScene("BBallCatching", DrillID.BCatch, Build);
-		s.Player.pInputStyle = InputStyle.NUNCHUK;
 		s.Player.pProfileData.pLeftHanded = true;
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Start(GameManager.Difficulty.EASY);
+		SportScene.StartWithNunchuk(s);
 
 		CatchAndThrowBack(s);
 		Assert.Equal(15, s.Score);

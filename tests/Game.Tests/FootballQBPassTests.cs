@@ -69,14 +69,7 @@ public class FootballQBPassTests : GameTest
 		return spot;
 	}
 
-	DrillScene Start()
-	{
-		DrillScene s = new DrillScene("FootballQBPass", DrillID.FBQBPassing, Build);
-		s.Player.pInputStyle = InputStyle.NUNCHUK;
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Start(GameManager.Difficulty.EASY);
-		return s;
-	}
+	DrillScene Start() { return SportScene.StartWithNunchuk(new DrillScene("FootballQBPass", DrillID.FBQBPassing, Build)); }
 
 	// a throw of the remote: a quarter of a second at a strength (a short pass under 1.9 on average, a medium one
 	// under 2.7, a long one above)

@@ -96,14 +96,7 @@ public class FootballRunBackTests : GameTest
 		s.RunUntil(() => { Frame(); return done(); }, what, maxFrames);
 	}
 
-	DrillScene Start()
-	{
-		DrillScene s = new DrillScene("FootballRunBack", DrillID.FBRunBackRun, Build);
-		s.Player.pInputStyle = InputStyle.NUNCHUK;
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Start(GameManager.Difficulty.EASY);
-		return s;
-	}
+	DrillScene Start() { return SportScene.StartWithNunchuk(new DrillScene("FootballRunBack", DrillID.FBRunBackRun, Build)); }
 
 	[Fact]
 	public void RunningOverTheYardLinesScoresAndABlockerDrainsTheMeter()

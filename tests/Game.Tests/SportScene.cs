@@ -8,6 +8,15 @@ public static class SportScene
 {
 	public static bool Running { get { return GameManager.mGameManagerState == GameManager.GameManagerState.GameInstanceRunning; } }
 
+	// a Nunchuk drill started on easy, the Nunchuk in
+	public static DrillScene StartWithNunchuk(DrillScene s)
+	{
+		s.Player.pInputStyle = InputStyle.NUNCHUK;
+		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
+		s.Start(GameManager.Difficulty.EASY);
+		return s;
+	}
+
 	// a board drill started as the player goes through it: the Nunchuk in (a board style is registered as Nunchuk and
 	// board), the board style, easy, the board check (40 kg spread evenly), the help, A, the countdown
 	public static void StartOnBoard(DrillScene s, InputStyle style)

@@ -17,7 +17,7 @@ public class VolleyballBumpTests : GameTest
 			_ValidDistance = new VolleyballBumpDrill.ValidDistance { _Easy = 8f, _Medium = 8f, _Hard = 8f } };
 	}
 
-	DrillScene Start() { return VolleyballScene.Start("VolleyBallBump", DrillID.VBBump, Build); }
+	DrillScene Start() { return SportScene.StartWithNunchuk(new DrillScene("VolleyBallBump", DrillID.VBBump, Build)); }
 
 	[Fact]
 	public void ABumpToTheTargetScoresAndABallThatHitsThePlayerDoesNot()

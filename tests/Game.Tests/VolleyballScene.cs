@@ -58,16 +58,6 @@ public static class VolleyballScene
 			DrillScene.Child(top.Find("Root_Con/Spine01_J/Spine02_J/Spine03_J/" + side + "_Clav_J/" + side + "_Bic_J/" + side + "_Elb_J/" + side + "_Wrst_J").gameObject, side + "_Ind01_J");
 	}
 
-	// a Nunchuk drill started on easy
-	public static DrillScene Start(string level, DrillID drill, Action<GameObject> build)
-	{
-		DrillScene s = new DrillScene(level, drill, build);
-		s.Player.pInputStyle = InputStyle.NUNCHUK;
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Start(GameManager.Difficulty.EASY);
-		return s;
-	}
-
 	// the served ball, once it is that close to the player
 	public static VBall Served(DrillScene s, VBVolleyball game, float within)
 	{

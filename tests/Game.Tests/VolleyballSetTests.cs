@@ -38,7 +38,7 @@ public class VolleyballSetTests : GameTest
 		return spot;
 	}
 
-	DrillScene Start() { return VolleyballScene.Start("VolleyBallSet", DrillID.VBSet, Build); }
+	DrillScene Start() { return SportScene.StartWithNunchuk(new DrillScene("VolleyBallSet", DrillID.VBSet, Build)); }
 
 	void Set(DrillScene s)
 	{

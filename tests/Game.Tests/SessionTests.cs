@@ -381,9 +381,7 @@ public class SessionTests : SessionScene
 	public void ARoutinePlaysItsDrillsInTurnAndSavesTheTotals()
 	{
 		DrillScene s = LungePass();
-		Routine routine = Passes();
-		RoutineData.pInstance.StartGame(routine, GameManager.Difficulty.EASY);
-		s.RunUntil(() => State == GameManager.GameManagerState.HelpRunning, "the first drill's help");
+		Routine routine = Passes(s);
 		Assert.False(GameManager.pInstance.GetComponent<UiControlsSelection>().FindItem("Easy").IsVisible());
 		Assert.Equal(GameManager.Difficulty.EASY, GameManager.mDifficulty);
 		s.FromHelp();
@@ -409,9 +407,7 @@ public class SessionTests : SessionScene
 	public void RetryInARoutineStartsItAgain()
 	{
 		DrillScene s = LungePass();
-		Routine routine = Passes();
-		RoutineData.pInstance.StartGame(routine, GameManager.Difficulty.EASY);
-		s.RunUntil(() => State == GameManager.GameManagerState.HelpRunning, "the first drill's help");
+		Routine routine = Passes(s);
 		s.FromHelp();
 		Pass(s);
 		s.RunUntil(() => routine.pCurrentDrillIndex == 1 && State == GameManager.GameManagerState.HelpRunning, "the second drill", 60 * 60);
@@ -423,8 +419,9 @@ public class SessionTests : SessionScene
 		Assert.Equal(0, routine.GetScore("PfGameInstance"));
 	}
 
-	// two lunge pass drills: 20 s at the routine's difficulty, then 10 s one step harder (the routine at easy)
-	static Routine Passes()
+	// two lunge pass drills: 20 s at the routine's difficulty, then 10 s one step harder; the routine started at easy,
+	// run to the first drill's help
+	static Routine Passes(DrillScene s)
 	{
 		GameManager.mGamePlayMode = GamePlayMode.ROUTINE;
 		Routine routine = new Routine { _Name = "Passes", _Drills = new[]
@@ -433,6 +430,8 @@ public class SessionTests : SessionScene
 			new RoutineDrill { _DrillID = DrillID.BBLungPass, _DifficultyShift = 1, _Times = new float[] { 10, 20, 30 } },
 		} };
 		routine.pRoutineId = DrillID.Routine1;
+		RoutineData.pInstance.StartGame(routine, GameManager.Difficulty.EASY);
+		s.RunUntil(() => State == GameManager.GameManagerState.HelpRunning, "the first drill's help");
 		return routine;
 	}
 }

@@ -10,6 +10,7 @@ public static class FrameworkScene
 		return Place(new UiItemInfo { _Name = name, _Type = type, _ChildItems = children }, ++sRow);
 	}
 
+	// an item put on a row (the first scene's dialogs are laid out so too)
 	public static UiItemInfo Place(UiItemInfo item, int row)
 	{
 		item._Pos = new Vector3(0, row * 24);

@@ -15,8 +15,7 @@ public class BballShootingTests : GameTest
 		BasketBallScoring scoring = gi.AddComponent<BasketBallScoring>();
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 5, _MeterValue = 1, _NegativeMeterValue = 1 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 2, _NegativeMeterValue = 2 };
-		gi.AddComponent<GameCalorie>()._EventCalories = new[] { 1f, 0.5f }
-			.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
+		DrillScene.Calories(gi, 1f, 0.5f);
 
 		mAvatar = DrillScene.Avatar(gi, "PfAvatarBBallShoot");
 		mAvatar.AddComponent<CharacterController>();
@@ -122,23 +121,13 @@ public class BballShootingTests : GameTest
 	public void OnTheBoardAJumpThenAFlickShoots()
 	{
 		DrillScene s = new DrillScene("BballShooting", DrillID.BBShoot, Build);
-		s.Player.pInputStyle = InputStyle.REMOTE_WITH_BALANCE_BOARD;
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
 
 		Ready(s);
 		Flick(0f);   // the remote does not jump on the board
 		Flick(1f);
 		Assert.Equal(0, s.Score);
-		EngineHost.SetBoard(7, 7, 14, 14);
-		EngineHost.Step();
-		EngineHost.SetBoard(7, 7, 13, 13);
-		EngineHost.Step();
+		SportScene.Jump(2, 3);
 		Flick(1f);
 		s.RunUntil(() => !Ball.rigidbody.isKinematic, "the shot");
 		Assert.Equal(5, s.Score);

@@ -5,15 +5,16 @@ using Xunit;
 
 // DrillScene: what every drill level holds as GameManager expects it, and the player's way through a session.
 //   var s = new DrillScene("BballLungePass", DrillID.BBLungPass, gi => { gi.AddComponent<MyGame>(); ... });
-//     builds the first scene's kept objects (WiiManager, PlayerManager with profile 1 "Ann" as player 1, pause menu,
-//     "PfUiGenericDB", ProfileSnap, "PfAchievementData") and registers the level; the hook adds the drill's
-//     GameInstance, controller manager, scoring, calories and scene children to "PfGameInstance".
+//     starts the first scene as the program does (SystemScene.Start), profile 1 "Ann" as player 1, and registers the
+//     level; the hook adds the drill's GameInstance, controller manager, scoring, calories and scene children to
+//     "PfGameInstance".
 //   s.Start(GameManager.Difficulty.EASY) = Load() (quick play: RsResourceManager.LoadLevel, as UiLocationMenu does),
-//     ChooseDifficulty() (a click on UiControlsSelection), SkipHelp() (A), PressA() (remote A), RunCountdown().
+//     ChooseDifficulty() (a click on UiControlsSelection), FromHelp() = SkipHelp() (A), PressA() (remote A),
+//     RunCountdown().
 //   The test then drives the drill (EngineHost.SetRemote/SetBoard, Hit(...) for physics messages), reads Score/Meter
 //   from the HUD, and RunToResults() runs until the timer ended and the results screen shows Score/Calories.
-// Controls: set Player.pInputStyle (the profile's preferred controls) before Load; with a board style, call
-//   Load(), ChooseDifficulty(), Calibrate(kg), SkipHelp(), PressA(), RunCountdown() in turn.
+// Controls: set Player.pInputStyle (the profile's preferred controls) before Load; with a board style, Start(difficulty,
+//   kg) adds Calibrate(kg) after ChooseDifficulty().
 // Two players: AddSecondPlayer() before Load ("Bob", profile 2, on remote 1); PressA() then presses A on both remotes.
 // Press(chan, button) / Press(name): a remote's button or a mapped button pressed for a frame.
 public class DrillScene
@@ -37,20 +38,27 @@ public class DrillScene
 		Level = level;
 		GameManager.mDrillId = drill;
 		GameManager.mGamePlayMode = GamePlayMode.QUICK_PLAY;
-		EngineHost.RegisterLevel(WiiLoadTransition.TRANSITION_LEVEL, () => new GameObject("WiiLoadTransition", typeof(WiiLoadTransition)));
 		EngineHost.RegisterLevel(level, () => BuildLevel(buildInstance));
-		EngineHost.Build(BuildFirstScene);
-		EngineHost.Step();
+		SystemScene.Start();
 		ProfileDisplayData.pInstance.pDisplayNames[0] = "Ann";
 		ProfileDisplayData.pInstance.pHeadDataAt[0] = AvatarData.CreateDefault();
 		Player.mProfileID = 1;
 	}
 
 	//------------------------------------------------------------------ the session, as the player goes through it
-	public void Start(GameManager.Difficulty difficulty)
+	// (a board drill: with the board check, the player weighing kg)
+	public void Start(GameManager.Difficulty difficulty, double kg = 0)
 	{
 		Load();
 		ChooseDifficulty(difficulty);
+		if (kg > 0)
+			Calibrate(kg);
+		FromHelp();
+	}
+
+	// from the help on: the help skipped, A, the countdown
+	public void FromHelp()
+	{
 		SkipHelp();
 		PressA();
 		RunCountdown();
@@ -76,27 +84,17 @@ public class DrillScene
 		Func<string, bool> shows = text => ui.FindItem("TextDisplay").GetText().StartsWith(text);
 		EngineHost.SetBoard(0, 0, 0, 0);
 		RunUntil(() => shows("Please step off"), "board: step off");
-		PressWiiA();
+		Press(0, WiiButton.A);
 		RunUntil(() => shows("Please step on"), "board: step on");
 		EngineHost.SetBoard(kg / 4, kg / 4, kg / 4, kg / 4);
 		RunUntil(() => shows("The Wii Balance Board is operating correctly") && ui.FindItem("AButton").IsVisible(), "board: weighed");
-		PressWiiA();
+		Press(0, WiiButton.A);
 		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.HelpRunning, "help");
-	}
-
-	static void PressWiiA()
-	{
-		EngineHost.PressWii(0, WiiButton.A);
-		EngineHost.Step();
-		EngineHost.ReleaseWii(0, WiiButton.A);
-		EngineHost.Step();
 	}
 
 	public void SkipHelp()
 	{
-		EngineHost.PressButton("WiiMappedA_TestOnly");
-		EngineHost.Step();
-		EngineHost.ReleaseButton("WiiMappedA_TestOnly");
+		SystemScene.Press("WiiMappedA_TestOnly", 0);
 		RunUntil(() => GameManager.mGameManagerState == GameManager.GameManagerState.PressA, "press A");
 	}
 
@@ -135,22 +133,10 @@ public class DrillScene
 	}
 
 	// a button of remote chan pressed for a frame, then released
-	public static void Press(int chan, WiiButton button)
-	{
-		EngineHost.PressWii(chan, button);
-		EngineHost.Step();
-		EngineHost.ReleaseWii(chan, button);
-		EngineHost.Step();
-	}
+	public static void Press(int chan, WiiButton button) { SystemScene.PressWii(chan, button, 1); }
 
 	// a mapped button ("WiiMappedA_TestOnly"...) pressed for a frame, then released
-	public static void Press(string button)
-	{
-		EngineHost.PressButton(button);
-		EngineHost.Step();
-		EngineHost.ReleaseButton(button);
-		EngineHost.Step();
-	}
+	public static void Press(string button) { SystemScene.Press(button, 1); }
 
 	public void RunUntil(Func<bool> done, string what, int maxFrames = 60 * 60)
 	{
@@ -161,16 +147,7 @@ public class DrillScene
 	}
 
 	// a pointer click on a UiInterface's item (the pointer over its rect, the button down then up)
-	public static void Click(UiInterface ui, string item)
-	{
-		Rect r = ui.FindItem(item).GetRenderRectOnScreen();
-		Vector2 p = ui.GUIToScreenPoint(new Vector2(r.x + r.width / 2f, r.y + r.height / 2f), true);
-		Vector3 pos = new Vector3(p.x, Screen.height - p.y, 0f);
-		EngineHost.SetMouse(pos, true);
-		EngineHost.Step();
-		EngineHost.SetMouse(pos, false);
-		EngineHost.Step();
-	}
+	public static void Click(UiInterface ui, string item) { FrameworkScene.Click(ui.FindItem(item)); }
 
 	// what the physics engine sends when body touches other (OnCollisionEnter), or enters other's trigger
 	public static void Hit(GameObject body, GameObject other)
@@ -200,10 +177,7 @@ public class DrillScene
 	{
 		get
 		{
-			EngineHost.PressButton("WiiMappedA_TestOnly");
-			EngineHost.Step();
-			EngineHost.ReleaseButton("WiiMappedA_TestOnly");
-			EngineHost.Step();
+			Press("WiiMappedA_TestOnly");
 			return int.Parse(Results.FindItem("TxtAchievementTop").FindChildItemAt(2).GetText());
 		}
 	}
@@ -214,6 +188,12 @@ public class DrillScene
 		GameObject go = new GameObject(name, components);
 		go.transform.parent = parent.transform;
 		return go;
+	}
+
+	// the drill's calories: what each of its events burns
+	public static void Calories(GameObject gi, params float[] events)
+	{
+		gi.AddComponent<GameCalorie>()._EventCalories = events.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
 	}
 
 	// a drill avatar: AvAvatar, "Legs" with its Animation and AvAvatarAnim, and the bones the drills look up
@@ -269,43 +249,6 @@ public class DrillScene
 
 	UiItemInfo[] Texts(params string[] names) { return names.Select(n => Item(n, UiItemType.TEXT)).ToArray(); }
 
-	T Ui<T>(GameObject go, params UiItemInfo[] items) where T : UiInterface
-	{
-		T ui = go.AddComponent<T>();
-		ui._ItemInfo = items;
-		return ui;
-	}
-
-	void BuildFirstScene()
-	{
-		GameObject wii = new GameObject("WiiManager", typeof(WiiErrorTest));
-		wii.AddComponent<WiiManager>()._InterfaceMask = Blank;
-		WiiLoadingScreen loading = new GameObject("WiiLoadingScreen").AddComponent<WiiLoadingScreen>();
-		loading._FadeTexture = Blank;
-		loading._FadeTime = 0.5f;
-		new GameObject("PlayerManager").AddComponent<PlayerManager>()._DefaultPartsData = Resources.Load("DefaultPartsData") as TextAsset;
-		UiItemInfo[] dialog = { Item("TxtDialog", UiItemType.TEXT), Item("AButton"), Item("YesBtn"), Item("NoBtn"), Item("OKBtn"), Item("CloseBtn") };
-		GameObject db = new GameObject("PfUiGenericDB");
-		Ui<UiGenericDB>(db, dialog);
-		Ui<UiGenericMsgBox>(db, dialog);
-		Ui<UiPauseMenu>(new GameObject("PfUiPauseMenu"), Item("Resume"), Item("Quit"), Item("Retry"), Item("Help"));
-		GameObject snap = new GameObject("ProfileSnap");
-		Child(snap, "SnapCamera", typeof(Camera));
-		Child(snap, "Pointlight", typeof(Light));
-		ProfileSnap ps = snap.AddComponent<ProfileSnap>();
-		ps._TargetObject = EngineHost.Prefab(() => new GameObject("PfSnapAvatar", typeof(AvAvatar), typeof(AvAvatarProperties)));
-		ps._TargetTextures = Enumerable.Range(0, 7).Select(i => new RenderTexture(64, 64, 16)).ToArray();
-		AchievementData ach = new GameObject("PfAchievementData").AddComponent<AchievementData>();
-		ach._GameInfo = Enumerable.Range(0, 18).Select(i => new AchievementData.GameInfo
-		{
-			_Drill = (DrillID)i,
-			_Score = new AchievementData.Goals { _Gold = 300, _Silver = 200, _Bronze = 100 },
-			_Calories = new AchievementData.Goals { _Gold = 30, _Silver = 20, _Bronze = 10 },
-			_PlayTime = new AchievementData.Goals { _Gold = 3600, _Silver = 1800, _Bronze = 600 },
-		}).ToArray();
-		ach._CoinTextures = new AchievementData.CoinTextures { _Gold = Blank, _Silver = Blank, _Bronze = Blank };
-	}
-
 	void BuildLevel(Action<GameObject> buildInstance)
 	{
 		mSlot = 0;
@@ -325,17 +268,17 @@ public class DrillScene
 			return cd;
 		});
 		manager._ControlBackground3dPrefab = EngineHost.Prefab(() => new GameObject("PfBackground3D"));
-		UiControlsSelection controls = Ui<UiControlsSelection>(gm, Item("ErrorDlg", UiItemType.BITMAP, 1),
+		UiControlsSelection controls = FrameworkScene.Ui<UiControlsSelection>(gm, Item("ErrorDlg", UiItemType.BITMAP, 1),
 			Item("GameDescription", UiItemType.TEXT), Item("MessageBox", UiItemType.BITMAP, 1), Item("DiffLabel", UiItemType.TEXT),
 			Item("BtnStart"), Item("Easy"), Item("Medium"), Item("Hard"), Item("Controls1", UiItemType.TOGGLE),
 			Item("Controls2", UiItemType.TOGGLE), Item("Back"), Item("LScroll"), Item("RScroll"));
 		controls._DifficultyTexts = new[] { "Easy", "Medium", "Hard" };
 		gm.AddComponent<WiiBalanceBoardManager>();
-		Ui<UiBalanceBoardCalibration>(gm, Item("TextDisplay", UiItemType.TEXT), Item("AButton", UiItemType.BITMAP),
+		FrameworkScene.Ui<UiBalanceBoardCalibration>(gm, Item("TextDisplay", UiItemType.TEXT), Item("AButton", UiItemType.BITMAP),
 			Item("BButton", UiItemType.BITMAP)).enabled = false;
 		WiiCursorManager cursors = gm.AddComponent<WiiCursorManager>();
 		cursors._MultiplayerCursorTextures = cursors._MultiplayerCursorDisabledTextures = new Texture[] { Blank, Blank };
-		Ui<UiHelp>(gm, Item("HelpText", UiItemType.TEXT));
+		FrameworkScene.Ui<UiHelp>(gm, Item("HelpText", UiItemType.TEXT));
 
 		GameObject instance = new GameObject("PfGameInstance");
 		Child(instance, "Camera", typeof(Camera), typeof(AudioListener));
@@ -343,23 +286,23 @@ public class DrillScene
 		buildInstance(instance);
 
 		GameObject hud = new GameObject("PfUiGameInstance");
-		Ui<FeedbackText>(hud);
+		FrameworkScene.Ui<FeedbackText>(hud);
 		foreach (string name in new[] { "PfUiSinglePlayer", "PfUiMultiplayer", "PfUiMultiSplit1", "PfUiMultiSplit2", "PfUiMultiVSplit1", "PfUiMultiVSplit2" })
 		{
 			UiItemInfo[] items = Texts("Score", "Timer", "PlayerName", "Meter", "Multiplier")
 				.Concat(new[] { Hidden(Item("Results", UiItemType.BITMAP)), Item("MeterPointer", UiItemType.BITMAP), Item("ScoreBoard", UiItemType.BITMAP, 3),
 					Item("PressAPlayer1", UiItemType.BITMAP), Item("PressAPlayer2", UiItemType.BITMAP),
 					Item("YouWinPlayer1", UiItemType.BITMAP), Item("YouWinPlayer2", UiItemType.BITMAP), Countdown() }).Concat(HudItems()).ToArray();
-			Ui<UiGameInstance>(Child(hud, name), items).enabled = false;
+			FrameworkScene.Ui<UiGameInstance>(Child(hud, name), items).enabled = false;
 		}
 
 		GameObject results = new GameObject("PfUiDrillHighScore");
-		Ui<UiDrillHighScore>(results, Item("DrillHighScores", UiItemType.BITMAP), Item("TxtScoreTop", UiItemType.BITMAP, 3),
+		FrameworkScene.Ui<UiDrillHighScore>(results, Item("DrillHighScores", UiItemType.BITMAP), Item("TxtScoreTop", UiItemType.BITMAP, 3),
 			Item("TxtScore1", UiItemType.BITMAP, 4), Item("TxtScore2", UiItemType.BITMAP, 4), Item("TxtScore3", UiItemType.BITMAP, 4),
 			Item("TxtScoreBottom", UiItemType.BITMAP, 3), Item("DrillAchievements", UiItemType.BITMAP),
 			Item("TxtAchievementTop", UiItemType.BITMAP, 3), Item("Coins", UiItemType.BITMAP, 3), Item("FinalScreen", UiItemType.BITMAP),
 			Item("AButton", UiItemType.BITMAP), Item("Retry"), Item("Quit"));
-		UiFitnessTip tip = Ui<UiFitnessTip>(results, Item("Background", UiItemType.BITMAP), Item("FitnessText", UiItemType.TEXT));
+		UiFitnessTip tip = FrameworkScene.Ui<UiFitnessTip>(results, Item("Background", UiItemType.BITMAP), Item("FitnessText", UiItemType.TEXT));
 		tip._BackgroundTextures = new[] { Blank };
 		tip._FitnessTips = new[] { "Drink water." };
 		tip.enabled = false;

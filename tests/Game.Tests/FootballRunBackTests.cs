@@ -22,7 +22,7 @@ public class FootballRunBackTests : GameTest
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 2 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _NegativeMeterValue = 3 };
 		scoring._PrimaryMeterUpdate = new GameScoring.ActionEntry { _MeterValue = 0 };
-		gi.AddComponent<GameCalorie>()._EventCalories = new[] { 1f, 1f }.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
+		DrillScene.Calories(gi, 1f, 1f);
 		game._GameTime = 30;
 		game._LaneShiftTime = game._HitBackTime = 10f;
 		game._AiSpawnDelay = mAiDelay;
@@ -96,14 +96,7 @@ public class FootballRunBackTests : GameTest
 		s.RunUntil(() => { Frame(); return done(); }, what, maxFrames);
 	}
 
-	DrillScene Start()
-	{
-		DrillScene s = new DrillScene("FootballRunBack", DrillID.FBRunBackRun, Build);
-		s.Player.pInputStyle = InputStyle.NUNCHUK;
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Start(GameManager.Difficulty.EASY);
-		return s;
-	}
+	DrillScene Start() { return SportScene.StartWithNunchuk(new DrillScene("FootballRunBack", DrillID.FBRunBackRun, Build)); }
 
 	[Fact]
 	public void RunningOverTheYardLinesScoresAndABlockerDrainsTheMeter()

@@ -7,8 +7,15 @@ public static class FrameworkScene
 	// and size from _TextRect)
 	public static UiItemInfo Item(string name, UiItemType type, params UiItemInfoC[] children)
 	{
-		sRow++;
-		return new UiItemInfo { _Name = name, _Type = type, _Pos = new Vector3(0, sRow * 24), _TextRect = new Rect(0, sRow * 24, 60, 20), _ChildItems = children };
+		return Place(new UiItemInfo { _Name = name, _Type = type, _ChildItems = children }, ++sRow);
+	}
+
+	// an item put on a row (the first scene's dialogs are laid out so too)
+	public static UiItemInfo Place(UiItemInfo item, int row)
+	{
+		item._Pos = new Vector3(0, row * 24);
+		item._TextRect = new Rect(0, row * 24, 60, 20);
+		return item;
 	}
 
 	static int sRow;
@@ -38,22 +45,6 @@ public static class FrameworkScene
 		return ui;
 	}
 
-	// the persistent dialog object and the pause menu that finds it, as the first scene holds them
-	public static UiGenericDB GenericDB()
-	{
-		UiGenericDB db = null;
-		EngineHost.Build(() =>
-		{
-			GameObject go = new GameObject("PfUiGenericDB");
-			db = Ui<UiGenericDB>(go, Text("TxtDialog"), Button("YesBtn"), Button("NoBtn"), Button("OKBtn"), Button("CloseBtn"), Button("AButton"));
-			db._YesMessage = "OnYesButton";
-			db._NoMessage = "OnNoButton";
-			Ui<UiGenericMsgBox>(go, Text("TxtDialog"));
-			Ui<UiPauseMenu>(new GameObject("PfUiPauseMenu"));
-		});
-		return db;
-	}
-
 	// the pointer pressed and released over the item, one frame each, after a frame that places the item
 	public static void Click(UiInterface ui, string item)
 	{
@@ -61,14 +52,21 @@ public static class FrameworkScene
 		Click(ui.FindItem(item));
 	}
 
-	public static void Click(UiItem it)
+	public static void Click(UiItem it) { Click(Over(it)); }
+
+	public static void Click(Vector3 mouse)
 	{
-		Vector2 p = it.GetInterface().GUIToScreenPoint(it.LocalToRootPoint(it.GetCenterReg() ? Vector2.zero : new Vector2(2, 2)), true);
-		Vector3 mouse = new Vector3(p.x, Screen.height - p.y, 0);
 		EngineHost.SetMouse(mouse, true);
 		EngineHost.Step();
 		EngineHost.SetMouse(mouse, false);
 		EngineHost.Step();
+	}
+
+	// where the pointer is over the item on the screen: inside its top left corner (its middle if centred there)
+	public static Vector3 Over(UiItem it)
+	{
+		Vector2 p = it.GetInterface().GUIToScreenPoint(it.LocalToRootPoint(it.GetCenterReg() ? Vector2.zero : new Vector2(2, 2)), true);
+		return new Vector3(p.x, Screen.height - p.y, 0);
 	}
 
 	public const string HEAD_BONE = AvatarData.HEAD_BONE;
@@ -87,9 +85,10 @@ public static class FrameworkScene
 	}
 
 	// an avatar object with its bones, down to the head (which has a renderer) on Head_Con
-	public static GameObject Avatar(string name)
+	public static GameObject Avatar(string name) { return Avatar(new GameObject(name)); }
+
+	public static GameObject Avatar(GameObject avatar)
 	{
-		GameObject avatar = new GameObject(name);
 		Transform bone = avatar.transform;
 		foreach (string b in (HEAD_BONE + "/Head").Split('/'))
 		{
@@ -103,15 +102,16 @@ public static class FrameworkScene
 		return avatar;
 	}
 
-	// the players of the first scene: slot 1 bound to player 0, the profile names as loaded
+	// the players of the first scene (made here if there is none): slot 1 bound to player 0, the profile names as loaded
 	public static PlayerManager Players(string slot1Name)
 	{
-		PlayerManager pm = null;
-		EngineHost.Build(() =>
-		{
-			pm = (PlayerManager)new GameObject("PlayerManager").AddComponent(typeof(PlayerManager));
-			pm._DefaultPartsData = (TextAsset)Resources.Load("DefaultPartsData");
-		});
+		PlayerManager pm = PlayerManager.pInstance;
+		if (pm == null)
+			EngineHost.Build(() =>
+			{
+				pm = (PlayerManager)new GameObject("PlayerManager").AddComponent(typeof(PlayerManager));
+				pm._DefaultPartsData = (TextAsset)Resources.Load("DefaultPartsData");
+			});
 		pm.pPlayers[0].mProfileID = 1;
 		ProfileDisplayData.pInstance = new ProfileDisplayData();
 		ProfileDisplayData.pInstance.SetDisplayName(0, slot1Name);
@@ -174,28 +174,6 @@ public static class FrameworkScene
 		kb._SlideDuration = 0.25f;
 		kb._Visible = false;
 		return kb;
-	}
-
-	// the persistent snapshot maker of the first scene: its avatar, one render texture a slot, its camera and light
-	public static ProfileSnap Snap()
-	{
-		ProfileSnap snap = null;
-		EngineHost.Build(() =>
-		{
-			GameObject go = new GameObject("ProfileSnap");
-			snap = (ProfileSnap)go.AddComponent(typeof(ProfileSnap));
-			snap._TargetObject = Avatar("PfSnapAvatar");
-			snap._TargetTextures = new RenderTexture[7];
-			for (int i = 0; i < 7; i++)
-				snap._TargetTextures[i] = new RenderTexture(64, 64, 16);
-			GameObject cam = new GameObject("SnapCamera");
-			cam.AddComponent(typeof(Camera));
-			cam.transform.parent = go.transform;
-			GameObject light = new GameObject("Pointlight");
-			light.AddComponent(typeof(Light));
-			light.transform.parent = go.transform;
-		});
-		return snap;
 	}
 
 	// a drill's avatar: its controller (with the tuning of the walking and flying substates, no gravity as there is

@@ -104,16 +104,10 @@ public class MenuTests : MenuTest
 	public void BackRightAfterAMenuChangeWaitsHalfASecond()
 	{
 		StartMenu();
-		Vector3 play = Point(Main, "Play");
-		EngineHost.SetMouse(play, true);
-		EngineHost.Step();
-		EngineHost.SetMouse(play, false);
-		EngineHost.RunFrames(20);
+		FrameworkScene.Click(Point(Main, "Play"));
+		EngineHost.RunFrames(19);
 		Assert.Equal(MenuState.PLAYERSMENU, Menu.pMenuState);
-		EngineHost.PressButton("WiiMappedB_TestOnly");
-		EngineHost.Step();
-		EngineHost.ReleaseButton("WiiMappedB_TestOnly");
-		EngineHost.RunFrames(2);
+		SystemScene.Press("WiiMappedB_TestOnly", 2);
 		Assert.False(UiClickTime.HasTimeElapsed());
 		Settle();
 		Assert.Equal(MenuState.PLAYERSMENU, Menu.pMenuState);
@@ -151,8 +145,7 @@ public class MenuTests : MenuTest
 		Assert.Equal(named, UiProfiles.pValidProfile);
 		Assert.Equal(slot, PlayerManager.pInstance.pPlayers[0].mProfileID);
 
-		RsResourceManager.LoadLevel("GameMenu");
-		Settle();
+		ToMenu();
 		Assert.Equal(MenuState.PROFILES, Menu.pMenuState);
 		Assert.Equal(-1, PlayerManager.pInstance.pPlayers[0].mProfileID);
 		AssertNoExceptions();
@@ -408,8 +401,7 @@ public class MenuTests : MenuTest
 		StartMenu((2, "Bob"));
 		Application.Execute("");
 		EngineHost.RunFrames(3);
-		RsResourceManager.LoadLevel("GameMenu");
-		Settle();
+		ToMenu();
 		Click(Main, "Play");
 		Click(Players, "Singleplayer");
 		Assert.Equal("Bob", Profiles.FindItem("SaveSlot2").GetText());
@@ -449,8 +441,7 @@ public class MenuTests : MenuTest
 
 		ProfileDisplayData.pInstance.SetDisplayName(3, "Dee");
 		ProfileDisplayData.pInstance.SetAvatarDataAtIdx(3, AvatarData.CreateDefault());
-		RsResourceManager.LoadLevel("GameMenu");
-		Settle();
+		ToMenu();
 		Assert.Equal(MenuState.SELECTION, Menu.pMenuState);
 		Assert.Equal("Dee", Selection.FindItem("Player1").GetText());
 		AssertNoExceptions();

@@ -381,21 +381,15 @@ public class SessionTests : SessionScene
 	public void ARoutinePlaysItsDrillsInTurnAndSavesTheTotals()
 	{
 		DrillScene s = LungePass();
-		Routine routine = Passes();
-		RoutineData.pInstance.StartGame(routine, GameManager.Difficulty.EASY);
-		s.RunUntil(() => State == GameManager.GameManagerState.HelpRunning, "the first drill's help");
+		Routine routine = Passes(s);
 		Assert.False(GameManager.pInstance.GetComponent<UiControlsSelection>().FindItem("Easy").IsVisible());
 		Assert.Equal(GameManager.Difficulty.EASY, GameManager.mDifficulty);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		s.FromHelp();
 		Assert.Equal("20", s.Hud.FindItem("Timer").GetText());
 		Pass(s);
 		s.RunUntil(() => routine.pCurrentDrillIndex == 1 && State == GameManager.GameManagerState.HelpRunning, "the second drill's help", 60 * 60);
 		Assert.Equal(GameManager.Difficulty.MEDIUM, GameManager.mDifficulty);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		s.FromHelp();
 		Assert.Equal("10", s.Hud.FindItem("Timer").GetText());
 		Pass(s);
 		s.RunToResults();
@@ -413,26 +407,21 @@ public class SessionTests : SessionScene
 	public void RetryInARoutineStartsItAgain()
 	{
 		DrillScene s = LungePass();
-		Routine routine = Passes();
-		RoutineData.pInstance.StartGame(routine, GameManager.Difficulty.EASY);
-		s.RunUntil(() => State == GameManager.GameManagerState.HelpRunning, "the first drill's help");
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		Routine routine = Passes(s);
+		s.FromHelp();
 		Pass(s);
 		s.RunUntil(() => routine.pCurrentDrillIndex == 1 && State == GameManager.GameManagerState.HelpRunning, "the second drill", 60 * 60);
 		Assert.Equal(30, routine.GetScore("PfGameInstance"));
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		s.FromHelp();
 		PauseAndClick("Retry");
 		s.RunUntil(() => State == GameManager.GameManagerState.HelpRunning && routine.pCurrentDrillIndex == 0, "the first drill again");
 		Assert.Equal(GameManager.Difficulty.EASY, GameManager.mDifficulty);
 		Assert.Equal(0, routine.GetScore("PfGameInstance"));
 	}
 
-	// two lunge pass drills: 20 s at the routine's difficulty, then 10 s one step harder (the routine at easy)
-	static Routine Passes()
+	// two lunge pass drills: 20 s at the routine's difficulty, then 10 s one step harder; the routine started at easy,
+	// run to the first drill's help
+	static Routine Passes(DrillScene s)
 	{
 		GameManager.mGamePlayMode = GamePlayMode.ROUTINE;
 		Routine routine = new Routine { _Name = "Passes", _Drills = new[]
@@ -441,6 +430,8 @@ public class SessionTests : SessionScene
 			new RoutineDrill { _DrillID = DrillID.BBLungPass, _DifficultyShift = 1, _Times = new float[] { 10, 20, 30 } },
 		} };
 		routine.pRoutineId = DrillID.Routine1;
+		RoutineData.pInstance.StartGame(routine, GameManager.Difficulty.EASY);
+		s.RunUntil(() => State == GameManager.GameManagerState.HelpRunning, "the first drill's help");
 		return routine;
 	}
 }

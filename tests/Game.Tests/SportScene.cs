@@ -8,17 +8,35 @@ public static class SportScene
 {
 	public static bool Running { get { return GameManager.mGameManagerState == GameManager.GameManagerState.GameInstanceRunning; } }
 
-	// a board drill started as the player goes through it: the board style, easy, the board check (40 kg spread evenly),
-	// the help, A, the countdown
+	// a Nunchuk drill started on easy, the Nunchuk in
+	public static DrillScene StartWithNunchuk(DrillScene s)
+	{
+		s.Player.pInputStyle = InputStyle.NUNCHUK;
+		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
+		s.Start(GameManager.Difficulty.EASY);
+		return s;
+	}
+
+	// a board drill started as the player goes through it: the Nunchuk in (a board style is registered as Nunchuk and
+	// board), the board style, easy, the board check (40 kg spread evenly), the help, A, the countdown
 	public static void StartOnBoard(DrillScene s, InputStyle style)
 	{
+		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		s.Player.pInputStyle = style;
-		s.Load();
-		s.ChooseDifficulty(GameManager.Difficulty.EASY);
-		s.Calibrate(40);
-		s.SkipHelp();
-		s.PressA();
-		s.RunCountdown();
+		s.Start(GameManager.Difficulty.EASY, 40);
+	}
+
+	// a jump on the board (40 kg, as StartOnBoard weighs): the weight on two sensors (0 top right, 1 bottom right, 2 top
+	// left, 3 bottom left) over 65% of it, then falling, a frame each
+	public static void Jump(int a, int b)
+	{
+		foreach (double w in new[] { 14.0, 13.0 })
+		{
+			double[] kg = { 7, 7, 7, 7 };
+			kg[a] = kg[b] = w;
+			EngineHost.SetBoard(kg[0], kg[1], kg[2], kg[3]);
+			EngineHost.Step();
+		}
 	}
 
 	public static GameObject Bone(GameObject avatar, string name)

@@ -18,8 +18,7 @@ public static class VolleyballScene
 		VolleyBallScoring scoring = gi.AddComponent<VolleyBallScoring>();
 		scoring._PrimaryAction = new GameScoring.ActionEntry { _ScoreValue = 5, _MeterValue = 1, _NegativeMeterValue = 1 };
 		scoring._SecondaryAction = new GameScoring.ActionEntry { _ScoreValue = 10, _MeterValue = 2, _NegativeMeterValue = 1 };
-		gi.AddComponent<GameCalorie>()._EventCalories = new[] { 0f, 1f, 1f, 1f }
-			.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
+		DrillScene.Calories(gi, 0f, 1f, 1f, 1f);
 		game._GameTime = 30;
 		game._NextBallTime = new VBVolleyball.NextBallTime();
 
@@ -58,6 +57,32 @@ public static class VolleyballScene
 		foreach (string side in new[] { "L", "R" })
 			DrillScene.Child(top.Find("Root_Con/Spine01_J/Spine02_J/Spine03_J/" + side + "_Clav_J/" + side + "_Bic_J/" + side + "_Elb_J/" + side + "_Wrst_J").gameObject, side + "_Ind01_J");
 	}
+
+	// the served ball, once it is that close to the player
+	public static VBall Served(DrillScene s, VBVolleyball game, float within)
+	{
+		VBall ball = null;
+		s.RunUntil(() => (ball = Ball(game, VBState.SERVE)) != null
+			&& (ball.transform.position - game._Jumpee.transform.position).magnitude < within, "the serve");
+		return ball;
+	}
+
+	// the swing as the served ball comes in reach: to the target's side (1), to the other (-1) or straight ahead (0)
+	public static void Meet(DrillScene s, VBVolleyball game, float side)
+	{
+		Served(s, game, 7f);
+		Swing(side * TowardsTarget(game));
+	}
+
+	// the ball let through: it hits the player
+	public static void HitsPlayer(DrillScene s, VBVolleyball game, VBall ball)
+	{
+		s.RunUntil(() => ball.transform.position.z > 11.5f, "the ball at the player");
+		DrillScene.Hit(ball.gameObject, game._Jumpee);
+	}
+
+	// the stick to the side of the target that the drill holds up
+	public static float TowardsTarget(VBVolleyball game) { return game.mTarget == game.pTargetObjectL.transform ? -1f : 1f; }
 
 	// the ball in a state (the one served to the player: SERVE)
 	public static VBall Ball(VBVolleyball game, VBState state)

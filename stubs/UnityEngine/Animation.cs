@@ -5,8 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, ClampForever = 8 }
+	public enum QueueMode { PlayNow = 2 }
 
 	public class TrackedReference
 	{
@@ -33,7 +33,6 @@ namespace UnityEngine
 
 		public WrapMode wrapMode
 		{
-			get { return mWrap; }
 			set
 			{
 				mWrap = value;

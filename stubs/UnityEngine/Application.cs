@@ -48,37 +48,42 @@ namespace UnityEngine
 
 	public class YieldInstruction { }
 
-	// objects the host registered, else files under EngineHost.ResourcesFolder (text, blank textures and clips)
+	// files under EngineHost.ResourcesFolder (text, blank textures and clips)
 	public sealed class Resources
 	{
 		public static Object Load(string path)
 		{
-			Object o;
-			if (World.sResources.TryGetValue(path, out o))
-				return o;
 			string dir = Path.Combine(EngineHost.ResourcesFolder, Path.GetDirectoryName(path)), name = Path.GetFileName(path);
 			if (Directory.Exists(dir))
 				foreach (string f in Directory.GetFiles(dir, name + ".*"))
 				{
-					switch (Path.GetExtension(f).ToLowerInvariant())
-					{
-						case ".txt": case ".xml": case ".bytes": case ".csv":
-							return new TextAsset(name, File.ReadAllBytes(f));
-						case ".png": case ".jpg":
-							o = new Texture2D(1, 1);
-							break;
-						case ".ogg": case ".wav":
-							o = new AudioClip();
-							break;
-						default:
-							continue;
-					}
-					o.name = name;
-					return o;
+					Object o = FileAsset(f, name);
+					if (o != null)
+						return o;
 				}
 			return null;
 		}
 
 		public static void UnloadAsset(Object assetToUnload) { }
+
+		// a file as the asset of that name its extension makes it: a TextAsset, a blank texture or a blank clip (else null)
+		internal static Object FileAsset(string file, string name)
+		{
+			Object asset = null;
+			switch (Path.GetExtension(file).ToLowerInvariant())
+			{
+				case ".txt": case ".xml": case ".bytes": case ".csv":
+					return new TextAsset(name, File.ReadAllBytes(file));
+				case ".png": case ".jpg": case ".tga": case ".psd":
+					asset = new Texture2D(1, 1);
+					break;
+				case ".wav": case ".ogg": case ".mp3": case ".aif":
+					asset = new AudioClip();
+					break;
+			}
+			if (asset != null)
+				asset.name = name;
+			return asset;
+		}
 	}
 }

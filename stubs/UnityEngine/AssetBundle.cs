@@ -13,7 +13,6 @@ namespace UnityEngine
 	public sealed class AssetBundle : Object
 	{
 		string mKey;
-		bool mUnloaded;
 
 		internal AssetBundle(string key)
 		{
@@ -24,7 +23,6 @@ namespace UnityEngine
 		public Object mainAsset { get { return Load(null, typeof(Object)); } }
 		public Object Load(string name) { return Load(name, typeof(Object)); }
 		public Object[] LoadAll() { return LoadAll(typeof(Object)); }
-		public void Unload(bool unloadAllLoadedObjects) { mUnloaded = true; }
 
 		public Object Load(string name, Type type)
 		{
@@ -39,8 +37,6 @@ namespace UnityEngine
 		{
 			List<Object> found = new List<Object>();
 			List<Object> registered;
-			if (mUnloaded)
-				return found.ToArray();
 			if (EngineHost.mBundleAssets.TryGetValue(mKey, out registered))
 				foreach (Object o in registered)
 				{
@@ -58,7 +54,7 @@ namespace UnityEngine
 				foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
 				{
 					string assetName = Path.GetFileNameWithoutExtension(file);
-					Object asset = Named(assetName, name) ? FileAsset(file, assetName) : null;
+					Object asset = Named(assetName, name) ? Resources.FileAsset(file, assetName) : null;
 					if (asset != null && type.IsInstanceOfType(asset))
 						found.Add(asset);
 				}
@@ -66,24 +62,5 @@ namespace UnityEngine
 		}
 
 		static bool Named(string assetName, string name) { return name == null || string.Equals(assetName, name, StringComparison.OrdinalIgnoreCase); }
-
-		static Object FileAsset(string file, string name)
-		{
-			Object asset = null;
-			switch (Path.GetExtension(file).ToLowerInvariant())
-			{
-				case ".txt": case ".xml": case ".bytes": case ".csv":
-					return new TextAsset(name, File.ReadAllBytes(file));
-				case ".png": case ".jpg": case ".tga": case ".psd":
-					asset = new Texture2D(1, 1);
-					break;
-				case ".wav": case ".ogg": case ".mp3": case ".aif":
-					asset = new AudioClip();
-					break;
-			}
-			if (asset != null)
-				asset.name = name;
-			return asset;
-		}
 	}
 }

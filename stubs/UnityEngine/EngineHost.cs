@@ -29,7 +29,7 @@ namespace UnityEngine
 			WriteLog("Exception: " + e);
 		}
 
-		// destroys everything (kept and prefab objects too) and clears time, input, resources, pending loads and the
+		// destroys everything (kept and prefab objects too) and clears time, input, pending loads and the
 		// registered levels (the game's statics start afresh last, with PlayerPrefs already empty)
 		public static void Reset()
 		{
@@ -81,8 +81,6 @@ namespace UnityEngine
 				World.sAsset--;
 			}
 		}
-
-		public static void AddResource(string path, Object asset) { World.sResources[path] = asset; }
 
 		public static void Step()
 		{

@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal static readonly List<GameObject> sObjects = new List<GameObject>(), sAssets = new List<GameObject>();
 		internal static readonly List<Component> sComps = new List<Component>();
 		internal static readonly List<Object> sDestroy = new List<Object>();
-		internal static readonly Dictionary<string, Object> sResources = new Dictionary<string, Object>();
 		internal static readonly Dictionary<string, Action> sLevels = new Dictionary<string, Action>();
 		internal static readonly List<string> sLevelNames = new List<string>();
 		internal static List<KeyValuePair<string, int>> sLoads = new List<KeyValuePair<string, int>>();
@@ -41,7 +40,6 @@ namespace UnityEngine
 			}
 			sComps.Clear();
 			sDestroy.Clear();
-			sResources.Clear();
 			sLoads.Clear();
 			sPending.Clear();
 			sRoutines.Clear();

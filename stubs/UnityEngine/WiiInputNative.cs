@@ -8,15 +8,9 @@ namespace UnityEngine
 		// what the scripts read this frame; the host's held buttons are latched into it at the frame start
 		internal static WiiRemote[] mRemotes = new WiiRemote[4];
 		internal static int[] mHeld = new int[4], mBattery = new int[4];
-		// frames left of each remote's motor pattern (one bit a frame)
-		internal static int[] mRumble = new int[4];
-		internal static bool[] mAudio = new bool[4];
-		internal static float[] mAudioVolume = new float[4];
-		internal static WiiButton[] mMouseButtons = new WiiButton[2];
 		// the board's own readings (null: no board) and the readings at the last zeroing
 		internal static double[] mBoard, mZero = new double[4];
 		internal static int mMouseController;
-		internal static bool mAllowBoard;
 
 		public static WiiRemote GetControllerState(uint index) { return mRemotes[index]; }
 
@@ -46,11 +40,10 @@ namespace UnityEngine
 		}
 
 		public static bool get_balanceBoardCalibrating() { return false; }
-		public static bool get_allowWiiBalanceBoard() { return mAllowBoard; }
-		public static void set_allowWiiBalanceBoard(bool value) { mAllowBoard = value; }
+		public static void set_allowWiiBalanceBoard(bool value) { }
 		public static int get_mouseController() { return mMouseController; }
 		public static void set_mouseController(int value) { mMouseController = value; }
-		public static void SetMouseButtonMapping(int mouseButton, WiiButton wiiButton) { mMouseButtons[mouseButton] = wiiButton; }
+		public static void SetMouseButtonMapping(int mouseButton, WiiButton wiiButton) { }
 
 		public static bool IsPadInfoReady(uint chan) { return true; }
 		public static WiiErrorStatus RequestPadInfo(uint chan) { return mRemotes[chan].error; }
@@ -77,13 +70,10 @@ namespace UnityEngine
 			mHeld[chan] = 0;
 		}
 
-		public static void ControlMotor(int chan, bool enabled) { }
-		public static void PlayRumbleMotor(int chan, byte[] data, int bits) { mRumble[chan] = bits; }
-		public static void StopRumbleMotorPlayback(int chan) { mRumble[chan] = 0; }
-		public static bool IsRumbleMotorPlaybackPlaying(int chan) { return mRumble[chan] > 0; }
-		public static void PlayRemoteAudio(int chan, AudioClip audioClip, int priority) { mAudio[chan] = true; }
-		public static void StopRemoteAudio(int chan) { mAudio[chan] = false; }
-		public static bool IsRemoteAudioPlaying(int chan) { return mAudio[chan]; }
-		public static void SetRemoteAudioVolume(int chan, float volume) { mAudioVolume[chan] = volume; }
+		// the remotes' motors and speakers do nothing
+		public static void PlayRumbleMotor(int chan, byte[] data, int bits) { }
+		public static void StopRumbleMotorPlayback(int chan) { }
+		public static void PlayRemoteAudio(int chan, AudioClip audioClip, int priority) { }
+		public static void StopRemoteAudio(int chan) { }
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the native side of 003's WiiPerf, WiiConsoleSettings and WiiOS (not the real engine): plain figures.
+// Stand-in for the native side of 003's WiiPerf (not the real engine): plain figures.
 using System;
 
 namespace UnityEngine
@@ -16,17 +16,5 @@ namespace UnityEngine
 		{
 			EngineHost.WriteLog("MEM1 allocated " + Memory1Allocated() + " of " + Memory1Total() + ", MEM2 allocated " + Memory2Allocated() + " of " + Memory2Total());
 		}
-	}
-
-	static class WiiConsoleSettingsNative
-	{
-		public static WiiConsoleSettings.Language get_language() { return WiiConsoleSettings.Language.English; }
-		public static WiiConsoleSettings.AspectRatio get_aspectRatio() { return WiiConsoleSettings.AspectRatio.Apect4x3; }
-	}
-
-	static class WiiOSNative
-	{
-		public static bool get_resetButtonState() { return false; }
-		public static bool get_powerButtonState() { return false; }
 	}
 }

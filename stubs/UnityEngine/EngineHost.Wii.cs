@@ -31,8 +31,6 @@ namespace UnityEngine
 				DisconnectRemote(i);
 				WiiInputNative.mBattery[i] = 4;
 			}
-			Array.Clear(WiiInputNative.mRumble, 0, 4);
-			Array.Clear(WiiInputNative.mAudio, 0, 4);
 			Array.Clear(mLastAcceleration, 0, 8);
 			ConnectRemote(0, WiiDevType.CORE);
 			WiiInputNative.mBoard = null;
@@ -40,8 +38,6 @@ namespace UnityEngine
 			SetLargestFreeBlock(2, 0x3000000);
 			WiiInputNative.mZero = new double[4];
 			WiiInputNative.mMouseController = 0;
-			WiiInputNative.mAllowBoard = false;
-			NVDirectoryNative.mCurrent = NVDirectoryNative.mHome;
 			PlayerPrefs.mValues.Clear();
 			mBundleAssets.Clear();
 		}
@@ -58,8 +54,6 @@ namespace UnityEngine
 				r.nunchuk.accelerationSpeed = (r.nunchuk.acceleration - mLastAcceleration[i + 4]).magnitude;
 				mLastAcceleration[i] = r.acceleration;
 				mLastAcceleration[i + 4] = r.nunchuk.acceleration;
-				if (WiiInputNative.mRumble[i] > 0)
-					WiiInputNative.mRumble[i]--;
 			}
 		}
 
@@ -90,12 +84,6 @@ namespace UnityEngine
 		{
 			WiiInputNative.mBoard = new double[] { topRight, bottomRight, topLeft, bottomLeft };
 			ConnectRemote(3, WiiDevType.BALANCE);
-		}
-
-		public static void RemoveBoard()
-		{
-			WiiInputNative.mBoard = null;
-			DisconnectRemote(3);
 		}
 
 		// an object that LoadAssetBundle(bundlePath).Load(name) gives

@@ -1,4 +1,4 @@
-// Stand-in for the native side of 003's AlignedBuffer, NVFile and NVDirectory (not the real engine): buffers are managed
+// Stand-in for the native side of 003's AlignedBuffer and NVFile (not the real engine): buffers are managed
 // arrays, the NAND is the folder EngineHost.NandFolder, and every operation completes at once.
 using System;
 using System.Collections.Generic;
@@ -50,8 +50,7 @@ namespace UnityEngine
 	{
 		public Error result;
 		public FileStream file;
-		public uint length, position, readWriteBytes;
-		public string[] content = new string[0];
+		public uint length;
 	}
 
 	static class NVBaseNative
@@ -60,18 +59,10 @@ namespace UnityEngine
 
 		internal static NVState Of(NVBase self) { return mStates.GetValue(self, s => new NVState()); }
 
-		// the folder on this machine of a NAND path, relative paths starting at the current directory
-		internal static string NandPath(string name)
-		{
-			if (!name.StartsWith("/"))
-				name = NVDirectoryNative.mCurrent + "/" + name;
-			return Path.Combine(EngineHost.NandFolder, name.TrimStart('/'));
-		}
+		// the file on this machine of a NAND path, relative paths starting at the root
+		internal static string NandPath(string name) { return Path.Combine(EngineHost.NandFolder, name.TrimStart('/')); }
 
 		public static bool get_success(NVBase self) { return Of(self).result == Error.OK; }
-		public static Error get_result(NVBase self) { return Of(self).result; }
-		public static Error get_asyncResult(NVBase self) { return Of(self).result; }
-		public static bool get_completed(NVBase self) { return true; }
 	}
 
 	static class NVFileNative
@@ -81,10 +72,7 @@ namespace UnityEngine
 			NVState s = NVBaseNative.Of(self);
 			s.result = result;
 			if (s.file != null)
-			{
 				s.length = (uint)s.file.Length;
-				s.position = (uint)s.file.Position;
-			}
 			return s;
 		}
 
@@ -111,7 +99,7 @@ namespace UnityEngine
 			Done(self, Error.OK);
 		}
 
-		// opening for WRITE starts the file over; READ_WRITE keeps its content
+		// opening for WRITE starts the file over
 		public static void OpenImpl(NVFile self, string name, Access access)
 		{
 			Cleanup(self);
@@ -138,7 +126,7 @@ namespace UnityEngine
 			}
 			byte[] buffer = AlignedBufferNative.Get(ptr);
 			size = Math.Min(size, buffer.Length);
-			s.readWriteBytes = (uint)s.file.ReadAtLeast(new Span<byte>(buffer, 0, size), size, false);
+			s.file.ReadAtLeast(new Span<byte>(buffer, 0, size), size, false);
 			Done(self, Error.OK);
 		}
 
@@ -151,7 +139,6 @@ namespace UnityEngine
 				return;
 			}
 			s.file.Write(AlignedBufferNative.Get(ptr), 0, size);
-			s.readWriteBytes = (uint)size;
 			Done(self, Error.OK);
 		}
 
@@ -163,55 +150,6 @@ namespace UnityEngine
 		}
 
 		public static void GetLengthImpl(NVFile self) { Done(self, NVBaseNative.Of(self).file != null ? Error.OK : Error.INVALID); }
-		public static void TellImpl(NVFile self) { GetLengthImpl(self); }
-
-		public static void SeekImpl(NVFile self, int offset, SeekMode mode)
-		{
-			NVState s = NVBaseNative.Of(self);
-			if (s.file != null)
-				s.file.Seek(offset, (SeekOrigin)mode);
-			Done(self, s.file != null ? Error.OK : Error.INVALID);
-		}
-
 		public static uint get_length(NVFile self) { return NVBaseNative.Of(self).length; }
-		public static uint get_position(NVFile self) { return NVBaseNative.Of(self).position; }
-		public static uint get_readWriteBytes(NVFile self) { return NVBaseNative.Of(self).readWriteBytes; }
-	}
-
-	static class NVDirectoryNative
-	{
-		internal const string mHome = "/";
-		internal static string mCurrent = mHome;
-
-		public static void ctor(NVDirectory self) { NVBaseNative.Of(self); }
-		public static void Cleanup(NVDirectory self) { }
-		public static string get_current() { return mCurrent; }
-		public static string get_home() { return mHome; }
-		public static string[] GetDirectoryContent(NVDirectory self) { return NVBaseNative.Of(self).content; }
-
-		public static void ReadImpl(NVDirectory self, string name)
-		{
-			NVState s = NVBaseNative.Of(self);
-			string path = NVBaseNative.NandPath(name);
-			s.result = Directory.Exists(path) ? Error.OK : Error.NOEXISTS;
-			s.content = new string[0];
-			if (s.result == Error.OK)
-				s.content = Array.ConvertAll(Directory.GetFileSystemEntries(path), Path.GetFileName);
-		}
-
-		public static void CreateImpl(NVDirectory self, string name, int perm, byte attr)
-		{
-			string path = NVBaseNative.NandPath(name);
-			NVBaseNative.Of(self).result = Directory.Exists(path) ? Error.EXISTS : Error.OK;
-			Directory.CreateDirectory(path);
-		}
-
-		public static void ChangeCurrentImpl(NVDirectory self, string name)
-		{
-			bool exists = Directory.Exists(NVBaseNative.NandPath(name));
-			NVBaseNative.Of(self).result = exists ? Error.OK : Error.NOEXISTS;
-			if (exists)
-				mCurrent = name.StartsWith("/") ? name : mCurrent.TrimEnd('/') + "/" + name;
-		}
 	}
 }

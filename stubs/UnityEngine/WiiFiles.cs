@@ -5,8 +5,8 @@ namespace UnityEngine
 {
 	// the result of a NAND operation
 	public enum Error { OK, NOEXISTS, EXISTS, ACCESS, INVALID }
-	public enum Access { READ, WRITE, READ_WRITE }
-	public enum SeekMode { BEGIN, CURRENT, END }
+	public enum Access { READ, WRITE }
+	public enum SeekMode { }
 
 	// NAND operations complete at once, so this is already finished: the coroutine goes on at the next frame
 	public sealed class WaitAsyncOperationFinish : YieldInstruction

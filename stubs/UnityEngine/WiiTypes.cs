@@ -20,15 +20,8 @@ namespace UnityEngine
 		NO_ERROR, NODEVICE_ERR, COMM_FAILED, INTERNAL_ERR, UNKNOWN_DEVICE
 	}
 
-	public enum WiiDataFormat
-	{
-		CORE, CORE_ACC, CORE_ACC_DPD, FREESTYLE, FREESTYLE_ACC, FREESTYLE_ACC_DPD
-	}
-
-	public enum SensorBarPosition
-	{
-		TOP, BOTTOM
-	}
+	public enum WiiDataFormat { }
+	public enum SensorBarPosition { }
 
 	public struct WiiNunchuk
 	{

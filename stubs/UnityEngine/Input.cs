@@ -8,7 +8,7 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None, Return, Alpha1, Alpha2, Keypad1, Keypad2, Keypad3, Keypad7, Keypad9, UpArrow, DownArrow, RightArrow, LeftArrow,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+		A, B, C, D, E, F, G, H, I, J, L, N, P, Q, R, S, T, V, W, X, Z
 	}
 
 	public sealed class Input

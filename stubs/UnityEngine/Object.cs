@@ -54,7 +54,6 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type) { return mGo.GetComponentInChildren(type); }
 		public Component[] GetComponentsInChildren(Type type) { return mGo.GetComponentsInChildren(type); }
 		public void SendMessage(string name, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { mGo.SendMessage(name, value, options); }
-		public void SendMessage(string name, SendMessageOptions options) { mGo.SendMessage(name, null, options); }
 		public void BroadcastMessage(string name, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { mGo.BroadcastMessage(name, value, options); }
 		public void BroadcastMessage(string name, SendMessageOptions options) { mGo.BroadcastMessage(name, null, options); }
 		public void SendMessageUpwards(string name, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { World.Message(mGo, name, value, options, -1); }

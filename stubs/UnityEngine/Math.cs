@@ -34,16 +34,13 @@ namespace UnityEngine
 	public static class Random
 	{
 		static uint s0, s1, s2, s3;
-		static int mSeed;
 
 		static Random() { seed = 0; }
 
 		public static int seed
 		{
-			get { return mSeed; }
 			set
 			{
-				mSeed = value;
 				s0 = (uint)value;
 				s1 = 1812433253u * (s0 ^ (s0 >> 30)) + 1u;
 				s2 = 1812433253u * (s1 ^ (s1 >> 30)) + 2u;
@@ -384,7 +381,6 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-		public Vector3 size => extents * 2f;
 		public Vector3 min => center - extents;
 		public Vector3 max => center + extents;
 	}

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+	public enum CollisionFlags { None = 0, Sides = 1, Below = 4 }
 
 	public sealed class Physics
 	{
@@ -65,12 +65,12 @@ namespace UnityEngine
 		public bool freezeRotation { get; set; }
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
-		public float maxAngularVelocity { get; set; } = 7f;
+		public float maxAngularVelocity { get; set; }
 
 		// the mass is 1: a force is an acceleration and an impulse a change of velocity
 		static Vector3 Change(Vector3 v, ForceMode mode) { return mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? v : v * Time.fixedDeltaTime; }
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += Change(force, mode); }
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += Change(torque, mode); mSleeping = false; }
+		public void AddForce(Vector3 force, ForceMode mode) { velocity += Change(force, mode); }
+		public void AddTorque(Vector3 torque, ForceMode mode) { angularVelocity += Change(torque, mode); mSleeping = false; }
 		public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(torque), mode); }
 		public void WakeUp() { mSleeping = false; }
 
@@ -102,7 +102,7 @@ namespace UnityEngine
 	public sealed class BoxCollider : Collider
 	{
 		public Vector3 center { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
+		public Vector3 size { get; set; }
 	}
 
 	public sealed class SphereCollider : Collider { }
@@ -110,8 +110,8 @@ namespace UnityEngine
 	public sealed class CharacterController : Collider
 	{
 		public Vector3 center { get; set; }
-		public bool detectCollisions { get; set; } = true;
-		public float height { get; set; } = 2f;
+		public bool detectCollisions { get; set; }
+		public float height { get; } = 2f;
 		public float slopeLimit { get; set; } = 45f;
 		public float stepOffset { get; set; } = 0.3f;
 		public Vector3 velocity { get; private set; }
@@ -126,10 +126,10 @@ namespace UnityEngine
 
 	public sealed class ControllerColliderHit
 	{
-		public GameObject gameObject { get; internal set; }
-		public Rigidbody rigidbody { get; internal set; }
-		public Vector3 normal { get; internal set; }
-		public Vector3 moveDirection { get; internal set; }
+		public GameObject gameObject { get; }
+		public Rigidbody rigidbody { get; }
+		public Vector3 normal { get; }
+		public Vector3 moveDirection { get; }
 	}
 
 	public sealed class Collision
@@ -153,8 +153,8 @@ namespace UnityEngine
 
 	public struct WheelHit
 	{
-		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
+		public Collider collider { get; }
+		public Vector3 point { get; }
 	}
 
 	public sealed class WheelCollider : Collider

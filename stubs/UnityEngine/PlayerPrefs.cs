@@ -14,15 +14,13 @@ namespace UnityEngine
 			return mValues.TryGetValue(key, out value) && value is T ? (T)value : defaultValue;
 		}
 
-		public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-		public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
+		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
+		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { mValues[key] = value; }
 		public static void SetFloat(string key, float value) { mValues[key] = value; }
 		public static void SetString(string key, string value) { mValues[key] = value; }
 		public static bool HasKey(string key) { return mValues.ContainsKey(key); }
 		public static void DeleteKey(string key) { mValues.Remove(key); }
-		public static void DeleteAll() { mValues.Clear(); }
-		public static void Save() { }
 	}
 }

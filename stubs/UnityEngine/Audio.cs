@@ -8,7 +8,7 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, time;
+		public float volume = 1f, time;
 		public bool loop;
 
 		// from Play until Stop or Pause: no time passes for a sound

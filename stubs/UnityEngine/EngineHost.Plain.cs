@@ -11,12 +11,7 @@ namespace UnityEngine
 			Raycast = null;
 			Random.seed = 0;
 			GUI.Reset();
-			Gizmos.color = Color.white;
-			RenderSettings.ambientLight = RenderSettings.fogColor = new Color();
-			RenderSettings.fog = false;
-			RenderSettings.fogDensity = 0f;
-			RenderSettings.skybox = null;
-			AudioListener.pause = false;
+			RenderSettings.ambientLight = new Color();
 		}
 	}
 }

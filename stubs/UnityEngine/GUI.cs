@@ -28,9 +28,7 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			color = backgroundColor = contentColor = Color.white;
-			enabled = true;
-			depth = 0;
+			color = Color.white;
 			matrix = Matrix4x4.identity;
 			mSkin = null;
 		}
@@ -86,9 +84,9 @@ namespace UnityEngine
 
 	public class GUIContent
 	{
-		public string text, tooltip;
+		public string text;
 
-		public GUIContent(string text, string tooltip = "") { this.text = text; this.tooltip = tooltip; }
+		public GUIContent(string text, string tooltip = "") { this.text = text; }
 	}
 
 	public class GUIStyleState

@@ -66,7 +66,7 @@ namespace UnityEngine
 		public Material(Material source) { name = source.name; shader = source.shader; mProps = new Dictionary<string, object>(source.mProps); }
 
 		public Shader shader { get; set; }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
+		public Texture mainTexture => GetTexture("_MainTex");
 		public Color color { get { return mProps.TryGetValue("_Color", out object c) ? (Color)c : Color.white; } set { mProps["_Color"] = value; } }
 		public bool HasProperty(string propertyName) => true;
 		public Texture GetTexture(string propertyName) => mProps.TryGetValue(propertyName, out object t) ? t as Texture : null;
@@ -79,7 +79,7 @@ namespace UnityEngine
 	{
 		Material[] mMaterials = { new Material() };
 
-		public bool enabled = true, castShadows = true, receiveShadows = true;
+		public bool enabled = true, castShadows, receiveShadows;
 		public Material material => mMaterials?.Length > 0 ? mMaterials[0] : null;
 		public Material[] materials { get { return mMaterials; } set { mMaterials = value; } }
 	}
@@ -110,7 +110,7 @@ namespace UnityEngine
 
 	public class Light : Behaviour
 	{
-		public LightType type = LightType.Point;
+		public LightType type;
 	}
 
 	public class GUILayer : Behaviour { }
@@ -127,7 +127,7 @@ namespace UnityEngine
 
 	public static class Gizmos
 	{
-		public static Color color = Color.white;
+		public static Color color;
 		public static void DrawRay(Vector3 from, Vector3 direction) { }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 		public static void DrawWireSphere(Vector3 center, float radius) { }
@@ -137,9 +137,9 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public Color backgroundColor;
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		public CameraClearFlags clearFlags;
 		public int cullingMask = -1;
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
+		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture;
 

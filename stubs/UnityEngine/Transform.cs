@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
+	public enum Space { Self }
 
 	public sealed class Transform : Component
 	{
@@ -17,7 +17,7 @@ namespace UnityEngine
 
 		public Vector3 localPosition { get { return mPos; } set { mPos = value; } }
 		public Quaternion localRotation { get { return mRot; } set { mRot = value; } }
-		public Vector3 localScale { get { return mScale; } set { mScale = value; } }
+		public Vector3 localScale { set { mScale = value; } }
 		public Vector3 localEulerAngles { get { return mRot.eulerAngles; } set { mRot = Quaternion.Euler(value); } }
 		public Vector3 position { get { return mParent is null ? mPos : mParent.TransformPoint(mPos); } set { mPos = mParent is null ? value : mParent.InverseTransformPoint(value); } }
 		public Quaternion rotation { get { return mParent is null ? mRot : mParent.rotation * mRot; } set { mRot = mParent is null ? value : Quaternion.Inverse(mParent.rotation) * value; } }
@@ -74,7 +74,7 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 		public void Translate(Vector3 v) { position += TransformDirection(v); }
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Vector3 v = new Vector3(x, y, z); position += relativeTo == Space.Self ? TransformDirection(v) : v; }
+		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) { Translate(new Vector3(x, y, z)); }
 		public void Rotate(Vector3 eulerAngles) { mRot = mRot * Quaternion.Euler(eulerAngles); }
 		public void Rotate(float x, float y, float z) { mRot = mRot * Quaternion.Euler(x, y, z); }
 		public void Rotate(Vector3 axis, float angle) { mRot = mRot * Quaternion.AngleAxis(angle, axis); }

@@ -1,6 +1,5 @@
 // Stand-in for the engine's legacy animation (not the real engine): every clip asked for is a blank clip of one
 // second; playing states advance with the frames and a clip played once stops and rewinds at its end.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine

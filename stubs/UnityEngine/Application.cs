@@ -1,5 +1,4 @@
 // Stand-in for the engine's Application, Time, Debug and Resources (not the real engine).
-using System;
 using System.Collections.Generic;
 using System.IO;
 

@@ -1,5 +1,4 @@
 // Stand-in for the engine's MonoBehaviour and coroutine types (not the real engine); the scheduling is in World.
-using System;
 using System.Collections;
 
 namespace UnityEngine

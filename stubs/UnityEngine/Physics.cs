@@ -1,7 +1,6 @@
 // Stand-in for the engine's physics (not the real engine): bodies keep their velocity and move by it under gravity;
 // there is no collision geometry, so casts find only what the host says (EngineHost.Raycast) and collision messages come
 // only from the host.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine

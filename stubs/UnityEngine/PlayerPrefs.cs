@@ -1,5 +1,4 @@
 // Stand-in for the engine's PlayerPrefs (not the real engine): kept in memory, cleared by EngineHost.Reset.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -1,6 +1,4 @@
 // Stand-in for the engine's Wii streamed audio (not the real engine): keeps its state and sounds nothing.
-using System;
-
 namespace UnityEngine
 {
 	public sealed class WiiAudioStream

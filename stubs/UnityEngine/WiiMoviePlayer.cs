@@ -1,6 +1,4 @@
 // Stand-in for the engine's Wii movie player (not the real engine): a movie has no file, so it ends as soon as it plays.
-using System;
-
 namespace UnityEngine
 {
 	public sealed class WiiMoviePlayer

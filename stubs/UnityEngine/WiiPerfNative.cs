@@ -1,6 +1,4 @@
 // Stand-in for the native side of 003's WiiPerf (not the real engine): plain figures.
-using System;
-
 namespace UnityEngine
 {
 	static class WiiPerfNative

@@ -1,7 +1,5 @@
 // Stand-in for the engine's Wii layer types that 003_UnityEngine uses and does not declare (not the real engine):
 // plain values that the host sets through EngineHost and the scripts read through WiiInput.
-using System;
-
 namespace UnityEngine
 {
 	public enum WiiButton

@@ -396,8 +396,7 @@ namespace UnityEngine
 				return o;
 			}
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-			sDefer++;
-			try
+			EngineHost.Build(() =>
 			{
 				GameObject root = CopyTree(g, map);
 				foreach (KeyValuePair<Object, Object> p in map)
@@ -406,11 +405,7 @@ namespace UnityEngine
 				root.name = g.name + "(Clone)";
 				root.mTransform.position = place ? position : g.mTransform.position;
 				root.mTransform.rotation = place ? rotation : g.mTransform.rotation;
-			}
-			finally
-			{
-				EndDefer();
-			}
+			});
 			return map[original];
 		}
 

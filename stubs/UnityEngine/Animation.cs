@@ -1,12 +1,11 @@
 // Stand-in for the engine's legacy animation (not the real engine): every clip asked for is a blank clip of one
 // second; playing states advance with the frames and a clip played once stops and rewinds at its end.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, ClampForever = 8 }
+	public enum QueueMode { PlayNow = 2 }
 
 	public class TrackedReference
 	{
@@ -33,7 +32,6 @@ namespace UnityEngine
 
 		public WrapMode wrapMode
 		{
-			get { return mWrap; }
 			set
 			{
 				mWrap = value;

@@ -1,7 +1,5 @@
 // Stand-in for the engine's Wii layer types that 003_UnityEngine uses and does not declare (not the real engine):
 // plain values that the host sets through EngineHost and the scripts read through WiiInput.
-using System;
-
 namespace UnityEngine
 {
 	public enum WiiButton
@@ -20,15 +18,8 @@ namespace UnityEngine
 		NO_ERROR, NODEVICE_ERR, COMM_FAILED, INTERNAL_ERR, UNKNOWN_DEVICE
 	}
 
-	public enum WiiDataFormat
-	{
-		CORE, CORE_ACC, CORE_ACC_DPD, FREESTYLE, FREESTYLE_ACC, FREESTYLE_ACC_DPD
-	}
-
-	public enum SensorBarPosition
-	{
-		TOP, BOTTOM
-	}
+	public enum WiiDataFormat { }
+	public enum SensorBarPosition { }
 
 	public struct WiiNunchuk
 	{

@@ -107,7 +107,6 @@ public class BoxingTests : GameTest
 	{
 		DrillScene s = new DrillScene("Boxing", DrillID.Boxing, Build);
 		SportScene.StartOnBoard(s, InputStyle.NUNCHUK_WITH_BALANCE_BOARD);
-		int score = 0;
 		Play(s, target =>
 		{
 			if (target.StartsWith("Kick"))

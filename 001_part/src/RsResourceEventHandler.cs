@@ -1,8 +1,9 @@
 /*
  * Implements a hand-built multicast callback for resource loading events as a singly linked list
  * of handlers. Each handler wraps an RsDelegate bound either to a static method (a type plus a
- * method name), to an instance method (a target plus a method name) or given as a delegate. Chains
- * grow by appending at the tail, also through +=. Equals decides duplicates by binding and method name rather than by delegate identity.
+ * method name) or to an instance method (a target plus a method name). Chains grow by appending at
+ * the tail. Equals decides duplicates by binding and method name rather than by delegate identity.
+ * A handler can also wrap a given delegate, and + appends a chain as CombineInstances does.
  * DynamicInvoke calls every node from the receiver to the end, in order.
  */
 using System;

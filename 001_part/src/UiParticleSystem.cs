@@ -134,7 +134,6 @@ public class UiEmitter : UiInterface
 	public void Spawn()
 	{
 		ParticleUserData ud = new ParticleUserData();
-		ud._Index = ParticleUserData.PARTICLETYPEIDX;
 		ud.mPosition = _Emitter.GetSpawnPosition();
 		ud.mVelocity = _Emitter.GetSpawnVelocity();
 		ud.mAnimColor = _Particle._DoesAnimateColor;

@@ -556,9 +556,9 @@ public class mpPath
         // The end is converted first and the start second so that mMx and mMz hold the start cell
         // when the start record is filled in below.
         mEndLocation = GetWorldToGridPosition(end);
-        mEndLocationX = (ushort)mMx;
-        mEndLocationZ = (ushort)mMz;
         mLocation = GetWorldToGridPosition(start);
+        mEndLocationX = (ushort)(mEndLocation % mGridX);
+        mEndLocationZ = (ushort)(mEndLocation / mGridX);
 
         // outside map
         if (mEndLocationX < 0 || mEndLocationX >= mGridX || mEndLocationZ < 0 || mEndLocationZ >= mGridZ)

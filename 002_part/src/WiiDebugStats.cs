@@ -269,18 +269,6 @@ public class WiiDebugStats : MonoBehaviour
 							Debug.Log("NULL");
 					}
 
-					// The last run has no type change after it, so it is flushed here.
-					if (count != 0)
-					{
-						if (typeIndex < mTypeInfo.Length)
-						{
-							mTypeInfo[typeIndex].mTypeName		= prevType.ToString();
-							mTypeInfo[typeIndex].mTypeCount		= count;
-							typeIndex++;
-						}
-						Debug.Log("-->-->-->-->--> " + prevType + " Count: " + count);
-					}
-
 					// Terminates the table so that the stats loop below stops here and ignores
 					// stale entries left by an earlier, longer dump.
 					if (typeIndex < mTypeInfo.Length)

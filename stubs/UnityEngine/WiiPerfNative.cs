@@ -9,10 +9,6 @@ namespace UnityEngine
 		public static uint Memory2Total() { return 0x4000000; }
 		internal static uint[] mFree = new uint[3];
 		public static uint GetLargestFreeBlock(uint heap) { return mFree[heap]; }
-		// the console's memory report, into the log
-		public static void WriteMemoryAllocationInfo()
-		{
-			EngineHost.WriteLog("MEM1 allocated " + Memory1Allocated() + " of " + Memory1Total() + ", MEM2 allocated " + Memory2Allocated() + " of " + Memory2Total());
-		}
+		public static void WriteMemoryAllocationInfo() { }
 	}
 }

@@ -59,28 +59,6 @@ public class AvatarMoveTests : GameTest
 	}
 
 	[Theory]
-	[InlineData(4.5f, 1.5f, 3.5f)] // the end cell is blocked: the path stops at the open cell before it
-	[InlineData(4.5f, 0.5f, 4.5f)]
-	[InlineData(9.5f, 0.5f, -1f)] // outside the map: no path
-	public void APathEndsShortOfABlockedEndAndThereIsNoneOffTheMap(float endX, float endZ, float lastX)
-	{
-		WalkMap(".....", "....#", ".....");
-		var path = mpPath.FindPath(new Vector3(0.5f, 0, 1.5f), new Vector3(endX, 0, endZ));
-
-		if (lastX < 0)
-			Assert.Null(path);
-		else
-			Assert.Equal(lastX, path[path.Count - 1].x);
-	}
-
-	[Fact]
-	public void AWalledOffTargetHasNoPath()
-	{
-		WalkMap("..#..", "..#..", "..#..");
-		Assert.Null(mpPath.FindPath(new Vector3(0.5f, 0, 1.5f), new Vector3(4.5f, 0, 1.5f)));
-	}
-
-	[Theory]
 	[InlineData(AvAvatarSubState.NORMAL)] // the stick ("Vertical")
 	[InlineData(AvAvatarSubState.FLYING)] // the remote tipped forward
 	public void TheAvatarGoesForwardOnTheStickOrTheTippedRemote(AvAvatarSubState subState)

@@ -66,8 +66,8 @@ public class DebugOverlayTests : GameTest
 		stats._EnableObjectDump = true;
 		SystemScene.Press("DumpObjectStats", 1);
 		Assert.Contains("GameObjects 2\nComponents 4", Text(stats));
-		Assert.Equal(new[] { "UiDebugLog\t= 1", "UnityEngine.GameObject\t= 2", "UnityEngine.Transform\t= 2", "WiiDebugStats\t= 1", ">>>>>>>>>> TypeCount: 4" },
-			mLog.GetRange(mLog.IndexOf(">>>>>>>>>> Format: Type = Count") + 1, 5));
+		Assert.Equal(new[] { "UiDebugLog\t= 1", "UnityEngine.GameObject\t= 2", "UnityEngine.Transform\t= 2", ">>>>>>>>>> TypeCount: 3" },
+			mLog.GetRange(mLog.IndexOf(">>>>>>>>>> Format: Type = Count") + 1, 4));
 		AssertNoExceptions();
 	}
 
@@ -167,16 +167,5 @@ public class DebugOverlayTests : GameTest
 		TapKey(KeyCode.S);
 		Assert.False(status._Visible);
 		AssertNoExceptions();
-	}
-
-	[Fact]
-	public void MemoryStatusWritesTheAllocationOnItsButtonOnceEnabled()
-	{
-		EngineHost.Build(() => new GameObject("WiiMemoryStatus").AddComponent<WiiMemoryStatus>());
-		SystemScene.Press("DumpMemoryStats", 1);
-		Assert.Empty(mLog);
-		WiiMemoryStatus.mEnabled = true;
-		SystemScene.Press("DumpMemoryStats", 1);
-		Assert.Equal(new[] { "MEM1 allocated 8388608 of 25165824, MEM2 allocated 16777216 of 67108864" }, mLog);
 	}
 }

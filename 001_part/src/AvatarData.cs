@@ -404,7 +404,17 @@ public class AvatarData
 
 	private static AvatarDataPart FindPart(AvatarDataPart[] inParts, string inPartType)
 	{
-		return (inParts == null) ? null : Array.Find(inParts, p => p.PartType == inPartType);
+		if (inParts != null)
+		{
+			foreach (AvatarDataPart part in inParts)
+			{
+				if (part.PartType == inPartType)
+				{
+					return part;
+				}
+			}
+		}
+		return null;
 	}
 
 	private AvatarDataPart AddPart(AvatarDataPart inPart)

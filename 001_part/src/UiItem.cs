@@ -250,7 +250,6 @@ public class UiItem
 
         switch (id._Type)
         {
-            case UiItemType.NORMAL:
             case UiItemType.BITMAP:
                 item = new UiItem(id);
                 break;

@@ -4,7 +4,7 @@ public class FootballRunBackGameCM : WiiControllerManager
 {
   private const float SIDE_THRESHOLD = 1.2F;
   private const float RUN_THRESHOLD = 0.3F;
-  private const int EDITOR_NO_DEVICE_TYPE = (int)WiiDevType.NONE;
+  private const int EDITOR_NO_DEVICE_TYPE = 253;
   protected WiiGestureRecManager mGestureManger;
   protected FootballRunBackGame mGameScript;
   protected float mLastStickValue;

@@ -23,7 +23,7 @@ public class VolleyballSetDrillCM : WiiControllerManager {
 		WiiInput.Probe(0, out type);
 		
 		// If this controller is not connected, then ignore everything
-		if (type == WiiDevType.NONE) {
+		if ((int)type == 253) {
 			return;
 		}
 		

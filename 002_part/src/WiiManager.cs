@@ -34,20 +34,24 @@ public class WiiManager : MonoBehaviour
 	private static bool mSaveProduct, mSaveUserIcons, mSaveProfiles, mLoadQuiet;
 	private static List<int> mLoadSlots = new List<int>();
 	private static byte[] mReadData;
+	private static GameObject mPauseInstance;
+	private static WiiSystemFlags mWiiSystemFlags;
+	private static bool mInsideDrill;
+	private static int mSlotIndex = -1;
 
 	public static WiiManager pInstance { get { return mInstance; } }
 	public Texture2D pInterfaceMask { get { return _InterfaceMask; } }
-	public static GameObject pPauseInstance { get; set; }
-	public static WiiSystemFlags pWiiSystemFlags { get; set; }
+	public static GameObject pPauseInstance { get { return mPauseInstance; } set { mPauseInstance = value; } }
+	public static WiiSystemFlags pWiiSystemFlags { get { return mWiiSystemFlags; } set { mWiiSystemFlags = value; } }
 	public static bool pIsGamePaused { get { return (pWiiSystemFlags & WiiSystemFlags.Paused) != 0; } }
-	public static bool pInsideDrill { get; set; }
+	public static bool pInsideDrill { get { return mInsideDrill; } set { mInsideDrill = value; } }
 	public static WiiState pWiiState { get { return mWiiState; } }
 	public static WiiMessageType pWiiMessage { get { return mWiiMessage; } }
 	public static int pControllerNum { get { return mControllerNum; } }
 	public static bool pStartComplete { get { return mStartComplete; } }
 	public static bool pIsLoaded { get { return mIsLoaded; } }
 	public static bool pLastSaveComplete { get { return !mBusy && !mSaveProduct && !mSaveUserIcons && !mSaveProfiles; } }
-	public static int pSlotIndex { get; set; } = -1;
+	public static int pSlotIndex { get { return mSlotIndex; } set { mSlotIndex = value; } }
 
 	void Awake()
 	{

@@ -66,7 +66,7 @@ namespace UnityEngine
 
 		public static void Disconnect(uint chan)
 		{
-			mRemotes[chan] = new WiiRemote { error = WiiErrorStatus.NODEVICE_ERR };
+			mRemotes[chan] = new WiiRemote { deviceType = WiiDevType.NONE, error = WiiErrorStatus.NODEVICE_ERR };
 			mHeld[chan] = 0;
 		}
 

@@ -10,7 +10,7 @@ namespace UnityEngine
 	// the device found on a channel (a remote alone, with a Nunchuk, a classic controller, a balance board)
 	public enum WiiDevType
 	{
-		NONE, CORE, NUNCHUK, CLASSIC_CONTROLLER, MOTION_PLUS, BALANCE, UNKNOWN, INVALID, FAILURE
+		CORE, NUNCHUK, CLASSIC_CONTROLLER, MOTION_PLUS, BALANCE, UNKNOWN, INVALID, FAILURE, NONE = 253
 	}
 
 	public enum WiiErrorStatus

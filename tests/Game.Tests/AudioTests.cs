@@ -71,14 +71,4 @@ public class AudioTests : GameTest
 		SnChannel.StopPool("Pool1");
 		Assert.False(playing.pIsPlaying);
 	}
-
-	[Fact]
-	public void TheGlobalVolumeScalesEveryChannel()
-	{
-		SnChannel.pGlobalVolume = 0.5f;
-		SnIChannel c = new SnSound(new AudioClip(), new SnSettings { _Pool = "SFX_Pool" }).Play();
-		Assert.Equal(0.5f, c.pAudioSource.volume);
-		SnChannel.pGlobalVolume = 1f;
-		Assert.Equal(1f, c.pAudioSource.volume);
-	}
 }

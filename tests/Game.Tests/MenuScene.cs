@@ -168,7 +168,7 @@ public abstract class MenuTest : GameTest
 
 	static UiItemInfo[] Items(params string[] names) { return Array.ConvertAll(names, n => Item(n)); }
 
-	// an item of a 40x40 placeholder bitmap (a text item: a 40x40 text rect), its children 12x12 plain items to its right
+	// an item of a 40x40 placeholder bitmap (a text item: a 40x40 text rect), its children 12x12 bitmap items to its right
 	protected static UiItemInfo Item(string name, UiItemType type = UiItemType.BUTTON, params string[] children)
 	{
 		UiItemInfo info = new UiItemInfo { _Name = name, _Type = type };
@@ -179,7 +179,7 @@ public abstract class MenuTest : GameTest
 		}
 		else
 			info._Bitmap = new Texture2D(40, 40);
-		info._ChildItems = Array.ConvertAll(children, (c) => new UiItemInfoC { _Name = c, _Bitmap = new Texture2D(12, 12) });
+		info._ChildItems = Array.ConvertAll(children, (c) => new UiItemInfoC { _Name = c, _Type = UiItemType.BITMAP, _Bitmap = new Texture2D(12, 12) });
 		for (int i = 0; i < children.Length; i++)
 			info._ChildItems[i]._Pos = new Vector3(45 + 14 * i, 0, 0);
 		return info;

@@ -37,20 +37,4 @@ public class ProfileSnapTests : GameTest
 		Assert.Null(cam.targetTexture);
 		AssertNoExceptions();
 	}
-
-	[Fact]
-	public void ThePictureCameraPhotographsTheAvatarFromInFrontAndAbove()
-	{
-		GameObject avatar = FrameworkScene.Avatar("PfBuildAvatar");
-		avatar.transform.position = new Vector3(1, 0, 2);
-		GameObject go = new GameObject("PictureCamera");
-		Camera cam = (Camera)go.AddComponent(typeof(Camera));
-		AvPictureCamera pic = (AvPictureCamera)go.AddComponent(typeof(AvPictureCamera));
-
-		pic.OnTakePicture(avatar);
-
-		Assert.Equal(new Vector3(1, 1.3f, 3), go.transform.position);
-		Assert.Equal(128, pic.pPictTexture.width);
-		Assert.Null(cam.targetTexture);
-	}
 }

@@ -409,7 +409,7 @@ public class GameInstance : MonoBehaviour
       }
       else
       {
-        ContinueRoutine(mScoringInstance.pScore, inCalories, inPlayTime);
+        ContinueRoutine(inScore, inCalories, inPlayTime);
       }
     }
 

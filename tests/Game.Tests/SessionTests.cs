@@ -375,8 +375,9 @@ public class SessionTests : SessionScene
 		s.RunUntil(() => State == GameManager.GameManagerState.HelpRunning, "the help");
 	}
 
-	// J54: a routine plays its drills in turn, each at its own difficulty and time, adds up their scores (each with its
-	// end bonus), calories and times, saves the totals under the routine's id, shows them and ends in the game menu
+	// J54: a routine plays its drills in turn, each at its own difficulty and time, adds up the scores they report
+	// (without the end bonus), calories and times, saves the totals under the routine's id, shows them and ends in the
+	// game menu
 	[Fact]
 	public void ARoutinePlaysItsDrillsInTurnAndSavesTheTotals()
 	{
@@ -393,11 +394,11 @@ public class SessionTests : SessionScene
 		Assert.Equal("10", s.Hud.FindItem("Timer").GetText());
 		Pass(s);
 		s.RunToResults();
-		Assert.Equal(60, s.ResultScore);
+		Assert.Equal(50, s.ResultScore);
 		Assert.Equal(60, routine.GetPlayTime("PfGameInstance"));   // the times the drills report
 		Assert.Equal(4, s.ResultCalories);
 		ScoreListEntry best = ProductData.pInstance.GetHighScores((int)DrillID.Routine1).mEntries[0];
-		Assert.Equal((1, 60), (best.mProfileID, best.mScore));
+		Assert.Equal((1, 50), (best.mProfileID, best.mScore));
 		DrillScene.Press(A);
 		s.RunUntil(() => InMenu, "the game menu");
 	}
@@ -411,7 +412,7 @@ public class SessionTests : SessionScene
 		s.FromHelp();
 		Pass(s);
 		s.RunUntil(() => routine.pCurrentDrillIndex == 1 && State == GameManager.GameManagerState.HelpRunning, "the second drill", 60 * 60);
-		Assert.Equal(30, routine.GetScore("PfGameInstance"));
+		Assert.Equal(25, routine.GetScore("PfGameInstance"));
 		s.FromHelp();
 		PauseAndClick("Retry");
 		s.RunUntil(() => State == GameManager.GameManagerState.HelpRunning && routine.pCurrentDrillIndex == 0, "the first drill again");

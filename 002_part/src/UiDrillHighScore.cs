@@ -306,8 +306,14 @@ public class UiDrillHighScore : UiInterface
 		else
 			StartCoroutine(DisplayProfileTextureForItem(mAchScreen.mTopAchievement, 0, player.mProfileID - 1, true, player.mIsGuest));
 
+		//Get proper drill ID for retriving achievement data
+		if (GameManager.mGamePlayMode == GamePlayMode.QUICK_PLAY)
+			drillID = GameManager.mDrillId;
+		else
+			drillID = (DrillID)RoutineData.pInstance.GetRoutineSaveId(RoutineData.pInstance.pCurrentRoutine);
+
 		//Get data from profile manager in order to show medal
-		GameData gameStats = player.pProfileData.GetGameStats((int)GameManager.mDrillId);
+		GameData gameStats = player.pProfileData.GetGameStats((int)drillID);
 
 		if (gameStats != null)
 		{
@@ -317,12 +323,6 @@ public class UiDrillHighScore : UiInterface
 		}
 
 				
-
-		//Get proper drill ID for retriving achievement data
-		if (GameManager.mGamePlayMode == GamePlayMode.QUICK_PLAY)
-			drillID = GameManager.mDrillId;
-		else
-			drillID = (DrillID)RoutineData.pInstance.GetRoutineSaveId(RoutineData.pInstance.pCurrentRoutine);
 
 		AchievementData.GameInfo gInfo = mAchievementData.GetGameInfo(drillID);
 

@@ -403,6 +403,24 @@ public class SessionTests : SessionScene
 		s.RunUntil(() => InMenu, "the game menu");
 	}
 
+	// J33, J54: a routine's medals come from its own totals, saved under its id: its drills' 60 s earn the routine's
+	// bronze (the sum of its drills' goals)
+	[Fact]
+	public void ARoutinesTotalsEarnItsMedals()
+	{
+		DrillScene s = LungePass();
+		AchievementData medals = GameObject.Find("PfAchievementData").GetComponent<AchievementData>();
+		foreach (RoutineDrill drill in RoutineData.pInstance.GetRoutine(DrillID.Routine1)._Drills)
+			medals.GetGameInfo(drill._DrillID)._PlayTime._Bronze = 20;
+		Routine routine = Passes(s);
+		s.FromHelp();
+		s.RunUntil(() => routine.pCurrentDrillIndex == 1 && State == GameManager.GameManagerState.HelpRunning, "the second drill's help", 60 * 60);
+		s.FromHelp();
+		s.RunToResults();
+		DrillScene.Press(A);
+		Assert.Same(medals._CoinTextures._Bronze, s.Results.FindItem("Coins").FindChildItemAt(2).GetTexture());
+	}
+
 	// J54: Retry on the pause menu in a routine starts the routine again from its first drill, its totals cleared
 	[Fact]
 	public void RetryInARoutineStartsItAgain()

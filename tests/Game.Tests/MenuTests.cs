@@ -181,8 +181,10 @@ public class MenuTests : MenuTest
 		StartMenu((1, "Ann"));
 		Click(Main, "Profiles");
 		Click(Profiles, "BtnIcon");
-		Assert.NotNull(Popup.FindItem("BtnTexture_1"));
+		Assert.Equal("BtnTexture_0", Popup.GetSelectedItem().GetName());
 		Assert.True(PopupBack._Visible && !PopupBack._Disabled);
+		Click(Popup, "BtnTexture_1");
+		Assert.Equal("BtnTexture_1", Popup.GetSelectedItem().GetName());
 		System.IO.File.Delete(System.IO.Path.Combine(EngineHost.NandFolder, "usericon_file"));
 
 		Click(PopupBack, "BtnOK");

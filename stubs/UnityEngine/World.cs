@@ -121,6 +121,9 @@ namespace UnityEngine
 			Time.sFrame++;
 			Time.sDelta = Time.timeScale / 60f;
 			Time.sTime += Time.sDelta;
+			foreach (Component c in sComps)
+				if (c is AudioSource s && !s.loop)
+					s.Stop();
 			Each("Start");
 			for (sFixed += Time.sDelta; sFixed >= Time.fixedDeltaTime - 1e-6; sFixed -= Time.fixedDeltaTime)
 			{
@@ -234,6 +237,8 @@ namespace UnityEngine
 			if (on != c.mOn)
 			{
 				c.mOn = on;
+				if (on && c is AudioSource s && s.playOnAwake)
+					s.Play();
 				Send(c, on ? "OnEnable" : "OnDisable", null);
 			}
 		}

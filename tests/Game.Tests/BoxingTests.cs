@@ -100,6 +100,25 @@ public class BoxingTests : GameTest
 		Assert.Equal((score, meter, calories), (s.ResultScore, lastMeter, s.ResultCalories));
 	}
 
+	// the trainer calls each target as it comes up, more calls than the voice pool has channels
+	[Fact]
+	public void TheTrainerCallsEveryTarget()
+	{
+		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
+		BoxingGame.FeedBackBrookSounds calls = new BoxingGame.FeedBackBrookSounds { _SndPunchLeft = new AudioClip(), _SndPunchRight = new AudioClip(), _SndDuck = new AudioClip() };
+		DrillScene s = new DrillScene("Boxing", DrillID.Boxing, gi => { Build(gi); mGame._BrookDlgSnd = calls; });
+		s.Start(GameManager.Difficulty.EASY);
+		int targets = 0;
+		Play(s, target =>
+		{
+			AudioClip call = target.StartsWith("Swipe") ? calls._SndDuck : target.Contains("Left") ? calls._SndPunchLeft : calls._SndPunchRight;
+			Component[] voices = GameObject.Find(SnChannel.ROOT_NAME).transform.Find("VO_Pool").GetComponentsInChildren(typeof(AudioSource));
+			Assert.Equal(new[] { call }, voices.Cast<AudioSource>().Where(v => v.isPlaying).Select(v => v.clip));
+			targets++;
+		});
+		Assert.True(targets > SnChannel.MAX_POOL_CHANNELS);
+	}
+
 	// on the board (the punches left to the hands) a kick is a step onto the other foot, a duck a dip that loads the board; a kick that lands and a
 	// swipe ducked both score
 	[Fact]

@@ -141,6 +141,9 @@ public abstract class MenuTest : GameTest
 		Menu._RoutineDifficulty = Difficulty.gameObject;
 		Menu._GameMenuBackgroundObjs = new GameObject[] { new GameObject("BkgMainMenu"), new GameObject("BkgProfiles"), new GameObject("BkgDrills") };
 		Menu._CursorManager = cursors;
+		Menu._Ambience = new GameObject("Ambience", typeof(AudioSource), typeof(SnChannel));
+		Menu._Ambience.audio.clip = new AudioClip();
+		Menu._Ambience.audio.loop = true;
 	}
 
 	// a sub-menu of the game menu: off until the game menu turns to it, D-pad focus on

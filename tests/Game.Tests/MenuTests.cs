@@ -28,6 +28,14 @@ public class MenuTests : MenuTest
 	}
 
 	[Fact]
+	public void TheAmbiencePlaysWhenTheGameMenuOpens()
+	{
+		StartMenu();
+		Assert.True(Menu._Ambience.audio.isPlaying);
+		AssertNoExceptions();
+	}
+
+	[Fact]
 	public void OnePlayerPicksAProfileAndConfirms()
 	{
 		StartMenu((2, "Bob"));

@@ -85,6 +85,12 @@ public class WiiManager : MonoBehaviour
 	//----------------------------------------------------------------- system messages
 	void UpdateMessage()
 	{
+		// the controls each player's drill runs with (chosen on its controls screen) are registered for the drill only
+		WiiInputControl.ClearInputStyle();
+		for (int i = 0; pInsideDrill && GameManager.pInstance != null && i < WiiInputControl.mDefaultRemoteSupported; i++)
+		{
+			WiiInputControl.AddInputStyle(i, GameManager.pInstance.mInputStylesSelected[i]);
+		}
 		WiiState lState = mBusy ? WiiState.RUNNING : WiiState.READY;
 		WiiMessageType lMessage = WiiMessageType.None;
 		int lController = 0;

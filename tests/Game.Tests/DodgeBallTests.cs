@@ -140,4 +140,20 @@ public class DodgeBallTests : GameTest
 		s.RunToResults();
 		Assert.Equal(180, s.ResultScore);   // as the good run with the remote
 	}
+
+	// J07: the drill played again with the remote alone, the board put away: the board drill's controls are gone with
+	// it, so no message asks for the board
+	[Fact]
+	public void WithTheRemoteAfterTheBoardNoMessageAsksForTheBoard()
+	{
+		DrillScene s = new DrillScene("BallDodge", DrillID.BalBallDodge, Build);
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
+		s.Player.pInputStyle = InputStyle.REMOTE;
+		s.Load();
+		EngineHost.DisconnectRemote(3);
+		s.ChooseDifficulty(GameManager.Difficulty.EASY);
+		s.FromHelp();
+		EngineHost.RunFrames(2);
+		Assert.Equal(WiiMessageType.None, WiiManager.pWiiMessage);
+	}
 }

@@ -17,11 +17,12 @@ public static class SportScene
 		return s;
 	}
 
-	// a board drill started as the player goes through it: the Nunchuk in (a board style is registered as Nunchuk and
-	// board), the board style, easy, the board check (40 kg spread evenly), the help, A, the countdown
+	// a board drill started as the player goes through it: the Nunchuk in if the board style has one, the board style,
+	// easy, the board check (40 kg spread evenly), the help, A, the countdown
 	public static void StartOnBoard(DrillScene s, InputStyle style)
 	{
-		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
+		if (style == InputStyle.NUNCHUK_WITH_BALANCE_BOARD)
+			EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
 		s.Player.pInputStyle = style;
 		s.Start(GameManager.Difficulty.EASY, 40);
 	}

@@ -87,4 +87,15 @@ public class StepAerobicsTests : GameTest
 		s.RunToResults();
 		Assert.Equal((score, meter, calories), (s.ResultScore, lastMeter, s.ResultCalories));
 	}
+
+	// J07: on the board with a bare remote, the controls the drill offers, it plays on: no message asks for a Nunchuk
+	[Fact]
+	public void OnTheBoardWithABareRemoteTheDrillPlaysWithoutAMessage()
+	{
+		DrillScene s = new DrillScene("StepAerobics", DrillID.StepAerobics, Build);
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
+		EngineHost.RunFrames(60);
+		Assert.Equal(WiiMessageType.None, WiiManager.pWiiMessage);
+		Assert.False(WiiManager.pIsGamePaused);
+	}
 }

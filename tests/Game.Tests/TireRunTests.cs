@@ -108,4 +108,20 @@ public class TireRunTests : GameTest
 		s.RunToResults();
 		Assert.Equal((score, calories), (s.ResultScore, s.ResultCalories));
 	}
+
+	// J07: the Nunchuk pulled out pauses the drill with the message asking for it; back in, the drill goes on
+	[Fact]
+	public void PullingTheNunchukOutPausesTheDrillUntilItIsBack()
+	{
+		SportScene.StartWithNunchuk(new DrillScene("TireDrillRun", DrillID.TireDrillRun, Build));
+		EngineHost.ConnectRemote(0, WiiDevType.CORE);
+		EngineHost.RunFrames(2);
+		Assert.Equal(WiiMessageType.WIIMOTE_UNMATCHED_0, WiiManager.pWiiMessage);
+		Assert.True(WiiManager.pIsGamePaused);
+
+		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
+		EngineHost.RunFrames(2);
+		Assert.Equal(WiiMessageType.None, WiiManager.pWiiMessage);
+		Assert.False(WiiManager.pIsGamePaused);
+	}
 }

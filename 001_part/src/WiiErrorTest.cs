@@ -274,6 +274,8 @@ public class WiiErrorTest : MonoBehaviour
 	
     public void SetSystemMessage(WiiState inWiiState, WiiMessageType inWiiMessage)
     {
+        mControllerNum  = WiiManager.pControllerNum;
+        mInsideDrill    = WiiManager.pInsideDrill;
         if (inWiiState == WiiState.READY)
         {                
             mWiiMessage		= inWiiMessage;

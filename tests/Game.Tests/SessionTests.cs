@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The jobs every drill level shares (J25-J35, J54), played on the lunge pass drill (the tire run drill where the job
-// needs a Nunchuk drill or a location's blocker).
+// The jobs every drill level shares (J07's controller messages, J25-J35, J54), played on the lunge pass drill (the tire
+// run drill where the job needs a Nunchuk drill or a location's blocker).
 public class SessionTests : SessionScene
 {
 	const string A = "WiiMappedA_TestOnly";
@@ -213,6 +214,43 @@ public class SessionTests : SessionScene
 		DrillScene.Press(A);
 		Assert.Equal("Bob", s.Results.FindItem("TxtScoreTop").FindChildItemAt(1).GetText());
 		Assert.Equal(0, s.ResultScore);
+	}
+
+	// J07: a lost remote raises its message, naming its player, and in the drill (not at its controls screen) pauses
+	// it through the pause menu; reconnecting clears it
+	[Theory]
+	[InlineData(true, 0)]
+	[InlineData(false, 0)]
+	[InlineData(true, 1)]
+	public void ADisconnectedRemoteShowsItsMessageAndPausesTheDrill(bool inDrill, int remote)
+	{
+		DrillScene s = LungePass();
+		if (remote == 1)
+			s.AddSecondPlayer();
+		if (inDrill)
+			s.Start(GameManager.Difficulty.EASY);
+		else
+			s.Load();
+
+		EngineHost.DisconnectRemote(remote);
+		EngineHost.RunFrames(2);
+
+		WiiErrorTest window = GameObject.Find("PfWiiManager").GetComponent<WiiErrorTest>();
+		Func<string, object> shown = field => typeof(WiiErrorTest).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+		Assert.Equal(WiiMessageType.WiiMoteDisConnect, WiiManager.pWiiMessage);
+		Assert.True(window.enabled);
+		Assert.Equal((remote, inDrill), ((int)shown("mControllerNum"), (bool)shown("mInsideDrill")));   // the stand-in draws nothing
+		Assert.Equal(inDrill, WiiManager.pIsGamePaused);
+		Assert.Equal(inDrill ? 0f : 1f, Time.timeScale);
+
+		EngineHost.ConnectRemote(remote, WiiDevType.CORE);
+		EngineHost.RunFrames(2);
+
+		Assert.Equal(WiiMessageType.None, WiiManager.pWiiMessage);
+		Assert.False(window.enabled);
+		Assert.False(WiiManager.pIsGamePaused);
+		Assert.Equal(1f, Time.timeScale);
+		AssertNoExceptions();
 	}
 
 	// J32: Home pauses the drill (the timer stops, the pause menu shows); Home again resumes it. With two players,

@@ -33,21 +33,6 @@ static class SystemScene
 
 	static AchievementData.Goals Goals(int gold, int silver, int bronze) { return new AchievementData.Goals { _Gold = gold, _Silver = silver, _Bronze = bronze }; }
 
-	// a drill level holding the drill's cursor manager; the drill's own state machine stays off
-	public static void Drill(bool inside)
-	{
-		EngineHost.RegisterLevel("Boxing", () =>
-		{
-			GameObject manager = new GameObject("PfGameManager", typeof(WiiCursorManager), typeof(GameManager));
-			manager.GetComponent<GameManager>().enabled = false;
-			WiiCursorManager cursors = manager.GetComponent<WiiCursorManager>();
-			cursors._MultiplayerCursorTextures = cursors._MultiplayerCursorDisabledTextures = new Texture[] { new Texture2D(1, 1), new Texture2D(1, 1) };
-		});
-		Application.LoadLevel("Boxing");
-		EngineHost.Step();
-		WiiManager.pInsideDrill = inside;
-	}
-
 	// held for one frame; the release is seen the frame after
 	public static void Press(string button, int frames)
 	{

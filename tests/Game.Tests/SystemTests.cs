@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J01-J03, J05-J07: startup, level change, low-memory reset, persisted values, save data, controller errors.
+// J01-J03, J05-J07: startup, level change, low-memory reset, persisted values, save data and its error message.
 public class SystemTests : GameTest
 {
 	// J01: the movies play once the saves are read, then the title screen; continue counts after frame 40 only
@@ -141,33 +141,5 @@ public class SystemTests : GameTest
 
 		Assert.Equal(WiiMessageType.None, WiiManager.pWiiMessage);
 		Assert.True(WiiManager.pIsLoaded);
-	}
-
-	// J07: a lost remote raises its message (and in a drill pauses through the pause menu); reconnecting clears it
-	[Theory]
-	[InlineData(true)]
-	[InlineData(false)]
-	public void ADisconnectedRemoteShowsItsMessageAndPausesADrill(bool inDrill)
-	{
-		SystemScene.Start();
-		SystemScene.Drill(inDrill);
-
-		EngineHost.DisconnectRemote(0);
-		EngineHost.RunFrames(2);
-
-		WiiErrorTest window = GameObject.Find("PfWiiManager").GetComponent(typeof(WiiErrorTest)) as WiiErrorTest;
-		Assert.Equal(WiiMessageType.WiiMoteDisConnect, WiiManager.pWiiMessage);
-		Assert.True(window.enabled);
-		Assert.Equal(inDrill, WiiManager.pIsGamePaused);
-		Assert.Equal(inDrill ? 0f : 1f, Time.timeScale);
-
-		EngineHost.ConnectRemote(0, WiiDevType.CORE);
-		EngineHost.RunFrames(2);
-
-		Assert.Equal(WiiMessageType.None, WiiManager.pWiiMessage);
-		Assert.False(window.enabled);
-		Assert.False(WiiManager.pIsGamePaused);
-		Assert.Equal(1f, Time.timeScale);
-		AssertNoExceptions();
 	}
 }

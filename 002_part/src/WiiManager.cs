@@ -151,11 +151,11 @@ public class WiiManager : MonoBehaviour
 			return WiiMessageType.WiiMoteDisConnect;
 		}
 		// the extensions that the drill's controls need
-		if (pInsideDrill && (lStatus & WiiMessage.CONT_02) != 0)
+		if ((lStatus & WiiMessage.CONT_02) != 0)
 		{
 			return WiiMessageType.WIIMOTE_UNMATCHED_1;
 		}
-		if (pInsideDrill && (lStyle & (InputStyle.NUNCHUK | InputStyle.NUNCHUK_WITH_BALANCE_BOARD)) != 0
+		if ((lStyle & (InputStyle.NUNCHUK | InputStyle.NUNCHUK_WITH_BALANCE_BOARD)) != 0
 			&& WiiInputControl.pRemote[inIdx].deviceType != WiiDevType.NUNCHUK)
 		{
 			return WiiMessageType.WIIMOTE_UNMATCHED_0;
@@ -166,7 +166,7 @@ public class WiiManager : MonoBehaviour
 		}
 		WiiMessageType lMessage = BatteryWarning(inIdx, (WiiInputControl.CheckPadInfo(inIdx) & WiiMessage.CONT_09) != 0,
 			inIdx, WiiMessageType.WIIMOTE_UNMATCHED_8);
-		if (lMessage == WiiMessageType.None && pInsideDrill
+		if (lMessage == WiiMessageType.None
 			&& (lStyle & (InputStyle.REMOTE_WITH_BALANCE_BOARD | InputStyle.NUNCHUK_WITH_BALANCE_BOARD)) != 0)
 		{
 			lMessage = BatteryWarning(BALANCE_BOARD_CHANNEL,

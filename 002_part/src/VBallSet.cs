@@ -49,8 +49,6 @@ public class VBallSet : VBall
             case VBState.WAITING:
                 EnableBallParticle(false);
 
-                pSetScript.pIsTargetSelected = false;
-
                 SetStateTimer(WAIT_TIMER);
                 pSetScript.ResetFrequencyTimer(GameManager.mDifficulty);
                 mInSetRange =false;
@@ -77,7 +75,6 @@ public class VBallSet : VBall
                 pSetDone = false;
                 pSetScript.PlayHold(pSetScript.pTargetObjectL.transform, false);
                 pSetScript.PlayHold(pSetScript.pTargetObjectR.transform, false);
-                pSetScript.FindRandomTargePos();
                 EnableBallParticle(false);
                 
                 pSetScript.UpdateJumpeeNPCBallSync(this.gameObject);
@@ -98,6 +95,8 @@ public class VBallSet : VBall
                 
             case VBState.SERVE:
                 mSetActionStarted = false;
+                pSetScript.pIsTargetSelected = false;
+                pSetScript.FindRandomTargePos();
                 EnableBallParticle(true);
                 break;
                 

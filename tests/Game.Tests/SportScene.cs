@@ -8,12 +8,12 @@ public static class SportScene
 {
 	public static bool Running { get { return GameManager.mGameManagerState == GameManager.GameManagerState.GameInstanceRunning; } }
 
-	// a Nunchuk drill started on easy, the Nunchuk in
-	public static DrillScene StartWithNunchuk(DrillScene s)
+	// a Nunchuk drill started (on easy unless told), the Nunchuk in
+	public static DrillScene StartWithNunchuk(DrillScene s, GameManager.Difficulty difficulty = GameManager.Difficulty.EASY)
 	{
 		s.Player.pInputStyle = InputStyle.NUNCHUK;
 		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
-		s.Start(GameManager.Difficulty.EASY);
+		s.Start(difficulty);
 		return s;
 	}
 

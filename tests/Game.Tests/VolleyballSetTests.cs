@@ -84,4 +84,17 @@ public class VolleyballSetTests : GameTest
 		Assert.Equal(10, s.Score);
 		Assert.Equal(1, s.Meter);
 	}
+
+	// on medium the next ball is tossed up while the last one is on its way: each set towards the target held up for
+	// its ball is spiked on it
+	[Fact]
+	public void OnMediumEachSetIsJudgedByItsOwnBallsTarget()
+	{
+		DrillScene s = SportScene.StartWithNunchuk(new DrillScene("VolleyBallSet", DrillID.VBSet, Build), GameManager.Difficulty.MEDIUM);
+		for (int set = 1; set <= 3; set++)
+		{
+			VolleyballScene.Meet(s, mGame, 1f);
+			s.RunUntil(() => s.Score == 10 * set, "the spike on the target");
+		}
+	}
 }

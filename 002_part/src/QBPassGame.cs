@@ -599,6 +599,7 @@ public class QBPassGame : FootballCommon
 			
 			// if player fail to get the target,
 			// add it as a negative score
+			((QBPassGameScore)mScoringInstance)._PrimaryAction._NegativeMeterValue = ((QBPassGameScore)mScoringInstance)._IncorrectAction;
 			mScoringInstance.ScoringUpdate( ((QBPassGameScore)mScoringInstance)._PrimaryAction, false );
 			mCurrentScore = mScoringInstance.pScore;
 			

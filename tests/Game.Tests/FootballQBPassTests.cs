@@ -82,6 +82,16 @@ public class FootballQBPassTests : GameTest
 		EngineHost.SetRemote(0, new Vector3(0f, 0f, 1f));
 	}
 
+	// a push of the Nunchuk stick (x) for a frame as the quarterback stands ready, the side step to the end
+	void SideStep(DrillScene s, float stick)
+	{
+		s.RunUntil(() => mGame.pGameState == QBPassGame.GameState.Idle, "the quarterback ready");
+		EngineHost.WiiRemotes[0].nunchuk.stick = new Vector2(stick, 0f);
+		EngineHost.Step();
+		EngineHost.WiiRemotes[0].nunchuk.stick = Vector2.zero;
+		s.RunUntil(() => mGame.pGameState == QBPassGame.GameState.Idle, "the side step");
+	}
+
 	// the ball in the quarterback's hand
 	GameObject InHand { get { return mGame.pBalls.FirstOrDefault(b => b.transform.parent != mGame.transform); } }
 
@@ -135,24 +145,26 @@ public class FootballQBPassTests : GameTest
 	public void ASideStepLinesUpAPassToAnotherReceiver(float stick, float strength, int score)
 	{
 		DrillScene s = Start();
-		EngineHost.WiiRemotes[0].nunchuk.stick = new Vector2(stick, 0f);
-		EngineHost.Step();
-		EngineHost.WiiRemotes[0].nunchuk.stick = Vector2.zero;
-		s.RunUntil(() => mGame.pGameState == QBPassGame.GameState.Idle, "the side step");
+		SideStep(s, stick);
 		Assert.Equal(-stick * 6.6f, mAvatar.transform.position.z, 1);
 		Pass(s, strength);
 		Assert.Equal(score, s.Score);
 	}
 
-	// an attacker who reaches the quarterback sacks him: the meter drops by the tackle's penalty (2)
+	// a medium and a long pass fill the meter to 5; an attacker who reaches the quarterback sacks him: the meter drops
+	// by the tackle's penalty (2); a later miss drains a miss's penalty (1)
 	[Fact]
-	public void AnAttackerSacksTheQuarterback()
+	public void AnAttackerSacksTheQuarterbackAndALaterMissCostsAMiss()
 	{
-		mAttackersAfter = 4f;
+		mAttackersAfter = 8f;
 		DrillScene s = Start();
 		Pass(s, 2.3f);
+		SideStep(s, 1f);
+		Pass(s, 3f);
 		s.RunUntil(() => mGame.pGameState == QBPassGame.GameState.Tackled, "the sack");
-		Assert.Equal(10, s.Score);
-		Assert.Equal(0, s.Meter);
+		Assert.Equal(25, s.Score);
+		Assert.Equal(3, s.Meter);
+		Pass(s, 1.8f);
+		Assert.Equal(2, s.Meter);
 	}
 }

@@ -390,14 +390,13 @@ public class PinballDrill : GameInstance
 			if(obj	!= null)
 				obj.gameObject.SetActiveRecursively(false);
 		}
-
-		InstantiateGameLayoutAsPerLocation();	
-		InstantiateAll();
-		SetDifficulty();
 	}
 
 	public override void Init()
 	{
+		InstantiateGameLayoutAsPerLocation();	
+		InstantiateAll();
+		SetDifficulty();
 		if(PlayerManager.pInstance != null)
 		{
 			PlayerData player = (PlayerData)PlayerManager.pInstance.pPlayers[(int)mControllerNum];

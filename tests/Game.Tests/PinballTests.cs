@@ -57,14 +57,7 @@ public class PinballTests : GameTest
 	// swinging sends it up again
 	void Roll(bool flip, System.Action launch)
 	{
-		DrillScene.Enter(mBall, mStart);
-		while (SportScene.Running && !mGame.pPlungerReleased)
-		{
-			launch();
-			Frames(1, flip);
-		}
-		Frames(20, flip);
-		mBall.SendMessage("OnTriggerExit", mLane.collider);
+		Launch(flip, launch);
 		while (SportScene.Running)
 		{
 			foreach (Vector3 forward in new[] { Vector3.up, Vector3.down, Vector3.forward })
@@ -81,6 +74,26 @@ public class PinballTests : GameTest
 				return;
 			}
 		}
+	}
+
+	// the ball at the start, launched and out of the lane
+	void Launch(bool flip, System.Action launch)
+	{
+		DrillScene.Enter(mBall, mStart);
+		while (SportScene.Running && !mGame.pPlungerReleased)
+		{
+			launch();
+			Frames(1, flip);
+		}
+		Frames(20, flip);
+		mBall.SendMessage("OnTriggerExit", mLane.collider);
+	}
+
+	// Plus pressed for a frame
+	static void Plus()
+	{
+		EngineHost.SetRemote(0, Vector3.zero, WiiButton.PLUS);
+		EngineHost.Step();
 	}
 
 	// frames as the ball rolls down, the player holding A (the flippers up) for the last ten when flip; whether a
@@ -108,11 +121,7 @@ public class PinballTests : GameTest
 		DrillScene s = mScene = new DrillScene("Pinball", DrillID.BalPinball, Build);
 		s.Start(GameManager.Difficulty.EASY);
 		while (SportScene.Running)
-			Roll(flip, () =>
-			{
-				EngineHost.SetRemote(0, Vector3.zero, WiiButton.PLUS);
-				EngineHost.Step();
-			});
+			Roll(flip, Plus);
 		s.RunToResults();
 		Assert.Equal((score, meter, calories), (s.ResultScore, mMeter, s.ResultCalories));
 	}
@@ -132,5 +141,21 @@ public class PinballTests : GameTest
 			});
 		s.RunToResults();
 		Assert.Equal((1445, 2), (s.ResultScore, s.ResultCalories));   // the good run; standing tilts the table up once
+	}
+
+	// on medium the table has the medium bumpers alone, and a tilt of the remote (z) turns the ball by the medium tilt
+	// (400) through the torque impulse (60) for a physics step
+	[Fact]
+	public void OnMediumTheTableHasTheMediumBumpersAndTilt()
+	{
+		DrillScene s = mScene = new DrillScene("Pinball", DrillID.BalPinball, Build);
+		s.Start(GameManager.Difficulty.MEDIUM);
+		Transform bumpers = s.Instance.transform.Find("PfGamelayout01/Bumpers");
+		Assert.Equal((false, true, false), (bumpers.Find("Easy").gameObject.active, bumpers.Find("Medium").gameObject.active, bumpers.Find("Hard").gameObject.active));
+		Launch(false, Plus);
+		mBall.rigidbody.velocity = Vector3.zero;   // the ball slowed down on the table
+		EngineHost.SetRemote(0, new Vector3(0f, 0f, 1f));
+		EngineHost.Step();
+		Assert.Equal(60f * 400f * Time.fixedDeltaTime, mBall.rigidbody.angularVelocity.magnitude, 1);
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the engine's physics (not the real engine): bodies keep their velocity and move by it under gravity;
-// there is no collision geometry, so casts find only what the host says (EngineHost.Raycast) and collision messages come
-// only from the host.
+// there is no collision geometry, so casts (and a character controller moving down) find only what the host says
+// (EngineHost.Raycast) and collision messages come only from the host.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -115,11 +115,16 @@ namespace UnityEngine
 		public float stepOffset { get; set; } = 0.3f;
 		public Vector3 velocity { get; private set; }
 
+		// a move down stops on the ground that a ray down reports (EngineHost.Raycast)
 		public CollisionFlags Move(Vector3 motion)
 		{
+			RaycastHit ground = default(RaycastHit);
+			bool below = motion.y < 0f && Physics.Raycast(transform.position, Vector3.down, out ground, -motion.y);
+			if (below)
+				motion.y = -ground.distance;
 			transform.position += motion;
 			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
-			return CollisionFlags.None;
+			return below ? CollisionFlags.Below : CollisionFlags.None;
 		}
 	}
 

@@ -26,6 +26,8 @@ public class BballShootingTests : GameTest
 		game._BasketBallHoop = DrillScene.Child(gi, "PfBasketBallHoop");
 		DrillScene.Child(game._BasketBallHoop, "BasketBallHoop", typeof(Animation));
 		game._Court = DrillScene.Child(gi, "Court", typeof(BoxCollider));
+		// a ray down that reaches the court (y 0) meets it
+		EngineHost.Raycast = (ray, length) => ray.direction.y < 0f && ray.origin.y + ray.direction.y * length <= 0f ? game._Court.collider : null;
 		game._BasketBallRack = DrillScene.Child(gi, "Rack");
 		game._ScoreParticle = DrillScene.Child(gi, "ScoreFx", typeof(ParticleEmitter));
 		game._PowerParticle = DrillScene.Child(gi, "PowerFx", typeof(ParticleEmitter));
@@ -114,6 +116,21 @@ public class BballShootingTests : GameTest
 		}
 		s.RunUntil(() => mAvatar.transform.position.x == -2f, "the next spot");
 		Assert.Equal(75, s.Score);
+	}
+
+	// a jump lands back on the court, which the host reports under the player; one without a shot costs meter
+	[Fact]
+	public void AJumpLandsOnTheCourtAndOneWithoutAShotCostsMeter()
+	{
+		DrillScene s = new DrillScene("BballShooting", DrillID.BBShoot, Build);
+		s.Start(GameManager.Difficulty.EASY);
+		JumpAndShoot(s);
+		DrillScene.Enter(mMarker, Ball);
+		Ready(s);
+		Flick(0f);
+		s.RunUntil(() => s.Meter < 3, "the landing");   // the basket filled it to 3
+		Assert.Equal(0f, mAvatar.transform.position.y);
+		Assert.Equal(2, s.Meter);
 	}
 
 	// board style: a jump is the weight on the left side falling over 65% of the player's weight

@@ -292,7 +292,7 @@ public class DrillScene
 			UiItemInfo[] items = Texts("Score", "Timer", "PlayerName", "Meter", "Multiplier")
 				.Concat(new[] { Hidden(Item("Results", UiItemType.BITMAP)), Item("MeterPointer", UiItemType.BITMAP), Item("ScoreBoard", UiItemType.BITMAP, 3),
 					Item("PressAPlayer1", UiItemType.BITMAP), Item("PressAPlayer2", UiItemType.BITMAP),
-					Item("YouWinPlayer1", UiItemType.BITMAP), Item("YouWinPlayer2", UiItemType.BITMAP), Countdown() }).Concat(HudItems()).ToArray();
+					Hidden(Item("YouWinPlayer1", UiItemType.BITMAP)), Hidden(Item("YouWinPlayer2", UiItemType.BITMAP)), Countdown() }).Concat(HudItems()).ToArray();
 			FrameworkScene.Ui<UiGameInstance>(Child(hud, name), items).enabled = false;
 		}
 

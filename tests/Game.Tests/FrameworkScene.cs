@@ -122,7 +122,8 @@ public static class FrameworkScene
 		return pm;
 	}
 
-	// the "AvatarCreator" level: the avatar, the creator and its UI with the hair menu, the name keyboard
+	// the "AvatarCreator" level: the avatar, the creator and its UI with the hair menu, the name keyboard ("Name" is placed
+	// from "Keyboard", its parent: one row up, on the row counted for it)
 	public static UiAVCreator AvatarCreator(bool useDB = true)
 	{
 		UiAVCreator ui = null;
@@ -131,7 +132,7 @@ public static class FrameworkScene
 			Avatar("PfBuildAvatar");
 			((AvAvatarCreator)new GameObject("PfAvatarCreator").AddComponent(typeof(AvAvatarCreator)))._ExitToScene = "GameMenu";
 			GameObject go = new GameObject("PfUiAVCreator");
-			ui = Ui<UiAVCreator>(go, Button("BtnOK"), Item("Loading", UiItemType.BITMAP), Item("Keyboard", UiItemType.BUTTON, Text("Name")),
+			ui = Ui<UiAVCreator>(go, Button("BtnOK"), Item("Loading", UiItemType.BITMAP), Item("Keyboard", UiItemType.BUTTON, Place(Text("Name"), -1)),
 				Text("Handedness"), Toggle("LeftHanded"), Toggle("RightHanded"),
 				Toggle("Nunchuk"), Toggle("Balanceboard"), Button("BtnHair"), Button("BtnHead"), Button("BtnEyes"), Button("BtnAmAvatarScrollLt"));
 			ui._AvatarPartsTable = (TextAsset)Resources.Load("AvatarPartsTable");

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class AvatarCreatorTests : GameTest
+public class AvatarCreatorTests : MenuTest
 {
 	// the part catalogue comes from the avatar store's data or from the parts tables
 	[Theory]
@@ -10,9 +10,8 @@ public class AvatarCreatorTests : GameTest
 	public void APickedHairIsWornSavedWithTheProfileAndTheCreatorReturnsToTheMenu(bool useDB)
 	{
 		FrameworkScene.PartPrefab("PfHair01");
-		PlayerManager players = FrameworkScene.Players("Ann");
-		UiAVCreator ui = FrameworkScene.AvatarCreator(useDB);
-		EngineHost.RunFrames(3);
+		StartMenu((1, "Ann"));
+		UiAVCreator ui = OpenCreator(1, useDB);
 
 		FrameworkScene.Click(ui, "BtnHair");
 		UiAVMenuHair menu = (UiAVMenuHair)ui.GetComponent(typeof(UiAVMenuHair));
@@ -24,13 +23,13 @@ public class AvatarCreatorTests : GameTest
 		Assert.Equal("TxHair01", ((Renderer)hair.GetComponent(typeof(Renderer))).material.mainTexture.name);
 
 		FrameworkScene.Click(ui, "BtnOK");
-		EngineHost.RunFrames(5);
-
-		AvatarData saved = players.pPlayers[0].pProfileData.pAvatarParts;
+		AvatarData saved = PlayerManager.pInstance.pPlayers[0].pProfileData.pAvatarParts;
 		Assert.Same(saved, ProfileDisplayData.pInstance.pHeadDataAt[0]);
 		Assert.Contains(saved.pParts, p => p.PartType == "Hair" && p.Geometries[0] == "AvParts.unity3d/PfHair01" && p.Textures[0] == "AvTextures.unity3d/TxHair01");
 		Assert.Equal("Ann", ProfileDisplayData.pInstance.GetDisplayName(0));
-		Assert.Equal("GameMenu", WiiLoadTransition.mNextLevel); // through the load transition
+
+		EngineHost.RunFrames(60); // the fade out, "LoadTransition", the game menu
+		Assert.Equal("GameMenu", Application.loadedLevelName);
 		AssertNoExceptions();
 	}
 
@@ -38,10 +37,8 @@ public class AvatarCreatorTests : GameTest
 	[Fact]
 	public void EveryStoreGivenIsLoadedBeforeTheCatalogueIsReady()
 	{
-		FrameworkScene.Players("Ann");
-		UiAVCreator ui = FrameworkScene.AvatarCreator();
-		ui._StoreIDs = new[] { ItemsInStoreData.STORE_TYPE_AVATAR, ItemsInStoreData.STORE_TYPE_ITEM };
-		EngineHost.RunFrames(3);
+		StartMenu((1, "Ann"));
+		UiAVCreator ui = OpenCreator(1, true, ItemsInStoreData.STORE_TYPE_AVATAR, ItemsInStoreData.STORE_TYPE_ITEM);
 		FrameworkScene.Click(ui, "BtnHair"); // the first part menu shown loads the catalogue
 		EngineHost.RunFrames(3);
 
@@ -55,9 +52,8 @@ public class AvatarCreatorTests : GameTest
 	{
 		Transform headPrefab = FrameworkScene.PartPrefab("PfHead01");
 		((SkinnedMeshRenderer)headPrefab.GetComponent(typeof(SkinnedMeshRenderer))).sharedMesh = new Mesh();
-		FrameworkScene.Players("Ann");
-		UiAVCreator ui = FrameworkScene.AvatarCreator();
-		EngineHost.RunFrames(3);
+		StartMenu((1, "Ann"));
+		UiAVCreator ui = OpenCreator(1);
 		Renderer head = (Renderer)AvAvatarCreator.mInstance.transform.Find(FrameworkScene.HEAD_BONE + "/Head").GetComponent(typeof(Renderer));
 		Texture eyes = new Texture2D(8, 8);
 		head.material.SetTexture(AvPart.SHADER_PROP_EYES, eyes);
@@ -75,9 +71,8 @@ public class AvatarCreatorTests : GameTest
 	[Fact]
 	public void PickedEyesOpenAndBlinkOnTheHeadAndAreSaved()
 	{
-		FrameworkScene.Players("Ann");
-		UiAVCreator ui = FrameworkScene.AvatarCreator();
-		EngineHost.RunFrames(3);
+		StartMenu((1, "Ann"));
+		UiAVCreator ui = OpenCreator(1);
 		Transform head = AvAvatarCreator.mInstance.transform.Find(FrameworkScene.HEAD_BONE + "/Head");
 		AvAvatarBlink blink = (AvAvatarBlink)head.gameObject.AddComponent(typeof(AvAvatarBlink));
 
@@ -94,16 +89,15 @@ public class AvatarCreatorTests : GameTest
 	[Fact]
 	public void HandednessAndControlsChosenInTheCreatorAreSavedWithTheProfile()
 	{
-		PlayerManager players = FrameworkScene.Players("Ann");
-		UiAVCreator ui = FrameworkScene.AvatarCreator();
-		EngineHost.RunFrames(3);
+		StartMenu((1, "Ann"));
+		UiAVCreator ui = OpenCreator(1);
 		Assert.Equal("Handedness: Right", ui.FindItem("Handedness").GetText());
 
 		FrameworkScene.Click(ui, "LeftHanded");
 		FrameworkScene.Click(ui, "Balanceboard");
 		FrameworkScene.Click(ui, "BtnOK");
 
-		ProfileData profile = players.pPlayers[0].pProfileData;
+		ProfileData profile = PlayerManager.pInstance.pPlayers[0].pProfileData;
 		Assert.True(profile.pLeftHanded && profile.mToBeSaved);
 		Assert.Equal(InputStyle.NUNCHUK_WITH_BALANCE_BOARD, profile.pInputStyle);
 	}
@@ -111,9 +105,8 @@ public class AvatarCreatorTests : GameTest
 	[Fact]
 	public void HoldingTheArrowTurnsTheAvatarAtItsSpeed()
 	{
-		FrameworkScene.Players("Ann");
-		UiAVCreator ui = FrameworkScene.AvatarCreator();
-		EngineHost.RunFrames(3);
+		StartMenu((1, "Ann"));
+		UiAVCreator ui = OpenCreator(1);
 		UiItem arrow = ui.FindItem("BtnAmAvatarScrollLt");
 
 		EngineHost.SetMouse(FrameworkScene.Over(arrow), true);

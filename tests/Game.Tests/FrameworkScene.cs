@@ -102,50 +102,26 @@ public static class FrameworkScene
 		return avatar;
 	}
 
-	// the players of the first scene (made here if there is none): slot 1 bound to player 0, the profile names as loaded
-	public static PlayerManager Players(string slot1Name)
-	{
-		PlayerManager pm = PlayerManager.pInstance;
-		if (pm == null)
-			EngineHost.Build(() =>
-			{
-				pm = (PlayerManager)new GameObject("PlayerManager").AddComponent(typeof(PlayerManager));
-				pm._DefaultPartsData = (TextAsset)Resources.Load("DefaultPartsData");
-			});
-		pm.pPlayers[0].mProfileID = 1;
-		ProfileDisplayData.pInstance = new ProfileDisplayData();
-		ProfileDisplayData.pInstance.SetDisplayName(0, slot1Name);
-		// what the profiles menu leaves when it opens slot 1 for editing: an existing profile has a name
-		PlayerPrefs.SetInt("Fu_mSlotIdx", 1);
-		UiProfiles.mCurrentSelection = MenuState.PROFILES;
-		typeof(UiProfiles).GetField("mValidProfile", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, slot1Name != null);
-		return pm;
-	}
-
 	// the "AvatarCreator" level: the avatar, the creator and its UI with the hair menu, the name keyboard ("Name" is placed
-	// from "Keyboard", its parent: one row up, on the row counted for it)
-	public static UiAVCreator AvatarCreator(bool useDB = true)
+	// from "Keyboard", its parent: one row up, on the row counted for it); the avatar store, or the stores given
+	public static UiAVCreator AvatarCreator(bool useDB = true, params int[] stores)
 	{
-		UiAVCreator ui = null;
-		EngineHost.Build(() =>
-		{
-			Avatar("PfBuildAvatar");
-			((AvAvatarCreator)new GameObject("PfAvatarCreator").AddComponent(typeof(AvAvatarCreator)))._ExitToScene = "GameMenu";
-			GameObject go = new GameObject("PfUiAVCreator");
-			ui = Ui<UiAVCreator>(go, Button("BtnOK"), Item("Loading", UiItemType.BITMAP), Item("Keyboard", UiItemType.BUTTON, Place(Text("Name"), -1)),
-				Text("Handedness"), Toggle("LeftHanded"), Toggle("RightHanded"),
-				Toggle("Nunchuk"), Toggle("Balanceboard"), Button("BtnHair"), Button("BtnHead"), Button("BtnEyes"), Button("BtnAmAvatarScrollLt"));
-			ui._AvatarPartsTable = (TextAsset)Resources.Load("AvatarPartsTable");
-			ui._StoreIDs = new[] { ItemsInStoreData.STORE_TYPE_AVATAR };
-			ui._DlgSettings = new SnSettings();
-			ui._UseDB = useDB;
-			if (!useDB)
-				((AvPartAssets)new GameObject("PfPartAssets").AddComponent(typeof(AvPartAssets)))._LoadMasterTable = true;
-			PartMenu<UiAVMenuHair>(go, "BtnHair");
-			PartMenu<UiAVMenuHeads>(go, "BtnHead");
-			PartMenu<UiAVMenuEyes>(go, "BtnEyes");
-			Keyboard();
-		});
+		Avatar("PfBuildAvatar");
+		((AvAvatarCreator)new GameObject("PfAvatarCreator").AddComponent(typeof(AvAvatarCreator)))._ExitToScene = "GameMenu";
+		GameObject go = new GameObject("PfUiAVCreator");
+		UiAVCreator ui = Ui<UiAVCreator>(go, Button("BtnOK"), Item("Loading", UiItemType.BITMAP), Item("Keyboard", UiItemType.BUTTON, Place(Text("Name"), -1)),
+			Text("Handedness"), Toggle("LeftHanded"), Toggle("RightHanded"),
+			Toggle("Nunchuk"), Toggle("Balanceboard"), Button("BtnHair"), Button("BtnHead"), Button("BtnEyes"), Button("BtnAmAvatarScrollLt"));
+		ui._AvatarPartsTable = (TextAsset)Resources.Load("AvatarPartsTable");
+		ui._StoreIDs = stores.Length > 0 ? stores : new[] { ItemsInStoreData.STORE_TYPE_AVATAR };
+		ui._DlgSettings = new SnSettings();
+		ui._UseDB = useDB;
+		if (!useDB)
+			((AvPartAssets)new GameObject("PfPartAssets").AddComponent(typeof(AvPartAssets)))._LoadMasterTable = true;
+		PartMenu<UiAVMenuHair>(go, "BtnHair");
+		PartMenu<UiAVMenuHeads>(go, "BtnHead");
+		PartMenu<UiAVMenuEyes>(go, "BtnEyes");
+		Keyboard();
 		return ui;
 	}
 

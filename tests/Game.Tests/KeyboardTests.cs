@@ -1,20 +1,17 @@
 using UnityEngine;
 using Xunit;
 
-public class KeyboardTests : GameTest
+public class KeyboardTests : MenuTest
 {
 	UiKbKeyboard mKeyboard;
 	UiAVCreator mCreator;
 
-	// a new profile: the creator opens the keyboard at once
+	// a new profile (slot 1; Bob's is slot 3): the creator opens the keyboard at once
 	void NewProfile()
 	{
-		FrameworkScene.PartPrefab("PfHair01");
-		SystemScene.Start();
-		FrameworkScene.Players(null);
-		mCreator = FrameworkScene.AvatarCreator();
+		StartMenu((3, "Bob"));
+		mCreator = OpenCreator(1);
 		mKeyboard = (UiKbKeyboard)GameObject.Find("PfUiKbKeyboard").GetComponent(typeof(UiKbKeyboard));
-		EngineHost.RunFrames(30); // the keyboard slides in
 	}
 
 	// clicks the keys that show these letters; '^' is the shift key, '<' backspace
@@ -69,7 +66,6 @@ public class KeyboardTests : GameTest
 	public void OKRefusesAnEmptyOrTakenNameWithAMessage(string typed, string message)
 	{
 		NewProfile();
-		ProfileDisplayData.pInstance.SetDisplayName(2, "Bob");
 		Type(typed);
 		FrameworkScene.Click(mKeyboard, "OKBtn");
 

@@ -65,6 +65,19 @@ public abstract class MenuTest : GameTest
 		spare.mProfileID = -1;
 	}
 
+	// a slot of the Profiles menu clicked: the "AvatarCreator" level (FrameworkScene.AvatarCreator) opened on its profile,
+	// the loading screen gone
+	protected UiAVCreator OpenCreator(int slot, bool useDB = true, params int[] stores)
+	{
+		UiAVCreator creator = null;
+		EngineHost.RegisterLevel("AvatarCreator", () => creator = FrameworkScene.AvatarCreator(useDB, stores));
+		Click(Main, "Profiles");
+		Click(Profiles, "SaveSlot" + slot);
+		for (int i = 0; i < 600 && WiiLoadingScreen.pActive; i++)
+			EngineHost.Step();
+		return creator;
+	}
+
 	protected static void SaveDone()
 	{
 		for (int i = 0; i < 600 && !(WiiManager.pLastSaveComplete && WiiManager.pIsLoaded); i++)

@@ -196,7 +196,7 @@ public class DrillScene
 		gi.AddComponent<GameCalorie>()._EventCalories = events.Select(c => new GameCalorie.EventCalories { _Calories = c }).ToArray();
 	}
 
-	// a drill avatar: AvAvatar, "Legs" with its Animation and AvAvatarAnim, and the bones the drills look up
+	// a drill avatar: AvAvatar, "Legs" with its Animation and AvAvatarAnim, the bones the drills look up, the head's renderer
 	public static GameObject Avatar(GameObject parent, string name)
 	{
 		GameObject avatar = Child(parent, name, typeof(AvAvatar));
@@ -205,7 +205,7 @@ public class DrillScene
 		GameObject spine = Chain(legs, "Root_J/Top/Root_Con/Spine01_J/Spine02_J/Spine03_J");
 		Chain(spine, "L_Clav_J/L_Bic_J/L_Elb_J/L_Wrst_J");
 		Chain(spine, "R_Clav_J/R_Bic_J/R_Elb_J/R_Wrst_J");
-		Chain(spine, "Neck_J/Head_Con/Head");
+		Chain(spine, "Neck_J/Head_Con/Head").AddComponent<SkinnedMeshRenderer>();
 		GameObject hip = Chain(legs.transform.Find("Root_J").gameObject, "Hip_J");
 		Chain(hip, "L_Thigh_J/L_Knee_J/L_Ank_Con");
 		Chain(hip, "R_Thigh_J/R_Knee_J/R_Ank_Con");

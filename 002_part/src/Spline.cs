@@ -1,27 +1,27 @@
 using UnityEngine;
 
-// A path through control nodes: a Catmull-Rom curve through every node (straight segments when
-// linear). A place on it is found by time (each node's mTime, 0 at the first node and 1 at the
-// end) or by distance along the straight lines between the nodes, whose sum is mLinearLength.
+// A path through control nodes: a Catmull-Rom curve through every node, the curve at each end running straight on
+// towards the next node. A place on it is found by distance along the curve, measured in short steps whose sum is
+// mLinearLength, or by time, the share of that length (0 at the first node, 1 at the end).
 public class Spline
 {
 	public class Node
 	{
 		public Vector3 mPoint;
 		public Quaternion mQuat = Quaternion.identity;
-		public float mTime;
-		public float mDist;
 	}
 
-	public Node[] mNodes;
-	public bool mLoop;
-	public bool mAlignTangent;
-	public bool mLinear;
-	public float mLinearLength;
+	// the steps of each piece between two nodes over which the distance along the curve is measured
+	private const int STEPS = 64;
 
-	// inLoop closes the path back to the first node; inAlignTangent turns the rotation along the
-	// path instead of blending the nodes' rotations. Every caller asks for auto time (inAutoTime):
-	// RecalculateSpline gives the nodes times in proportion to distance.
+	public Node[] mNodes;
+	public bool mAlignTangent;
+	public float mLinearLength;
+	// the distance along the curve at the start of each step, and at the end
+	private float[] mLengths = new float[1];
+
+	// inAlignTangent turns the rotation along the path instead of blending the nodes' rotations. Every caller asks
+	// for no loop, auto time (nodes timed by distance) and a curve, not straight lines.
 	public Spline(int inNodeCount, bool inLoop, bool inAutoTime, bool inAlignTangent, bool inLinear)
 	{
 		mNodes = new Node[inNodeCount];
@@ -29,21 +29,32 @@ public class Spline
 		{
 			mNodes[i] = new Node();
 		}
-		mLoop = inLoop;
 		mAlignTangent = inAlignTangent;
-		mLinear = inLinear;
 	}
 
-	private int pSegmentCount
-	{
-		get { return mLoop ? mNodes.Length : Mathf.Max(mNodes.Length - 1, 0); }
-	}
-
+	// a node's point; before the first and after the last, the end piece carried on as far again
 	private Vector3 GetPoint(int inIndex)
 	{
-		int n = mNodes.Length;
-		inIndex = mLoop ? ((inIndex % n) + n) % n : Mathf.Max(0, Mathf.Min(inIndex, n - 1));
+		int last = mNodes.Length - 1;
+		if (inIndex < 0)
+		{
+			return 2.0f * mNodes[0].mPoint - mNodes[Mathf.Min(1, last)].mPoint;
+		}
+		if (inIndex > last)
+		{
+			return 2.0f * mNodes[last].mPoint - mNodes[Mathf.Max(last - 1, 0)].mPoint;
+		}
 		return mNodes[inIndex].mPoint;
+	}
+
+	// the point a share inU of the way along the piece that starts at node inPiece, and the curve's direction there
+	private Vector3 GetCurvePoint(int inPiece, float inU, ref Vector3 outTangent)
+	{
+		Vector3 p0 = GetPoint(inPiece - 1), p1 = GetPoint(inPiece), p2 = GetPoint(inPiece + 1), p3 = GetPoint(inPiece + 2);
+		Vector3 a = 2.0f * p0 - 5.0f * p1 + 4.0f * p2 - p3;
+		Vector3 b = -p0 + 3.0f * p1 - 3.0f * p2 + p3;
+		outTangent = 0.5f * ((p2 - p0) + 2.0f * inU * a + 3.0f * inU * inU * b);
+		return 0.5f * (2.0f * p1 + (p2 - p0) * inU + a * (inU * inU) + b * (inU * inU * inU));
 	}
 
 	public void SetControlPoint(int inIndex, Vector3 inPoint, Quaternion inQuat, float inTime)
@@ -54,71 +65,40 @@ public class Spline
 
 	public void RecalculateSpline()
 	{
-		mLinearLength = 0.0f;
-		for (int i = 0; i < mNodes.Length; i++)
+		Vector3 tangent = Vector3.zero;
+		mLengths = new float[Mathf.Max(mNodes.Length - 1, 0) * STEPS + 1];
+		for (int i = 1; i < mLengths.Length; i++)
 		{
-			mNodes[i].mDist = mLinearLength;
-			if (i < pSegmentCount)
-			{
-				mLinearLength += Vector3.Distance(GetPoint(i), GetPoint(i + 1));
-			}
+			Vector3 from = GetCurvePoint((i - 1) / STEPS, (float)((i - 1) % STEPS) / STEPS, ref tangent);
+			mLengths[i] = mLengths[i - 1] + Vector3.Distance(from, GetCurvePoint(i / STEPS, (float)(i % STEPS) / STEPS, ref tangent));
 		}
-		foreach (Node node in mNodes)
-		{
-			node.mTime = (mLinearLength > 0.0f) ? node.mDist / mLinearLength : 0.0f;
-		}
+		mLinearLength = mLengths[mLengths.Length - 1];
 	}
 
 	public void GetPosQuatByTime(float inTime, ref Vector3 outPos, ref Quaternion outQuat)
 	{
-		inTime = mLoop ? inTime - Mathf.Floor(inTime) : Mathf.Clamp01(inTime);
-		GetPosQuat(inTime, false, ref outPos, ref outQuat);
+		GetPosQuatByDist(inTime * mLinearLength, ref outPos, ref outQuat);
 	}
 
-	// Returns the distance actually used: clamped to the ends, or wrapped round a loop.
+	// Returns the distance actually used: clamped to the ends.
 	public float GetPosQuatByDist(float inDist, ref Vector3 outPos, ref Quaternion outQuat)
 	{
-		if (mLoop && mLinearLength > 0.0f)
+		inDist = Mathf.Clamp(inDist, 0.0f, mLinearLength);
+		int step = 0;
+		while (step + 2 < mLengths.Length && mLengths[step + 1] < inDist)
 		{
-			inDist -= Mathf.Floor(inDist / mLinearLength) * mLinearLength;
+			step++;
 		}
-		else
+		float along = step;
+		if (step + 1 < mLengths.Length && mLengths[step + 1] > mLengths[step])
 		{
-			inDist = Mathf.Clamp(inDist, 0.0f, mLinearLength);
+			along += (inDist - mLengths[step]) / (mLengths[step + 1] - mLengths[step]);
 		}
-		GetPosQuat(inDist, true, ref outPos, ref outQuat);
-		return inDist;
-	}
+		int piece = Mathf.Min((int)(along / STEPS), Mathf.Max(mNodes.Length - 2, 0));
+		float u = along / STEPS - piece;
 
-	private void GetPosQuat(float inValue, bool inByDist, ref Vector3 outPos, ref Quaternion outQuat)
-	{
-		int seg = 0;
-		float u = 0.0f;
-		for (int i = 0; i < pSegmentCount; i++)
-		{
-			float start = inByDist ? mNodes[i].mDist : mNodes[i].mTime;
-			float end = (i + 1 < mNodes.Length) ? (inByDist ? mNodes[i + 1].mDist : mNodes[i + 1].mTime) : (inByDist ? mLinearLength : 1.0f);
-			if (inValue >= start)
-			{
-				seg = i;
-				u = (end > start) ? Mathf.Clamp01((inValue - start) / (end - start)) : 0.0f;
-			}
-		}
-
-		Vector3 p0 = GetPoint(seg - 1), p1 = GetPoint(seg), p2 = GetPoint(seg + 1), p3 = GetPoint(seg + 2);
-		Vector3 tangent = p2 - p1;
-		if (mLinear)
-		{
-			outPos = Vector3.Lerp(p1, p2, u);
-		}
-		else
-		{
-			Vector3 a = 2.0f * p0 - 5.0f * p1 + 4.0f * p2 - p3;
-			Vector3 b = -p0 + 3.0f * p1 - 3.0f * p2 + p3;
-			outPos = 0.5f * (2.0f * p1 + (p2 - p0) * u + a * (u * u) + b * (u * u * u));
-			tangent = 0.5f * ((p2 - p0) + 2.0f * u * a + 3.0f * u * u * b);
-		}
-
+		Vector3 tangent = Vector3.zero;
+		outPos = GetCurvePoint(piece, u, ref tangent);
 		if (mAlignTangent)
 		{
 			if (tangent.sqrMagnitude > 0.0f)
@@ -128,8 +108,8 @@ public class Spline
 		}
 		else
 		{
-			Quaternion q2 = mNodes[(seg + 1 < mNodes.Length) ? seg + 1 : (mLoop ? 0 : seg)].mQuat;
-			outQuat = Quaternion.Slerp(mNodes[seg].mQuat, q2, u);
+			outQuat = Quaternion.Slerp(mNodes[piece].mQuat, mNodes[Mathf.Min(piece + 1, mNodes.Length - 1)].mQuat, u);
 		}
+		return inDist;
 	}
 }

@@ -3,7 +3,8 @@ using UnityEngine;
 
 // Carries its object along mSpline at Speed units a second. CurrentPos is the distance travelled
 // along the spline; at the end mEndReached is set and the object stops. ResetSpline builds the
-// spline from the children of SplineObject, in order, and runs whenever the component is enabled.
+// spline from the children of SplineObject, in order; enabling the component runs it and puts the
+// object at the path's start.
 public class SplineControl : MonoBehaviour
 {
 	public Transform SplineObject;
@@ -25,6 +26,7 @@ public class SplineControl : MonoBehaviour
 		if (SplineObject != null)
 		{
 			ResetSpline();
+			PlaceOnSpline(0.0f);
 		}
 	}
 
@@ -84,26 +86,9 @@ public class SplineControl : MonoBehaviour
 			SetPosOnSpline(CurrentPos + Speed * inDeltaTime);
 		else
 			PlaceOnSpline(CurrentPos + Speed * inDeltaTime);
-		if (!mSpline.mLoop && CurrentPos >= mSpline.mLinearLength)
+		if (CurrentPos >= mSpline.mLinearLength)
 		{
 			mEndReached = true;
-		}
-	}
-
-	protected void OnDrawGizmos()
-	{
-		if (_Draw && mSpline != null)
-		{
-			Vector3 a = Vector3.zero, b = Vector3.zero;
-			Quaternion q = Quaternion.identity;
-			int steps = mSpline.mNodes.Length * 8;
-			mSpline.GetPosQuatByTime(0.0f, ref a, ref q);
-			for (int i = 1; i <= steps; i++)
-			{
-				mSpline.GetPosQuatByTime((float)i / steps, ref b, ref q);
-				Gizmos.DrawRay(a, b - a);
-				a = b;
-			}
 		}
 	}
 }

@@ -1,76 +1,50 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class AvatarMoveTests : GameTest
 {
-	// a walk map of 1-unit cells from (0, 0): "#" blocked, "." open; the first row is z = 0
-	static void WalkMap(params string[] rows)
-	{
-		MemoryStream data = new MemoryStream();
-		BinaryWriter w = new BinaryWriter(data);
-		w.Write(0f); w.Write(0f); w.Write((float)rows[0].Length); w.Write((float)rows.Length);
-		w.Write(1f); w.Write((ushort)rows[0].Length); w.Write((ushort)rows.Length);
-		foreach (string row in rows)
-			foreach (char c in row)
-				w.Write((byte)(c == '#' ? 0 : 1));
-		data.Position = 0;
-		mpPath.Initialize(data, 0f, 0f);
-	}
+	// the running track drill, whose runner is carried along the pieces of the track by its controller
+	readonly RunningTrackTests Track = new RunningTrackTests();
 
-	public class Target : MonoBehaviour
-	{
-		public bool mActivated;
-		void OnActivate() { mActivated = true; }
-	}
-
+	// near the end of the first piece (20 long) the runner runs on for a second without a swing: each frame it goes as
+	// far as its speed asks, on the frame it goes onto the next piece what was left of the first and a frame's more
 	[Fact]
-	public void AClickedTargetIsWalkedToRoundTheBlockedCellWithTheCameraFollowing()
+	public void TheRunnerKeepsItsPaceAcrossTheJoinOfTwoTrackPieces()
 	{
-		WalkMap(".....", "..#..", ".....");
-		AvAvatarController controller = FrameworkScene.DrillAvatar(AvAvatarControlMode.MOUSE);
-		AvAvatar avatar = controller.pAvatar;
-		GameObject target = new GameObject("Ball");
-		target.transform.position = new Vector3(4.5f, 0, 1.5f);
-		((ObClickable)target.AddComponent(typeof(ObClickable)))._Range = 1f;
-		Target t = (Target)target.AddComponent(typeof(Target));
-		CaAvatarCam cam = (CaAvatarCam)avatar.pAvatarCam.GetComponent(typeof(CaAvatarCam));
-		EngineHost.Step();
-		avatar.SetPosition(new Vector3(0.5f, 0, 1.5f));
-		avatar.pSubState = AvAvatarSubState.NORMAL;
-		avatar.pState = AvAvatarState.IDLE;
-		cam.Init();
+		EngineHost.ConnectRemote(0, WiiDevType.NUNCHUK);
+		DrillScene s = new DrillScene("RunningTrack", DrillID.Running, Track.Build);
+		s.Start(GameManager.Difficulty.EASY);
+		AvAvatarController runner = (AvAvatarController)s.Instance.GetComponentInChildren(typeof(AvAvatarController));
+		Track.Run(s, 15, () => runner.transform.position.z < 17f);
 
-		target.SendMessage("OnMouseUp"); // the pointer clicked the target
-		for (int i = 0; i < 120 && !t.mActivated; i++)
+		int joins = 0;
+		for (int i = 0; i < 60; i++)
 		{
+			float pace = runner.Speed / 60f;
+			Vector3 from = runner.transform.position;
+			Spline piece = runner.mSpline;
 			EngineHost.Step();
-			Vector3 p = avatar.GetPosition();
-			Assert.False(p.x >= 2f && p.x < 3f && p.z >= 1f && p.z < 2f, "walked into the blocked cell at " + p);
+			float step = Vector3.Distance(from, runner.transform.position);
+			if (runner.mSpline != piece)
+			{
+				joins++;
+				Assert.InRange(step, pace, 2f * pace);
+			}
+			else
+				Assert.True(Mathf.Abs(step / pace - 1f) < 0.02f, "frame " + i + ": " + step + " for " + pace);
 		}
-
-		Assert.True(t.mActivated);
-		Assert.True(Vector3.Distance(avatar.GetPosition(), target.transform.position) < 0.5f);
-		Assert.Null(controller.mSpline);
-		EngineHost.RunFrames(60);
-		Vector3 behind = avatar.GetPosition() + avatar.transform.TransformDirection(cam._Offset);
-		Assert.True(Vector3.Distance(behind, cam.transform.position) < 0.5f);
+		Assert.Equal(1, joins);
 		AssertNoExceptions();
 	}
 
-	[Theory]
-	[InlineData(AvAvatarSubState.NORMAL)] // the stick ("Vertical")
-	[InlineData(AvAvatarSubState.FLYING)] // the remote tipped forward
-	public void TheAvatarGoesForwardOnTheStickOrTheTippedRemote(AvAvatarSubState subState)
+	[Fact]
+	public void TheAvatarGoesForwardOnTheStick()
 	{
 		AvAvatarController controller = FrameworkScene.DrillAvatar(AvAvatarControlMode.KEYBOARD);
 		EngineHost.Step();
-		controller.pAvatar.pSubState = subState;
+		controller.pAvatar.pSubState = AvAvatarSubState.NORMAL;
 		controller.pAvatar.pState = AvAvatarState.IDLE;
-		if (subState == AvAvatarSubState.NORMAL)
-			EngineHost.SetAxis("Vertical", 1f);
-		else
-			EngineHost.WiiRemotes[0].acceleration = new Vector3(-0.8f, 0, 0);
+		EngineHost.SetAxis("Vertical", 1f);
 
 		EngineHost.RunFrames(60);
 

@@ -1,70 +1,55 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class FlyCamTests : GameTest
+public class FlyCamTests : SessionScene
 {
-	// the level's fly-through: "FlyCam" (a camera with its SplineControl) and the path's points under one parent
-	static SplineControl FlyCam(float speed, params Vector3[] points)
+	// the lunge pass level with its fly-through: "FlyCam" (a camera with its SplineControl, placed away from the path)
+	// and the path's points, under one parent; the path runs straight on past its second point, twice as far again
+	SplineControl mFly;
+
+	DrillScene FlyThroughLevel()
 	{
-		SplineControl fly = null;
-		EngineHost.Build(() =>
+		return new DrillScene("BballLungePass", DrillID.BBLungPass, gi =>
 		{
+			Lunge.Build(gi);
 			GameObject root = new GameObject("PfFlyThrough");
-			GameObject path = new GameObject("Path");
-			path.transform.parent = root.transform;
-			foreach (Vector3 p in points)
-			{
-				Transform point = new GameObject("Point").transform;
-				point.position = p;
-				point.parent = path.transform;
-			}
-			GameObject cam = new GameObject("FlyCam");
-			cam.transform.parent = root.transform;
-			cam.AddComponent(typeof(Camera));
-			fly = (SplineControl)cam.AddComponent(typeof(SplineControl));
-			fly.SplineObject = path.transform;
-			fly.Speed = speed;
+			GameObject path = DrillScene.Child(root, "Path");
+			foreach (Vector3 p in new[] { new Vector3(0, 5, 0), new Vector3(0, 5, 10), new Vector3(0, 5, 30) })
+				DrillScene.Child(path, "Point").transform.position = p;
+			GameObject cam = DrillScene.Child(root, "FlyCam", typeof(Camera));
+			cam.transform.position = new Vector3(20, 20, 20);
+			mFly = cam.AddComponent<SplineControl>();
+			mFly.SplineObject = path.transform;
+			mFly.Speed = 10f;
 		});
-		return fly;
 	}
 
+	// after the help the camera flies the path from its start at an even speed (across the join of its pieces too),
+	// then the drill is set up for "press A"
 	[Fact]
-	public void TheFlyCamCarriesTheCameraThroughEveryPointToTheEnd()
+	public void AfterTheHelpTheCameraFliesThePathFromItsStartAtItsSpeedThenTheDrillIsSetUp()
 	{
-		SplineControl fly = FlyCam(10f, new Vector3(0, 5, 0), new Vector3(0, 5, 10), new Vector3(10, 5, 10));
-		GameObject root = fly.transform.parent.gameObject;
-		root.SetActiveRecursively(false); // the game manager holds it back until the intro
-		EngineHost.Step();
+		DrillScene s = FlyThroughLevel();
+		s.Load();
+		Assert.False(mFly.gameObject.activeSelf); // the game manager holds it back until the intro
+		s.ChooseDifficulty(GameManager.Difficulty.EASY);
+		DrillScene.Press("WiiMappedA_TestOnly");
+		s.RunUntil(() => State == GameManager.GameManagerState.FlyCameraFlying, "the fly-through");
 
-		root.SetActiveRecursively(true); // and starts it after the help
-		EngineHost.RunFrames(60);
-		Assert.False(fly.mEndReached);
-		Assert.True(Vector3.Distance(new Vector3(0, 5, 10), fly.transform.position) < 0.01f);
+		List<Vector3> seen = new List<Vector3> { mFly.transform.position };
+		while (!mFly.mEndReached)
+		{
+			EngineHost.Step();
+			seen.Add(mFly.transform.position);
+		}
+		Assert.True(Vector3.Distance(new Vector3(0, 5, 0), seen[0]) <= 10f / 60f + 0.001f, "first seen at " + seen[0]);
+		for (int i = 1; i < seen.Count - 1; i++) // each frame but the last (which stops at the end)
+			Assert.True(Mathf.Abs(Vector3.Distance(seen[i - 1], seen[i]) * 60f / 10f - 1f) < 0.02f, "frame " + i + ": " + seen[i - 1] + " to " + seen[i]);
+		Assert.Equal(new Vector3(0, 5, 30), seen[seen.Count - 1]);
 
-		EngineHost.RunFrames(61);
-		Assert.True(fly.mEndReached);
-		Assert.True(Vector3.Distance(new Vector3(10, 5, 10), fly.transform.position) < 0.01f);
+		s.RunUntil(() => State == GameManager.GameManagerState.PressA, "press A");
+		Assert.False(mFly.gameObject.activeSelf);
 		AssertNoExceptions();
-	}
-
-	[Theory]
-	[InlineData(false, 25f, 15f, true)]
-	[InlineData(true, 25f, 5f, false)]
-	public void APathStopsAtItsEndOrWrapsRoundALoop(bool loop, float travel, float expected, bool ended)
-	{
-		SplineControl fly = FlyCam(1f);
-		Spline square = new Spline(4, loop, true, false, true);
-		Vector3[] corners = { Vector3.zero, new Vector3(0, 0, 5), new Vector3(5, 0, 5), new Vector3(5, 0, 0) };
-		for (int i = 0; i < 4; i++)
-			square.SetControlPoint(i, corners[i], Quaternion.identity, 0f);
-		square.RecalculateSpline();
-		fly.SetSpline(square);
-
-		fly.MoveOnSpline(travel); // seconds at one unit a second
-
-		Assert.Equal(loop ? 20f : 15f, square.mLinearLength);
-		Assert.Equal(expected, fly.CurrentPos);
-		Assert.Equal(loop ? new Vector3(0, 0, 5) : new Vector3(5, 0, 0), fly.transform.position);
-		Assert.Equal(ended, fly.mEndReached);
 	}
 }

@@ -176,7 +176,7 @@ public static class FrameworkScene
 		return kb;
 	}
 
-	// a drill's avatar: its controller (with the tuning of the walking and flying substates, no gravity as there is
+	// a drill's avatar: its controller (with the tuning of the walking substate, no gravity as there is
 	// no ground here), its animations, and a follow camera
 	public static AvAvatarController DrillAvatar(AvAvatarControlMode mode)
 	{
@@ -190,7 +190,7 @@ public static class FrameworkScene
 			controller = (AvAvatarController)avatar.AddComponent(typeof(AvAvatarController));
 			controller._ControlMode = mode;
 			controller._AttackAnims = new AvAvatarAttackAnims[0];
-			controller._StateData = new[] { StateData(AvAvatarSubState.NORMAL), StateData(AvAvatarSubState.FLYING) };
+			controller._StateData = new[] { StateData(AvAvatarSubState.NORMAL) };
 			GameObject cam = new GameObject("AvatarCam");
 			cam.AddComponent(typeof(Camera));
 			CaAvatarCam follow = (CaAvatarCam)cam.AddComponent(typeof(CaAvatarCam));

@@ -6,7 +6,7 @@ public class RunningTrackTests : GameTest
 {
 	// the running track scene: the runner (with the camera that follows) on the marker, four straight pieces of track
 	// each with its spline, a barrier halfway along the three that loop, a pool of barriers, the dust and speed lines
-	void Build(GameObject gi)
+	internal void Build(GameObject gi)
 	{
 		RunningTrack game = gi.AddComponent<RunningTrack>();
 		gi.AddComponent<RunningTrackCM>();
@@ -42,7 +42,7 @@ public class RunningTrackTests : GameTest
 	}
 
 	// the arms swung in turn, every given number of frames, while until holds; returns the meter shown last
-	int Run(DrillScene s, int every, System.Func<bool> until)
+	internal int Run(DrillScene s, int every, System.Func<bool> until)
 	{
 		int meter = 0;
 		for (int i = 0; SportScene.Running && until(); i++)

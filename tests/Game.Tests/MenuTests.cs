@@ -289,7 +289,9 @@ public class MenuTests : MenuTest
 		ProductData.pInstance.CheckScoreAndUpdateHighScores(0, 1, 120);
 		ProductData.pInstance.CheckScoreAndUpdateHighScores(0, 2, 300);
 		Click(Main, "HighScores");
+		Assert.Equal(new[] { false, true, true }, Shown("BkgHighScores", "Drills", "Routines"));
 		Click(Scores, "Drills");
+		Assert.Equal(new[] { true, false, false }, Shown("BkgHighScores", "Drills", "Routines"));
 		Assert.Equal("Lunge Pass", Scores.FindItem("TxtDrillName").GetText());
 		Assert.Equal(new[] { "Bob", "300", "Ann", "120", "NA", "-" }, Row(1).Concat(Row(2)).Concat(Row(3)));
 
@@ -297,10 +299,13 @@ public class MenuTests : MenuTest
 		Assert.Equal("3 Point Shot", Scores.FindItem("TxtDrillName").GetText());
 		Assert.Equal(new[] { "NA", "-" }, Row(1));
 		PressWii(0, WiiButton.B);
+		Assert.Equal(new[] { false, true, true }, Shown("BkgHighScores", "Drills", "Routines"));
 		Click(Scores, "Routines");
 		Assert.Equal("Warm Up", Scores.FindItem("TxtDrillName").GetText());
 		AssertNoExceptions();
 	}
+
+	bool[] Shown(params string[] names) { return names.Select(n => Scores.FindItem(n).IsVisible()).ToArray(); }
 
 	string[] Row(int i)
 	{

@@ -34,7 +34,7 @@ public class UiHighScores : UiInterface
         foreach (UiItem item in mItems)
         {
             String name = item.GetName();
-            if (name == "BkgHighScores")
+            if (name == "BkgHighScores" || name.StartsWith("Score"))
             {
                 item.SetVisibility(!firstScreen);
             }

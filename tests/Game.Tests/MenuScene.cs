@@ -117,8 +117,8 @@ public abstract class MenuTest : GameTest
 		Popup._ItemRect = new Rect(0, 0, 50, 50);
 		PopupBack = Ui<UiPopBackGround>(profiles, 12, Item("BtnOK"));
 
-		Scores = Sub<UiHighScores>("PfUiHighScores", Item("Back"), Item("Drills"), Item("Routines"), Item("BkgHighScores", UiItemType.BITMAP, "TxtPrv", "TxtNext", "TxtUp", "TxtDown", "TxtDrillName"),
-			Item("BkgHighScoresDrill", UiItemType.BITMAP), Item("BkgHighScoresRoutines", UiItemType.BITMAP),
+		Scores = Sub<UiHighScores>("PfUiHighScores", Item("Back"), Item("Drills"), Item("Routines"), Item("BkgHighScores", UiItemType.BITMAP, "TxtPrv", "TxtNext", "TxtUp", "TxtDown", "TxtDrillName",
+			"BkgHighScoresDrill", "BkgHighScoresRoutines"),
 			Item("Score1", UiItemType.BITMAP, "Name", "Score"), Item("Score2", UiItemType.BITMAP, "Name", "Score"), Item("Score3", UiItemType.BITMAP, "Name", "Score"),
 			Item("Score4", UiItemType.BITMAP, "Name", "Score"), Item("Score5", UiItemType.BITMAP, "Name", "Score"));
 		Medals = Sub<UiAchievements>("PfUiAchievements", Item("Back"), Item("BkgAchievements", UiItemType.BITMAP, "Drills", "Routines"), Item("BkgAchievementsDrill", UiItemType.BITMAP),

@@ -291,7 +291,7 @@ public class MenuTests : MenuTest
 		Click(Main, "HighScores");
 		Assert.Equal(new[] { false, true, true }, Shown("BkgHighScores", "Drills", "Routines"));
 		Click(Scores, "Drills");
-		Assert.Equal(new[] { true, false, false }, Shown("BkgHighScores", "Drills", "Routines"));
+		Assert.Equal(new[] { true, false, false, true, true }, Shown("BkgHighScores", "Drills", "Routines", "Score1", "BkgHighScoresDrill"));
 		Assert.Equal("Lunge Pass", Scores.FindItem("TxtDrillName").GetText());
 		Assert.Equal(new[] { "Bob", "300", "Ann", "120", "NA", "-" }, Row(1).Concat(Row(2)).Concat(Row(3)));
 
@@ -299,9 +299,10 @@ public class MenuTests : MenuTest
 		Assert.Equal("3 Point Shot", Scores.FindItem("TxtDrillName").GetText());
 		Assert.Equal(new[] { "NA", "-" }, Row(1));
 		PressWii(0, WiiButton.B);
-		Assert.Equal(new[] { false, true, true }, Shown("BkgHighScores", "Drills", "Routines"));
+		Assert.Equal(new[] { false, true, true, false, false, false }, Shown("BkgHighScores", "Drills", "Routines", "Score1", "BkgHighScoresDrill", "BkgHighScoresRoutines"));
 		Click(Scores, "Routines");
 		Assert.Equal("Warm Up", Scores.FindItem("TxtDrillName").GetText());
+		Assert.True(Scores.FindItem("BkgHighScoresRoutines").IsVisible());
 		AssertNoExceptions();
 	}
 

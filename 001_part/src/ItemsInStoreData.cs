@@ -90,7 +90,7 @@ public class ItemsInStoreData
   	eventData.mMsgObject     = msgobj;
   	
   	// add it to the list
-  	mStores.Add(sd);
+  	if(!mStores.Contains(sd)) mStores.Add(sd);
   }
   
   // load from the passed in bytes
@@ -118,7 +118,7 @@ public class ItemsInStoreData
   	eventData.mMsgObject     = msgobj;
   	
   	// add it to the list and start the load
-  	mStores.Add(sd);
+  	if(!mStores.Contains(sd)) mStores.Add(sd);
   	
   	ItemsInStoreData isDataFromBytes = ReadStoreData(inBytes);
   	eventData.mStore.SetStoreData(isDataFromBytes);

@@ -3,6 +3,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
 using System.Text;
+using System.Collections.Generic;
 
 using UnityEngine;
 
@@ -48,6 +49,8 @@ public class ItemsInStoreDataItemsAtStoreItem
   
   private ItemAttribute[] attributeField;
   
+  private static readonly Dictionary<Type, XmlSerializer> copySerializers = new Dictionary<Type, XmlSerializer>();
+  
   public ItemsInStoreDataItemsAtStoreItem()
   {
   }
@@ -62,7 +65,13 @@ public class ItemsInStoreDataItemsAtStoreItem
     srTo.Serialize(sw, this);
     
     StringReader reader = new StringReader( encoder.GetString( ms.ToArray() ) );
-    XmlSerializer ser = new XmlSerializer(typeof(TYPE), new XmlRootAttribute("ItemsInStoreDataItemsAtStoreItem"));
+    XmlSerializer ser;
+    lock (copySerializers) {
+        if (!copySerializers.TryGetValue(typeof(TYPE), out ser)) {
+            ser = new XmlSerializer(typeof(TYPE), new XmlRootAttribute("ItemsInStoreDataItemsAtStoreItem"));
+            copySerializers[typeof(TYPE)] = ser;
+        }
+    }
     TYPE result;
     try {
         result = (TYPE) ser.Deserialize(reader);

@@ -62,12 +62,14 @@ public class RsResourceEventHandler
 		RsResourceEventHandler a = inFirst;
 		// Walks to the tail so that new nodes come after the existing ones.
 		for (; a.mNext != null; a = a.mNext){}
-		for (RsResourceEventHandler b = inSecond; b != null; b = b.mNext)
+		for (RsResourceEventHandler b = inSecond, next; b != null; b = next)
 		{
+			next = b.mNext;
 			if (!inFirst.Contains(b))
 			{
 				a.mNext = b;
 				a = a.mNext;
+				a.mNext = null;
 			}
 		}
 		return inFirst;
@@ -87,6 +89,7 @@ public class RsResourceEventHandler
 			// nothing was linked; the appended handler also brings along any nodes already chained
 			// after it.
 			if (!inAllowDuplicates && node.Equals(inOther)) return false;
+			if (object.ReferenceEquals(node, inOther)) return false;
 			
 			if (node.mNext == null)
 			{

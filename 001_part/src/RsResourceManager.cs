@@ -38,7 +38,7 @@ public class RsResourceManager
 				{
 					mBundleData = WiiBundleData.Load(((TextAsset)O).bytes);
 
-					Object.Destroy(O); // free memory
+					Resources.UnloadAsset(O); // free memory
 				}
 				else
 					Debug.LogError("ERROR: FAILED TO LOAD WII BUNDLE DATA!!");
@@ -66,6 +66,8 @@ public class RsResourceManager
 
 		if (mLoadedResources.TryGetValue(inURL, out _object))
 		{
+			if (_object == null)
+				return RsResourceLoadEvent.ERROR;
 			if (_object.GetType().Equals(typeof(RsResource)))
 				return RsResourceLoadEvent.PROGRESS;
 			else
@@ -142,7 +144,7 @@ public class RsResourceManager
 			}
 
 			if (inCallback != null)
-				inCallback.DynamicInvoke(inURL, RsResourceLoadEvent.COMPLETE, 1f, _object);
+				inCallback.DynamicInvoke(inURL, _object == null ? RsResourceLoadEvent.ERROR : RsResourceLoadEvent.COMPLETE, 1f, _object);
 
 			Debug.Log("RsResourceManager already loaded " + inURL);
 
@@ -284,7 +286,7 @@ public class RsResourceManager
 			else
 			{
 				// Still queued
-				if (_object.GetType().Equals(typeof(RsResource)))
+				if (_object != null && _object.GetType().Equals(typeof(RsResource)))
 				{
 					if (inCallback != null)
 					{
@@ -297,6 +299,9 @@ public class RsResourceManager
 				else
 				{
 					Debug.LogError("ERROR: Object not an AssetBundle: " + inBundleURL);
+
+					if (inCallback != null)
+						inCallback.DynamicInvoke(inBundleURL + "/" + inAssetName, RsResourceLoadEvent.ERROR, 0f, null);
 				}
 			}
 		}
@@ -757,7 +762,9 @@ public class RsResourceManager
 				}
 				else
 				{
-					_object = new WiiResource(Resources.Load(parts[0]), mType);
+					Object asset = Resources.Load(parts[0]);
+					if (asset != null)
+						_object = new WiiResource(asset, mType);
 				}
 			}
 

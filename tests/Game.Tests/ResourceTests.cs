@@ -43,6 +43,21 @@ public class ResourceTests : GameTest
 
 		Assert.Equal(new[] { bundle + "/" + asset + " " + result }, mEvents);
 		Assert.Equal(result == "COMPLETE", mObjects[0] is Texture);
+		// asked again, the bundle that arrived or failed answers at once, the same
+		RsResourceManager.LoadAssetFromBundle(bundle, asset, Handler(), typeof(Texture));
+		Assert.Equal(new[] { mEvents[0], mEvents[0] }, mEvents);
+	}
+
+	// a file that isn't there fails, and a second load answers the same from the cache
+	[Fact]
+	public void AMissingFileLoadsAsAnError()
+	{
+		RsResourceManager.Load("RS_SHARED/TbNone.xml", Handler());
+		EngineHost.Step();
+		Assert.Equal(RsResourceLoadEvent.ERROR, RsResourceManager.GetCurrentLoadEvent("RS_SHARED/TbNone.xml"));
+		RsResourceManager.Load("RS_SHARED/TbNone.xml", Handler());
+		Assert.Equal(new[] { "RS_SHARED/TbNone.xml ERROR", "RS_SHARED/TbNone.xml ERROR" }, mEvents);
+		AssertNoExceptions();
 	}
 
 	[Fact]

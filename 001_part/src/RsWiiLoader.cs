@@ -33,6 +33,8 @@ public class RsWiiLoader : MonoBehaviour
 				          ", STATUS: " + mWiiFile.state.ToString() + ", SIZE: " + mWiiFile.size);
 
 				int sizeRoundedUpTo32Bytes = (mWiiFile.size + 31) & ~31;
+				if (sizeRoundedUpTo32Bytes > READ_BUFFER_SIZE)
+					mReadBuffer = new AlignedBuffer(sizeRoundedUpTo32Bytes, AlignedBuffer.Memory.Mem1, 32);
 				mWiiFile.ReadAsync(mReadBuffer, 0, 0, sizeRoundedUpTo32Bytes);
 			}
 			else
@@ -159,8 +161,9 @@ public class RsWiiLoader : MonoBehaviour
 				case WiiDrive.State.OPENING:
 					break;
 				default:
-                	mLoadFileHandler(RsResourceLoadEvent.COMPLETE);
+                	EventHandler handler = mLoadFileHandler;
                 	mLoadFileHandler = null;
+                	handler(RsResourceLoadEvent.COMPLETE);
 					break;
 			}
         }

@@ -12,7 +12,7 @@ public class SnStream : SnIStream
 
     internal SnStream(string inStreamName, int inPriority, float inVolume)
     {
-        mAudioStream = new UnityEngine.WiiAudioStream(inStreamName, 1, inVolume);
+        mAudioStream = new UnityEngine.WiiAudioStream(inStreamName, inPriority, inVolume);
     }
 
     public static SnIStream Create(string inStreamName) { return new SnStream(inStreamName, 1, 1.0f); }

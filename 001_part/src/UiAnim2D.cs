@@ -134,7 +134,7 @@ public class UiAnim2D : UiButton
 				{
 					while (true)
 					{
-						if (mTimer <= mAnimInfo[mPlayingIdx]._Length)
+						if (mTimer <= mAnimInfo[mPlayingIdx]._Length || mAnimInfo[mPlayingIdx]._Length <= 0.0f)
 							break;
 						mLoopTime --;
 						mTimer -= mAnimInfo[mPlayingIdx]._Length;

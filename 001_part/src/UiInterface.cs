@@ -767,7 +767,7 @@ public class UiInterface : MonoBehaviour
     public UiItem DuplicateItem(string iname)
     {
         int i;
-        for (i = 0; i < _ItemInfo.Length; i++)
+        for (i = 0; _ItemInfo != null && i < _ItemInfo.Length; i++)
         {
             if (_ItemInfo[i]._Name == iname)
             {

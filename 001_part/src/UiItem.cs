@@ -121,6 +121,7 @@ public class UiItem
     public UiItem(UiInterface iface, Texture itexture, float px, float py, int priority)
     {
         if (mItemInfo == null) mItemInfo = new UiItemInfoC();
+        mInterface = iface;
 
         Initialize(itexture, px, py, priority);
         mItemInfo._Type = UiItemType.BITMAP;
@@ -413,6 +414,7 @@ public class UiItem
     {
         item.SetInterfaceRecursive(mInterface);
         item.mItemInfo._Priority = FindNewPriority(mItems, mItems.Count);
+        item.mParentItem = this;
         mItems.Add(item);
         return item;
     }
@@ -423,8 +425,9 @@ public class UiItem
             return AppendChildItem(item);
         item.SetInterfaceRecursive(mInterface);
         item.mItemInfo._Priority = FindNewPriority(mItems, idx);
+        item.mParentItem = this;
         mItems.Insert(idx, item);
-        return null;
+        return item;
     }
 
     public UiItem FindChildItem(string iname)
@@ -799,7 +802,7 @@ public class UiItem
     }
 
     //---------
-    public void RemoveSubRect() { mClip = false; }
+    public void RemoveSubRect() { mClip = false; mOuterRect.x = 0; mOuterRect.y = 0; UpdateRect(); }
 
     public virtual void SetSubRect(Rect r)
     {

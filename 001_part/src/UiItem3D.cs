@@ -56,7 +56,7 @@ public class UiItem3D : UiItem
 	{
 		base.ClearData();
 		
-		if(mDestroyObject == true)  {
+		if(mDestroyObject == true && mObject != null)  {
 			UnityEngine.Object.Destroy(mObject.gameObject);
 		}
 	}

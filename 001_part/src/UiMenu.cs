@@ -412,13 +412,13 @@ public class UiMenu : UiInterface
 		{
 			nPerPage = (int)( _MenuRect.width / _ItemRect.width );
 			
-			val = mScrollPos.x / ((nRows - nPerPage) * _ItemRect.width);
+			val = (nRows > nPerPage) ? mScrollPos.x / ((nRows - nPerPage) * _ItemRect.width) : 0;
 		} 
 		else 
 		{
 			nPerPage = (int)( _MenuRect.height / _ItemRect.height );
 			
-			val = mScrollPos.y / ((nRows - nPerPage) * _ItemRect.height);
+			val = (nRows > nPerPage) ? mScrollPos.y / ((nRows - nPerPage) * _ItemRect.height) : 0;
 		}
 		
 		mSliderItem.SetSliderPosition(val);
@@ -552,7 +552,7 @@ public class UiMenu : UiInterface
 		float totalHeight = rows * _ItemRect.height;
 		
 		// Return if our rect is taller than all of the items
-		if ( mRect.height >= totalHeight ) 
+		if ( mRect.height >= totalHeight && dir < 0 ) 
 			return;
 		
 		// Flip page of items if needed
@@ -897,7 +897,7 @@ public class UiMenu : UiInterface
 		// Call parent
 		bool res = base.RemoveItem(item);
 		
-		// Scroll down if no items to show on page
+		// Scroll back if no items to show on page
 		if ( res ) 
 		{
 			int topitem = GetTopItemIdx();
@@ -905,7 +905,7 @@ public class UiMenu : UiInterface
 			
 			if ( topitem >= numitems ) 
 			{
-				Scroll(-1);
+				Scroll(1);
 			}
 		}
 		return res;

@@ -7,6 +7,7 @@ public class UiMovie : UiItem
 	protected Texture				mOldTexture = null;			// Used to round trip the texture image.
 	protected bool					mStartPlaying = false;		// Flag for event timing.
 	protected bool					mIsPlaying = false;
+	protected bool					mIsPaused = false;			// Movie paused by Pause(true).
 	protected string				mMovieName = "";			// Name of the movie to load if necessary.
 	protected UiItem				mDownLoading = null;		// downloading anim item.
 	protected bool					mOffscreen = false;			// force update even when not visible.
@@ -122,7 +123,7 @@ public class UiMovie : UiItem
 			}
 			else
 			{
-				if(mMovieTexture.isPlaying == false)
+				if(mMovieTexture.isPlaying == false && !mIsPaused)
 				{
 					mMovieTexture.Stop();
 					mInterface.audio.Stop();
@@ -150,7 +151,17 @@ public class UiMovie : UiItem
 			}
 			break;
 		case RsResourceLoadEvent.ERROR:
-			// Nothing to do.... we could not load the Resource
+			// We could not load the Resource, so stop waiting for it.
+			if(inURL == mMovieName)
+			{
+				if(mDownLoading != null)
+				{
+					if(mDownLoading.GetType() == UiItemType.ANIM2D)
+						((UiAnim2D)mDownLoading).Stop();
+					mDownLoading.SetVisibility(false);
+				}
+				OnMovieEvent(UiMovieEventType.STOP);
+			}
 			break;
 		}
 	}
@@ -161,6 +172,7 @@ public class UiMovie : UiItem
 	public void Play()
 	{
 		mIsPlaying = false;
+		mIsPaused = false;
 		mStartPlaying = true;
 		mMovieTexture = null;
 		if(mMovieName.Length > 0)
@@ -180,7 +192,13 @@ public class UiMovie : UiItem
 	// Pause playing movie.
 	public void Pause(bool t)
 	{
-		mMovieTexture.Pause();
+		if(mMovieTexture == null)
+			return;
+		mIsPaused = t;
+		if(t)
+			mMovieTexture.Pause();
+		else
+			mMovieTexture.Play();
 	}
 
 	public void Stop()
@@ -191,6 +209,8 @@ public class UiMovie : UiItem
 			mMovieTexture.Stop();
 			mInterface.audio.Stop();
 		}
+		mIsPlaying = false;
+		mIsPaused = false;
 		OnMovieEvent(UiMovieEventType.STOP);
 	}
 	

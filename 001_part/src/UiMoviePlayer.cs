@@ -232,7 +232,8 @@ public class UiMoviePlayer : UiInterface {
 	public virtual void SetButtonState(bool canPlay)
 	{
 		// Stop is enabled only while playing, and play only while stopped.
-		mStopBtn.SetDisabled(canPlay);
+		if(mStopBtn != null)
+			mStopBtn.SetDisabled(canPlay);
 		mPlayBtn.SetDisabled(!canPlay);
 		if(canPlay)
 		{
@@ -241,8 +242,10 @@ public class UiMoviePlayer : UiInterface {
 		else
 		{
 			// While a movie plays, both arrows stay disabled so the selection cannot change.
-			mPrevBtn.Disable();
-			mNextBtn.Disable();
+			if(mPrevBtn != null)
+				mPrevBtn.Disable();
+			if(mNextBtn != null)
+				mNextBtn.Disable();
 			
 		}
 	}
@@ -263,7 +266,8 @@ public class UiMoviePlayer : UiInterface {
 		}
 		else if(item == mPlayBtn)
 		{				
-			Play(mInMovieList[mSelectedIdx]._Name);
+			if(mSelectedIdx >= 0 && mSelectedIdx < mNumMovies)
+				Play(mInMovieList[mSelectedIdx]._Name);
 		}
 		else if(item == mStopBtn)
 		{

@@ -21,6 +21,7 @@ public class UiToolTipInfo
 		_Skin = tt._Skin;
 		_Offset = tt._Offset;
 		_Sound = tt._Sound;
+		_SoundForce = tt._SoundForce;
 		
 		_SnSound._AudioClip = tt._SnSound._AudioClip;
 		_SnSound._Settings._Pool = tt._SnSound._Settings._Pool;
@@ -134,6 +135,8 @@ public class UiItemInfoC
 		_Bitmap = u._Bitmap;
 		_ClickMask = u._ClickMask;
 		
+		_Tab = u._Tab;
+		_EnableScale = u._EnableScale;
 		_MovieName = u._MovieName;
 		_PlayAtStartIdx = u._PlayAtStartIdx;
 		_LoopTimes = u._LoopTimes;
@@ -231,6 +234,8 @@ public class UiItemInfo: UiItemInfoC
 		_Bitmap = u._Bitmap;
 		_ClickMask = u._ClickMask;
 		
+		_Tab = u._Tab;
+		_EnableScale = u._EnableScale;
 		_MovieName = u._MovieName;
 		_PlayAtStartIdx = u._PlayAtStartIdx;
 		_LoopTimes = u._LoopTimes;
@@ -257,6 +262,7 @@ public class UiItemInfo: UiItemInfoC
 		_ToolTip.CopyData(u._ToolTip);
 		_AnimInfo = u._AnimInfo;
 		
+		_ChildItems = null;
 		if(u._ChildItems!= null && u._ChildItems.Length > 0)
 		{
 			_ChildItems = new UiItemInfoC[u._ChildItems.Length];

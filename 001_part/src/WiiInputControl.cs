@@ -108,6 +108,7 @@ public class WiiInputControl
 
 		for(uint i = 0; i < mNbControllers; i++)
 		{
+			uint code = 0;
 			if(WiiInput.IsPadInfoReady(i))
 			{
 				mPadInfo[i] = WiiInput.GetPadInfo(i);
@@ -116,12 +117,12 @@ public class WiiInputControl
 				{
 					if(mPadInfo[i].lowBattery == true)
 					{
-						retval |= ((i*0x100) + 1);
+						code = 1;
 					}
 
-					if(mPadInfo[i].soundBufferNearEmpty == true)
+					if(mPadInfo[i].soundBufferNearEmpty == true && code == 0)
 					{
-						retval |= ((i*0x100) + 2);
+						code = 2;
 					}
 				}
 			}
@@ -130,17 +131,20 @@ public class WiiInputControl
 			{
 				if(mRemote[i].error == WiiErrorStatus.NODEVICE_ERR)
 				{
-					retval |= (i*0x100) + 3;
+					code = 3;
 				}
 				if(mRemote[i].error == WiiErrorStatus.COMM_FAILED)
 				{
-					retval |= (i*0x100) + 4;
+					code = 4;
 				}
 				if(mRemote[i].error == WiiErrorStatus.INTERNAL_ERR)
 				{
-					retval |= (i*0x100) + 5;
+					code = 5;
 				}
 			}
+
+			if(code != 0)
+				retval |= (i*0x100) + code;
 		}
 
 		return retval;

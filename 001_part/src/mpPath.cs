@@ -337,6 +337,7 @@ public class mpPath
     public static bool GetMapStamp(Vector3 _position)
     {
         int Location = GetWorldToGridPosition(_position);
+        if (mMx < 0 || mMx >= mGridX || mMz < 0 || mMz >= mGridZ) return false;
 
         ushort LocationX = (ushort)(Location % mGridX);
         ushort LocationZ = (ushort)(Location / mGridX);
@@ -429,7 +430,10 @@ public class mpPath
 
         Debug.Log("Heightmap file found, loading: " + filename);
 
-        return Initialize(File.Open(filename, FileMode.Open), xoffset, zoffset);
+        using (FileStream fs = File.Open(filename, FileMode.Open))
+        {
+            return Initialize(fs, xoffset, zoffset);
+        }
     }
 
     /// <summary>
@@ -548,6 +552,12 @@ public class mpPath
         mFound = false;
         mStop = false;
         mCloseNodeCounter = 0;
+        if (mCloseNodeValue >= 254)
+        {
+            System.Array.Clear(mCalcGrid, 0, mCalcGrid.Length);
+            mOpenNodeValue = 1;
+            mCloseNodeValue = 2;
+        }
         mOpenNodeValue += 2;
         mCloseNodeValue += 2;
         if (mOpen != null) mOpen.Clear();
@@ -556,7 +566,9 @@ public class mpPath
         // The end is converted first and the start second so that mMx and mMz hold the start cell
         // when the start record is filled in below.
         mEndLocation = GetWorldToGridPosition(end);
+        if (mMx < 0 || mMx >= mGridX || mMz < 0 || mMz >= mGridZ) return null;
         mLocation = GetWorldToGridPosition(start);
+        if (mMx < 0 || mMx >= mGridX || mMz < 0 || mMz >= mGridZ) return null;
         mEndLocationX = (ushort)(mEndLocation % mGridX);
         mEndLocationZ = (ushort)(mEndLocation / mGridX);
 

@@ -200,6 +200,10 @@ public sealed class Aerobics : GameInstance
                         {
                             playTiming = _WordTextures._Perfect;
                         }
+                        else if (mTiming == "Miss")
+                        {
+                            playTiming = _WordTextures._Miss;
+                        }
                     }
 
             if (playTiming != null)
@@ -280,7 +284,6 @@ public sealed class Aerobics : GameInstance
                 {
                     routineListIndex = data._RoutineList.Length - 1;
                 }
-                routineListIndex = 1;
                 StepRoutineElement[] steps = data._RoutineList[routineListIndex]._Actions;
                 int stepLenght = steps.Length;
                 int scrollArraySize = 0, stepIndex = 0;

@@ -9,7 +9,7 @@ public class StepAerobicsTests : GameTest
 	Aerobics mGame;
 
 	// the step aerobics scene: the instructor (the first avatar of the instance), the camera, the steps (left foot up
-	// first, or right foot first) with an icon for each move, the routines on "PfDataInfo" (the drill takes the second)
+	// first, or right foot first) with an icon for each move, the routines on "PfDataInfo" (the drill takes one at random)
 	void Build(GameObject gi)
 	{
 		Aerobics game = mGame = gi.AddComponent<Aerobics>();

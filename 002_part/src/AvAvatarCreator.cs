@@ -90,8 +90,11 @@ public class AvAvatarCreator : MonoBehaviour
 				mLocalAvatarInUse = true;
 				
 				// move this avatar to the start marker:
-				_LocalAvatar.transform.position = _AvatarStartMarker.transform.position;
-				_LocalAvatar.transform.rotation = _AvatarStartMarker.transform.rotation;
+				if (_AvatarStartMarker != null)
+				{
+					_LocalAvatar.transform.position = _AvatarStartMarker.transform.position;
+					_LocalAvatar.transform.rotation = _AvatarStartMarker.transform.rotation;
+				}
 				
 				// activate actual avatar game object:
 				_LocalAvatar.SetActiveRecursively(true);
@@ -179,7 +182,7 @@ public class AvAvatarCreator : MonoBehaviour
 	void Start()
 	{  
 		// Keeps the avatar invisible until Update sees its data initialized.
-		Component[] components = (Component[])mInstance.GetComponentsInChildren(typeof(Renderer));
+		Component[] components = mInstance != null ? (Component[])mInstance.GetComponentsInChildren(typeof(Renderer)) : new Component[0];
 		foreach (Renderer renderer in components)
 		{
 			renderer.enabled = false;
@@ -199,7 +202,7 @@ public class AvAvatarCreator : MonoBehaviour
 			_LocalAvatar.SetActiveRecursively(false);
 		}
 		
-		if (_ReturnMarker != "")
+		if (_ReturnMarker != "" && mAvatar != null)
 		{
 			mAvatar.pStartLocation = _ReturnMarker;
 	    }

@@ -200,6 +200,7 @@ public sealed class BBallCatching : BBallParent
 
 		for (int j = 0; j < _NumOfBaseBalls; j++)
 		{
+			Physics.IgnoreCollision(mBalls[j].FindChild("BaseBall").collider, mAvatarTransform.transform.collider, true);
 			for (int k = j + 1; k < _NumOfBaseBalls; k++)
 			{
 				Physics.IgnoreCollision(mBalls[j].FindChild("BaseBall").collider, mBalls[k].FindChild("BaseBall").collider, true);

@@ -207,6 +207,10 @@ public class BackgroundAudio : MonoBehaviour
                 if (_Ambience != null)
                 {
                     // Ambience loops and is started again with each fly-through request.
+                    if (mAmbienceBackground != null)
+                    {
+                        mAmbienceBackground.Stop();
+                    }
                     mAmbienceBackground = SnChannel.Play(_Ambience, "Music_Pool", false);
 
                     if (mAmbienceBackground != null)

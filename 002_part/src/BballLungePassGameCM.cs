@@ -3,6 +3,7 @@ using UnityEngine;
 public class BballLungePassGameCM : WiiControllerManager 
 {
 	float mPreviousAccZ;
+	bool mBoardPassSent;
 	public float ACC_THROW_TRIGGER_THRESHOLD = 1.5f;
 	public float ACC_THROW_THRESHOLD_X = 1.0f;
 	
@@ -37,21 +38,24 @@ public class BballLungePassGameCM : WiiControllerManager
                 //−2 < x < 2 and 
                 //−2 < y < 2 and 
                 //−2 < z < 2
+                mBoardPassSent = false;
             }
             else
             {
                 //  if the wii remote has some excessive acceleration 
                 //  and the player leans to the specific direction
                 //  then send the PassEvent to the game
-                if (LeanRight())
+                if (!mBoardPassSent && LeanRight())
                 {
+                    mBoardPassSent = true;
                     throwingDir = passBtnDown 
 						? BballLungePassGame.PassDirection.RIGHT_UP
 						: BballLungePassGame.PassDirection.RIGHT_DOWN;
                     mGameInstance.SendInputEvent(new BballLungePassGame.PassEvent(throwingDir));
                 }
-                else if(LeanLeft())
+                else if(!mBoardPassSent && LeanLeft())
                 {
+                    mBoardPassSent = true;
                     throwingDir = passBtnDown  
 						? BballLungePassGame.PassDirection.LEFT_UP
 						: BballLungePassGame.PassDirection.LEFT_DOWN;

@@ -916,7 +916,7 @@ public class BballShootingGame : GameInstance {
 			break;
 		
 		case GameState.THROW:
-			mScoringInstance.ScoringUpdate(((BasketBallScoring)mScoringInstance)._PrimaryAction, true);
+			mScoringInstance.ScoringUpdate(((BasketBallScoring)mScoringInstance)._PrimaryAction, mVelocity.y != 0.0f);
 			SetThrowParam();
 			
 			if (mSuccessiveShot >= _SuccessiveShotCnt)

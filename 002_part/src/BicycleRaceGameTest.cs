@@ -244,8 +244,9 @@ public class BicycleRaceGameTest : RaceSimulator
 		}
 		else if(gameEvent == GameEventId.CENTER)
 		{
+			mLeanDir = 0;
 			if(mCurrentAnim == ANIM_COAST_LEAN_L || mCurrentAnim == ANIM_COAST_LEAN_R)
-				PlayAnimation(ANIM_COAST, WrapMode.ClampForever);
+				PlayGroupAnimation(ANIM_COAST, WrapMode.ClampForever);
 		}
 		else if(gameEvent == GameEventId.CYCLE)
 		{

@@ -811,6 +811,8 @@ public class BoxingGame : GameInstance
             || mCurrentTarget._Action == Action.HookLeft && inObjects[1].name == "PfAvatarBoxingGloveR")
             return;
 
+        byte lPrevCnt = mCorrectHitCnt;
+
         if (mCurrentTarget._Action != Action.SwipeLeft && mCurrentTarget._Action != Action.SwipeRight)
         {
             if (mEventAction == mPunchAction)
@@ -867,7 +869,7 @@ public class BoxingGame : GameInstance
             mCorrectHitCnt++;
         }
 
-        if( mCorrectHitCnt % _FeedBackNumCorrectHit == 0)
+        if( mCorrectHitCnt != lPrevCnt && mCorrectHitCnt % _FeedBackNumCorrectHit == 0)
         {
              mGameManager.ShowFeedback(this);
         }
@@ -889,6 +891,10 @@ public class BoxingGame : GameInstance
         else if (mEventAction == PunchAction.KickRight)
         {
             lIdx = (int)Action.KickRight;
+        }
+        else if (mCurrentTarget._Action == Action.KickLeft || mCurrentTarget._Action == Action.KickRight)
+        {
+            lIdx = (mEventAction == PunchAction.Left) ? (int)Action.JabLeft : (int)Action.JabRight;
         }
         else if (mCurrentTarget._Action.ToString().Contains("Left"))
         {

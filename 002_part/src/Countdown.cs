@@ -113,17 +113,18 @@ public class Countdown : MonoBehaviour
             camera.enabled = false;
         }
         
-        foreach (EventDelegate i in mCallbacks)
+        EventDelegate[] callbacks = mCallbacks.ToArray();
+        // Clearing the list means each callback fires only once, for the run that was in progress
+        // when it was added.
+        mCallbacks.Clear();
+        inAnim.mIsPlaying = false;
+        foreach (EventDelegate i in callbacks)
         {
             if (i != null)
             {
                 i();
             }
         }
-        // Clearing the list means each callback fires only once, for the run that was in progress
-        // when it was added.
-        mCallbacks.Clear();
-        inAnim.mIsPlaying = false;
     }
     #endregion // INTERNAL METHODS
 

@@ -377,7 +377,7 @@ public class DodgeBallGame : GameInstance
 					if(mCurrentConfigIndex != -1 && ContainNegativeItems(mCurrentConfig[mCurrentConfigIndex]))
                     {
                         mScoringInstance.ScoringUpdate(((DodgeBallScoring)mScoringInstance)._PrimaryAction, !mGotHit);
-                        if(mFeedbackCounter++ >= FEEDBACK_TRIGGER)
+                        if(!mGotHit && mFeedbackCounter++ >= FEEDBACK_TRIGGER)
                         {
                             mGameManager.ShowFeedback(this);
                             mFeedbackCounter = 0;
@@ -819,6 +819,9 @@ public class DodgeBallGame : GameInstance
 
 		mIsNpcReady = false;
 		mIsKickInitiated = false;
+		mThrownObjects.Clear();
+		mCurDodgeDir = DodgeDirection.CENTER;
+		ArrangePlayerCollider(DodgeDirection.CENTER);
     }
 	
 	public override void OnTimerEnded()

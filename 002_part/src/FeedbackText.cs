@@ -68,6 +68,9 @@ public class FeedbackText : UiInterface
         }
     }
 
+    private IEnumerator ShowFeedback0() { return ShowFeedback(0); }
+    private IEnumerator ShowFeedback1() { return ShowFeedback(1); }
+
     public void SetFeedbackText( GameInstance iGameInstance)
     {
         if (GameManager.pInstance == null)
@@ -80,7 +83,7 @@ public class FeedbackText : UiInterface
             inst = 1;
         }
 
-        StopCoroutine("ShowFeedback");
-        StartCoroutine("ShowFeedback", inst);
+        StopCoroutine("ShowFeedback" + inst);
+        StartCoroutine("ShowFeedback" + inst);
     }
 }

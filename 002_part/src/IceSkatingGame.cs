@@ -409,7 +409,7 @@ public class IceSkatingGame : RaceSimulator
 				RaycastHit hit = new RaycastHit();
 				
 				Bounds bounds = mPlayerController.collider.bounds;
-				float radius = (bounds.max - mPlayerController.collider.bounds.min).sqrMagnitude / 2;
+				float radius = (bounds.max - mPlayerController.collider.bounds.min).magnitude / 2;
 				if (Physics.Raycast(mPlayerController.transform.position + (Vector3.up * radius), Vector3.up, out hit, 5))
 				{
 					if (hit.collider != null && hit.collider.gameObject != null && mObstaclePassed != hit.collider.gameObject)
@@ -628,7 +628,7 @@ public class IceSkatingGame : RaceSimulator
 	    
 	    SetControllerSpeed(mSpeed);
 	
-		float adaptative_speed = Mathf.Max(mSpeed - _InitRacingSpeed, _InitRacingSpeed);
+		float adaptative_speed = Mathf.Max(mSpeed, _InitRacingSpeed);
 
 		mGameEventTimeMultiplier = 1.0f - (0.8f * (adaptative_speed - _InitRacingSpeed) / (_MaxRacingSpeed - _InitRacingSpeed));
 	}

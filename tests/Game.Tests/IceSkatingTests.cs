@@ -103,7 +103,7 @@ public class IceSkatingTests : GameTest
 	// a good run pushes with the Nunchuk (left) and the remote (right) and ducks (both up) under each bar; a poorer
 	// one skates into the bars; a poor one pushes one foot only
 	[Theory]
-	[InlineData(false, true, 732, 10, 20)]   // 15 a perfect stroke, 20 a bar ducked, 1 each 10 m, the full meter
+	[InlineData(false, true, 1353, 10, 40)]   // 15 a perfect stroke, 20 a bar ducked, 1 each 10 m, the full meter
 	[InlineData(false, false, 290, 10, 9)]   // a bar hit slows and stops the skater
 	[InlineData(true, true, 179, 10, 6)]     // each stroke missed slows: the bars are never reached
 	public void StrokesInTimeWithThePointerSkateFaster(bool oneFoot, bool duck, int score, int meter, int calories)
@@ -133,6 +133,6 @@ public class IceSkatingTests : GameTest
 		Skate(s, false, true, left => weigh(left ? 5 : 15, left ? 5 : 15, left ? 15 : 5, left ? 15 : 5), () => weigh(12, 12, 12, 12),
 			() => true);
 		s.RunToResults();
-		Assert.Equal(732, s.ResultScore);   // as the good run with the controllers
+		Assert.Equal(1353, s.ResultScore);   // as the good run with the controllers
 	}
 }

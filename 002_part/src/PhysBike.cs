@@ -97,6 +97,7 @@ public class PhysBike : MonoBehaviour
 		}
 		
 		rigidbody.centerOfMass /= mWheels.Length;
+		mEfficiencyTableStep = mMaxRPM / (mEfficiencyTable.Length - 1);
 		
 		mIsInitialized = true;
 	}

@@ -323,6 +323,8 @@ public class PinballDrill : GameInstance
 		for(int i=0;i<targetChildList.Length;i++)
 		{
 			Transform	tempTransform	=	(Transform)targetChildList[i];
+			if(tempTransform == mVerticalTargetObject.transform)
+				continue;
 			tempTransform.Translate(new Vector3(0,-0.3f,0));
 			
 			GameObject	tempGameObject	=	(GameObject) UnityEngine.Object.Instantiate(target, tempTransform.position, ((Transform)targetChildList[i]).rotation);
@@ -839,7 +841,6 @@ public class PinballDrill : GameInstance
 				PBTargetHitScript script		=	(((Transform)target).gameObject.GetComponent(typeof(PBTargetHitScript)) as PBTargetHitScript);
 				if(script.pIsAnimPlaying==false)
 				{
-					PlaySound(_GameSounds._HitTarget, "SFX_Pool");
 					UpdateScore(((Transform)target).gameObject);
 					script.PlayTargetAnimation(false);
 						

@@ -66,7 +66,7 @@ public class PinballTests : GameTest
 				Frames(1, flip);
 			}
 			DrillScene.Hit(mBumper, mBall);
-			DrillScene.Enter(mBall, mScene.Instance.transform.Find("PfGamelayout01/Vertical_TargetGroup_Left/PfTarget0").gameObject);
+			DrillScene.Enter(mBall, mScene.Instance.transform.Find("PfGamelayout01/Vertical_TargetGroup_Left/PfTarget1").gameObject);
 			mFlipperSpin = mFlipper.rigidbody.angularVelocity.magnitude;
 			if (!Frames(40, flip))
 			{

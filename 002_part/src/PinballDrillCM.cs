@@ -39,7 +39,7 @@ public class PinballDrillCM : WiiControllerManager
                         mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTRIGHT ) );
                     }
 
-                    if ( lTopWeight > 0.3 * mWiiBalanceBoardManager.mTgcWeight )
+                    if ( lTopWeight > 0.5 * mWiiBalanceBoardManager.mTgcWeight )
                     {
                         mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTUP ) );
                     }

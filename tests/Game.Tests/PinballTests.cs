@@ -140,7 +140,7 @@ public class PinballTests : GameTest
 				EngineHost.SetBoard(10, 10, 10, 10);
 			});
 		s.RunToResults();
-		Assert.Equal((1445, 2), (s.ResultScore, s.ResultCalories));   // the good run; standing tilts the table up once
+		Assert.Equal((1445, 1), (s.ResultScore, s.ResultCalories));   // the good run; standing still tilts nothing
 	}
 
 	// on medium the table has the medium bumpers alone, and a tilt of the remote (z) turns the ball by the medium tilt

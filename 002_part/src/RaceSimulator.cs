@@ -751,7 +751,7 @@ public class RaceSimulator : GameInstance
             return false;
         }
 
-        for (int i = offset; i < pieces.Length; i += 2)
+        for (int i = offset; i < pieces.Length; i++)
         {
             int indexFwd = i + 1 == pieces.Length ? offset : i + 1;
             int index_Fwd_Fwd = indexFwd + 1 == pieces.Length ? offset : indexFwd + 1;

@@ -149,6 +149,7 @@ public class RunningTrack : RaceSimulator
     private RunTrackBarrier[] mObstacleScripts;
     
     private static float mCollisionTimer = 1.0f;    
+    private static int mCollisionTimerFrame = -1;
     
     private float mHitTimer = 0.0f;
     private float mCurrentJumpVelocity = 0.0f;
@@ -403,7 +404,11 @@ public class RunningTrack : RaceSimulator
         }
         
         //disable collision flag delay!
-        mCollisionTimer = Mathf.Max(0.0f, mCollisionTimer - Time.deltaTime);
+        if(mCollisionTimerFrame != Time.frameCount)
+        {
+            mCollisionTimerFrame = Time.frameCount;
+            mCollisionTimer = Mathf.Max(0.0f, mCollisionTimer - Time.deltaTime);
+        }
         if(mCollisionTimer == 0.0f)
         {
            mCollided = false;
@@ -690,7 +695,7 @@ public class RunningTrack : RaceSimulator
         if(mDustParticle == null)
             return;
         
-        mDustParticle.maxEmission = (mSpeed - MIN_SLOWEST_SPEED) * MAX_DUST_EMIT / (100.0f - MIN_SLOWEST_SPEED); 
+        mDustParticle.maxEmission = (iSpeed - MIN_SLOWEST_SPEED) * MAX_DUST_EMIT / (100.0f - MIN_SLOWEST_SPEED); 
         mDustParticle.minEmission = mDustParticle.maxEmission - MIN_SLOW_SPEED;
     }
     

@@ -900,7 +900,7 @@ public class TireRunGame : GameInstance
         mTireRow = 0;
         mDisableLoop = false;
         mStepMoveCount = 0;
-        mStepLeftCount = 1;
+        mStepLeftCount = 0;
         mStepRightCount = 0;
 
         mAvatar.transform.position = mStartPos;

@@ -32,6 +32,7 @@ public class UiAchievements : UiInterface
 	
 	void OnEnable()
 	{
+		if (PlayerManager.pInstance == null) return;
 		GetStats();
 	}
 		

@@ -358,7 +358,7 @@ public class UiGameMenu : UiInterface
         {
             lSelectedState = MenuState.ROUTINES;
         }
-        else if (string.Compare(newState, "RoutineDifficulty") == 0)
+        else if (string.Compare(newState, "RoutineDifficulty", true) == 0)
         { 
             lSelectedState = MenuState.ROUTINEDIFFICULTY; 
         }

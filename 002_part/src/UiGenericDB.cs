@@ -105,9 +105,9 @@ public class UiGenericDB : UiInterface
 	//------------------------------------------
 	public void SetButtonVisibility(bool inYesBtn, bool inNoBtn, bool inOKBtn, bool inCloseBtn, bool isAButton)
 	{
-		SetButtonVisibility(false, false, false, false);
+		SetButtonVisibility(inYesBtn, inNoBtn, inOKBtn, inCloseBtn);
 		UiItem aButton = FindItem("AButton");
-		aButton.SetVisibility(true);
+		aButton.SetVisibility(isAButton);
 	}
 
 	public void SetButtonVisibility(bool inYesBtn, bool inNoBtn, bool inOKBtn, bool inCloseBtn)

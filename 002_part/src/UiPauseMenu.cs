@@ -271,7 +271,7 @@ public class UiPauseMenu : UiInterface
 	private void SetUnPauseVar()
 	{
 		WiiManager.pWiiSystemFlags &= ~WiiSystemFlags.Paused;
-		Time.timeScale = 1;
+		Time.timeScale = mSavedTimeScale;
 		// Re-enable audio at AudioListener
 		AudioListener.pause = false;
 		SnChannel.ResumeAll();

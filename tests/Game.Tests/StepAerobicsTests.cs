@@ -98,4 +98,19 @@ public class StepAerobicsTests : GameTest
 		Assert.Equal(WiiMessageType.None, WiiManager.pWiiMessage);
 		Assert.False(WiiManager.pIsGamePaused);
 	}
+
+	// the drill runs at its own slower pace, which a pause (Home) and the resume (Home again) keep
+	[Fact]
+	public void APauseKeepsTheDrillsPace()
+	{
+		DrillScene s = new DrillScene("StepAerobics", DrillID.StepAerobics, Build);
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
+		Assert.Equal(0.8f, Time.timeScale);
+		DrillScene.Press(0, WiiButton.HOME);
+		Assert.True(WiiManager.pIsGamePaused);
+		EngineHost.RunFrames(60);
+		DrillScene.Press(0, WiiButton.HOME);
+		Assert.False(WiiManager.pIsGamePaused);
+		Assert.Equal(0.8f, Time.timeScale);
+	}
 }

@@ -118,6 +118,7 @@ public class UiProfiles : UiInterface
 						ProfileSnap.mInstance.TakeSnap( count, idlayer, true );
 						if ( ProfileSnap.pCurrentAvatar == null )
 						{
+							count += 1;
 							continue;
 						}
 		                while ( !ProfileSnap.pCurrentAvatar.pIsInitialized )

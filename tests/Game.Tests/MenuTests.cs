@@ -58,6 +58,16 @@ public class MenuTests : MenuTest
 		AssertNoExceptions();
 	}
 
+	// a profile named but not yet given a head (the keyboard names it first) leaves the later slots' names in place
+	[Fact]
+	public void AProfileWithoutAHeadKeepsTheLaterSlotsNames()
+	{
+		StartMenu(() => ProfileDisplayData.pInstance.SetAvatarDataAtIdx(0, null), (1, "Ann"), (2, "Bob"));
+		Click(Main, "Play");
+		Click(Players, "Singleplayer");
+		Assert.Equal("Bob", Profiles.FindItem("SaveSlot2").GetText());
+	}
+
 	[Fact]
 	public void TwoPlayersPickAProfileEach()
 	{

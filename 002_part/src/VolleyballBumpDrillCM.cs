@@ -18,7 +18,7 @@ public class VolleyballBumpDrillCM : WiiControllerManager
 	{
 		WiiDevType wiiDevType;
 		
-		WiiInput.Probe(0, out wiiDevType);
+		WiiInput.Probe(mControllerNum, out wiiDevType);
 		if (wiiDevType == WiiDevType.NONE)
 			return;
 			

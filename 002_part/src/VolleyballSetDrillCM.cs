@@ -20,7 +20,7 @@ public class VolleyballSetDrillCM : WiiControllerManager {
 	#region Overriden Functions
 	protected override void ProcessAndSendEvents () {
 		WiiDevType type;
-		WiiInput.Probe(0, out type);
+		WiiInput.Probe(mControllerNum, out type);
 		
 		// If this controller is not connected, then ignore everything
 		if ((int)type == 253) {

@@ -51,7 +51,7 @@ public class WiiCursorManager : MonoBehaviour
 		
 		if( mDPadActive == false )
 		{		
-            UnityEngine.WiiRemote dpadControllerState = WiiInput.GetControllerState ((uint)WiiInput.mouseController);
+            UnityEngine.WiiRemote dpadControllerState = WiiInput.GetControllerState ((uint)dpadControllerIndex);
 
             if (dpadControllerState.GetButtonUp(UnityEngine.WiiButton.TOP))
 			{

@@ -269,6 +269,13 @@ public class WiiDebugStats : MonoBehaviour
 							Debug.Log("NULL");
 					}
 
+					if (count != 0 && typeIndex < mTypeInfo.Length)
+					{
+						mTypeInfo[typeIndex].mTypeName 		= prevType.ToString();
+						mTypeInfo[typeIndex].mTypeCount		= count;
+						typeIndex++;
+					}
+
 					// Terminates the table so that the stats loop below stops here and ignores
 					// stale entries left by an earlier, longer dump.
 					if (typeIndex < mTypeInfo.Length)

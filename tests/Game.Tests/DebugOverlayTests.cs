@@ -66,8 +66,8 @@ public class DebugOverlayTests : GameTest
 		stats._EnableObjectDump = true;
 		SystemScene.Press("DumpObjectStats", 1);
 		Assert.Contains("GameObjects 2\nComponents 4", Text(stats));
-		Assert.Equal(new[] { "UiDebugLog\t= 1", "UnityEngine.GameObject\t= 2", "UnityEngine.Transform\t= 2", ">>>>>>>>>> TypeCount: 3" },
-			mLog.GetRange(mLog.IndexOf(">>>>>>>>>> Format: Type = Count") + 1, 4));
+		Assert.Equal(new[] { "UiDebugLog\t= 1", "UnityEngine.GameObject\t= 2", "UnityEngine.Transform\t= 2", "WiiDebugStats\t= 1", ">>>>>>>>>> TypeCount: 4" },
+			mLog.GetRange(mLog.IndexOf(">>>>>>>>>> Format: Type = Count") + 1, 5));
 		AssertNoExceptions();
 	}
 

@@ -16,7 +16,7 @@ public class BballLungePassGameCM : WiiControllerManager
 	protected override void ProcessAndSendEvents ()
 	{
 		WiiDevType devType;
-		WiiInput.Probe(0, out devType);
+		WiiInput.Probe(mControllerNum, out devType);
 		if(devType == WiiDevType.NONE) {
 			return;
 		}

@@ -31,7 +31,7 @@ public class BballShootingGameCM : WiiControllerManager
 	{
 		// If no wiimote connected, return immediately.
 		WiiDevType wiiDeviceType;
-		WiiInput.Probe(0, out wiiDeviceType);
+		WiiInput.Probe(mControllerNum, out wiiDeviceType);
 		if (wiiDeviceType == WiiDevType.NONE)
 			return;
 

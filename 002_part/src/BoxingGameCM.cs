@@ -16,7 +16,7 @@ public class BoxingGameCM : WiiControllerManager
     protected override void ProcessAndSendEvents()
     {
 		WiiDevType type;
-		WiiInput.Probe(0, out type);
+		WiiInput.Probe(mControllerNum, out type);
 		if(type == WiiDevType.NONE)
 			return;
 		

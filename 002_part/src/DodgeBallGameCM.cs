@@ -22,7 +22,7 @@ public class DodgeBallGameCM : WiiControllerManager
     {
 		
 		WiiDevType type;
-        WiiInput.Probe(0, out type);
+        WiiInput.Probe(mControllerNum, out type);
 		
 		if (type == WiiDevType.NONE)
 			return;

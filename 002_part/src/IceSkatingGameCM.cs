@@ -57,7 +57,7 @@ public class IceSkatingGameCM : WiiControllerManager
 	protected override	void ProcessAndSendEvents()
 	{
 		WiiDevType devType;
-		WiiInput.Probe(0, out devType);
+		WiiInput.Probe(mControllerNum, out devType);
 		if(devType == WiiDevType.NONE)
 			return;
 		

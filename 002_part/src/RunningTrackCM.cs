@@ -24,7 +24,7 @@ public class RunningTrackCM : WiiControllerManager
     {
         // Only process input if a controller is connected
         WiiDevType type;
-        WiiInput.Probe(0, out type);        
+        WiiInput.Probe(mControllerNum, out type);        
         if (type == WiiDevType.NONE)
         {
             // Nothing plugged in, don't do anything

@@ -9,7 +9,7 @@ public class StepAerobicsTests : GameTest
 	Aerobics mGame;
 
 	// the step aerobics scene: the instructor (the first avatar of the instance), the camera, the steps (left foot up
-	// first, or right foot first) with an icon for each move, the routines on "PfDataInfo" (the drill takes the second)
+	// first, or right foot first) with an icon for each move, the routines on "PfDataInfo" (the drill takes one at random)
 	void Build(GameObject gi)
 	{
 		Aerobics game = mGame = gi.AddComponent<Aerobics>();
@@ -97,5 +97,20 @@ public class StepAerobicsTests : GameTest
 		EngineHost.RunFrames(60);
 		Assert.Equal(WiiMessageType.None, WiiManager.pWiiMessage);
 		Assert.False(WiiManager.pIsGamePaused);
+	}
+
+	// the drill runs at its own slower pace, which a pause (Home) and the resume (Home again) keep
+	[Fact]
+	public void APauseKeepsTheDrillsPace()
+	{
+		DrillScene s = new DrillScene("StepAerobics", DrillID.StepAerobics, Build);
+		SportScene.StartOnBoard(s, InputStyle.REMOTE_WITH_BALANCE_BOARD);
+		Assert.Equal(0.8f, Time.timeScale);
+		DrillScene.Press(0, WiiButton.HOME);
+		Assert.True(WiiManager.pIsGamePaused);
+		EngineHost.RunFrames(60);
+		DrillScene.Press(0, WiiButton.HOME);
+		Assert.False(WiiManager.pIsGamePaused);
+		Assert.Equal(0.8f, Time.timeScale);
 	}
 }

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// J55: the developer overlays and test drivers a scene can hold. GUI draws nothing here, so the tests read what each
+// The developer overlays and test drivers a scene can hold. GUI draws nothing here, so the tests read what each
 // overlay computed and keeps to draw.
 public class DebugOverlayTests : GameTest
 {

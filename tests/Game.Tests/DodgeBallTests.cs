@@ -141,7 +141,7 @@ public class DodgeBallTests : GameTest
 		Assert.Equal(180, s.ResultScore);   // as the good run with the remote
 	}
 
-	// J07: the drill played again with the remote alone, the board put away: the board drill's controls are gone with
+	// the drill played again with the remote alone, the board put away: the board drill's controls are gone with
 	// it, so no message asks for the board
 	[Fact]
 	public void WithTheRemoteAfterTheBoardNoMessageAsksForTheBoard()

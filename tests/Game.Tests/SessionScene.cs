@@ -1,6 +1,6 @@
 using UnityEngine;
 
-// What the drill-session tests share (J25-J35, J54): the lunge pass drill, whose scene BballLungePassTests builds, and a
+// What the drill-session tests share: the lunge pass drill, whose scene BballLungePassTests builds, and a
 // good pass in it; the tire run drill built as far as its controls (a Nunchuk drill that takes the location's blocker);
 // the pause menu; whether the game menu level is loaded (it has no content here).
 public abstract class SessionScene : GameTest

@@ -4,13 +4,13 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The jobs every drill level shares (J07's controller messages, J25-J35, J54), played on the lunge pass drill (the tire
+// The jobs every drill level shares (the controller messages among them), played on the lunge pass drill (the tire
 // run drill where the job needs a Nunchuk drill or a location's blocker).
 public class SessionTests : SessionScene
 {
 	const string A = "WiiMappedA_TestOnly";
 
-	// J25: the controls screen shows the drill's description; the arrows step through the difficulties, stopping at the
+	// the controls screen shows the drill's description; the arrows step through the difficulties, stopping at the
 	// ends; a click on one starts the drill at it
 	[Fact]
 	public void TheDifficultyClickedIsTheOnePlayed()
@@ -32,7 +32,7 @@ public class SessionTests : SessionScene
 		Assert.False(ui.enabled);
 	}
 
-	// J25: B on the controls screen leaves the drill for the game menu
+	// B on the controls screen leaves the drill for the game menu
 	[Fact]
 	public void BLeavesForTheGameMenu()
 	{
@@ -43,7 +43,7 @@ public class SessionTests : SessionScene
 		s.RunUntil(() => InMenu, "the game menu");
 	}
 
-	// J26: a Nunchuk drill waits at its controls screen, telling that the Nunchuk is needed, until one is connected
+	// a Nunchuk drill waits at its controls screen, telling that the Nunchuk is needed, until one is connected
 	[Fact]
 	public void ANunchukDrillWaitsForTheNunchuk()
 	{
@@ -59,7 +59,7 @@ public class SessionTests : SessionScene
 		s.RunUntil(() => State == GameManager.GameManagerState.HelpRunning, "the help");
 	}
 
-	// J26: the profile's preferred controls give way to what the drill supports (the lunge pass: the remote, or the
+	// the profile's preferred controls give way to what the drill supports (the lunge pass: the remote, or the
 	// remote and the board, which is checked first)
 	[Theory]
 	[InlineData(InputStyle.NONE, InputStyle.REMOTE)]
@@ -75,7 +75,7 @@ public class SessionTests : SessionScene
 		Assert.Equal(played == InputStyle.REMOTE_WITH_BALANCE_BOARD, State == GameManager.GameManagerState.BalanceBoardSetup);
 	}
 
-	// J27: the board check will not zero the board while the player stands on it; it zeroes the empty board (which reads
+	// the board check will not zero the board while the player stands on it; it zeroes the empty board (which reads
 	// a little), then weighs the player on it
 	[Fact]
 	public void TheBoardCheckZeroesTheBoardThenWeighsThePlayer()
@@ -100,7 +100,7 @@ public class SessionTests : SessionScene
 		Assert.Equal(new double[] { 10, 20, 10, 20 }, Array.ConvertAll(board.mWeight, w => Math.Round(w, 6)));
 	}
 
-	// J27: a board that fails its check (too heavy a load, a dead sensor, flat batteries): A gives up on it, and the drill
+	// a board that fails its check (too heavy a load, a dead sensor, flat batteries): A gives up on it, and the drill
 	// is played with the remote alone, as a message says for a while
 	[Theory]
 	[InlineData(40, 40, 40, 40, 4, "A load has been applied that exceeds the allowable range.")]
@@ -133,7 +133,7 @@ public class SessionTests : SessionScene
 		Assert.False(UiPauseMenu.mGenericMsgBox.enabled);
 	}
 
-	// J28: the help plays the movie and shows the text of the controls chosen; A ends it and the drill goes on
+	// the help plays the movie and shows the text of the controls chosen; A ends it and the drill goes on
 	[Fact]
 	public void TheHelpShowsTheControlsChosen()
 	{
@@ -152,7 +152,7 @@ public class SessionTests : SessionScene
 		Assert.False(help.enabled);
 	}
 
-	// J30: "Press A" waits for the player's A; the countdown runs three seconds; then the drill's timer counts down on the
+	// "Press A" waits for the player's A; the countdown runs three seconds; then the drill's timer counts down on the
 	// HUD, which shows the player's name
 	[Fact]
 	public void PressAStartsTheCountdownThenTheTimer()
@@ -175,7 +175,7 @@ public class SessionTests : SessionScene
 		Assert.True(WiiManager.pInsideDrill);
 	}
 
-	// J30: a level without the 3D countdown counts down with the HUD's own animation
+	// a level without the 3D countdown counts down with the HUD's own animation
 	[Fact]
 	public void WithoutThe3DCountdownTheHudCountsDown()
 	{
@@ -193,7 +193,7 @@ public class SessionTests : SessionScene
 		Assert.Equal("30", s.Hud.FindItem("Timer").GetText());
 	}
 
-	// J31: two players split the screen: the drill is cloned for player 2, aside, with his camera's half and HUD; the one
+	// two players split the screen: the drill is cloned for player 2, aside, with his camera's half and HUD; the one
 	// who scored more is shown the winner; the results show each player's score
 	[Fact]
 	public void TwoPlayersSplitTheScreenAndTheWinnerIsShown()
@@ -216,7 +216,7 @@ public class SessionTests : SessionScene
 		Assert.Equal(0, s.ResultScore);
 	}
 
-	// J07: a lost remote raises its message, naming its player, and in the drill (not at its controls screen) pauses
+	// a lost remote raises its message, naming its player, and in the drill (not at its controls screen) pauses
 	// it through the pause menu; reconnecting clears it
 	[Theory]
 	[InlineData(true, 0)]
@@ -253,7 +253,7 @@ public class SessionTests : SessionScene
 		AssertNoExceptions();
 	}
 
-	// J32: Home pauses the drill (the timer stops, the pause menu shows); Home again resumes it. With two players,
+	// Home pauses the drill (the timer stops, the pause menu shows); Home again resumes it. With two players,
 	// player 2's Home works too.
 	[Theory]
 	[InlineData(1)]
@@ -277,7 +277,7 @@ public class SessionTests : SessionScene
 		Assert.NotEqual(timer, s.Hud.FindItem("Timer").GetText());
 	}
 
-	// J32: Retry on the pause menu plays the drill again from its countdown, the score reset
+	// Retry on the pause menu plays the drill again from its countdown, the score reset
 	[Fact]
 	public void RetryOnThePauseMenuPlaysTheDrillAgain()
 	{
@@ -291,7 +291,7 @@ public class SessionTests : SessionScene
 		s.RunUntil(() => s.Hud.FindItem("Timer").GetText() == "30", "the timer again");
 	}
 
-	// J32: Quit on the pause menu leaves the drill, unpaused, for the game menu's main menu
+	// Quit on the pause menu leaves the drill, unpaused, for the game menu's main menu
 	[Fact]
 	public void QuitOnThePauseMenuLeavesForTheGameMenu()
 	{
@@ -304,7 +304,7 @@ public class SessionTests : SessionScene
 		Assert.True(UiGameMenu.pQuitToMainMenu);
 	}
 
-	// J28/J32: Help on the pause menu plays the help over the paused drill; A brings the pause menu back
+	// Help on the pause menu plays the help over the paused drill; A brings the pause menu back
 	[Fact]
 	public void HelpOnThePauseMenuReturnsToIt()
 	{
@@ -321,7 +321,7 @@ public class SessionTests : SessionScene
 		Assert.Equal(GameManager.GameManagerState.GameInstanceRunning, State);
 	}
 
-	// J33: the results show the score and save it as the high score; then the medals that the player's stats earned;
+	// the results show the score and save it as the high score; then the medals that the player's stats earned;
 	// on the last screen Quit shows a fitness tip, and A leaves for the game menu
 	[Fact]
 	public void TheResultsShowTheMedalsAndQuitGoesThroughAFitnessTip()
@@ -353,7 +353,7 @@ public class SessionTests : SessionScene
 		s.RunUntil(() => InMenu, "the game menu");
 	}
 
-	// J33: Retry on the last results screen plays the drill again
+	// Retry on the last results screen plays the drill again
 	[Fact]
 	public void RetryOnTheResultsPlaysTheDrillAgain()
 	{
@@ -369,7 +369,7 @@ public class SessionTests : SessionScene
 		Assert.True(s.Hud.enabled);
 	}
 
-	// J34: the location's level (or its skybox version) comes with the drill: its LocationConfig places and lights the
+	// the location's level (or its skybox version) comes with the drill: its LocationConfig places and lights the
 	// drill; the blocker level's prop is put under the drill and handed to it
 	[Theory]
 	[InlineData(false, "Beach")]
@@ -395,7 +395,7 @@ public class SessionTests : SessionScene
 		Assert.Same(blocker.transform, s.Game.mBlocker);
 	}
 
-	// J35: a D-pad press on the remote in control hands the menus to the D-pad (pointer clicks do nothing) until the
+	// a D-pad press on the remote in control hands the menus to the D-pad (pointer clicks do nothing) until the
 	// remote points elsewhere
 	[Fact]
 	public void TheDPadTakesOverFromThePointerUntilItMoves()
@@ -413,7 +413,7 @@ public class SessionTests : SessionScene
 		s.RunUntil(() => State == GameManager.GameManagerState.HelpRunning, "the help");
 	}
 
-	// J54: a routine plays its drills in turn, each at its own difficulty and time, adds up the scores they report
+	// a routine plays its drills in turn, each at its own difficulty and time, adds up the scores they report
 	// (without the end bonus), calories and times, saves the totals under the routine's id, shows them and ends in the
 	// game menu
 	[Fact]
@@ -441,7 +441,7 @@ public class SessionTests : SessionScene
 		s.RunUntil(() => InMenu, "the game menu");
 	}
 
-	// J33, J54: a routine's medals come from its own totals, saved under its id: its drills' 60 s earn the routine's
+	// a routine's medals come from its own totals, saved under its id: its drills' 60 s earn the routine's
 	// bronze (the sum of its drills' goals)
 	[Fact]
 	public void ARoutinesTotalsEarnItsMedals()
@@ -459,7 +459,7 @@ public class SessionTests : SessionScene
 		Assert.Same(medals._CoinTextures._Bronze, s.Results.FindItem("Coins").FindChildItemAt(2).GetTexture());
 	}
 
-	// J54: Retry on the pause menu in a routine starts the routine again from its first drill, its totals cleared
+	// Retry on the pause menu in a routine starts the routine again from its first drill, its totals cleared
 	[Fact]
 	public void RetryInARoutineStartsItAgain()
 	{

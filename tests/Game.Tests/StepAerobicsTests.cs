@@ -88,7 +88,7 @@ public class StepAerobicsTests : GameTest
 		Assert.Equal((score, meter, calories), (s.ResultScore, lastMeter, s.ResultCalories));
 	}
 
-	// J07: on the board with a bare remote, the controls the drill offers, it plays on: no message asks for a Nunchuk
+	// on the board with a bare remote, the controls the drill offers, it plays on: no message asks for a Nunchuk
 	[Fact]
 	public void OnTheBoardWithABareRemoteTheDrillPlaysWithoutAMessage()
 	{

@@ -2,10 +2,10 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J01-J03, J05-J07: startup, level change, low-memory reset, persisted values, save data and its error message.
+// Startup, level change, low-memory reset, persisted values, save data and its error message.
 public class SystemTests : GameTest
 {
-	// J01: the movies play once the saves are read, then the title screen; continue counts after frame 40 only
+	// the movies play once the saves are read, then the title screen; continue counts after frame 40 only
 	[Theory]
 	[InlineData(45, "GameMenu")]
 	[InlineData(10, "Startup")]
@@ -22,7 +22,7 @@ public class SystemTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// J02: the fade saves the marked profile, then "LoadTransition", the level, and the fade-in the level asks for
+	// the fade saves the marked profile, then "LoadTransition", the level, and the fade-in the level asks for
 	[Fact]
 	public void LevelChangeSavesDuringTheFadeAndPassesThroughLoadTransition()
 	{
@@ -47,7 +47,7 @@ public class SystemTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// J03: below its limit, the level change restarts the app, which reloads the players and goes on to the level
+	// below its limit, the level change restarts the app, which reloads the players and goes on to the level
 	[Fact]
 	public void LowMemoryResetsTheAppThenResumesAtTheLevelWithThePlayers()
 	{
@@ -77,7 +77,7 @@ public class SystemTests : GameTest
 		Assert.Equal(reset, ProductConfig.DoesLevelChangeRequireReset("Startup", "GameMenu"));
 	}
 
-	// J05: values set before a level change and a restart read back after them; unset ones keep their initial value
+	// values set before a level change and a restart read back after them; unset ones keep their initial value
 	[Fact]
 	public void PersistedValuesOutliveLevelChangesAndRestarts()
 	{
@@ -95,7 +95,7 @@ public class SystemTests : GameTest
 		Assert.Equal(-1, UiProfiles.mPlayerSlotIds[0].pValue);
 	}
 
-	// J06: a profile, its avatar and a high score saved, the console restarted, then read back from the NAND
+	// a profile, its avatar and a high score saved, the console restarted, then read back from the NAND
 	[Fact]
 	public void AProfileItsAvatarAndAHighScoreRoundTripThroughTheNand()
 	{
@@ -123,7 +123,7 @@ public class SystemTests : GameTest
 		AssertNoExceptions();
 	}
 
-	// J06 error path: a profile file that does not read back shows the NAND message until A
+	// the saves' error path: a profile file that does not read back shows the NAND message until A
 	[Fact]
 	public void ADamagedProfileFileShowsTheSaveDataMessageUntilA()
 	{

@@ -109,7 +109,7 @@ public class TireRunTests : GameTest
 		Assert.Equal((score, calories), (s.ResultScore, s.ResultCalories));
 	}
 
-	// J07: the Nunchuk pulled out pauses the drill with the message asking for it; back in, the drill goes on
+	// the Nunchuk pulled out pauses the drill with the message asking for it; back in, the drill goes on
 	[Fact]
 	public void PullingTheNunchukOutPausesTheDrillUntilItIsBack()
 	{

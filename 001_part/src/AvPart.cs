@@ -554,11 +554,11 @@ public partial class AvPart // STYLE
                         else
                         {
                             _Presets = new Texture[5];
-                            _Presets[0] = LoadDBTexture("EyesOpen"); ;
-                            _Presets[1] = LoadDBTexture("EyesClosed");
-                            _Presets[2] = LoadDBTexture("MouthOpen");
-                            _Presets[3] = LoadDBTexture("MouthClosed");
-                            _Presets[4] = LoadDBTexture("Skin");
+                            _Presets[PRESET_EYES_OPEN_INDEX] = LoadDBTexture("EyesOpen"); ;
+                            _Presets[PRESET_EYES_CLOSED_INDEX] = LoadDBTexture("EyesClosed");
+                            _Presets[PRESET_MOUTH_OPEN_INDEX] = LoadDBTexture("MouthOpen");
+                            _Presets[PRESET_MOUTH_CLOSED_INDEX] = LoadDBTexture("MouthClosed");
+                            _Presets[PRESET_SKIN_INDEX] = LoadDBTexture("Skin");
                         }
 					}
 					return _Presets;
@@ -753,14 +753,14 @@ public partial class AvPart // STYLE
             {
                 vector.x = texEyes.OffsetX.Value;
                 vector.y = texEyes.OffsetY.Value;
-                avatarData.SetStyleOffset(partType, vector, 0);
+                avatarData.SetStyleOffset(partType, vector, EYES_OFFSET_INDEX);
             }
 
             if (texMouth != null)
             {
                 vector.x = texMouth.OffsetX.Value;
                 vector.y = texMouth.OffsetY.Value;
-                avatarData.SetStyleOffset(partType, vector, 1);
+                avatarData.SetStyleOffset(partType, vector, MOUTH_OFFSET_INDEX);
             }
         }
 
@@ -778,7 +778,7 @@ public partial class AvPart // STYLE
             texRet = pStyleItem.GetTextureNameNoPath("EyesClosed");
             if (texRet.Length > 0)
             {
-                avatarData.SetStyleTexture("Eyes", texRet, 1);
+                avatarData.SetStyleTexture("Eyes", texRet, CLOSED_INDEX);
             }
 
             texRet = pStyleItem.GetTextureNameNoPath("MouthOpen");
@@ -790,7 +790,7 @@ public partial class AvPart // STYLE
             texRet = pStyleItem.GetTextureNameNoPath("MouthClosed");
             if (texRet.Length > 0)
             {
-                avatarData.SetStyleTexture("Mouth", texRet, 1);
+                avatarData.SetStyleTexture("Mouth", texRet, CLOSED_INDEX);
             }
 
             texRet = pStyleItem.GetTextureNameNoPath("Skin");

@@ -31,7 +31,7 @@ public class ProfileDisplayData
         WiiManager.SaveUserIconFile();
     }
     
-    private string[] mDisplayNames = new string[6];
+    private string[] mDisplayNames = new string[ProductData.MAX_PROFILE_COUNT];
     
     public void SetDisplayName(int index, string displayName)
     {
@@ -52,7 +52,7 @@ public class ProfileDisplayData
         }
     }
 	
-	private AvatarData[] mHeadPart = new AvatarData[6];
+	private AvatarData[] mHeadPart = new AvatarData[ProductData.MAX_PROFILE_COUNT];
 	
 	public AvatarData[] pHeadDataAt
 	{

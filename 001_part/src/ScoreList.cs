@@ -12,7 +12,7 @@ public class ScoreList
 
     public ScoreList()
     {
-        mEntries = new ScoreListEntry[10];
+        mEntries = new ScoreListEntry[ProductData.MAX_HIGH_SCORE_COUNT];
 
         for (int i = 0; i < mEntries.Length; ++i)
         {

@@ -157,11 +157,11 @@ public sealed class Aerobics : GameInstance
     {
         if (!Application.isEditor)
         {
-            mInputStylesSupported = 1 << 2;
+            mInputStylesSupported = (int)InputStyle.REMOTE_WITH_BALANCE_BOARD;
         }
         else
         {
-            mInputStylesSupported = 1 << 0 | 1 << 2;
+            mInputStylesSupported = (int)InputStyle.REMOTE | (int)InputStyle.REMOTE_WITH_BALANCE_BOARD;
         }
     }
     void OnGUI()

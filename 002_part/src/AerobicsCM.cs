@@ -30,18 +30,18 @@ public class AerobicsCM : WiiControllerManager
                 action = Aerobics.StepAction.LGROUND_RGROUND;
             else if (bbd.tgcWeight > 0.7f * mWiiBalanceBoardManager.mTgcWeight)
 			{
-                if ((bbd.GetWeight(2) + bbd.GetWeight(3)) > (0.65 * mWiiBalanceBoardManager.mTgcWeight))
+                if ((bbd.GetWeight(WiiBalanceBoard.TOP_LEFT) + bbd.GetWeight(WiiBalanceBoard.BOTTOM_LEFT)) > (0.65 * mWiiBalanceBoardManager.mTgcWeight))
                     action = Aerobics.StepAction.LBOARD_RAIR;
-                else if ((bbd.GetWeight(0) + bbd.GetWeight(1)) > (0.65 * mWiiBalanceBoardManager.mTgcWeight))
+                else if ((bbd.GetWeight(WiiBalanceBoard.TOP_RIGHT) + bbd.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT)) > (0.65 * mWiiBalanceBoardManager.mTgcWeight))
                     action = Aerobics.StepAction.LAIR_RBOARD;
 				else
                     action = Aerobics.StepAction.LBOARD_RBOARD;
 			}
-            else if ((bbd.GetWeight(2) + bbd.GetWeight(3)) > (0.35 * mWiiBalanceBoardManager.mTgcWeight))
+            else if ((bbd.GetWeight(WiiBalanceBoard.TOP_LEFT) + bbd.GetWeight(WiiBalanceBoard.BOTTOM_LEFT)) > (0.35 * mWiiBalanceBoardManager.mTgcWeight))
 			{
                 action = Aerobics.StepAction.LBOARD_RGROUND;
 			}
-            else if ((bbd.GetWeight(0) + bbd.GetWeight(1)) > (0.35 * mWiiBalanceBoardManager.mTgcWeight))
+            else if ((bbd.GetWeight(WiiBalanceBoard.TOP_RIGHT) + bbd.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT)) > (0.35 * mWiiBalanceBoardManager.mTgcWeight))
 			{
                 action = Aerobics.StepAction.LGROUND_RBOARD;
 			}

@@ -84,7 +84,7 @@ public sealed class BBallBatting: BBallParent
 	
 	private void Awake()
 	{
-		mInputStylesSupported = 1;
+		mInputStylesSupported = (int)InputStyle.REMOTE;
 		mHasTarget = true;
 		mHasBlocker = false;	
 	}

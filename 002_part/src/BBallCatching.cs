@@ -315,7 +315,7 @@ public sealed class BBallCatching : BBallParent
 
 	void Awake()
 	{
-		mInputStylesSupported 						= 1 << 1;
+		mInputStylesSupported 						= (int)InputStyle.NUNCHUK;
 	}
 
 	void SearchAndReference()

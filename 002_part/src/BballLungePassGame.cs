@@ -326,7 +326,7 @@ public class BballLungePassGame : GameInstance
 
 	private void Awake()
 	{
-		mInputStylesSupported = 5;
+		mInputStylesSupported = (int)InputStyle.REMOTE | (int)InputStyle.REMOTE_WITH_BALANCE_BOARD;
 	}
 
 	public override void PreInit()
@@ -456,10 +456,10 @@ public class BballLungePassGame : GameInstance
 	{
 		UtDebug.Assert(_Ball != null, "Ball instance missing");
 		mBalls = new Queue<GameObject>();
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < MAX_BALLS; i++)
 		{
 			GameObject gameObject;
-			if (i == 3)
+			if (i == MAX_BALLS - 1)
 			{
 				gameObject = _Ball;
 				gameObject.rigidbody.isKinematic = true;
@@ -795,7 +795,7 @@ public class BballLungePassGame : GameInstance
 			PlayAnimation(avAvatar2, "BBallIdleFaceNet", WrapMode.Loop);
 			avAvatar.transform.LookAt(mPlayer.transform);
 			avAvatar2.transform.LookAt(avAvatar2.transform.position - Vector3.forward * 1f);
-			if (mGameState != 0 && !mIsGameEnded)
+			if (mGameState != GameState.COUNTDOWN && !mIsGameEnded)
 			{
 				PlaySFX(_GameSounds._SndNpcAskForBall);
 			}
@@ -895,7 +895,7 @@ public class BballLungePassGame : GameInstance
 			PlayAnimation(mNpcRight, "BBallIdleFaceNet", WrapMode.Loop);
 			return;
 		}
-		if (mGameState != 0 && !_Ball.rigidbody.isKinematic)
+		if (mGameState != GameState.COUNTDOWN && !_Ball.rigidbody.isKinematic)
 		{
 			PlayAnimation(mPlayer, "BBallGetBall", WrapMode.ClampForever);
 			_Ball.rigidbody.velocity = Vector3.zero;
@@ -1142,7 +1142,7 @@ public class BballLungePassGame : GameInstance
 		}
 		else if (animEventID == AnimEventID.ENDED)
 		{
-			if (animation == "BBallGetBall" && mGameState != 0)
+			if (animation == "BBallGetBall" && mGameState != GameState.COUNTDOWN)
 			{
 				PlayAnimation(mPlayer, "BBallIdleHoldBall", WrapMode.Loop);
 				mGameState = GameState.PASSING;
@@ -1153,7 +1153,7 @@ public class BballLungePassGame : GameInstance
 			}
 			else if (animation == "BBallCatchHigh" || animation == "BBallCatchLow")
 			{
-				if (!mIsGameEnded && mGameState != 0)
+				if (!mIsGameEnded && mGameState != GameState.COUNTDOWN)
 				{
 					mGameState = GameState.FINAL_SHOOT;
 					InitiateJump();
@@ -1171,7 +1171,7 @@ public class BballLungePassGame : GameInstance
 				{
 					PlayAnimation(avAvatar, "BBallIdleFaceNet", WrapMode.Loop);
 				}
-				else if (mGameState != 0 && !mIsGameEnded)
+				else if (mGameState != GameState.COUNTDOWN && !mIsGameEnded)
 				{
 					PlayAnimation(avAvatar, (mCurPassDir != PassDirection.LEFT_UP && mCurPassDir != PassDirection.RIGHT_UP) ? "BBallIdleLow" : "BBallIdleHigh", WrapMode.Loop);
 					if (mCurPassDir == PassDirection.LEFT_UP || mCurPassDir == PassDirection.LEFT_DOWN)
@@ -1195,7 +1195,7 @@ public class BballLungePassGame : GameInstance
 				PlayAnimation(avatar2, "BBallIdleFaceNet", WrapMode.Loop);
 			}
 		}
-		else if (animEventID == AnimEventID.GET_BALL && mGameState != 0)
+		else if (animEventID == AnimEventID.GET_BALL && mGameState != GameState.COUNTDOWN)
 		{
 			PlaySFX(_GameSounds._SndGrabBall);
 			_Ball.active = true;
@@ -1280,7 +1280,7 @@ public class BballLungePassGame : GameInstance
 				InitiateCelebratePass();
 				if (mGameState == GameState.FINAL_SHOOT)
 				{
-					if (mFeedbackCounter >= 3)
+					if (mFeedbackCounter >= FEEDBACK_TRIGGER)
 					{
 						mGameManager.ShowFeedback(this);
 						mFeedbackCounter = 0;

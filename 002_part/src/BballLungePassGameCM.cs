@@ -94,7 +94,7 @@ public class BballLungePassGameCM : WiiControllerManager
             return false;
 
         WiiBalanceBoard mWiiBalanceBoard = WiiInput.GetWiiBalanceBoardState();
-        if ((mWiiBalanceBoard.GetWeight(0) + mWiiBalanceBoard.GetWeight(1)) > 0.7 * mWiiBalanceBoardManager.mTgcWeight)
+        if ((mWiiBalanceBoard.GetWeight(WiiBalanceBoard.TOP_RIGHT) + mWiiBalanceBoard.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT)) > 0.7 * mWiiBalanceBoardManager.mTgcWeight)
         {
             return true;
         }
@@ -107,7 +107,7 @@ public class BballLungePassGameCM : WiiControllerManager
             return false;
 
         WiiBalanceBoard mWiiBalanceBoard = WiiInput.GetWiiBalanceBoardState();
-        if ((mWiiBalanceBoard.GetWeight(2) + mWiiBalanceBoard.GetWeight(3)) > 0.7 * mWiiBalanceBoardManager.mTgcWeight)
+        if ((mWiiBalanceBoard.GetWeight(WiiBalanceBoard.TOP_LEFT) + mWiiBalanceBoard.GetWeight(WiiBalanceBoard.BOTTOM_LEFT)) > 0.7 * mWiiBalanceBoardManager.mTgcWeight)
         {
             return true;
         }

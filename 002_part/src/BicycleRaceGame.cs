@@ -198,7 +198,7 @@ public class BicycleRaceGame : RaceSimulator
 		
 	void Awake()
 	{		
-		mInputStylesSupported = 10;
+		mInputStylesSupported = (int)InputStyle.NUNCHUK | (int)InputStyle.NUNCHUK_WITH_BALANCE_BOARD;
 		_EnableMultiPlayersAlias = true;
 	}
 	

@@ -94,9 +94,9 @@ public class BoxingGameCM : WiiControllerManager
     private bool LeftKick()
     {
         WiiBalanceBoard wiiBalanceBoardState = WiiInput.GetWiiBalanceBoardState();
-        if (wiiBalanceBoardState.GetWeight(0) + wiiBalanceBoardState.GetWeight(1) > 0.8 * mWiiBalanceBoardManager.mTgcWeight)
+        if (wiiBalanceBoardState.GetWeight(WiiBalanceBoard.TOP_RIGHT) + wiiBalanceBoardState.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT) > 0.8 * mWiiBalanceBoardManager.mTgcWeight)
         {
-            if (wiiBalanceBoardState.GetWeight(0) < wiiBalanceBoardState.GetWeight(1))
+            if (wiiBalanceBoardState.GetWeight(WiiBalanceBoard.TOP_RIGHT) < wiiBalanceBoardState.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT))
             {
                 return true;
             }
@@ -107,9 +107,9 @@ public class BoxingGameCM : WiiControllerManager
     private bool RightKick()
     {
         WiiBalanceBoard wiiBalanceBoardState = WiiInput.GetWiiBalanceBoardState();
-        if (wiiBalanceBoardState.GetWeight(2) + wiiBalanceBoardState.GetWeight(3) > 0.8 * mWiiBalanceBoardManager.mTgcWeight)
+        if (wiiBalanceBoardState.GetWeight(WiiBalanceBoard.TOP_LEFT) + wiiBalanceBoardState.GetWeight(WiiBalanceBoard.BOTTOM_LEFT) > 0.8 * mWiiBalanceBoardManager.mTgcWeight)
         {
-            if (wiiBalanceBoardState.GetWeight(2) < wiiBalanceBoardState.GetWeight(3))
+            if (wiiBalanceBoardState.GetWeight(WiiBalanceBoard.TOP_LEFT) < wiiBalanceBoardState.GetWeight(WiiBalanceBoard.BOTTOM_LEFT))
             {
                 return true;
             }

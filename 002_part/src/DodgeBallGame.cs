@@ -87,7 +87,7 @@ public class DodgeBallGame : GameInstance
 
 	private void Awake()
 	{
-		mInputStylesSupported = 5;
+		mInputStylesSupported = (int)InputStyle.REMOTE | (int)InputStyle.REMOTE_WITH_BALANCE_BOARD;
 	}
 
 	public override void PreInit()

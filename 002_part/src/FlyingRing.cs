@@ -184,7 +184,7 @@ public class FlyingRing : GameInstance
 	
 	private new void Awake()
 	{
-		mInputStylesSupported = 10;
+		mInputStylesSupported = (int)InputStyle.NUNCHUK | (int)InputStyle.NUNCHUK_WITH_BALANCE_BOARD;
 	}
 	
 	/// <summary>

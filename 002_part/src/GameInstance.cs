@@ -58,7 +58,7 @@ public class GameInstance : MonoBehaviour
     public InputStyle mInputStyle2;
 
     [NonSerialized]
-    public byte mInputStylesSupported = 2;
+    public byte mInputStylesSupported = (byte)InputStyle.NUNCHUK;
     public string _GameDescription = "Enjoy the drill.";
 
     [NonSerialized]

@@ -251,7 +251,7 @@ public class IceSkatingGame : RaceSimulator
 	
 	private void Awake()
 	{
-		mInputStylesSupported = 6;
+		mInputStylesSupported = (int)InputStyle.NUNCHUK | (int)InputStyle.REMOTE_WITH_BALANCE_BOARD;
 								
 		RaceSimulator._EnableMultiPlayersAlias = true;
 	}

@@ -97,8 +97,8 @@ public class IceSkatingGameCM : WiiControllerManager
 			WiiBalanceBoard wiiState =  WiiInput.GetWiiBalanceBoardState();
 			
 		
-			double leftWeight = wiiState.GetWeight(2) + wiiState.GetWeight(3);
-			double rightWeight = wiiState.GetWeight(0) + wiiState.GetWeight(1);
+			double leftWeight = wiiState.GetWeight(WiiBalanceBoard.TOP_LEFT) + wiiState.GetWeight(WiiBalanceBoard.BOTTOM_LEFT);
+			double rightWeight = wiiState.GetWeight(WiiBalanceBoard.TOP_RIGHT) + wiiState.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT);
 			
 			if(leftWeight > (mWeightThreshold * mWiiBalanceBoardManager.mTgcWeight))
 			{

@@ -208,7 +208,7 @@ public class PinballDrill : GameInstance
 	void Awake()
 	{
 		mHasTarget	=	true;
-		mInputStylesSupported = 5;
+		mInputStylesSupported = (int)InputStyle.REMOTE | (int)InputStyle.REMOTE_WITH_BALANCE_BOARD;
 	}
 	
 	public void DeactivateLayouts(int index)

@@ -23,10 +23,10 @@ public class PinballDrillCM : WiiControllerManager
             {
                 WiiBalanceBoard iWiiBoard = WiiInput.GetWiiBalanceBoardState();
 
-                double lFrontWeight = ( iWiiBoard.GetWeight( 2 ) + iWiiBoard.GetWeight( 3 ) );
-                double lLeftWeight = ( iWiiBoard.GetWeight( 0 ) + iWiiBoard.GetWeight( 1 ) );
-                double lBottomWeight = iWiiBoard.GetWeight( 1 ) + iWiiBoard.GetWeight( 3 );
-                double lTopWeight = iWiiBoard.GetWeight( 0 ) + iWiiBoard.GetWeight( 2 );
+                double lFrontWeight = ( iWiiBoard.GetWeight( WiiBalanceBoard.TOP_LEFT ) + iWiiBoard.GetWeight( WiiBalanceBoard.BOTTOM_LEFT ) );
+                double lLeftWeight = ( iWiiBoard.GetWeight( WiiBalanceBoard.TOP_RIGHT ) + iWiiBoard.GetWeight( WiiBalanceBoard.BOTTOM_RIGHT ) );
+                double lBottomWeight = iWiiBoard.GetWeight( WiiBalanceBoard.BOTTOM_RIGHT ) + iWiiBoard.GetWeight( WiiBalanceBoard.BOTTOM_LEFT );
+                double lTopWeight = iWiiBoard.GetWeight( WiiBalanceBoard.TOP_RIGHT ) + iWiiBoard.GetWeight( WiiBalanceBoard.TOP_LEFT );
 
                 if ( lPinballGame.pPlungerReleased && lPinballGame.pIsTriggerExit )
                 {

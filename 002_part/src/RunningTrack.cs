@@ -174,7 +174,7 @@ public class RunningTrack : RaceSimulator
 
     void Awake() 
     {
-         mInputStylesSupported = 2;
+         mInputStylesSupported = (int)InputStyle.NUNCHUK;
          _EnableMultiPlayersAlias = true;
     }
 

@@ -546,7 +546,7 @@ public class VolleyballSetDrill : VBVolleyball
 	public override void Awake()
 	{
 		base.Awake();
-		mInputStylesSupported = 2;
+		mInputStylesSupported = (int)InputStyle.NUNCHUK;
 	}
 	//---------------------------------------------------------------------------
 	public override void ResetGame()

@@ -23,7 +23,7 @@ public class VolleyballSetDrillCM : WiiControllerManager {
 		WiiInput.Probe(mControllerNum, out type);
 		
 		// If this controller is not connected, then ignore everything
-		if ((int)type == 253) {
+		if (type == WiiDevType.NONE) {
 			return;
 		}
 		
@@ -65,7 +65,7 @@ public class VolleyballSetDrillCM : WiiControllerManager {
 			WiiBalanceBoard wbb = WiiInput.GetWiiBalanceBoardState(); 
 			
 			// If both Top-Right and Bottom-Right are being pressed
-			if (wbb.GetWeight(0) + wbb.GetWeight(1) > _BalanceWeightThreshold * mWiiBalanceBoardManager.mTgcWeight) {
+			if (wbb.GetWeight(WiiBalanceBoard.TOP_RIGHT) + wbb.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT) > _BalanceWeightThreshold * mWiiBalanceBoardManager.mTgcWeight) {
 				return true;
 			} else {
 				return false;
@@ -87,7 +87,7 @@ public class VolleyballSetDrillCM : WiiControllerManager {
 			WiiBalanceBoard wbb = WiiInput.GetWiiBalanceBoardState(); 
 			
 			// If both Top-Left and Bottom-Left are being pressed
-			if (wbb.GetWeight(2) + wbb.GetWeight(3) > _BalanceWeightThreshold * mWiiBalanceBoardManager.mTgcWeight) {
+			if (wbb.GetWeight(WiiBalanceBoard.TOP_LEFT) + wbb.GetWeight(WiiBalanceBoard.BOTTOM_LEFT) > _BalanceWeightThreshold * mWiiBalanceBoardManager.mTgcWeight) {
 				return true;
 			} else {
 				return false;

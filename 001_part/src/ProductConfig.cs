@@ -68,9 +68,7 @@ public class ProductConfig
 
     public static int GetAdditiveLevelCount(string inLevel)
     {
-        int count = 0;
-
-        return count;
+        return 0;
     }
     
     static string[] GetResetTextures()

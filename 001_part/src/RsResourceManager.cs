@@ -33,7 +33,7 @@ public class RsResourceManager
 		{
 			if (mBundleData == null)
 			{
-				Object O = Resources.Load("BundleData") as Object;
+				Object O = Resources.Load("BundleData");
 				if (O != null)
 				{
 					mBundleData = WiiBundleData.Load(((TextAsset)O).bytes);

@@ -170,7 +170,7 @@ public class RsWiiLoader : MonoBehaviour
 
 		if (mCallbacks.Count > 0)
 		{
-			EventHandler callback = (EventHandler)mCallbacks[0];
+			EventHandler callback = mCallbacks[0];
 			mCallbacks.RemoveAt(0);
 
 			if (callback != null)

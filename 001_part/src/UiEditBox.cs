@@ -43,9 +43,8 @@ public class UiEditBox : UiText
 	
 	public override void SetText(string txt)
 	{
-		string s = txt;
-		mItemInfo._Text = s;
-		mOldText = s;
+		mItemInfo._Text = txt;
+		mOldText = txt;
 	}
 	
 	public void SetMaxNumCharacters(int nc)

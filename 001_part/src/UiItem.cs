@@ -177,15 +177,14 @@ public class UiItem
 //-------
     public void Set3DItemVisibilityRecursive(bool t, bool save)
     {
-        UiItem item3d = this;
         if (GetType() == UiItemType.ITEM3D)
         {
             if (save)
             {
                 if (t)
-                    (item3d as UiItem3D).SaveAndSetVisibility(t);
+                    (this as UiItem3D).SaveAndSetVisibility(t);
                 else
-                    (item3d as UiItem3D).RestoreVisibility();
+                    (this as UiItem3D).RestoreVisibility();
             }
             else
             {
@@ -904,18 +903,16 @@ public class UiItem
     //-------------
     public void PlayAnim2D()
     {
-        UiItem anim2D = this;
         if (GetType() == UiItemType.ANIM2D)
-            (anim2D as UiAnim2D).Play(0, -1, 1f);   
+            (this as UiAnim2D).Play(0, -1, 1f);   
         for(int i=0,n=mItems.Count;i<n;i++)
             mItems[i].PlayAnim2D();
     }
 
     public void StopAnim2D()
     {
-        UiItem anim2D = this;
         if (GetType() == UiItemType.ANIM2D)
-            (anim2D as UiAnim2D).Stop();
+            (this as UiAnim2D).Stop();
         for(int i=0,n=mItems.Count;i<n;i++)
             mItems[i].StopAnim2D();
     }

@@ -139,10 +139,7 @@ public class UiItem3D : UiItem
 			if(mFaceCamera == true)
 			{
 				// Make object always face the damn camera.
-				Vector3 forward = Vector3.zero;
-				forward = mInterface.GetCamera().transform.forward * -1;
-			
-				mObject.forward = forward;
+				mObject.forward = mInterface.GetCamera().transform.forward * -1;
 			}
 		}
 	}

@@ -441,11 +441,11 @@ public class UiMenu : UiInterface
 		// _NumRowOrCol. Example: scroll 150, height 100 and _NumRowOrCol 2 give index 2.
 		if ( _IsRow ) 
 		{
-			rowOrColNum = (int)( (float)mScrollPos.x / (float)_ItemRect.width );
+			rowOrColNum = (int)( mScrollPos.x / _ItemRect.width );
 		}
 		else
 		{
-			rowOrColNum = (int)( (float)mScrollPos.y / (float)_ItemRect.height );
+			rowOrColNum = (int)( mScrollPos.y / _ItemRect.height );
 		}
 		
 		idx = rowOrColNum * _NumRowOrCol;

@@ -107,7 +107,7 @@ public class UiMoviePlayer : UiInterface {
 		// Create movie item
 		if (_MovieItemName.Length == 0)
 		{
-			mMovieItem = AddMovie("",null,_MoveiRect.x,_MoveiRect.y,(int)_MovieItemPriority);
+			mMovieItem = AddMovie("",null,_MoveiRect.x,_MoveiRect.y,_MovieItemPriority);
 			mMovieItem.SetName("MovieScreenItem");
 		}
 		else

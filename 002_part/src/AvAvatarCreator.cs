@@ -166,7 +166,7 @@ public class AvAvatarCreator : MonoBehaviour
 			if (!mLocalAvatarInUse)
 			{
 				mAvatar.SetActive(true);
-				Component[] components = (Component[])mInstance.GetComponentsInChildren(typeof(Renderer));
+				Component[] components = mInstance.GetComponentsInChildren(typeof(Renderer));
 				foreach (Renderer renderer in components)
 				{
 					renderer.enabled = true;
@@ -182,7 +182,7 @@ public class AvAvatarCreator : MonoBehaviour
 	void Start()
 	{  
 		// Keeps the avatar invisible until Update sees its data initialized.
-		Component[] components = mInstance != null ? (Component[])mInstance.GetComponentsInChildren(typeof(Renderer)) : new Component[0];
+		Component[] components = mInstance != null ? mInstance.GetComponentsInChildren(typeof(Renderer)) : new Component[0];
 		foreach (Renderer renderer in components)
 		{
 			renderer.enabled = false;

@@ -314,9 +314,8 @@ public class BballLungePassGame : GameInstance
 	{
 		get
 		{
-			int num = 4;
-			string[] array = new string[num];
-			for (int i = 0; i < num; i++)
+			string[] array = new string[(int)PassDirection.DIRECTION_COUNT];
+			for (int i = 0; i < (int)PassDirection.DIRECTION_COUNT; i++)
 			{
 				array[i] = ((PassDirection)i).ToString();
 			}
@@ -999,8 +998,7 @@ public class BballLungePassGame : GameInstance
 
 	private string GetPassAnimFromDir(PassDirection dir)
 	{
-		PassDirection passDirection = dir;
-		switch (passDirection)
+		switch (dir)
 		{
 		case PassDirection.LEFT_UP:
 			return "BBallPassHighLeft";

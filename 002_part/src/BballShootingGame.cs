@@ -456,8 +456,7 @@ public class BballShootingGame : GameInstance {
 		Vector3 lhBallPos		= mAvatarLH.transform.position + (mAvatar.transform.forward * _BallOffset);
 		Vector3 rhBallPos		= mAvatarRH.transform.position + (mAvatar.transform.forward * _BallOffset);
 		
-		Vector3 mB1			  = (lhBallPos + rhBallPos) * 0.5f;
-		mActiveBall.transform.position	= mB1;
+		mActiveBall.transform.position	= (lhBallPos + rhBallPos) * 0.5f;
 	}
 	
 	private void ThrowBall()

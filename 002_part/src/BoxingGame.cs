@@ -454,7 +454,7 @@ public class BoxingGame : GameInstance
         }
         else if (mGameState == GameState.WAITINPUT || mGameState == GameState.TRYAGAIN)
         {
-            float lTime = mAccumTime / (float)mTargetTime;
+            float lTime = mAccumTime / mTargetTime;
             if (mCurrentTarget._Action == Action.HookLeft)
             {
                 _MittRight.renderer.material.color = mColor;

@@ -838,17 +838,17 @@ public class PinballDrill : GameInstance
 
 			if(target.name.Contains("PfTarget"))
 			{
-				PBTargetHitScript script		=	(((Transform)target).gameObject.GetComponent(typeof(PBTargetHitScript)) as PBTargetHitScript);
+				PBTargetHitScript script		=	(target.gameObject.GetComponent(typeof(PBTargetHitScript)) as PBTargetHitScript);
 				if(script.pIsAnimPlaying==false)
 				{
-					UpdateScore(((Transform)target).gameObject);
+					UpdateScore(target.gameObject);
 					script.PlayTargetAnimation(false);
 						
 					Transform	cloneTarget		=	mVerticalTargetObject.transform.Find("" + target.name + "Clone");
 					
 					if(cloneTarget != null)
 					{
-						script						=	((Transform)cloneTarget).gameObject.GetComponent(typeof(PBTargetHitScript)) as PBTargetHitScript;
+						script						=	cloneTarget.gameObject.GetComponent(typeof(PBTargetHitScript)) as PBTargetHitScript;
 						script.PlayTargetAnimation(false);	
 					}
 				}

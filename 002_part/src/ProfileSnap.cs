@@ -166,7 +166,7 @@ public class ProfileSnap : MonoBehaviour
 		}
 		
 		
-		GameObject godefmodel		= (GameObject)gameObject.transform.Find( "SnapCamera" ).gameObject;
+		GameObject godefmodel		= gameObject.transform.Find( "SnapCamera" ).gameObject;
 		
 		godefmodel.transform.position = mAvatar.transform.position + mAvatar.transform.forward*_CamZOffset;
 		godefmodel.transform.LookAt(mAvatar.transform);
@@ -178,7 +178,7 @@ public class ProfileSnap : MonoBehaviour
 		mRenderCam.cullingMask = 1 << LayerMask.NameToLayer("Snapshot");
 		mRenderCam.transform.parent = transform;
 		
-		GameObject golight		= (GameObject)gameObject.transform.Find( "Pointlight" ).gameObject;
+		GameObject golight		= gameObject.transform.Find( "Pointlight" ).gameObject;
 		
 		mRenderLight = golight.light;
 		

@@ -477,8 +477,7 @@ public class QBPassGame : FootballCommon
 				{
 					if(mActiveBall != null)
 					{
-						GameObject partchild = mActiveBall.gameObject as GameObject;
-						GameUtilities.SetParticleEmit( partchild, false, true );	
+						GameUtilities.SetParticleEmit( mActiveBall, false, true );	
 					}
 					AttachBallToAvatar();
 				}

@@ -232,7 +232,7 @@ public class RunningTrack : RaceSimulator
         mDustParticle = (ParticleEmitter)lDustInstance.GetComponent(typeof(ParticleEmitter));
         
         UpdateDustParticle(0);
-        mPlayerLegs = ((GameObject)mPlayer.transform.FindChild("Legs").gameObject);
+        mPlayerLegs = mPlayer.transform.FindChild("Legs").gameObject;
         
         GameUtilities.SetUpdateOffScreen(mPlayer.gameObject,true);
     }

@@ -194,7 +194,7 @@ public class TireRunGame : GameInstance
     public override void PreInit()
     {
         GameObject avatarObj = null;
-        avatarObj = (GameObject)gameObject.transform.FindChild("PfAvatarTire").gameObject;
+        avatarObj = gameObject.transform.FindChild("PfAvatarTire").gameObject;
 
         UtDebug.Assert(avatarObj != null, " Avatar data not found");
 
@@ -696,7 +696,7 @@ public class TireRunGame : GameInstance
        
         if (mCurCol % 5 == 0)
         {
-            mCurRow = UnityEngine.Random.Range(0, (int)mNumRow);
+            mCurRow = UnityEngine.Random.Range(0, mNumRow);
             mCurCol = 0;
         }
         byte patternRow = mObstaclePatterns[mCurRow, mCurCol++];
@@ -888,7 +888,7 @@ public class TireRunGame : GameInstance
         }
 
         mNumRow = mObstaclePatterns.GetLength(0);
-        mCurRow = UnityEngine.Random.Range(0, (int)mNumRow);
+        mCurRow = UnityEngine.Random.Range(0, mNumRow);
         mCurCol = 0;
     }
     #endregion

@@ -281,7 +281,7 @@ public class UiDrillHighScore : UiInterface
 		//Get reserved gameStats for respective drill
 		if (GameManager.mGamePlayMode == GamePlayMode.QUICK_PLAY)
 		{
-			calories = (int)inst.pCalories;
+			calories = inst.pCalories;
 			score = inst.pScore;
 			playtime = inst.pPlayTime;
 		}
@@ -409,7 +409,7 @@ public class UiDrillHighScore : UiInterface
 
 		// show top score for the experience
 		if (GameManager.mGamePlayMode == GamePlayMode.QUICK_PLAY)
-			mScoreScreen.mTopScore.FindChildItemAt(0).SetText(((int)inst.pScore).ToString());
+			mScoreScreen.mTopScore.FindChildItemAt(0).SetText(inst.pScore.ToString());
 		else
 			mScoreScreen.mTopScore.FindChildItemAt(0).SetText(RoutineData.pInstance.pCurrentRoutine.GetScore(inst.name).ToString());
 

@@ -56,6 +56,6 @@ public class UiGetMovingCredits : UiCredits
     private void Start()
     {
         base.Start();
-        mCloseButton  = (UiItem)FindItem( "CloseBtn" );
+        mCloseButton  = FindItem( "CloseBtn" );
     }
 }

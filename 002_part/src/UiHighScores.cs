@@ -93,7 +93,7 @@ public class UiHighScores : UiInterface
         ShowScreen(false);
         if (mDrillInterface == null)
         {
-            mDrillInterface = (UiItem)FindItem("TxtDrillName");
+            mDrillInterface = FindItem("TxtDrillName");
         }
 
         UtDebug.Assert(mDrillInterface != null, " Drill interface not found");

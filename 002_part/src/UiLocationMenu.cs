@@ -25,7 +25,7 @@ public class UiLocationMenu : UiInterface
         if (lName == "Random")
         {
             int index = UnityEngine.Random.Range(3, 13);
-            lName = ((UiItem)mItems[index]).GetName();
+            lName = mItems[index].GetName();
         }
         else if (lName == "Back")
         {

@@ -22,7 +22,7 @@ public class UiOptions : UiInterface
 
         mBBManager = this.GetComponent(typeof(WiiBalanceBoardManager)) as WiiBalanceBoardManager;
 
-        mBBCheckButton = (UiItem)FindItem("BBCheck");
+        mBBCheckButton = FindItem("BBCheck");
         UpdateFocusItems();
         
     }
@@ -34,7 +34,7 @@ public class UiOptions : UiInterface
         mBBCheckButton.SetVisibility(isShow);
         mBBCheckButton.SetDisabled(!isShow);
 
-        UiItem lItem = (UiItem)FindItem("Credits");
+        UiItem lItem = FindItem("Credits");
         lItem.SetVisibility(isShow);
         lItem.SetDisabled(!isShow);
     }

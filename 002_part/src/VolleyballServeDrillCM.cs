@@ -35,7 +35,7 @@ public class VolleyballServeDrillCM : WiiControllerManager
         
         base.ProcessAndSendEvents();
         
-        WiiRemote lController = WiiInput.GetControllerState((uint)mControllerNum);
+        WiiRemote lController = WiiInput.GetControllerState(mControllerNum);
         
         switch (_TestInputOption) {
         case UseGestureMgr.NoNunchukNoGestureMgr:
@@ -115,7 +115,7 @@ public class VolleyballServeDrillCM : WiiControllerManager
                 }
             mPrevWeight = curWeight;
         } else {
-            WiiRemote lController = WiiInput.GetControllerState((uint)mControllerNum);
+            WiiRemote lController = WiiInput.GetControllerState(mControllerNum);
             if (lController.acceleration.z > ACC_SERVE_TRIGGER_THRESHOLD && mPreviousAccZ < ACC_SERVE_TRIGGER_THRESHOLD) {
                 if (lController.acceleration.y < -1f) {
                     jump = true;

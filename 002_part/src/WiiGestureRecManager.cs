@@ -177,7 +177,7 @@ public class WiiGestureRecManager
 				// sample analyzing
 					
 					dir_speed_max *= DIR_SPEED_DAMP;
-					w_z = (float)Mathf.Sqrt( 
+					w_z = Mathf.Sqrt( 
 						dir_vec.x*dir_vec.x
 						+
 						dir_vec.y*dir_vec.y
@@ -390,7 +390,7 @@ public class WiiGestureRecManager
 				// sample analyzing
 		
 					dir_speed_max *= DIR_SPEED_DAMP;
-					w_z = (float)Mathf.Sqrt( 
+					w_z = Mathf.Sqrt( 
 						dir_vec.x*dir_vec.x
 						+
 						dir_vec.y*dir_vec.y
@@ -572,7 +572,7 @@ public class WiiGestureRecManager
 		
 			// sample analyzing
 				dir_speed_max *= DIR_SPEED_DAMP;
-				w_z = (float)Mathf.Sqrt( 
+				w_z = Mathf.Sqrt( 
 					dir_vec.x*dir_vec.x
 					+
 					dir_vec.y*dir_vec.y

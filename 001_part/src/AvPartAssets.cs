@@ -67,20 +67,20 @@ public class AvPartAssets : MonoBehaviour
 
 		// Set up parts with appropriate names.
 
-		bool sw = false;
+		bool useDefaults = false;
 
 		// Null and zero-length arrays both count as unset; a filled inspector array is kept as it
 		// is.
 		if(_PartInfo == null)
 		{
-			sw = true;
+			useDefaults = true;
 		}
 		else if(_PartInfo.Length == 0)
 		{
-			sw = true;
+			useDefaults = true;
 		}
 
-		if(sw && (AvPart.mTypeNames != null))
+		if(useDefaults && (AvPart.mTypeNames != null))
 		{
 			_PartInfo = new AvPart[AvPart.mTypeNames.Length];
 
@@ -91,18 +91,18 @@ public class AvPartAssets : MonoBehaviour
 			}
 		}
 
-		sw = false;
+		useDefaults = false;
 
 		if(_SharedStyles == null)
 		{
-			sw = true;
+			useDefaults = true;
 		}
 		else if(_SharedStyles.Length == 0)
 		{
-			sw = true;
+			useDefaults = true;
 		}
 
-		if(sw && (AvPart.mSharedStyleNames != null))
+		if(useDefaults && (AvPart.mSharedStyleNames != null))
 		{
 			_SharedStyles = new AvPart.SharedStyle[AvPart.mSharedStyleNames.Length];
 

@@ -33,12 +33,12 @@ public class RsResourceManager
 		{
 			if (mBundleData == null)
 			{
-				Object O = Resources.Load("BundleData");
-				if (O != null)
+				Object bundleDataAsset = Resources.Load("BundleData");
+				if (bundleDataAsset != null)
 				{
-					mBundleData = WiiBundleData.Load(((TextAsset)O).bytes);
+					mBundleData = WiiBundleData.Load(((TextAsset)bundleDataAsset).bytes);
 
-					Resources.UnloadAsset(O); // free memory
+					Resources.UnloadAsset(bundleDataAsset); // free memory
 				}
 				else
 					Debug.LogError("ERROR: FAILED TO LOAD WII BUNDLE DATA!!");
@@ -738,8 +738,8 @@ public class RsResourceManager
 
 						Debug.Log("<><><><><><><><><><><><><> ASSET BUNDLE PATH TO LOAD: " + dvdLoadPath + ", INDEX: " + entry.Index);
 
-						uint memory1Free = WiiPerf.Memory1Allocated();
-						uint memory2Free = WiiPerf.Memory2Allocated();
+						uint memory1Allocated = WiiPerf.Memory1Allocated();
+						uint memory2Allocated = WiiPerf.Memory2Allocated();
 
 						if (RsResourceManager.pAssetBundleBuffer != null)
 						{
@@ -752,8 +752,8 @@ public class RsResourceManager
 							_object = new WiiResource(RsBundle.CreateReference(WiiDVDFile.LoadAssetBundle(dvdLoadPath, (uint)entry.Index, 0xFFFF), dvdLoadPath, (int)entry.Index), mType);
 						}
 						
-						Debug.Log("<><><><><><><><><><><><><> MEM1 USED FOR BUNDLE LOAD: " + (WiiPerf.Memory1Allocated() - memory1Free));
-						Debug.Log("<><><><><><><><><><><><><> MEM2 USED FOR BUNDLE LOAD: " + (WiiPerf.Memory2Allocated() - memory2Free));
+						Debug.Log("<><><><><><><><><><><><><> MEM1 USED FOR BUNDLE LOAD: " + (WiiPerf.Memory1Allocated() - memory1Allocated));
+						Debug.Log("<><><><><><><><><><><><><> MEM2 USED FOR BUNDLE LOAD: " + (WiiPerf.Memory2Allocated() - memory2Allocated));
 					}
 					else
 					{

@@ -129,7 +129,7 @@ public class UiInterface : MonoBehaviour
     private UiItem[] GetValidItems()
     {
         int counter = 0;
-        int index = 0;
+        int visibleCount = 0;
         UiItem[] validItems = null;
 
         // Filtering out the items that are not visible...
@@ -137,11 +137,11 @@ public class UiInterface : MonoBehaviour
         {
             if (item.IsVisible())
             {
-                index += 1;
+                visibleCount += 1;
             }
         }
         
-        validItems = new UiItem[index];
+        validItems = new UiItem[visibleCount];
         foreach (UiItem item in mItems)
         {
             if (item.IsVisible())

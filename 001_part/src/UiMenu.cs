@@ -756,8 +756,8 @@ public class UiMenu : UiInterface
 		Vector2 p = new Vector2(0,0);
 		int clickedItemIdx = -1;
 		int idx = -1;
-		bool isUpDisabled = false;
-		bool isLowerDisabled = false;
+		bool hasHiddenBefore = false;
+		bool hasHiddenAfter = false;
 		bool isCollidingWithItem = false;
 		
 		foreach(UiItem item in mItems)
@@ -811,17 +811,17 @@ public class UiMenu : UiInterface
 				// start.
 				if (isCollidingWithItem)
 				{
-					isLowerDisabled = true;
+					hasHiddenAfter = true;
 				}
 				else
 				{
-					isUpDisabled = true;
+					hasHiddenBefore = true;
 				}
 			}
 		}
 		
 		// See if all items are showing
-		if ( !isUpDisabled && !isLowerDisabled ) 
+		if ( !hasHiddenBefore && !hasHiddenAfter ) 
 		{
 			// Hide slider, arrows
 			if ( mUpBtn != null )
@@ -853,7 +853,7 @@ public class UiMenu : UiInterface
 				mUpBtn.SetVisibility(true);
 				// The up button is enabled only when items before the view are hidden, and the
 				// down button only when items after it are hidden.
-				if ( isUpDisabled )
+				if ( hasHiddenBefore )
 					mUpBtn.Enable();
 				else
 					mUpBtn.Disable();
@@ -863,7 +863,7 @@ public class UiMenu : UiInterface
 			if ( mDnBtn != null )
 			{
 				mDnBtn.SetVisibility(true);
-				if ( isLowerDisabled )
+				if ( hasHiddenAfter )
 					mDnBtn.Enable();
 				else
 					mDnBtn.Disable();

@@ -105,20 +105,20 @@ public class WiiBundleData
 	        // before FileMode.Create truncates any existing file.
 	        lBinaryFormatter.Serialize(lStreamWrite, this);
 			
-			FileStream lStreamRead             = null;
+			FileStream lStreamFile             = null;
 
 	        try
 	        {
-				lStreamRead = new System.IO.FileStream(inFileName, FileMode.Create);
-			    lStreamWrite.WriteTo(lStreamRead);
+				lStreamFile = new System.IO.FileStream(inFileName, FileMode.Create);
+			    lStreamWrite.WriteTo(lStreamFile);
 				
-		        lStreamRead.Close();
+		        lStreamFile.Close();
 	        }
 	        catch (Exception e)
 	        {
 				Debug.LogError("ERROR: WiiBundleData.Save exception: " + e.ToString());
-				if (lStreamRead != null)
-					lStreamRead.Close();
+				if (lStreamFile != null)
+					lStreamFile.Close();
 	        }
 		}
     }
@@ -128,14 +128,14 @@ public class WiiBundleData
     {
 		if (Application.isEditor)
 		{
-			FileStream lStreamRead				 = null;
+			FileStream lStreamFile				 = null;
 
 			try
 			{
 				//======== save out the text file ========
-				lStreamRead					     = new System.IO.FileStream(inFileName, FileMode.Create);
+				lStreamFile					     = new System.IO.FileStream(inFileName, FileMode.Create);
 
-				StreamWriter lWriter		 = new StreamWriter(lStreamRead);
+				StreamWriter lWriter		 = new StreamWriter(lStreamFile);
 				
 				lWriter.WriteLine("================ Wii Bundle Index Data ================");
 
@@ -149,13 +149,13 @@ public class WiiBundleData
 				// Closing the writer flushes its buffered text into the stream, so it must come
 				// before the stream is closed.
 				lWriter.Close();
-				lStreamRead.Close();
+				lStreamFile.Close();
 			}
 			catch (Exception e)
 			{
 				Debug.LogError("ERROR: WiiBundleData.ExportToText exception: " + e.ToString());
-				if (lStreamRead != null)
-					lStreamRead.Close();
+				if (lStreamFile != null)
+					lStreamFile.Close();
 			}
 		}
     }
@@ -247,10 +247,10 @@ public class WiiBundleData
 		// Split always returns at least one element, so the last segment is what follows the final
 		// slash. For "data/levels/forest" the lookup is "forest", and a path ending in a slash
 		// looks up an empty name.
-		string [] lBoundles 			= inBundlePath.Split('/');
-		if (lBoundles.Length > 0)
+		string [] lBundles 			= inBundlePath.Split('/');
+		if (lBundles.Length > 0)
 		{
-			return FindEntry(lBoundles[lBoundles.Length - 1]);
+			return FindEntry(lBundles[lBundles.Length - 1]);
 		}
 		return null;
     }

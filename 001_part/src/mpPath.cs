@@ -295,7 +295,7 @@ public class mpPath
     /// </summary>
     public static int StampMap(Vector3 _position)
     {
-        int[] BIT = new int[] { -1, 0, 1 };
+        int[] OFFSET = new int[] { -1, 0, 1 };
         int stamp = 0;
 
         int stampX = 0;
@@ -307,8 +307,8 @@ public class mpPath
         {
             for (int j = 0; j < 3; ++j)
             {
-                stampX = X + BIT[j];
-                stampZ = Z + BIT[i];
+                stampX = X + OFFSET[j];
+                stampZ = Z + OFFSET[i];
 
                 // Only cells that were passable are blocked and recorded, so UnStampMap reopens
                 // just those and leaves cells that were already walls blocked.
@@ -316,7 +316,7 @@ public class mpPath
                 {
                     mGrid[stampX, stampZ] = 0;
 
-                    // Bit i*3+j stands for z offset BIT[i] and x offset BIT[j]: the lower-left
+                    // Bit i*3+j stands for z offset OFFSET[i] and x offset OFFSET[j]: the lower-left
                     // neighbour is bit 0 and the centre cell is bit 4 (value 16).
                     stamp |= ((1 << (((i * 3) + j) & 31)));
                 }
@@ -356,7 +356,7 @@ public class mpPath
     /// </summary>
     public static void UnStampMap(int flags)
     {
-        int[] BIT = new int[] { -1, 0, 1 };
+        int[] OFFSET = new int[] { -1, 0, 1 };
 
         int X = ((flags & (0x7FF << 9)) >> 9);
         int Z = ((flags & (0x7FF << 20)) >> 20);
@@ -370,7 +370,7 @@ public class mpPath
                 value = flags & (1 << ((i * 3) + j));
                 if (value != 0)
                 {
-                    mGrid[X + BIT[j], Z + BIT[i]] = 0xff;
+                    mGrid[X + OFFSET[j], Z + OFFSET[i]] = 0xff;
                 }
             }
         }
@@ -465,12 +465,12 @@ public class mpPath
         mCrawlDistance = mGridSize;
 
         // run through and populate nav data
-        for (int y = 0; y < mGridZ; y++)
+        for (int z = 0; z < mGridZ; z++)
         {
             inData = binread.ReadBytes(mGridX);
             for (int x = 0; x < mGridX; x++)
             {
-                mGrid[x, y] = inData[x];
+                mGrid[x, z] = inData[x];
             }
         }
 
@@ -660,25 +660,25 @@ public class mpPath
                 mCalcGrid[mNewLocation].PZ = mLocationZ;
                 mCalcGrid[mNewLocation].G = mNewG;
 
-                // The two-argument Vector3 sets x to |dx| and y to |dz|. something1 is |dx - dz|
-                // and something2 is the smaller of the two, so for dx 3 and dz 1 the estimate is 2
+                // The two-argument Vector3 sets x to |dx| and y to |dz|. straightSteps is |dx - dz|
+                // and diagonalSteps is the smaller of the two, so for dx 3 and dz 1 the estimate is 2
                 // * (1 + 2 + 4) = 14.
                 Vector3 diff = new Vector3(Mathf.Abs(mEndLocationX - mNewLocationX), Mathf.Abs(mEndLocationZ - mNewLocationZ));
-                int something1 = (int)Mathf.Abs(diff.x - diff.y);
-                int something2 = (int)Mathf.Abs((diff.x + diff.y - something1) / 2.0f);
-                mH = (int)(mHEstimate * (something2 + something1 + (diff.x + diff.y)));
+                int straightSteps = (int)Mathf.Abs(diff.x - diff.y);
+                int diagonalSteps = (int)Mathf.Abs((diff.x + diff.y - straightSteps) / 2.0f);
+                mH = (int)(mHEstimate * (diagonalSteps + straightSteps + (diff.x + diff.y)));
 
                 // Broken tie Breaker
                 if (mTieBreaker)
                 {
                     int dx1 = mLocationX - mEndLocationX;
-                    int dy1 = mLocationZ - mEndLocationZ;
-                    int dy2 = (int)(start.x - mEndLocationX);
+                    int dz1 = mLocationZ - mEndLocationZ;
+                    int dx2 = (int)(start.x - mEndLocationX);
                     int dz2 = (int)(start.y - mEndLocationZ);
                     int cross;
                     try
                     {
-                        cross = Mathf.Abs(dx1 * dz2 - dy2 * dy1);
+                        cross = Mathf.Abs(dx1 * dz2 - dx2 * dz1);
                     }
                     catch (System.Exception err)
                     {

@@ -285,12 +285,12 @@ public sealed class Aerobics : GameInstance
                     routineListIndex = data._RoutineList.Length - 1;
                 }
                 StepRoutineElement[] steps = data._RoutineList[routineListIndex]._Actions;
-                int stepLenght = steps.Length;
+                int stepLength = steps.Length;
                 int scrollArraySize = 0, stepIndex = 0;
 
                 float stepYPos = Screen.height;
 
-                for (int stepCount = 0; stepCount < stepLenght; stepCount++)
+                for (int stepCount = 0; stepCount < stepLength; stepCount++)
                 {
                     foreach (Step process in _Steps)
                     {
@@ -304,7 +304,7 @@ public sealed class Aerobics : GameInstance
                 }
                 scrollList = new StepScrollList[scrollArraySize];
 
-                for (int stepCount = 0; stepCount < stepLenght; stepCount++)
+                for (int stepCount = 0; stepCount < stepLength; stepCount++)
                 {
                     foreach (Step process in _Steps)
                     {

@@ -425,12 +425,12 @@ public sealed class BBallBatting: BBallParent
 		mBall.rigidbody.velocity = -GameUtilities.PredictVelocity(lStartPos,lEndPos,HIT_SPEED_PARAMETER);
 		ShowBallTrail(mBall, true);
 		
-		float lParticeColor = 1.0f - (lThrowSpeed  - HIT_SPEED_PARAMETER);
+		float lParticleColor = 1.0f - (lThrowSpeed  - HIT_SPEED_PARAMETER);
 		if(mParticleTrail != null)
 		{
-			if(lParticeColor > 0.75f)
+			if(lParticleColor > 0.75f)
 				mParticleTrail.material.SetColor("_TintColor",Color.red);
-			else if(lParticeColor >= 0.5f && lParticeColor <= 0.75f)
+			else if(lParticleColor >= 0.5f && lParticleColor <= 0.75f)
 				mParticleTrail.material.SetColor("_TintColor",Color.blue);
 			else
 				mParticleTrail.material.SetColor("_TintColor",Color.green);

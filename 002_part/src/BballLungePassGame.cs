@@ -457,22 +457,22 @@ public class BballLungePassGame : GameInstance
 		mBalls = new Queue<GameObject>();
 		for (int i = 0; i < MAX_BALLS; i++)
 		{
-			GameObject gameObject;
+			GameObject ball;
 			if (i == MAX_BALLS - 1)
 			{
-				gameObject = _Ball;
-				gameObject.rigidbody.isKinematic = true;
+				ball = _Ball;
+				ball.rigidbody.isKinematic = true;
 			}
 			else
 			{
-				gameObject = (GameObject)UnityEngine.Object.Instantiate(_Ball);
+				ball = (GameObject)UnityEngine.Object.Instantiate(_Ball);
 			}
-			gameObject.active = false;
-			gameObject.transform.parent = base.gameObject.transform;
-			Bball bball = gameObject.GetComponent(typeof(Bball)) as Bball;
+			ball.active = false;
+			ball.transform.parent = base.gameObject.transform;
+			Bball bball = ball.GetComponent(typeof(Bball)) as Bball;
 			bball.pGameInstance = base.gameObject;
-			gameObject.transform.position = INVALID_POS;
-			mBalls.Enqueue(gameObject);
+			ball.transform.position = INVALID_POS;
+			mBalls.Enqueue(ball);
 		}
 	}
 
@@ -619,11 +619,11 @@ public class BballLungePassGame : GameInstance
 	{
 		if (mJumpHeight > 0f)
 		{
-			float num = Mathf.Abs(Physics.gravity.y * mJumpTime * mJumpTime / 2f);
-			float num2 = mJumpVelocity * mJumpTime;
-			float num3 = mJumpHeight;
-			mJumpHeight = num2 - num;
-			if (num3 > mJumpHeight && !mIsFalling)
+			float gravityDrop = Mathf.Abs(Physics.gravity.y * mJumpTime * mJumpTime / 2f);
+			float rise = mJumpVelocity * mJumpTime;
+			float prevJumpHeight = mJumpHeight;
+			mJumpHeight = rise - gravityDrop;
+			if (prevJumpHeight > mJumpHeight && !mIsFalling)
 			{
 				ThrowBall(mThrowPos, _SpeedFactor / 2f);
 				PlaySFX(_GameSounds._SndNpcShoot);
@@ -673,14 +673,14 @@ public class BballLungePassGame : GameInstance
 		return false;
 	}
 
-	private void ProcessReceivedGesture(PassDirection gestireDir)
+	private void ProcessReceivedGesture(PassDirection gestureDir)
 	{
 		if (!mIsInputEnabled)
 		{
 			return;
 		}
-		mGameCalories.UpdateCalorieCounter((int)gestireDir);
-		if (gestireDir == mCurPassDir)
+		mGameCalories.UpdateCalorieCounter((int)gestureDir);
+		if (gestureDir == mCurPassDir)
 		{
 			mUpdateSecondaryScore = mGameEventTimer < (float)_PerfectPassTime;
 			if (mUpdateSecondaryScore)
@@ -693,13 +693,13 @@ public class BballLungePassGame : GameInstance
 		}
 		else
 		{
-			mUpdatePrimaryScore = (gestireDir > PassDirection.LEFT_DOWN && mCurPassDir > PassDirection.LEFT_DOWN) || (gestireDir <= PassDirection.LEFT_DOWN && mCurPassDir <= PassDirection.LEFT_DOWN);
+			mUpdatePrimaryScore = (gestureDir > PassDirection.LEFT_DOWN && mCurPassDir > PassDirection.LEFT_DOWN) || (gestureDir <= PassDirection.LEFT_DOWN && mCurPassDir <= PassDirection.LEFT_DOWN);
 			mIsCorrectPass = false;
 			mFeedbackCounter = 0;
 		}
-		string passAnimFromDir = GetPassAnimFromDir(gestireDir);
+		string passAnimFromDir = GetPassAnimFromDir(gestureDir);
 		PlayAnimation(mPlayer, passAnimFromDir, WrapMode.Clamp);
-		mThrowPos = GetTargetPos(gestireDir, gestireDir == mCurPassDir);
+		mThrowPos = GetTargetPos(gestureDir, gestureDir == mCurPassDir);
 		mGameState = GameState.ANIM_WAIT;
 		mIsInputEnabled = false;
 	}
@@ -721,30 +721,30 @@ public class BballLungePassGame : GameInstance
 	private void RandomlySelectPassDir()
 	{
 		mCurPassDir = (PassDirection)(int)UnityEngine.Random.Range(0f, 4f);
-		Transform transform;
+		Transform npcTarget;
 		if (mCurPassDir <= PassDirection.LEFT_DOWN)
 		{
-			transform = _NpcTargetLeft.transform;
+			npcTarget = _NpcTargetLeft.transform;
 		}
 		else
 		{
-			transform = _NpcTargetRight.transform;
+			npcTarget = _NpcTargetRight.transform;
 		}
-		Transform transform2;
-		float num = 0.4f;
-		float num2 = 0.2f;
-		Vector3 normalized = (mPlayer.transform.position - transform.position).normalized;
+		Transform bone;
+		float forwardOffset = 0.4f;
+		float upOffset = 0.2f;
+		Vector3 normalized = (mPlayer.transform.position - npcTarget.position).normalized;
 		if (mCurPassDir == PassDirection.LEFT_UP || mCurPassDir == PassDirection.RIGHT_UP)
 		{
-			transform2 = GetHeadBone(transform).transform;
-			num = 0.6f;
+			bone = GetHeadBone(npcTarget).transform;
+			forwardOffset = 0.6f;
 		}
 		else
 		{
-			transform2 = GetRootBone(transform).transform;
-			num2 = 0.1f;
+			bone = GetRootBone(npcTarget).transform;
+			upOffset = 0.1f;
 		}
-		_PassTrigger.transform.position = transform2.position + normalized * num + Vector3.up * num2;
+		_PassTrigger.transform.position = bone.position + normalized * forwardOffset + Vector3.up * upOffset;
 		ResetNpcs();
 		mGameEventTimer = 0f;
 	}
@@ -917,9 +917,9 @@ public class BballLungePassGame : GameInstance
 		if (mCanJump)
 		{
 			mJumpTime = Time.fixedDeltaTime;
-			float num = 0f - Physics.gravity.y;
-			mJumpVelocity = Mathf.Sqrt(num * mJumpHeightMax * 2f);
-			mJumpHeight = mJumpVelocity * mJumpTime + num * mJumpTime * mJumpTime / 2f;
+			float gravity = 0f - Physics.gravity.y;
+			mJumpVelocity = Mathf.Sqrt(gravity * mJumpHeightMax * 2f);
+			mJumpHeight = mJumpVelocity * mJumpTime + gravity * mJumpTime * mJumpTime / 2f;
 			mJumpTime += Time.fixedDeltaTime;
 			mCanJump = false;
 			mIsFalling = false;
@@ -1040,14 +1040,14 @@ public class BballLungePassGame : GameInstance
 
 	private float GetAnimNormTime(AvAvatar actor, string animName, string bonePart)
 	{
-		GameObject gameObject = actor.transform.FindChild(bonePart).gameObject;
-		return gameObject.animation[animName].normalizedTime;
+		GameObject bone = actor.transform.FindChild(bonePart).gameObject;
+		return bone.animation[animName].normalizedTime;
 	}
 
 	private float GetAnimLength(AvAvatar actor, string animName, string bonePart)
 	{
-		GameObject gameObject = actor.transform.FindChild(bonePart).gameObject;
-		return gameObject.animation[animName].length;
+		GameObject bone = actor.transform.FindChild(bonePart).gameObject;
+		return bone.animation[animName].length;
 	}
 
 	private void PlayMusic(AudioClip clip)
@@ -1205,10 +1205,10 @@ public class BballLungePassGame : GameInstance
 	private void OnNpcGotHurt(AvAvatar npc, bool hitHigh)
 	{
 		Vector3 forward = mPlayer.transform.forward;
-		Vector3 forward2 = npc.transform.forward;
-		bool flag = Vector3.Dot(forward, forward2) < 0f;
+		Vector3 npcForward = npc.transform.forward;
+		bool facesPlayer = Vector3.Dot(forward, npcForward) < 0f;
 		string animName = "BBallTakeHitHighBack";
-		if (flag)
+		if (facesPlayer)
 		{
 			animName = ((!hitHigh) ? "BBallTakeHitLowFront" : "BBallTakeHitHighFront");
 		}

@@ -93,8 +93,8 @@ public class BballLungePassGameCM : WiiControllerManager
         if (mGameInstance.mInputStyle != InputStyle.REMOTE_WITH_BALANCE_BOARD)
             return false;
 
-        WiiBalanceBoard mWiiBalanceBoard = WiiInput.GetWiiBalanceBoardState();
-        if ((mWiiBalanceBoard.GetWeight(WiiBalanceBoard.TOP_RIGHT) + mWiiBalanceBoard.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT)) > 0.7 * mWiiBalanceBoardManager.mTgcWeight)
+        WiiBalanceBoard boardState = WiiInput.GetWiiBalanceBoardState();
+        if ((boardState.GetWeight(WiiBalanceBoard.TOP_RIGHT) + boardState.GetWeight(WiiBalanceBoard.BOTTOM_RIGHT)) > 0.7 * mWiiBalanceBoardManager.mTgcWeight)
         {
             return true;
         }
@@ -106,8 +106,8 @@ public class BballLungePassGameCM : WiiControllerManager
         if (mGameInstance.mInputStyle != InputStyle.REMOTE_WITH_BALANCE_BOARD)
             return false;
 
-        WiiBalanceBoard mWiiBalanceBoard = WiiInput.GetWiiBalanceBoardState();
-        if ((mWiiBalanceBoard.GetWeight(WiiBalanceBoard.TOP_LEFT) + mWiiBalanceBoard.GetWeight(WiiBalanceBoard.BOTTOM_LEFT)) > 0.7 * mWiiBalanceBoardManager.mTgcWeight)
+        WiiBalanceBoard boardState = WiiInput.GetWiiBalanceBoardState();
+        if ((boardState.GetWeight(WiiBalanceBoard.TOP_LEFT) + boardState.GetWeight(WiiBalanceBoard.BOTTOM_LEFT)) > 0.7 * mWiiBalanceBoardManager.mTgcWeight)
         {
             return true;
         }

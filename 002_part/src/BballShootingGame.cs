@@ -531,7 +531,7 @@ public class BballShootingGame : GameInstance {
 		ChangeState(GameState.NEXTTHROW);
 	}
 	
-	private void CheckAvatatPlacement()
+	private void CheckAvatarPlacement()
 	{
 		if (++mShotCount >= _ShotsCount)
 		{
@@ -737,7 +737,7 @@ public class BballShootingGame : GameInstance {
 			{
 				ResetNextThrow();
 				
-				CheckAvatatPlacement();
+				CheckAvatarPlacement();
 				
 				ChangeState(GameState.GETBALL);
 			}

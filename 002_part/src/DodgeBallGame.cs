@@ -417,11 +417,11 @@ public class DodgeBallGame : GameInstance
 		}
 	}
 	
-	private void ProcessReceivedGesture(DodgeDirection gestireDir)
+	private void ProcessReceivedGesture(DodgeDirection gestureDir)
 	{
-		if(gestireDir != mCurDodgeDir) {
-			mGameCalories.UpdateCalorieCounter((int)gestireDir);
-			mCurDodgeDir = gestireDir;
+		if(gestureDir != mCurDodgeDir) {
+			mGameCalories.UpdateCalorieCounter((int)gestureDir);
+			mCurDodgeDir = gestureDir;
 			
 			WrapMode wrapMode = WrapMode.ClampForever;
 			if(mCurDodgeDir == DodgeDirection.CENTER) {

@@ -8,9 +8,9 @@ public class FlyingRingCM : WiiControllerManager
 	protected override void ProcessAndSendEvents()
 	{
 		base.ProcessAndSendEvents();
-		WiiRemote mysteryMessWii = WiiInput.GetControllerState(mControllerNum);
+		WiiRemote remote = WiiInput.GetControllerState(mControllerNum);
 		
-		if(mysteryMessWii.accelerationSpeed >0.2 && mysteryMessWii.nunchuk.accelerationSpeed > 0.2)
+		if(remote.accelerationSpeed >0.2 && remote.nunchuk.accelerationSpeed > 0.2)
 		{
 			mGameInstance.SendInputEvent(new FlyingRing.FlyingEvent(FlyingRing.FlyAction.FLAP));
 			isFlap = true;
@@ -22,15 +22,15 @@ public class FlyingRingCM : WiiControllerManager
 		
 		if(mGameInstance.mInputStyle == InputStyle.NUNCHUK)
 		{
-			if(mysteryMessWii.accelerationSpeed < 0.15 && mysteryMessWii.nunchuk.accelerationSpeed < 0.15 && isFlap == false)
+			if(remote.accelerationSpeed < 0.15 && remote.nunchuk.accelerationSpeed < 0.15 && isFlap == false)
 			{
-				if(mysteryMessWii.acceleration.x < -0.15 && mysteryMessWii.nunchuk.acceleration.x < -0.15)
+				if(remote.acceleration.x < -0.15 && remote.nunchuk.acceleration.x < -0.15)
 				{
 					mGameInstance.SendInputEvent(new FlyingRing.FlyingEvent(FlyingRing.FlyAction.RIGHT));
 				}
-				else if(mysteryMessWii.acceleration.x > 0.15 )
+				else if(remote.acceleration.x > 0.15 )
 				{
-					if(mysteryMessWii.nunchuk.acceleration.x > 0.15)
+					if(remote.nunchuk.acceleration.x > 0.15)
 					{
 						mGameInstance.SendInputEvent(new FlyingRing.FlyingEvent(FlyingRing.FlyAction.LEFT));
 					}

@@ -610,8 +610,8 @@ public class FootballRunBackGame : FootballCommon
           mTargetPos.y = 0.6F;
         }
         mAvatar.transform.position = Vector3.Lerp(mAvatar.transform.position, mTargetPos, _HitBackTime * Time.deltaTime);
-        Vector3 dtif = mAvatar.transform.position - mTargetPos;
-        float sqrMag = dtif.sqrMagnitude;
+        Vector3 hitOffset = mAvatar.transform.position - mTargetPos;
+        float sqrMag = hitOffset.sqrMagnitude;
         if (sqrMag <= 0.0001F)
         {
           ChangeState(GameState.Run);

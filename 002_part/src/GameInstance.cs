@@ -386,7 +386,7 @@ public class GameInstance : MonoBehaviour
       RoutineDrill drill = rm.pCurrentRoutine.GetNextRoutineDrill(rm.pCurrentRoutine.pCurrentDrillIndex);
       GameManager.mDrillId = drill._DrillID;            
 
-      string mLevel = DrillData.mDrillLevels[(int)GameManager.mDrillId];
+      string level = DrillData.mDrillLevels[(int)GameManager.mDrillId];
 
       Routine routine = RoutineData.pInstance.GetRoutine(UiRoutines.pSelectedRoutineId);
       if (routine != null)
@@ -394,7 +394,7 @@ public class GameInstance : MonoBehaviour
         GameManager.mIsSkybox = DrillData.ValidateSkyBoxLocations(drill._DrillID);
       }
 
-      RsResourceManager.LoadLevel(mLevel);
+      RsResourceManager.LoadLevel(level);
     }
 
     public void ShowResults(int inScore, int inCalories, int inPlayTime)

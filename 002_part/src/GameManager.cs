@@ -697,10 +697,10 @@ public sealed class GameManager : MonoBehaviour
                 }
             }
         }
-        UiGameInstance rtval = (UiGameInstance)(GameObject.Find(objPath).GetComponent(typeof(UiGameInstance)));
-         rtval.ResetTime();
-        rtval.AcknowledgeAPress(index, Application.isEditor ? false : true);
-        return rtval;
+        UiGameInstance ui = (UiGameInstance)(GameObject.Find(objPath).GetComponent(typeof(UiGameInstance)));
+         ui.ResetTime();
+        ui.AcknowledgeAPress(index, Application.isEditor ? false : true);
+        return ui;
     }
 
     /**
@@ -721,10 +721,10 @@ public sealed class GameManager : MonoBehaviour
                 objPath += "WS";
             }
         }
-        UiGameInstance rtval = (UiGameInstance)(GameObject.Find(objPath).GetComponent(typeof(UiGameInstance)));
-        rtval.ResetTime();
-        rtval.AcknowledgeAPress(1, Application.isEditor ? false : true);
-        return rtval;
+        UiGameInstance ui = (UiGameInstance)(GameObject.Find(objPath).GetComponent(typeof(UiGameInstance)));
+        ui.ResetTime();
+        ui.AcknowledgeAPress(1, Application.isEditor ? false : true);
+        return ui;
     }
 
     /**

@@ -23,18 +23,18 @@ public class PinballDrillCM : WiiControllerManager
             {
                 WiiBalanceBoard iWiiBoard = WiiInput.GetWiiBalanceBoardState();
 
-                double lFrontWeight = ( iWiiBoard.GetWeight( WiiBalanceBoard.TOP_LEFT ) + iWiiBoard.GetWeight( WiiBalanceBoard.BOTTOM_LEFT ) );
-                double lLeftWeight = ( iWiiBoard.GetWeight( WiiBalanceBoard.TOP_RIGHT ) + iWiiBoard.GetWeight( WiiBalanceBoard.BOTTOM_RIGHT ) );
+                double lLeftSideWeight = ( iWiiBoard.GetWeight( WiiBalanceBoard.TOP_LEFT ) + iWiiBoard.GetWeight( WiiBalanceBoard.BOTTOM_LEFT ) );
+                double lRightSideWeight = ( iWiiBoard.GetWeight( WiiBalanceBoard.TOP_RIGHT ) + iWiiBoard.GetWeight( WiiBalanceBoard.BOTTOM_RIGHT ) );
                 double lBottomWeight = iWiiBoard.GetWeight( WiiBalanceBoard.BOTTOM_RIGHT ) + iWiiBoard.GetWeight( WiiBalanceBoard.BOTTOM_LEFT );
                 double lTopWeight = iWiiBoard.GetWeight( WiiBalanceBoard.TOP_RIGHT ) + iWiiBoard.GetWeight( WiiBalanceBoard.TOP_LEFT );
 
                 if ( lPinballGame.pPlungerReleased && lPinballGame.pIsTriggerExit )
                 {
-                    if ( lFrontWeight > 0.55 * mWiiBalanceBoardManager.mTgcWeight )
+                    if ( lLeftSideWeight > 0.55 * mWiiBalanceBoardManager.mTgcWeight )
                     {
                         mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTLEFT ) );
                     }
-                    if ( lLeftWeight > 0.55 * mWiiBalanceBoardManager.mTgcWeight )
+                    if ( lRightSideWeight > 0.55 * mWiiBalanceBoardManager.mTgcWeight )
                     {
                         mGameInstance.SendInputEvent( new PinballDrill.ActionEvent( PinballDrill.Action.TILTRIGHT ) );
                     }

@@ -166,14 +166,14 @@ public class ProfileSnap : MonoBehaviour
 		}
 		
 		
-		GameObject godefmodel		= gameObject.transform.Find( "SnapCamera" ).gameObject;
+		GameObject snapCamera		= gameObject.transform.Find( "SnapCamera" ).gameObject;
 		
-		godefmodel.transform.position = mAvatar.transform.position + mAvatar.transform.forward*_CamZOffset;
-		godefmodel.transform.LookAt(mAvatar.transform);
-		godefmodel.transform.position += Vector3.up*_CamYOffset;
+		snapCamera.transform.position = mAvatar.transform.position + mAvatar.transform.forward*_CamZOffset;
+		snapCamera.transform.LookAt(mAvatar.transform);
+		snapCamera.transform.position += Vector3.up*_CamYOffset;
 		
 		
-		mRenderCam = godefmodel.camera;
+		mRenderCam = snapCamera.camera;
 		
 		mRenderCam.cullingMask = 1 << LayerMask.NameToLayer("Snapshot");
 		mRenderCam.transform.parent = transform;

@@ -120,7 +120,7 @@ public class QBPassGame : FootballCommon
 	int mBallIdx = 0;
 	int mNumOfAi = 0;
 	
-	bool mIsLefHanded = false;
+	bool mIsLeftHanded = false;
 	bool mBallAvailable = true;
 	bool mLeftMove = false;
 	
@@ -151,7 +151,7 @@ public class QBPassGame : FootballCommon
 	{
 		mInputStylesSupported = (int)InputStyle.NUNCHUK;
 		mHasTarget = true;
-		DisalbeScoreParticles();
+		DisableScoreParticles();
 	}
 	
 	public override void PreInit()
@@ -161,10 +161,10 @@ public class QBPassGame : FootballCommon
 		if( PlayerManager.pInstance != null )
 		{
 			PlayerData player = PlayerManager.pInstance.pPlayers[mControllerNum];
-			mIsLefHanded = player.pProfileData.pLeftHanded;
+			mIsLeftHanded = player.pProfileData.pLeftHanded;
 		}
 		
-		if( mIsLefHanded )
+		if( mIsLeftHanded )
 		{
 			PlayAnimation( _QBIdleL, WrapMode.Loop );
 		}
@@ -225,7 +225,7 @@ public class QBPassGame : FootballCommon
 		
 		ChangeState( GameState.Countdown );
 		
-		DisalbeScoreParticles();
+		DisableScoreParticles();
 	}
 	
 	void SetupTarget()
@@ -390,7 +390,7 @@ public class QBPassGame : FootballCommon
 		TargetController.mUpdate = false;
 		base.BroadcastMessage( "SelfReset", SendMessageOptions.DontRequireReceiver);
 		base.gameObject.BroadcastMessage( "InitNPC", SendMessageOptions.DontRequireReceiver);
-		DisalbeScoreParticles();
+		DisableScoreParticles();
 	}
 	
 	void ChangeState( GameState inState )
@@ -400,7 +400,7 @@ public class QBPassGame : FootballCommon
 		{
 			case GameState.Countdown:
 			{
-				if( mIsLefHanded )
+				if( mIsLeftHanded )
 				{
 					PlayAnimation( _QBIdleL, WrapMode.Loop );
 				}
@@ -482,7 +482,7 @@ public class QBPassGame : FootballCommon
 					AttachBallToAvatar();
 				}
 				
-				if( mIsLefHanded )
+				if( mIsLeftHanded )
 				{
 					PlayAnimation( _QBIdleL, WrapMode.Loop );
 				}
@@ -517,7 +517,7 @@ public class QBPassGame : FootballCommon
 	
 	void PlayThrowAnim( ref string inAnimL, ref string inAnimR )
 	{
-		if( mIsLefHanded )
+		if( mIsLeftHanded )
 		{
 			PlayAnimation( inAnimL, WrapMode.ClampForever );
 		}
@@ -594,7 +594,7 @@ public class QBPassGame : FootballCommon
 		{
 			PlaySFXSound( _SndBallHitGround, "SFX_Pool" );
 			ballCtrl.pProcessed = true;
-			PlayCelbAnimation( false );
+			PlayCelebrateAnimation( false );
 			
 			// if player fail to get the target,
 			// add it as a negative score
@@ -652,7 +652,7 @@ public class QBPassGame : FootballCommon
 		}
 		
 		PlaySFXSound( _SndBallHitTarget, "Pool2" );
-		PlayCelbAnimation( true );
+		PlayCelebrateAnimation( true );
 	}
 	
 	void ResetGame()
@@ -678,7 +678,7 @@ public class QBPassGame : FootballCommon
 		mCurrentScore = 0;
 	}
 	
-	void PlayCelbAnimation( bool inSuccess )
+	void PlayCelebrateAnimation( bool inSuccess )
 	{
 		mBallAvailable = true;
 		if( mGameState == GameState.Tackled )
@@ -927,7 +927,7 @@ public class QBPassGame : FootballCommon
 	{
 		mActiveBall = _Balls[mBallIdx];
 		
-		if( mIsLefHanded )
+		if( mIsLeftHanded )
 		{
 			mActiveBall.transform.parent = mAvatarLH.transform;
 		}
@@ -982,7 +982,7 @@ public class QBPassGame : FootballCommon
 		return mGameState == GameState.Tackled;
 	}
 	
-	void DisalbeScoreParticles()
+	void DisableScoreParticles()
 	{
 		if( _ScoreParticles.Length == 0 )
 			return;

@@ -8,7 +8,7 @@ public partial class QBPassGameCM : WiiControllerManager
 	public float _ShortThrowAccln = 1.9f;
 	public float _MediumThrowAccl = 2.7f;
 	//Cache the remove acceleration to detect throws
-	private float mPreviousRemoteAccZ = 0;
+	private float mPreviousRemoteAcc = 0;
 	//Holds the gesture captured
 	private int mGestureIdx = 0;
 	//Buffer continuous accelerations for processing
@@ -56,13 +56,13 @@ public partial class QBPassGameCM : WiiControllerManager
 
 		float acc = remState.Value.acceleration.magnitude;
 		//Initiate the gesture recoginization process
-		if (acc > ACC_THROW_TRIGGER_THRESHOLD && mPreviousRemoteAccZ < ACC_THROW_TRIGGER_THRESHOLD && !mGestureProgress)
+		if (acc > ACC_THROW_TRIGGER_THRESHOLD && mPreviousRemoteAcc < ACC_THROW_TRIGGER_THRESHOLD && !mGestureProgress)
 		{
 			//Gestrue recoginize co-routine
-			StartCoroutine(GestrueRecoginize());
+			StartCoroutine(GestureRecognize());
 		}
 		//Cache the current acceleration
-		mPreviousRemoteAccZ = acc;	
+		mPreviousRemoteAcc = acc;	
 	}
 
 	void OnGUI()
@@ -70,7 +70,7 @@ public partial class QBPassGameCM : WiiControllerManager
 	}
 
 	//Buffers the accelerations of the throw, then sends a short, medium or long throw by their average strength
-	private System.Collections.IEnumerator GestrueRecoginize()
+	private System.Collections.IEnumerator GestureRecognize()
 	{
 		mGestureProgress = true;
 		float lSum = 0.0f;

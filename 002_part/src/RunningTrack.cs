@@ -118,7 +118,7 @@ public class RunningTrack : RaceSimulator
     private float mPrimaryDragCoefficient;
     private float mSecDragCoefficient;
     private int mNonAlternateCount = 0;
-    private bool mInObstTransormUpdate = false;
+    private bool mInObstTransformUpdate = false;
     private float mInputTimer = 0.0f;
     private GameObject mObstLeastDist = null;
     private Vector3 mDistObstacle = Vector3.zero;
@@ -958,10 +958,10 @@ public class RunningTrack : RaceSimulator
         }
 
         //do a little bounce to signify hit
-        Rigidbody langRigidBody = (Rigidbody)obstacle.GetComponent(typeof(Rigidbody));
-        if(langRigidBody)
+        Rigidbody obstacleRigidbody = (Rigidbody)obstacle.GetComponent(typeof(Rigidbody));
+        if(obstacleRigidbody)
         {
-            langRigidBody.AddRelativeTorque((obstacle.transform.right) * -150.0f);
+            obstacleRigidbody.AddRelativeTorque((obstacle.transform.right) * -150.0f);
         }
     }
 
@@ -1002,7 +1002,7 @@ public class RunningTrack : RaceSimulator
             
         for (int i = 0; i < _Track._Pieces[iTrackIndex]._Obstacles.Length; i++)
         {
-            if(mInObstTransormUpdate == true)
+            if(mInObstTransformUpdate == true)
                 break;
             GameObject lSelf = _Track._Pieces[iTrackIndex]._Obstacles[i]._Obstacle;
             
@@ -1169,7 +1169,7 @@ public class RunningTrack : RaceSimulator
 
     IEnumerator RecordObstPos(int iTrackIndex, int iObstacleIndex)
     {
-        mInObstTransormUpdate = true;
+        mInObstTransformUpdate = true;
         yield return new WaitForSeconds(1.0f);
 
         TrackPiece lTrackPiece = _Track._Pieces[iTrackIndex];
@@ -1187,7 +1187,7 @@ public class RunningTrack : RaceSimulator
             mAliasTrackInfo[iTrackIndex].pAliasObstacleInfo[iObstacleIndex].pRotation = RunTrackBarrier.GetPair(lObstacle).transform.rotation;
         }
 
-        mInObstTransormUpdate = false;
+        mInObstTransformUpdate = false;
     }
 
     public override void OnMultipleGameInstanceReady()

@@ -1,6 +1,6 @@
 /*
  * Reads controller 0 every frame and acts only while it reports no error. The plus and minus pads
- * change a sampling-rate cap, and Home clears the latched swing flag and the peak. DetectGuesture
+ * change a sampling-rate cap, and Home clears the latched swing flag and the peak. DetectGesture
  * samples acceleration at the capped rate into a rolling average, a peak and a trigger flag.
  * UpdateStatus prints those values with the raw sensor fields for OnGUI to draw, and OnDrawGizmos
  * draws the averaged and triggering vectors.
@@ -26,7 +26,7 @@ public class TestRemote : MonoBehaviour
 	// Frame Rate
 	int mIdx2 = 0;
 	/// <summary>
-	/// Samples per second allowed for DetectGuesture; the pads move it in steps of 5 within 1 to
+	/// Samples per second allowed for DetectGesture; the pads move it in steps of 5 within 1 to
 	/// 120, so twelve plus presses from 60 reach 120.
 	/// </summary>
 	float	mFrameRateLimit = 60;
@@ -71,7 +71,7 @@ public class TestRemote : MonoBehaviour
 				mPeakAcc = 0;
 			}
 			
-			DetectGuesture(status);
+			DetectGesture(status);
 			
 			UpdateStatus(status);
 
@@ -102,7 +102,7 @@ public class TestRemote : MonoBehaviour
 		}
 	}
 	
-	void DetectGuesture(WiiRemote inRemoteStatus)
+	void DetectGesture(WiiRemote inRemoteStatus)
 	{
 		// Frame Rate Check
 		if(Time.time < mNextFrameTime)

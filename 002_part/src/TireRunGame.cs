@@ -156,7 +156,7 @@ public class TireRunGame : GameInstance
     private int             mStepLeftCount;
     private int             mStepRightCount;
     private int             mStepMoveCount;
-    private byte            mNoObstalceHitTireCnt;
+    private byte            mNoObstacleHitTireCnt;
     private Action          mAction;
     private Action          mLastMoveAction;                    // last move Action
     private GameState       mGameState;
@@ -473,7 +473,7 @@ public class TireRunGame : GameInstance
                         ClearRowObstacle(_Tires[num], row);
                     }
                     mAvatar.transform.position = mTargetPos;
-                    if( mNoObstalceHitTireCnt % _FeedBackTireNum == 0)
+                    if( mNoObstacleHitTireCnt % _FeedBackTireNum == 0)
                         mGameManager.ShowFeedback(this);
                     
                     mGameState = GameState.Play;
@@ -484,7 +484,7 @@ public class TireRunGame : GameInstance
                 if (mAction == Action.MoveLeft || mAction == Action.MoveRight)
     	        {
                     mTireRow++;
-                    mNoObstalceHitTireCnt++;
+                    mNoObstacleHitTireCnt++;
                     LoopTire();
                     if (!mDisableLoop)
                         mDisableLoop = (mTireRow % 52) == 0;
@@ -612,7 +612,7 @@ public class TireRunGame : GameInstance
 
         ChangeState(GameState.Stumble);
 
-        mNoObstalceHitTireCnt = 0;
+        mNoObstacleHitTireCnt = 0;
 
         obstacle.pParent = null;
         obstacle.transform.position = Vector3.up * -1000;		
@@ -896,7 +896,7 @@ public class TireRunGame : GameInstance
     void ResetGame()
     {
         mLoopTire = null;
-        mNoObstalceHitTireCnt = 0;
+        mNoObstacleHitTireCnt = 0;
         mTireRow = 0;
         mDisableLoop = false;
         mStepMoveCount = 0;

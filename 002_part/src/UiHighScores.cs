@@ -58,7 +58,7 @@ public class UiHighScores : UiInterface
             return;
         }
 
-        ScoreListEntry[] mScoreList = inScoreList.mEntries;
+        ScoreListEntry[] scoreList = inScoreList.mEntries;
 
         int jIndex = mItemIndex + 5;
         
@@ -72,10 +72,10 @@ public class UiHighScores : UiInterface
                 UiItem score = scoreItem.FindChildItemAt(1);
 
 
-                if (mScoreList[i].mProfileID != -1)
+                if (scoreList[i].mProfileID != -1)
                 {
-                    name.SetText(ProfileDisplayData.pInstance.pDisplayNames[mScoreList[i].mProfileID - 1]);
-                    score.SetText(mScoreList[i].mScore.ToString());
+                    name.SetText(ProfileDisplayData.pInstance.pDisplayNames[scoreList[i].mProfileID - 1]);
+                    score.SetText(scoreList[i].mScore.ToString());
                 }
                 else
                 {

@@ -156,8 +156,8 @@ public class UiKeyboard : MonoBehaviour
     
     private void OnEnable()
     {
-        UiAVCreator mAVCreatorMenu = (UiAVCreator)GetComponent("UiAVCreator");
-        mAVCreatorMenu._Disabled = true;
+        UiAVCreator avCreatorMenu = (UiAVCreator)GetComponent("UiAVCreator");
+        avCreatorMenu._Disabled = true;
 
         Component[] comp = this.gameObject.GetComponentsInChildren(typeof(UiAVPartMenu), true);
         foreach (Component co in comp)
@@ -175,8 +175,8 @@ public class UiKeyboard : MonoBehaviour
 
     private void OnDisable()
     {
-        UiAVCreator mAVCreatorMenu = (UiAVCreator)GetComponent("UiAVCreator");
-        mAVCreatorMenu._Disabled = false;
+        UiAVCreator avCreatorMenu = (UiAVCreator)GetComponent("UiAVCreator");
+        avCreatorMenu._Disabled = false;
 
         Component[] comp = this.gameObject.GetComponentsInChildren(typeof(UiAVPartMenu), true);
         foreach (Component co in comp)

@@ -41,7 +41,7 @@ public class UiPauseMenu : UiInterface
 		base.UpdateFocusItems();
 	}
 	
-	private static bool mLastmode = true;
+	private static bool mSavedGlobalActive = true;
 	
 	public override void Update()
 	{
@@ -260,7 +260,7 @@ public class UiPauseMenu : UiInterface
 		AudioListener.pause = true;
 		SnChannel.PauseAll();
 		
-		mLastmode = ObClickable.pGlobalActive;
+		mSavedGlobalActive = ObClickable.pGlobalActive;
 		ObClickable.pGlobalActive = false;
 		
 		SetVisibility(true);
@@ -279,7 +279,7 @@ public class UiPauseMenu : UiInterface
 		base.SetPriority(5);
 		UiInterface.SetExclusive(null, WiiManager.pInstance.pInterfaceMask, _MaskAlpha);
 		
-		ObClickable.pGlobalActive = mLastmode;
+		ObClickable.pGlobalActive = mSavedGlobalActive;
 		
 		SetVisibility(false);
 		base.SetDisabled(true);

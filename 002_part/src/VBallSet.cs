@@ -119,8 +119,8 @@ public class VBallSet : VBall
         switch(pVBState)
         {
             case VBState.SPIKE:
-                float lSpkieDist = Vector3.Distance(this.transform.position,pSetScript._TargetObject.transform.position);
-                if(lSpkieDist <= 2)
+                float lSpikeDist = Vector3.Distance(this.transform.position,pSetScript._TargetObject.transform.position);
+                if(lSpikeDist <= 2)
                 {
                         SetVisible(false);
                         pSetScript.PlayParticle(pSetScript._BallCollisionParticle,0.4f,transform.position);

@@ -16,7 +16,7 @@ public class VolleyballSetDrill : VBVolleyball
 	bool mIsBravilixMoving = false;
 	CharacterController mBravilixController;
 	AvAvatar mBravilixAnimScript;
-	AvAvatar mJumppeNPCAnimScript;
+	AvAvatar mJumpeeNPCAnimScript;
 	Vector3 mNewBravilixDestPos;
 	Transform mDefaultBravilixPos;
 	float mBravilixSpeed;
@@ -307,7 +307,7 @@ public class VolleyballSetDrill : VBVolleyball
 
 
 
-		mJumppeNPCAnimScript = _JumpeeNPC.GetComponent(typeof(AvAvatar)) as AvAvatar;
+		mJumpeeNPCAnimScript = _JumpeeNPC.GetComponent(typeof(AvAvatar)) as AvAvatar;
 		PlayAnimation(AnimObject.JUMPEE_NPC, "VBallIdleHoldNoBallR", WrapMode.Loop);
 		PlayAnimation(AnimObject.BRAVILIX, "MenuIdle", WrapMode.Loop);
 
@@ -332,14 +332,14 @@ public class VolleyballSetDrill : VBVolleyball
 		mMyAvatar.SetPosition(mAvatarStartMarker);
 
 
-		mJumppeNPCAnimScript = _JumpeeNPC.GetComponent(typeof(AvAvatar)) as AvAvatar;
+		mJumpeeNPCAnimScript = _JumpeeNPC.GetComponent(typeof(AvAvatar)) as AvAvatar;
 		PlayAnimation(AnimObject.JUMPEE_NPC, "VBallIdleHoldNoBallR", WrapMode.Loop);
 		PlayAnimation(AnimObject.BRAVILIX, "MenuIdle", WrapMode.Loop);
 
 
 		PlayAnimation(AnimObject.PLAYER_AVATAR, "VBallSetIdle", WrapMode.Loop);
-		mJumpeeNPCLeftHand = GetHandBone(mJumppeNPCAnimScript.pObject.transform, PLAYER_HANDBONE_L);
-		mJumpeeNPCRightHand = GetHandBone(mJumppeNPCAnimScript.pObject.transform, PLAYER_HANDBONE_R);
+		mJumpeeNPCLeftHand = GetHandBone(mJumpeeNPCAnimScript.pObject.transform, PLAYER_HANDBONE_L);
+		mJumpeeNPCRightHand = GetHandBone(mJumpeeNPCAnimScript.pObject.transform, PLAYER_HANDBONE_R);
 
 		mBravilixController = _BravilixNPC.GetComponent(typeof(CharacterController)) as CharacterController;
 
@@ -358,10 +358,10 @@ public class VolleyballSetDrill : VBVolleyball
 
 	void RegisterJumpeeNPCAnimEvents()
 	{
-		RegisterAnimEvent(mJumppeNPCAnimScript, "Legs/Root_J/Top", "VBallServeR", AnimEventID.THROW, 0.6f);
-		RegisterAnimEvent(mJumppeNPCAnimScript, "Legs/Root_J/Top", "VBallServeR", AnimEventID.ENDED, 0.95f);
+		RegisterAnimEvent(mJumpeeNPCAnimScript, "Legs/Root_J/Top", "VBallServeR", AnimEventID.THROW, 0.6f);
+		RegisterAnimEvent(mJumpeeNPCAnimScript, "Legs/Root_J/Top", "VBallServeR", AnimEventID.ENDED, 0.95f);
 
-		RegisterAnimEvent(mJumppeNPCAnimScript, "Legs", "VBallTossUpJumpR", AnimEventID.ENDED, 0.95f);
+		RegisterAnimEvent(mJumpeeNPCAnimScript, "Legs", "VBallTossUpJumpR", AnimEventID.ENDED, 0.95f);
 	}
 
 	public override void RegisterAvAnimEvents()
@@ -813,7 +813,7 @@ public class VolleyballSetDrill : VBVolleyball
 				if (mCurrentJumpeeNPCAnim != iAnimName)
 				{
 					mCurrentJumpeeNPCAnim = iAnimName;
-					mJumppeNPCAnimScript.PlayAnim(mCurrentJumpeeNPCAnim, iWrapMode);
+					mJumpeeNPCAnimScript.PlayAnim(mCurrentJumpeeNPCAnim, iWrapMode);
 				}
 				break;
 

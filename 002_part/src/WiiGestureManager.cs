@@ -219,9 +219,9 @@ public class WiiGestureManager
 		}
 		
 		//try to find a recorded gesture that matches this one
-		foreach(WiiGesturManagerAnalysisModule WGMAM in analysisList)
+		foreach(WiiGesturManagerAnalysisModule analysisModule in analysisList)
 		{
-			string hitChkResult = WGMAM.AnalyzeData( this );
+			string hitChkResult = analysisModule.AnalyzeData( this );
 		
 			if( hitChkResult != NO_GESTURE_RECOGNIZED )
 			{

@@ -1,4 +1,4 @@
-// Stand-in for the native side of 003's AlignedBuffer and NVFile (not the real engine): buffers are managed
+// Stand-in for the native side of the engine Wii layer's AlignedBuffer and NVFile (not the real engine): buffers are managed
 // arrays, the NAND is the folder EngineHost.NandFolder, and every operation completes at once.
 using System;
 using System.Collections.Generic;

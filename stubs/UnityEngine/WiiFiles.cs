@@ -1,4 +1,4 @@
-// Stand-in for the engine's NAND file types that 003's NVFile uses (not the real engine).
+// Stand-in for the engine's NAND file types that the engine Wii layer's NVFile uses (not the real engine).
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for the native side of 003's WiiInput (not the real engine): the remotes and the board that the host sets.
+// Stand-in for the native side of the engine Wii layer's WiiInput (not the real engine): the remotes and the board that the host sets.
 using System;
 
 namespace UnityEngine

@@ -1,4 +1,4 @@
-// Stand-in for the native side of 003's WiiPerf (not the real engine): plain figures.
+// Stand-in for the native side of the engine Wii layer's WiiPerf (not the real engine): plain figures.
 namespace UnityEngine
 {
 	static class WiiPerfNative

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Wii layer types that 003_UnityEngine uses and does not declare (not the real engine):
+// Stand-in for the engine's Wii layer types that UnityEngine/ uses and does not declare (not the real engine):
 // plain values that the host sets through EngineHost and the scripts read through WiiInput.
 namespace UnityEngine
 {

@@ -163,7 +163,7 @@ public class RsWiiLoader : MonoBehaviour
 				default:
                 	EventHandler handler = mLoadFileHandler;
                 	mLoadFileHandler = null;
-                	handler(RsResourceLoadEvent.COMPLETE);
+                	handler(state == WiiDrive.State.READY ? RsResourceLoadEvent.COMPLETE : RsResourceLoadEvent.ERROR);
 					break;
 			}
         }

@@ -57,6 +57,10 @@ public class ResourceTests : GameTest
 		Assert.Equal(RsResourceLoadEvent.ERROR, RsResourceManager.GetCurrentLoadEvent("RS_SHARED/TbNone.xml"));
 		RsResourceManager.Load("RS_SHARED/TbNone.xml", Handler());
 		Assert.Equal(new[] { "RS_SHARED/TbNone.xml ERROR", "RS_SHARED/TbNone.xml ERROR" }, mEvents);
+		// read whole from the disc, the same
+		RsWiiLoader.LoadFile("unity/Data/TbNone.xml", ev => mEvents.Add("file " + ev));
+		EngineHost.Step();
+		Assert.Equal("file ERROR", mEvents[2]);
 		AssertNoExceptions();
 	}
 

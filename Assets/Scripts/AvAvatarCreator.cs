@@ -161,18 +161,18 @@ public class AvAvatarCreator : MonoBehaviour
 	{
 		if (mInstance != null)
 		{
-			// Only the scene avatar gets its AvAvatar activated, its renderers re-enabled and its
-			// state set to IDLE; a local avatar only receives the idle animation.
+			// Only the scene avatar gets its AvAvatar activated and its state set to IDLE; the
+			// renderers that Start hid are re-enabled on either avatar.
 			if (!mLocalAvatarInUse)
 			{
 				mAvatar.SetActive(true);
-				Component[] components = mInstance.GetComponentsInChildren(typeof(Renderer));
-				foreach (Renderer renderer in components)
-				{
-					renderer.enabled = true;
-				}
-				
 				mAvatar.pState = AvAvatarState.IDLE;
+			}
+			
+			Component[] components = mInstance.GetComponentsInChildren(typeof(Renderer));
+			foreach (Renderer renderer in components)
+			{
+				renderer.enabled = true;
 			}
 		
 			PlayAnim("Idle");

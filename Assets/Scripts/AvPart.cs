@@ -1019,9 +1019,10 @@ public partial class AvPart	// STYLE CONTAINER
 						RsBundle bundle = (RsBundle)	inObject;
 						Debug.Log("STYLE TABLE EVENT URL: " + inURL + ", IS " +  (bundle == null ? "INVALID" : "VALID"));
 						Debug.Log("ATTEMPT TO LOAD TABLE: " + tableId + ", TABLE XML: " + tableName[1]);
-						TextAsset asset = (TextAsset)bundle.Load(tableName[1], typeof(TextAsset));
+						TextAsset asset = bundle != null ? (TextAsset)bundle.Load(tableName[1], typeof(TextAsset)) : null;
 						Dictionary<string, UtTable> tblCollection = new Dictionary<string, UtTable>();
-						UtDataIO.TableCollectionResAssign(asset.bytes, tblCollection);
+						if (asset != null)
+							UtDataIO.TableCollectionResAssign(asset.bytes, tblCollection);
 						
 						UtTable tbl;
 						if (tblCollection.TryGetValue(tableName[2], out tbl))
@@ -1168,7 +1169,7 @@ public partial class AvPart // VARIATION
                             if (avatarStyle != null && _Type != "Head")
                                 _Icon = RsResourceManager.LoadAssetFromBundle(avatarStyle.pStyleItem.IconName) as Texture;
                             else
-                                _Icon = RsResourceManager.LoadAssetFromBundle(pVariationItem.Part.IconName) as Texture;
+                                _Icon = RsResourceManager.LoadAssetFromBundle(pVariationItem.Part != null && pVariationItem.Part.IconName != null ? pVariationItem.Part.IconName : pVariationItem.IconName) as Texture;
                         }
 					return _Icon;
 				}

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -65,6 +68,60 @@ public class AvatarCreatorTests : MenuTest
 		Assert.Same(((SkinnedMeshRenderer)headPrefab.GetComponent(typeof(SkinnedMeshRenderer))).sharedMesh, ((SkinnedMeshRenderer)head).sharedMesh);
 		Assert.Equal("TxHead01", head.material.mainTexture.name);
 		Assert.Same(eyes, head.material.GetTexture(AvPart.SHADER_PROP_EYES));
+		AssertNoExceptions();
+	}
+
+	// a head of the store without its part data shows the item's own icon
+	[Fact]
+	public void AHeadWithoutPartDataShowsTheItemsIcon()
+	{
+		StartMenu((1, "Ann"));
+		string store = ((TextAsset)Resources.Load("AvatarPartsTable")).text;
+		ItemsInStoreData.Load(ItemsInStoreData.STORE_TYPE_AVATAR, Encoding.UTF8.GetBytes(Regex.Replace(store, "<Part><PartName>Head<.*?</Part>", "")), null);
+		UiAVCreator ui = OpenCreator(1);
+
+		FrameworkScene.Click(ui, "BtnHead");
+		EngineHost.RunFrames(10);
+
+		Assert.Equal("IcoHead01", ((UiAVMenuHeads)ui.GetComponent(typeof(UiAVMenuHeads))).FindItemAt(0).GetTexture().name);
+		AssertNoExceptions();
+	}
+
+	// a level whose scene avatar is not modifiable edits its own avatar, shown once its data is ready
+	[Fact]
+	public void ALevelsOwnAvatarIsShownOnceItsDataIsReady()
+	{
+		StartMenu((1, "Ann"));
+		GameObject local = null;
+		EngineHost.RegisterLevel("AvatarCreator", () =>
+		{
+			FrameworkScene.AvatarCreator();
+			((AvAvatarProperties)GameObject.Find("PfBuildAvatar").GetComponent(typeof(AvAvatarProperties)))._Modifiable = false;
+			local = FrameworkScene.Avatar("PfLocalAvatar");
+			((AvAvatarCreator)GameObject.Find("PfAvatarCreator").GetComponent(typeof(AvAvatarCreator)))._LocalAvatar = local;
+		});
+		Click(Main, "Profiles");
+		Click(Profiles, "SaveSlot1");
+		EngineHost.RunFrames(120);
+
+		Assert.Same(local, AvAvatarCreator.mInstance);
+		Assert.True(((Renderer)local.transform.Find(FrameworkScene.HEAD_BONE + "/Head").GetComponent(typeof(Renderer))).enabled);
+		AssertNoExceptions();
+	}
+
+	// a style table that its bundle lacks is passed over, and the next one in the list still loads
+	[Fact]
+	public void AStyleTableItsBundleLacksIsPassedOver()
+	{
+		Dictionary<string, UtTable> tables = new Dictionary<string, UtTable>();
+		UtDataIO.TableCollectionResAssign(Encoding.UTF8.GetBytes("[tnList]\ntfUnlock:int\ttfTable\n0\tAvIcons.unity3d/TbNone/tnNone\n0\tAvNone.unity3d/TbNone/tnNone\n"), tables);
+		AvPart.SharedStyle styles = new AvPart.SharedStyle();
+		styles.pStyleListRec = new UtTable.Record(tables["tnList"], 0);
+
+		styles.SetupStyles();
+		EngineHost.RunFrames(3);
+
+		Assert.False(styles.pHasPendingStyles);
 		AssertNoExceptions();
 	}
 
